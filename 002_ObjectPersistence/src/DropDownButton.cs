@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class DropDownButton : MonoBehaviour
+{
+	public bool isEnabled
+	{
+		get
+		{
+			Collider component = base.GetComponent<Collider>();
+			return component && component.enabled;
+		}
+		set
+		{
+			Collider component = base.GetComponent<Collider>();
+			if (!component)
+			{
+				return;
+			}
+			if (component.enabled != value)
+			{
+				component.enabled = value;
+				UpdateImage();
+			}
+		}
+	}
+
+	public void SetMenuSelected(bool isSelected)
+	{
+		if (isSelected)
+		{
+			SetSprite(selectedSprite);
+		}
+		else
+		{
+			SetSprite(unselectedSprite);
+		}
+	}
+
+	private void OnStart()
+	{
+		if (button == null)
+		{
+			button = base.GetComponentInChildren<UISprite>();
+		}
+		UpdateImage();
+		EventDelegate.Add(onClick, onClick[0]);
+	}
+
+	private void OnValidate()
+	{
+		if (button != null)
+		{
+			if (string.IsNullOrEmpty(selectedSprite))
+			{
+				selectedSprite = button.spriteName;
+			}
+			if (string.IsNullOrEmpty(unselectedSprite))
+			{
+				unselectedSprite = button.spriteName;
+			}
+			if (string.IsNullOrEmpty(disabledSprite))
+			{
+				disabledSprite = button.spriteName;
+			}
+		}
+	}
+
+	private void UpdateImage()
+	{
+		if (button != null)
+		{
+			if (isEnabled)
+			{
+				SetSprite(selectedSprite);
+			}
+			else
+			{
+				SetSprite(disabledSprite);
+			}
+		}
+	}
+
+	private void OnPress(bool pressed)
+	{
+		if (pressed && button.spriteName == unselectedSprite)
+		{
+			SetSprite(selectedSprite);
+			EventDelegate.Execute(onClick);
+		}
+	}
+
+	private void SetSprite(string sprite)
+	{
+		if (!(button.atlas == null) && !(button.atlas.GetSprite(sprite) == null))
+		{
+			button.spriteName = sprite;
+			if (isPixelPerfect)
+			{
+				button.MakePixelPerfect();
+			}
+		}
+	}
+
+	public UISprite button;
+
+	public string selectedSprite;
+
+	public string unselectedSprite;
+
+	public string disabledSprite;
+
+	public bool isPixelPerfect;
+
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+}

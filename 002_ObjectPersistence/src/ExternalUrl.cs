@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ExternalUrl : MonoBehaviour {
+
+    [SerializeField]
+    private string url = null;
+    
+    public void GoToUrl()
+    {
+        Application.OpenURL(url);
+    }
+}

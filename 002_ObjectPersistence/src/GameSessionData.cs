@@ -1,0 +1,6 @@
+public class GameSessionData
+{
+	public eGameMode GameMode;
+	public int Stadium;
+	public int PlayerId;
+}

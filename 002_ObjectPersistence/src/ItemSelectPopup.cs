@@ -1,0 +1,9 @@
+using RestKit;
+using ObjectPersistence;
+using ContentManagementSystem;
+
+using UnityEngine;
+
+public class ItemSelectPopup : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+namespace ObjectPersistence {
+	public class Franchise : IFranchise {
+		public Franchise () {
+			
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace ObjectPersistence {
+	public class FranchiseStore : IFranchiseProvider {
+		public FranchiseStore () {
+			
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine; 
+
+public class PopupButton : MonoBehaviour
+{
+	[SerializeField]
+	private PopupResult result;
+
+	public PopupResult Result
+	{
+		get
+		{
+			return result;
+		}
+	}
+}

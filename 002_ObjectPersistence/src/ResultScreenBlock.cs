@@ -1,0 +1,7 @@
+using UnityEngine;
+using Logger = DD.Logger;
+
+public class ResultScreenBlock : MonoBehaviour
+{
+    
+}

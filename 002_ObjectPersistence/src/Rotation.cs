@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Rotation : MonoBehaviour {
+
+    public float RotX, RotY, RotZ;
+	
+	// Update is called once per frame
+	void Update () {
+        transform.Rotate(RotX, RotY, RotZ);
+	}
+}

@@ -1,0 +1,6 @@
+public class RoundData
+{
+	public int HomeRuns;
+	public int NextRound = -1;
+	public bool AdvancedToNextRound;
+}

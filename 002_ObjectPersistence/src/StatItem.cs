@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class StatItem : MonoBehaviour
+{
+	public UILabel statsName;
+	public UILabel statsValue;
+
+	public void setUp(string val)
+	{
+		statsValue.text = val;
+	}
+
+	public void setUp(string name, string val)
+	{
+		statsName.text = name;
+		statsValue.text = val;
+	}
+
+	public void Reposition(float xpos)
+	{
+		Vector3 localPosition = ((Component)statsName).gameObject.transform.localPosition;
+		Vector3 localPosition2 = ((Component)statsValue).gameObject.transform.localPosition;
+		localPosition.x = xpos;
+		localPosition2.x = xpos;
+		((Component)statsName).gameObject.transform.localPosition = localPosition;
+		((Component)statsValue).gameObject.transform.localPosition = localPosition2;
+	}
+}
