@@ -1,0 +1,86 @@
+// The host's device and screen: one command a line.
+//   tap Component.Method [arg]   presses the button the scene wires to that handler (else calls it, as the button would)
+//   tap path/to/object           touches that object: it gets OnClick
+//   type Component.field text    types text into that input
+//   wait seconds                 lets that much game time run
+//   look                         prints what a person would see
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class Device
+{
+	private readonly TextWriter output;
+
+	public Device(TextWriter output) { this.output = output; }
+
+	public void Run(string line)
+	{
+		string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		string command = parts[0], target = parts.Length > 1 ? parts[1] : "", rest = parts.Length > 2 ? parts[2] : null;
+		switch (command)
+		{
+			case "wait": PlayerLoop.RunFor(float.Parse(target, System.Globalization.CultureInfo.InvariantCulture)); break;
+			case "look": Look(); break;
+			case "tap": Tap(target, rest); PlayerLoop.RunFrame(); break;
+			case "type": Type(target, rest ?? ""); PlayerLoop.RunFrame(); break;
+			default: output.WriteLine("unknown command: " + command); break;
+		}
+	}
+
+	/// <summary>Active instances of a component named so, most recently created last.</summary>
+	public static List<Component> Find(string typeName)
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().Where(c => c.GetType().Name == typeName).ToList();
+	}
+
+	private void Tap(string target, string arg)
+	{
+		int dot = target.LastIndexOf('.');
+		if (target.Contains("/") || dot < 0)
+		{
+			GameObject go = GameObject.Find(target);
+			if (go == null) { output.WriteLine("nothing at " + target); return; }
+			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			return;
+		}
+		string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
+		Component instance = Find(typeName).LastOrDefault();
+		if (instance == null) { output.WriteLine("no active " + typeName); return; }
+		if (Buttons.Press(instance, method)) return;
+		MethodInfo m = instance.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+			.Where(x => x.Name == method).OrderBy(x => Math.Abs(x.GetParameters().Length - (arg == null ? 0 : 1))).FirstOrDefault();
+		if (m == null) { output.WriteLine(typeName + " has no " + method); return; }
+		object[] args = m.GetParameters().Select(p => Convert(arg, p.ParameterType)).ToArray();
+		try { m.Invoke(instance, args); }
+		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+	}
+
+	private static object Convert(string text, Type type)
+	{
+		if (text == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
+		if (type.IsEnum) return Enum.Parse(type, text, true);
+		if (type == typeof(GameObject)) return GameObject.Find(text);
+		return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	private void Type(string target, string text)
+	{
+		int dot = target.LastIndexOf('.');
+		Component instance = dot < 0 ? null : Find(target.Substring(0, dot)).LastOrDefault();
+		FieldInfo f = instance?.GetType().GetField(target.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		if (f == null || !(f.GetValue(instance) is Component input)) { output.WriteLine("no input " + target); return; }
+		if (!Buttons.Type(input, text)) output.WriteLine(target + " is no input");
+	}
+
+	private void Look()
+	{
+		output.WriteLine("scenes: " + string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)));
+		foreach (string drawn in GUI.Drawn) output.WriteLine("  gui " + drawn);
+		foreach (string shown in Buttons.Look()) output.WriteLine("  " + shown);
+	}
+}
