@@ -1,5 +1,4 @@
 using CYVERA;
-using CYVERA.Serialization;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using CYVERA;
-using CYVERA.Serialization;
 
 /// <summary>
 /// Provides a generic status response for most network calls.

@@ -1,5 +1,4 @@
 using CYVERA;
-using CYVERA.Serialization;
 
 /// <summary>
 /// Provides a response for when the application redeems a promo code.

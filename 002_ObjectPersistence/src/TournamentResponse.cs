@@ -1,6 +1,5 @@
 using CYVERA;
 using CYVERA.Network;
-using CYVERA.Serialization;
 
 /// <summary>
 /// Provides a response for when the application requests a Tournament.

@@ -1,11 +1,12 @@
 using CYVERA;
 using CYVERA.Network;
-using CYVERA.Serialization;
 
 /// <summary>
 /// Provides a response for when the application tracks a user.
 /// </summary>
 public class UserTrackerResponse : IServerResponse {
+	public static class eStatus { public const ResponseStatus Success = ResponseStatus.Succeeded; }
+
 	public ResponseStatus Status  { get; set; }
     public UserTracker UserTrackerData { get; set; }
 

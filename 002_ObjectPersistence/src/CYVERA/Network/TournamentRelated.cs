@@ -23,6 +23,8 @@ namespace CYVERA.Network
             Tier07, //Top 80%
             Tier08, //Top 100%
             None,
+            NotInTier = Tier01,
+            BigLeague = Tier08,
         }
 
         public enum RewardTierThresholds

@@ -1,0 +1,8 @@
+namespace CYVERA.Network
+{
+	public class Game
+	{
+		public int CurrentRoundNumber { get; set; }
+		public bool IsCompleted { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace CYVERA.Network
+{
+	public static class NetworkLib
+	{
+		public enum ResultStatus
+		{
+			Ok,
+			Error
+		}
+	}
+}

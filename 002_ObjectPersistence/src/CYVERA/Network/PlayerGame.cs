@@ -1,0 +1,7 @@
+namespace CYVERA.Network
+{
+	public class PlayerGame
+	{
+		public int CyveraPlayerUsed { get; set; }
+	}
+}

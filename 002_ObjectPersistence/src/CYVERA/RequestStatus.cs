@@ -1,0 +1,9 @@
+namespace CYVERA
+{
+	public enum RequestStatus
+	{
+		Active,
+		Completed,
+		Cancelled
+	}
+}

@@ -1,0 +1,468 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using CYVERA;
+using CYVERA.Network;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
+using Sfs2X.Util;
+using UnityEngine;
+
+/// <summary>
+/// The game's client of its SmartFox server: connects to the server of the settings, logs the device in,
+/// sends extension requests and turns their replies into responses and game events.
+/// </summary>
+public class DerbyNetwork : MonoBehaviour
+{
+	public const float TIMEOUT_SEC = 15f;
+	public const float IAP_TIMEOUT_SEC = 30f;
+
+	const string ZONE = "HomeRunDerby";
+	const string DEVICE_ID_KEY = "DerbyNetworkDeviceId";
+
+	public enum Locations { LOCAL, DEV, QA, DOWNLOADIMAGE, PRODUCTION }
+
+	public class ServerLocation
+	{
+		public Locations location;
+		public string ServerName;
+		public int Port;
+
+		public string CmsServerAddress { get { return "http://" + ServerName + "/cms"; } }
+	}
+
+	class PendingRequest
+	{
+		public string Command;
+		public ServerRequest Request;
+		public Action<ISFSObject> Reply;
+	}
+
+	static DerbyNetwork instance;
+
+	public static DerbyNetwork Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = new GameObject("DerbyNetwork").AddComponent<DerbyNetwork>();
+			}
+			return instance;
+		}
+	}
+
+	// The game server is a setting (HRD_SERVER_HOST) that points at this machine.
+	public ServerLocation Server = new ServerLocation
+	{
+		location = Locations.PRODUCTION,
+		ServerName = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("HRD_SERVER_HOST")) ? "localhost" : Environment.GetEnvironmentVariable("HRD_SERVER_HOST"),
+		Port = 9933
+	};
+
+	public OnlinePlayer User { get; private set; }
+	public LoginStatusType LoginStatus { get; private set; }
+	public bool internetConnectionCheckCompleted { get; private set; }
+	public bool UseManualLoginFlow { get; set; }
+	public string FacebookName { get; private set; }
+
+	public event Action<bool> SmartFoxConnectedAction;
+	public event Action ServerConnectionLostEvent;
+	public event Action OnServerKick;
+	public event Action OnSilentReconnectSuccess;
+
+	public event EventHandler<SmartFoxEventArgs> EnterGameQueueHandler;
+	public event EventHandler<SmartFoxEventArgs> GameQueueTimeoutHandler;
+	public event EventHandler<SmartFoxEventArgs> JoinGameErrorHandler;
+	public event EventHandler<SmartFoxEventArgs> EnterGameHandler;
+	public event EventHandler<SmartFoxEventArgs> GameDataUpdateHandler;
+	public event EventHandler<SmartFoxEventArgs> GameReadyHandler;
+	public event EventHandler<SmartFoxEventArgs> GameStartHandler;
+	public event EventHandler<SmartFoxEventArgs> GameEndHandler;
+	public event EventHandler<SmartFoxEventArgs> AbortGameHandler;
+	public event EventHandler<SmartFoxEventArgs> GameRelinkHandler;
+	public event EventHandler<SmartFoxEventArgs> GameExpiredHandler;
+
+	SmartFox sfs;
+	bool reconnecting;
+	bool loggedInToFacebook;
+	bool loggedInToCyvera;
+	readonly List<PendingRequest> pending = new List<PendingRequest>();
+	readonly List<ExtensionRequest> outbox = new List<ExtensionRequest>();
+	readonly List<Action<LoginResult>> loginCallbacks = new List<Action<LoginResult>>();
+
+	void Awake()
+	{
+		if (instance == null)
+		{
+			instance = this;
+		}
+		User = new OnlinePlayer();
+		DontDestroyOnLoad(gameObject);
+	}
+
+	void Start()
+	{
+		HasInternetConnection();
+		internetConnectionCheckCompleted = true;
+	}
+
+	void Update()
+	{
+		if (sfs != null)
+		{
+			sfs.ProcessEvents();
+		}
+	}
+
+	public static string GetIABKey()
+	{
+		return Environment.GetEnvironmentVariable("HRD_IAB_KEY") ?? string.Empty;
+	}
+
+	public bool HasInternetConnection()
+	{
+		return Application.internetReachability != NetworkReachability.NotReachable;
+	}
+
+	public bool IsLoggedIn()
+	{
+		return LoginStatus == LoginStatusType.JOINED;
+	}
+
+	public bool IsLoggedInToFacebook()
+	{
+		return loggedInToFacebook;
+	}
+
+	public bool IsLoggedInToCyveraAccount()
+	{
+		return loggedInToCyvera;
+	}
+
+	#region Connection and login
+
+	// Connects to the game server and logs the device in; SmartFoxConnectedAction tells how it went.
+	public void Connect(bool showErrors = true)
+	{
+		if (LoginStatus == LoginStatusType.JOINED)
+		{
+			LoginDone(true);
+			return;
+		}
+		if (LoginStatus != LoginStatusType.NOT_CONNECTED)
+		{
+			return;
+		}
+		if (sfs == null)
+		{
+			sfs = new SmartFox();
+			sfs.AddEventListener(SFSEvent.CONNECTION, OnConnection);
+			sfs.AddEventListener(SFSEvent.CONNECTION_LOST, OnConnectionLost);
+			sfs.AddEventListener(SFSEvent.LOGIN, OnLogin);
+			sfs.AddEventListener(SFSEvent.LOGIN_ERROR, OnLoginError);
+			sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
+		}
+		LoginStatus = LoginStatusType.CONNECTING;
+		sfs.Connect(new ConfigData { Host = Server.ServerName, Port = Server.Port, Zone = ZONE });
+	}
+
+	public void RequestLogin(Action<LoginResult> callback, bool showErrors)
+	{
+		if (IsLoggedIn())
+		{
+			callback(LoginResult.Success);
+			return;
+		}
+		loginCallbacks.Add(callback);
+		Connect(showErrors);
+	}
+
+	public IEnumerator SilentLoginCoroutine(bool updateUserTracker)
+	{
+		Connect(false);
+		float giveUp = Time.time + TIMEOUT_SEC;
+		while (LoginStatus != LoginStatusType.JOINED && LoginStatus != LoginStatusType.NOT_CONNECTED && Time.time < giveUp)
+		{
+			yield return null;
+		}
+	}
+
+	public void Logout()
+	{
+		loggedInToFacebook = false;
+		loggedInToCyvera = false;
+		FacebookName = null;
+		if (sfs != null && sfs.IsConnected)
+		{
+			sfs.Disconnect();
+		}
+	}
+
+	void OnConnection(BaseEvent e)
+	{
+		if ((bool)e.Params["success"])
+		{
+			LoginStatus = LoginStatusType.CONNECTED;
+			if (reconnecting && OnSilentReconnectSuccess != null)
+			{
+				OnSilentReconnectSuccess();
+			}
+			reconnecting = false;
+			sfs.Send(new LoginRequest(DeviceId(), string.Empty, ZONE));
+		}
+		else
+		{
+			LoginStatus = LoginStatusType.NOT_CONNECTED;
+			LoginDone(false);
+		}
+	}
+
+	void OnLogin(BaseEvent e)
+	{
+		User = OnlinePlayer.CreateFromSFSObject((ISFSObject)e.Params["data"]);
+		LoginStatus = LoginStatusType.JOINED;
+		foreach (ExtensionRequest request in outbox)
+		{
+			sfs.Send(request);
+		}
+		outbox.Clear();
+		LoginDone(true);
+	}
+
+	void OnLoginError(BaseEvent e)
+	{
+		Debug.LogWarning("DerbyNetwork: login refused: " + e.Params["errorMessage"]);
+		sfs.Disconnect();
+	}
+
+	void OnConnectionLost(BaseEvent e)
+	{
+		bool wasJoined = LoginStatus == LoginStatusType.JOINED;
+		string reason = (string)e.Params["reason"];
+		LoginStatus = LoginStatusType.NOT_CONNECTED;
+		if (!wasJoined)
+		{
+			LoginDone(false);
+			return;
+		}
+		if (ServerConnectionLostEvent != null)
+		{
+			ServerConnectionLostEvent();
+		}
+		if (reason == "kick" && OnServerKick != null)
+		{
+			OnServerKick();
+		}
+		else if (reason != "manual")
+		{
+			reconnecting = true;
+			Invoke("Reconnect", 1f);
+		}
+	}
+
+	void Reconnect()
+	{
+		Connect(false);
+	}
+
+	void LoginDone(bool success)
+	{
+		if (!success)
+		{
+			outbox.Clear();
+		}
+		Action<LoginResult>[] callbacks = loginCallbacks.ToArray();
+		loginCallbacks.Clear();
+		foreach (Action<LoginResult> callback in callbacks)
+		{
+			callback(success ? LoginResult.Success : LoginResult.Failure);
+		}
+		if (SmartFoxConnectedAction != null)
+		{
+			SmartFoxConnectedAction(success);
+		}
+	}
+
+	static string DeviceId()
+	{
+		if (!PlayerPrefs.HasKey(DEVICE_ID_KEY))
+		{
+			PlayerPrefs.SetString(DEVICE_ID_KEY, Guid.NewGuid().ToString("N"));
+		}
+		return PlayerPrefs.GetString(DEVICE_ID_KEY);
+	}
+
+	#endregion
+
+	#region Sign-in services
+
+	public void RequestFacebookLogin(Action<LoginResult> callback)
+	{
+		Send("facebook_login", null, reply =>
+		{
+			loggedInToFacebook = GenericResponse.CreateFromSFSObject(reply).Status == ResponseStatus.Succeeded;
+			if (loggedInToFacebook)
+			{
+				FacebookName = reply.GetUtfString("facebook_name");
+				User.FacebookID = reply.GetUtfString("facebook_id");
+			}
+			callback(loggedInToFacebook ? LoginResult.Success : LoginResult.Failure);
+		});
+	}
+
+	public void FacebookLogout()
+	{
+		loggedInToFacebook = false;
+		FacebookName = null;
+	}
+
+	public void CYVERALogout()
+	{
+		loggedInToCyvera = false;
+	}
+
+	public void ShowThirdPartyAchievements()
+	{
+		Debug.Log("DerbyNetwork: no platform achievements service on this device");
+	}
+
+	#endregion
+
+	#region Head to head
+
+	public void ExitGameQueue()
+	{
+		Send("exit_game_queue", null, null);
+	}
+
+	public void SendPlayerReadyEvent(int gameId, int playerId)
+	{
+		Send("player_ready", GameParams(gameId, playerId), null);
+	}
+
+	public void SendScore(int gameId, int playerId, int hrTotal, int distanceTotal, int maxDistance)
+	{
+		Send("send_score", ScoreParams(gameId, playerId, hrTotal, distanceTotal, maxDistance), OnRecordScore);
+	}
+
+	public void SendMatchCompleteEvent(int gameId, int playerId, int hrTotal, int distanceTotal, int maxDistance)
+	{
+		Send("match_complete", ScoreParams(gameId, playerId, hrTotal, distanceTotal, maxDistance), OnRecordScore);
+	}
+
+	public void SendSilentGameRelink(int gameId, int playerId, int hrTotal, int distanceTotal, int maxDistance)
+	{
+		Send("game_relink", ScoreParams(gameId, playerId, hrTotal, distanceTotal, maxDistance), null);
+	}
+
+	public void AbortGame(int gameId, int playerId)
+	{
+		Send("abort_game", GameParams(gameId, playerId), null);
+	}
+
+	void OnRecordScore(ISFSObject reply)
+	{
+		if (RecordScoreResponse.CreateFromSFSObject(reply).HackDetected)
+		{
+			sfs.Disconnect();
+			if (OnServerKick != null)
+			{
+				OnServerKick();
+			}
+		}
+	}
+
+	static ISFSObject GameParams(int gameId, int playerId)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutInt("game_id", gameId);
+		data.PutInt("player_id", playerId);
+		return data;
+	}
+
+	static ISFSObject ScoreParams(int gameId, int playerId, int hrTotal, int distanceTotal, int maxDistance)
+	{
+		ISFSObject data = GameParams(gameId, playerId);
+		data.PutInt("hr_total", hrTotal);
+		data.PutInt("distance_total", distanceTotal);
+		data.PutInt("max_distance", maxDistance);
+		return data;
+	}
+
+	#endregion
+
+	#region Requests
+
+	public void GetUserTrackerData(Action<UserTrackerResponse> callback)
+	{
+		Send("get_user_tracker", null, reply => callback(UserTrackerResponse.CreateFromSFSObject(reply)));
+	}
+
+	public void CancelServerRequest(ServerRequest request)
+	{
+		request.Status = RequestStatus.Cancelled;
+		pending.RemoveAll(p => p.Request == request);
+	}
+
+	// Sends the request now if logged in, else once the login that it starts succeeds; reply gets the server's answer.
+	ServerRequest Send(string command, ISFSObject data, Action<ISFSObject> reply)
+	{
+		ServerRequest request = new ServerRequest();
+		if (reply != null)
+		{
+			pending.Add(new PendingRequest { Command = command, Request = request, Reply = reply });
+		}
+		ExtensionRequest extensionRequest = new ExtensionRequest(command, data);
+		if (IsLoggedIn())
+		{
+			sfs.Send(extensionRequest);
+		}
+		else
+		{
+			outbox.Add(extensionRequest);
+			Connect(false);
+		}
+		return request;
+	}
+
+	void OnExtensionResponse(BaseEvent e)
+	{
+		string command = (string)e.Params["cmd"];
+		ISFSObject data = (ISFSObject)e.Params["params"];
+		PendingRequest request = pending.Find(p => p.Command == command);
+		if (request != null)
+		{
+			pending.Remove(request);
+			request.Request.Status = RequestStatus.Completed;
+			if (request.Request.RequestAction != null)
+			{
+				request.Request.RequestAction(data.GetUtfString("result") == "ok");
+			}
+			request.Reply(data);
+			return;
+		}
+		EventHandler<SmartFoxEventArgs> handler = null;
+		switch (command)
+		{
+			case "game_queue_timeout": handler = GameQueueTimeoutHandler; break;
+			case "enter_game": handler = EnterGameHandler; break;
+			case "game_data_update": handler = GameDataUpdateHandler; break;
+			case "game_ready": handler = GameReadyHandler; break;
+			case "game_start": handler = GameStartHandler; break;
+			case "game_end": handler = GameEndHandler; break;
+			case "abort_game": handler = AbortGameHandler; break;
+			case "game_relink": handler = GameRelinkHandler; break;
+			case "game_expired": handler = GameExpiredHandler; break;
+			default: Debug.LogWarning("DerbyNetwork: unexpected '" + command + "' from the server"); break;
+		}
+		if (handler != null)
+		{
+			handler(this, new SmartFoxEventArgs(data));
+		}
+	}
+
+	#endregion
+}

@@ -1,0 +1,4 @@
+public static class DerbyResponseStatus
+{
+	public const ResponseStatus Success = ResponseStatus.Succeeded;
+}

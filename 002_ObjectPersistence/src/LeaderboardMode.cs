@@ -1,0 +1,5 @@
+public enum LeaderboardMode
+{
+	Authentic,
+	Arcade
+}

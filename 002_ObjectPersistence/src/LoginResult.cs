@@ -1,0 +1,6 @@
+public enum LoginResult
+{
+	Success,
+	Cancel,
+	Failure
+}

@@ -1,0 +1,7 @@
+public enum LoginStatusType
+{
+	NOT_CONNECTED,
+	CONNECTING,
+	CONNECTED,
+	JOINED
+}

@@ -1,0 +1,6 @@
+public enum ResponseStatus
+{
+	Failed,
+	Succeeded,
+	OK = Succeeded
+}

@@ -1,0 +1,5 @@
+public enum SwipeState
+{
+	YourTurn,
+	TheirTurn
+}
