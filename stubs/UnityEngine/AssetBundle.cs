@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public partial class AssetBundle : Object
 	{
-		string folder;
 		Dictionary<string, string> files;
 		readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
@@ -16,7 +15,7 @@ namespace UnityEngine
 		public static AssetBundle LoadFromFile(string path)
 		{
 			if (!Directory.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
-			AssetBundle b = new AssetBundle { folder = path, name = Path.GetFileName(path.TrimEnd('/', '\\')).ToLowerInvariant() };
+			AssetBundle b = new AssetBundle { name = Path.GetFileName(path.TrimEnd('/', '\\')).ToLowerInvariant() };
 			b.files = Directory.GetFiles(path, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal)
 				.ToDictionary(f => ("assets/" + b.name + "/" + Path.GetRelativePath(path, f).Replace('\\', '/')).ToLowerInvariant(), f => f);
 			return b;
@@ -47,7 +46,7 @@ namespace UnityEngine
 				switch (Path.GetExtension(file).ToLowerInvariant())
 				{
 					case ".xml": case ".txt": case ".json": case ".csv": case ".bytes":
-						o = new TextAsset(File.ReadAllText(file)) { name = shortName };
+						o = new TextAsset(shortName, File.ReadAllBytes(file));
 						break;
 					case ".png": case ".jpg": case ".jpeg":
 						Texture2D t = new Texture2D(2, 2) { name = shortName };

@@ -1,4 +1,4 @@
-// Stand-in for iTween: MoveTo/ScaleTo/FadeTo/ValueTo/ShakePosition act over game time as a component on the target and send their callbacks.
+// Stand-in for iTween: MoveTo/ScaleTo/ValueTo/ShakePosition act over game time as a component on the target and send their callbacks; FadeTo keeps its timing and callbacks and draws nothing.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -16,8 +16,6 @@ public class iTween : MonoBehaviour
 	LoopType loop;
 	Vector3 from, to;
 	Vector3[] path;
-	Renderer[] renderers;
-	Color[] colors;
 
 	public static Hashtable Hash(params object[] args)
 	{
@@ -106,12 +104,6 @@ public class iTween : MonoBehaviour
 				from = pos;
 				to = Axes(Get(args, "amount", Vector3.zero));
 				break;
-			case "fade":
-				renderers = GetComponentsInChildren<Renderer>();
-				colors = new Color[renderers.Length];
-				for (int i = 0; i < renderers.Length; i++) colors[i] = renderers[i].material.color;
-				from = new Vector3(0f, 0f, Get(args, "alpha", Get(args, "amount", 0f)));
-				break;
 			case "value":
 				from = new Vector3(Get(args, "from", 0f), 0f, 0f);
 				to = new Vector3(Get(args, "to", 0f), 0f, 0f);
@@ -172,15 +164,6 @@ public class iTween : MonoBehaviour
 				float k = 1f - p;
 				Vector3 s = from + new Vector3(UnityEngine.Random.Range(-to.x * k, to.x * k), UnityEngine.Random.Range(-to.y * k, to.y * k), UnityEngine.Random.Range(-to.z * k, to.z * k));
 				if (local) tr.localPosition = s; else tr.position = s;
-				break;
-			case "fade":
-				for (int i = 0; i < renderers.Length; i++)
-				{
-					if (renderers[i] == null) continue;
-					Color c = colors[i];
-					c.a = colors[i].a + (from.z - colors[i].a) * e;
-					renderers[i].material.color = c;
-				}
 				break;
 			case "value":
 				args["onupdateparams"] = from.x + (to.x - from.x) * e;
