@@ -1,7 +1,6 @@
 using ObjectPersistence;
 using System;
 using System.Xml.Linq;
-using TinyJSON;
 
 /// <summary>
 /// Represents a single daily objective: a goal the player has to reach by repeating an action,

@@ -1,4 +1,3 @@
-using RestKit;
 using ObjectPersistence;
 using System;
 using UnityEngine;

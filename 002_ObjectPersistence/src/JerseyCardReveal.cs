@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Dalbeto;
 using UnityEngine;
 
 using ObjectPersistence;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ObjectPersistence;
 using ShardType = ObjectPersistence.ShardData.ShardType;
 using UnityEngine;
-using Dalbeto;
 
 public class PackSummaryScreen : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using RestKit;
 using ObjectPersistence;
 using ContentManagementSystem;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using StatsTracker = Database.StatsTracker;
 
 
 public class PostGameArcade : ScreenBase

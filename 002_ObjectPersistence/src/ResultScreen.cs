@@ -2,7 +2,6 @@ using DG.Tweening;
 using ObjectPersistence;
 using CYVERA.Analytics;
 using UnityEngine;
-using Logger = DD.Logger;
 
 public class ResultScreen : ScreenBase
 {

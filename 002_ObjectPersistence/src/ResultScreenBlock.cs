@@ -1,5 +1,4 @@
 using UnityEngine;
-using Logger = DD.Logger;
 
 public class ResultScreenBlock : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Logger = DD.Logger;
 
 public class ResultScreenPanel : MonoBehaviour
 {

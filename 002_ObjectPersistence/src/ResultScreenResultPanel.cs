@@ -1,6 +1,5 @@
 using UnityEngine;
 using CYVERA.Network;
-using Logger = DD.Logger;
 
 public class ResultScreenResultPanel : ResultScreenPanel
 {

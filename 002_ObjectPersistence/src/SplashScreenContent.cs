@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.IO;
 using ContentManagementSystem;
-using Wellezo.Core.Util;
 
 
 public class SplashScreenContent : MonoBehaviour

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using HUD.Menus;
 using ObjectPersistence;
 using CYVERA.Network;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using P31RestKit;
 using System.Xml.Linq;
 
 public class TermsAndConditionsData

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using DuloGames.UI;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 

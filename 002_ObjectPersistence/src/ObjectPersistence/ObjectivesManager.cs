@@ -5,7 +5,6 @@ using System.Text;
 using UnityEngine;
 using System.Xml.Linq;
 using System.Linq.Expressions;
-using ProjectOrca.MainMenu;
 using Sfs2X.Entities.Data;
 using CYVERA.Analytics;
 

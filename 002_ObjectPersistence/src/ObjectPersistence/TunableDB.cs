@@ -1,7 +1,5 @@
 using ContentManagementSystem;
-using Boomlagoon.JSON;
 using UnityEngine;
-using Controller;
 using System.Xml.Serialization;
 using System.IO;
 

@@ -1,9 +1,7 @@
 using System.Xml.Linq;
 using UnityEngine;
-using Controller;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using Session;
 
 namespace ObjectPersistence
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ObjectPersistence;
 using ObjectPersistence.GameplayData.TeamData;
-using DBConstants;
 using ObjectPersistence.PlayerData;
 
 namespace CYVERA.Analytics
