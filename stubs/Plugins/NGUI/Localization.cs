@@ -1,0 +1,69 @@
+// Stand-in for NGUI: Localization, the key -> text dictionary of the current language, fed by Set (the game's LocalizationStore) or a language TextAsset.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Localization : MonoBehaviour
+{
+	static Localization mInstance;
+
+	public string startingLanguage = "English";
+	public TextAsset[] languages;
+
+	Dictionary<string, string> mDictionary = new Dictionary<string, string>();
+	string mLanguage;
+
+	public static Localization instance
+	{
+		get
+		{
+			if (mInstance == null)
+			{
+				mInstance = FindObjectOfType<Localization>();
+				if (mInstance == null)
+				{
+					GameObject go = new GameObject("_Localization");
+					DontDestroyOnLoad(go);
+					mInstance = go.AddComponent<Localization>();
+				}
+			}
+			return mInstance;
+		}
+	}
+
+	public string currentLanguage
+	{
+		get { return mLanguage; }
+		set
+		{
+			if (mLanguage == value) return;
+			startingLanguage = value;
+			TextAsset asset = null;
+			if (languages != null) foreach (TextAsset a in languages) if (a != null && a.name == value) asset = a;
+			if (asset == null && !string.IsNullOrEmpty(value)) asset = Resources.Load<TextAsset>(value);
+			if (asset != null) Set(value, new ByteReader(asset).ReadDictionary());
+			else mDictionary.Clear();
+		}
+	}
+
+	void Awake()
+	{
+		if (mInstance == null) { mInstance = this; DontDestroyOnLoad(gameObject); }
+		else if (mInstance != this) Destroy(gameObject);
+	}
+
+	void OnDestroy() { if (mInstance == this) mInstance = null; }
+
+	public void Set(string languageName, Dictionary<string, string> dictionary)
+	{
+		mLanguage = languageName;
+		mDictionary = dictionary ?? new Dictionary<string, string>();
+	}
+
+	public string Get(string key)
+	{
+		string val;
+		return key != null && mDictionary.TryGetValue(key, out val) ? val : key;
+	}
+
+	public static string Localize(string key) { return instance.Get(key); }
+}

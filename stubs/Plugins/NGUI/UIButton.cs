@@ -1,0 +1,133 @@
+// Stand-in for NGUI: UIButton (onClick list, enabled state, colours), UIButtonMessage (sends functionName to target) and UIToggle (state, groups), reacting to OnClick/OnPress/OnHover.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIButton : MonoBehaviour
+{
+	public static UIButton current;
+
+	public GameObject tweenTarget;
+	public Color hover = new Color(0.88f, 0.78f, 0.6f, 1f);
+	public Color pressed = new Color(0.72f, 0.64f, 0.5f, 1f);
+	public Color disabledColor = Color.grey;
+	public float duration = 0.2f;
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
+	[SerializeField] Color mDefaultColor = Color.white;
+	bool mInit;
+
+	public Color defaultColor { get { Init(); return mDefaultColor; } set { Init(); mDefaultColor = value; } }
+
+	public bool isEnabled
+	{
+		get
+		{
+			if (!enabled) return false;
+			Collider col = GetComponent<Collider>();
+			return col == null || col.enabled;
+		}
+		set
+		{
+			if (isEnabled == value) return;
+			Collider col = GetComponent<Collider>();
+			if (col != null) col.enabled = value; else enabled = value;
+			UpdateColor(value, false);
+		}
+	}
+
+	protected virtual void Awake() { Init(); }
+
+	void Init()
+	{
+		if (mInit) return;
+		mInit = true;
+		if (tweenTarget == null) tweenTarget = gameObject;
+		UIWidget w = tweenTarget.GetComponent<UIWidget>();
+		if (w != null) mDefaultColor = w.color;
+	}
+
+	public void UpdateColor(bool shouldBeEnabled, bool immediate)
+	{
+		Init();
+		Color c = shouldBeEnabled ? mDefaultColor : disabledColor;
+		TweenColor tc = TweenColor.Begin(tweenTarget, 0.15f, c);
+		if (immediate) { tc.value = c; tc.enabled = false; }
+	}
+
+	protected virtual void OnHover(bool isOver) { if (isEnabled) { Init(); TweenColor.Begin(tweenTarget, duration, isOver ? hover : mDefaultColor); } }
+
+	protected virtual void OnPress(bool isPressed) { if (isEnabled) { Init(); TweenColor.Begin(tweenTarget, duration, isPressed ? pressed : mDefaultColor); } }
+
+	protected virtual void OnClick()
+	{
+		if (current != null || !isEnabled) return;
+		current = this;
+		EventDelegate.Execute(onClick);
+		current = null;
+	}
+}
+
+public class UIButtonMessage : MonoBehaviour
+{
+	public GameObject target;
+	public string functionName;
+	public bool includeChildren;
+
+	void OnClick()
+	{
+		if (!enabled || string.IsNullOrEmpty(functionName)) return;
+		if (target == null) target = gameObject;
+		if (!includeChildren) { target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver); return; }
+		foreach (Transform t in target.GetComponentsInChildren<Transform>())
+			t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+	}
+}
+
+public class UIToggle : MonoBehaviour
+{
+	public static List<UIToggle> list = new List<UIToggle>();
+	public static UIToggle current;
+
+	public int group;
+	public UIWidget activeSprite;
+	public bool startsActive;
+	public bool optionCanBeNone;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	[SerializeField] bool mIsActive = true;
+	bool mStarted;
+
+	public bool value
+	{
+		get { return mStarted ? mIsActive : startsActive; }
+		set { if (!mStarted) startsActive = value; else if (group == 0 || value || optionCanBeNone) Set(value); }
+	}
+
+	public static UIToggle GetActiveToggle(int group) { return list.Find(t => t.group == group && t.mIsActive); }
+
+	void OnEnable() { list.Add(this); }
+	void OnDisable() { list.Remove(this); }
+
+	void Start()
+	{
+		mStarted = true;
+		mIsActive = !startsActive;
+		Set(startsActive);
+	}
+
+	void OnClick() { if (enabled) value = !value; }
+
+	void Set(bool state)
+	{
+		if (!mStarted) { mIsActive = startsActive = state; return; }
+		if (mIsActive == state) return;
+		if (state && group != 0)
+			foreach (UIToggle t in list.ToArray()) if (t != this && t.group == group) t.Set(false);
+		mIsActive = state;
+		if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
+		if (current != null) return;
+		current = this;
+		EventDelegate.Execute(onChange);
+		current = null;
+	}
+}
