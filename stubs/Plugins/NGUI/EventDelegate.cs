@@ -34,7 +34,7 @@ public class EventDelegate
 
 	public bool Execute()
 	{
-		if (mCachedCallback != null) { mCachedCallback(); return true; }
+		if (mCachedCallback != null && (mTarget == null || ReferenceEquals(mCachedCallback.Target, mTarget))) { mCachedCallback(); return true; }
 		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
 		MethodInfo m = null;
 		for (Type t = mTarget.GetType(); t != null && m == null; t = t.BaseType)

@@ -65,10 +65,12 @@ public class UIAtlas : MonoBehaviour
 	[SerializeField] Material material;
 	[SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
 	[SerializeField] UIAtlas mReplacement;
+	[SerializeField] float mPixelSize = 1f;
 
 	public UIAtlas replacement { get { return mReplacement; } set { mReplacement = value == this ? null : value; } }
 	public Material spriteMaterial { get { return mReplacement != null ? mReplacement.spriteMaterial : material; } set { if (mReplacement != null) mReplacement.spriteMaterial = value; else material = value; } }
 	public List<UISpriteData> spriteList { get { return mReplacement != null ? mReplacement.spriteList : mSprites; } set { if (mReplacement != null) mReplacement.spriteList = value; else mSprites = value; } }
+	public float pixelSize { get { return mReplacement != null ? mReplacement.pixelSize : mPixelSize; } set { if (mReplacement != null) mReplacement.pixelSize = value; else mPixelSize = value; } }
 	public Texture texture { get { Material m = spriteMaterial; return m != null ? m.mainTexture : null; } }
 
 	public UISpriteData GetSprite(string name)

@@ -100,6 +100,8 @@ public class UIPanel : UIRect
 	public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
 	public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
 	public Vector4 finalClipRegion { get { return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w); } }
+	public float width { get { return clipping != Clipping.None ? mClipRange.z : Screen.width; } }
+	public float height { get { return clipping != Clipping.None ? mClipRange.w : Screen.height; } }
 	public Vector4 clipRange { get { return finalClipRegion; } set { mClipRange = new Vector4(value.x - mClipOffset.x, value.y - mClipOffset.y, value.z, value.w); } }
 
 	public void Refresh() { }
