@@ -21,7 +21,6 @@ public class EventDelegate
 	public MonoBehaviour target { get { return mTarget; } set { mTarget = value; mCachedCallback = null; } }
 	public string methodName { get { return mMethodName; } set { mMethodName = value; mCachedCallback = null; } }
 	public bool isValid { get { return mCachedCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); } }
-	public bool isEnabled { get { return mCachedCallback != null || (mTarget != null && mTarget.enabled); } }
 
 	void Set(Callback call)
 	{
@@ -30,7 +29,7 @@ public class EventDelegate
 		mMethodName = call == null ? null : call.Method.Name;
 	}
 
-	public void Set(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; mCachedCallback = null; }
+	void Set(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; mCachedCallback = null; }
 
 	public bool Execute()
 	{
@@ -44,8 +43,6 @@ public class EventDelegate
 		return true;
 	}
 
-	public void Clear() { mTarget = null; mMethodName = null; mCachedCallback = null; }
-
 	public override bool Equals(object obj)
 	{
 		if (obj == null) return false;
@@ -58,8 +55,6 @@ public class EventDelegate
 
 	public override int GetHashCode() { return mMethodName == null ? 0 : mMethodName.GetHashCode(); }
 
-	public override string ToString() { return mTarget != null ? mTarget.GetType().Name + "/" + mMethodName : (isValid ? "[delegate]" : null); }
-
 	public static void Execute(List<EventDelegate> list)
 	{
 		if (list == null) return;
@@ -70,19 +65,6 @@ public class EventDelegate
 			if (del.oneShot) list.Remove(del);
 		}
 	}
-
-	public static bool IsValid(List<EventDelegate> list) { return list != null && list.Exists(d => d != null && d.isValid); }
-
-	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return null;
-		EventDelegate del = new EventDelegate(callback);
-		list.Clear();
-		list.Add(del);
-		return del;
-	}
-
-	public static void Set(List<EventDelegate> list, EventDelegate del) { if (list != null) { list.Clear(); list.Add(del); } }
 
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
 
@@ -104,8 +86,4 @@ public class EventDelegate
 		EventDelegate copy = new EventDelegate { mTarget = ev.mTarget, mMethodName = ev.mMethodName, mCachedCallback = ev.mCachedCallback, oneShot = oneShot };
 		list.Add(copy);
 	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback) { return list != null && list.RemoveAll(d => d != null && d.Equals(callback)) > 0; }
-
-	public static bool Remove(List<EventDelegate> list, EventDelegate ev) { return list != null && list.RemoveAll(d => d != null && d.Equals(ev)) > 0; }
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI: Localization, the key -> text dictionary of the current language, fed by Set (the game's LocalizationStore) or a language TextAsset.
+// Stand-in for NGUI: Localization, the key -> text dictionary of the current language, fed by Set (the game's LocalizationStore hands over each language's dictionary).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,7 +7,6 @@ public class Localization : MonoBehaviour
 	static Localization mInstance;
 
 	public string startingLanguage = "English";
-	public TextAsset[] languages;
 
 	Dictionary<string, string> mDictionary = new Dictionary<string, string>();
 	string mLanguage;
@@ -30,20 +29,7 @@ public class Localization : MonoBehaviour
 		}
 	}
 
-	public string currentLanguage
-	{
-		get { return mLanguage; }
-		set
-		{
-			if (mLanguage == value) return;
-			startingLanguage = value;
-			TextAsset asset = null;
-			if (languages != null) foreach (TextAsset a in languages) if (a != null && a.name == value) asset = a;
-			if (asset == null && !string.IsNullOrEmpty(value)) asset = Resources.Load<TextAsset>(value);
-			if (asset != null) Set(value, new ByteReader(asset).ReadDictionary());
-			else mDictionary.Clear();
-		}
-	}
+	public string currentLanguage { get { return mLanguage; } }
 
 	void Awake()
 	{

@@ -1,12 +1,11 @@
 // Stand-in for NGUI: NGUITools (object helpers on the engine's objects) and NGUIMath (pivots, widget bounds, springs).
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 public static class NGUITools
 {
-	public static void SetActive(GameObject go, bool state) { SetActive(go, state, true); }
-
-	public static void SetActive(GameObject go, bool state, bool compatibilityMode) { if (go) go.SetActive(state); }
+	public static void SetActive(GameObject go, bool state) { if (go) go.SetActive(state); }
 
 	public static void SetActiveChildren(GameObject go, bool state)
 	{
@@ -14,35 +13,34 @@ public static class NGUITools
 		for (int i = 0; i < go.transform.childCount; ++i) SetActive(go.transform.GetChild(i).gameObject, state);
 	}
 
-	public static GameObject AddChild(GameObject parent)
-	{
-		GameObject go = new GameObject();
-		Attach(go, parent);
-		return go;
-	}
-
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
 		GameObject go = Object.Instantiate(prefab);
-		Attach(go, parent);
-		return go;
-	}
-
-	static void Attach(GameObject go, GameObject parent)
-	{
-		if (go == null || parent == null) return;
+		if (go == null || parent == null) return go;
 		Transform t = go.transform;
 		t.SetParent(parent.transform, false);
 		t.localPosition = Vector3.zero;
 		t.localRotation = Quaternion.identity;
 		t.localScale = Vector3.one;
 		go.layer = parent.layer;
+		return go;
 	}
 
 	public static T AddMissingComponent<T>(this GameObject go) where T : Component
 	{
 		T comp = go.GetComponent<T>();
 		return comp != null ? comp : go.AddComponent<T>();
+	}
+
+	public static List<Transform> GetChildList(Transform parent, bool hideInactive)
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < parent.childCount; ++i)
+		{
+			Transform t = parent.GetChild(i);
+			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
+		}
+		return list;
 	}
 
 	public static T FindInParents<T>(GameObject go) where T : Component

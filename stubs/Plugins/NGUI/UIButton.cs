@@ -14,7 +14,7 @@ public class UIButton : MonoBehaviour
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	[SerializeField] Color mDefaultColor = Color.white;
-	bool mInit;
+	[System.NonSerialized] bool mInit;
 
 	public Color defaultColor { get { Init(); return mDefaultColor; } set { Init(); mDefaultColor = value; } }
 
@@ -71,15 +71,12 @@ public class UIButtonMessage : MonoBehaviour
 {
 	public GameObject target;
 	public string functionName;
-	public bool includeChildren;
 
 	void OnClick()
 	{
 		if (!enabled || string.IsNullOrEmpty(functionName)) return;
 		if (target == null) target = gameObject;
-		if (!includeChildren) { target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver); return; }
-		foreach (Transform t in target.GetComponentsInChildren<Transform>())
-			t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }
 
@@ -89,21 +86,18 @@ public class UIToggle : MonoBehaviour
 	public static UIToggle current;
 
 	public int group;
-	public UIWidget activeSprite;
 	public bool startsActive;
 	public bool optionCanBeNone;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] bool mIsActive = true;
-	bool mStarted;
+	[System.NonSerialized] bool mStarted;
 
 	public bool value
 	{
 		get { return mStarted ? mIsActive : startsActive; }
 		set { if (!mStarted) startsActive = value; else if (group == 0 || value || optionCanBeNone) Set(value); }
 	}
-
-	public static UIToggle GetActiveToggle(int group) { return list.Find(t => t.group == group && t.mIsActive); }
 
 	void OnEnable() { list.Add(this); }
 	void OnDisable() { list.Remove(this); }
@@ -124,7 +118,6 @@ public class UIToggle : MonoBehaviour
 		if (state && group != 0)
 			foreach (UIToggle t in list.ToArray()) if (t != this && t.group == group) t.Set(false);
 		mIsActive = state;
-		if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
 		if (current != null) return;
 		current = this;
 		EventDelegate.Execute(onChange);

@@ -14,20 +14,9 @@ public class UIGrid : MonoBehaviour
 	public bool hideInactive = true;
 	public OnReposition onReposition;
 
-	bool mReposition;
+	[System.NonSerialized] bool mReposition;
 
 	public bool repositionNow { get { return mReposition; } set { if (value) { mReposition = true; enabled = true; } } }
-
-	public List<Transform> GetChildList()
-	{
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < transform.childCount; ++i)
-		{
-			Transform t = transform.GetChild(i);
-			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-		}
-		return list;
-	}
 
 	void Start() { Reposition(); enabled = false; }
 
@@ -37,7 +26,7 @@ public class UIGrid : MonoBehaviour
 	{
 		mReposition = false;
 		int x = 0, y = 0;
-		foreach (Transform t in GetChildList())
+		foreach (Transform t in NGUITools.GetChildList(transform, hideInactive))
 		{
 			float z = t.localPosition.z;
 			t.localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * x, -cellHeight * y, z) : new Vector3(cellWidth * y, -cellHeight * x, z);
@@ -58,20 +47,9 @@ public class UITable : MonoBehaviour
 	public bool hideInactive = true;
 	public OnReposition onReposition;
 
-	bool mReposition;
+	[System.NonSerialized] bool mReposition;
 
 	public bool repositionNow { get { return mReposition; } set { if (value) { mReposition = true; enabled = true; } } }
-
-	public List<Transform> GetChildList()
-	{
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < transform.childCount; ++i)
-		{
-			Transform t = transform.GetChild(i);
-			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-		}
-		return list;
-	}
 
 	void Start() { Reposition(); enabled = false; }
 
@@ -80,7 +58,7 @@ public class UITable : MonoBehaviour
 	public void Reposition()
 	{
 		mReposition = false;
-		List<Transform> children = GetChildList();
+		List<Transform> children = NGUITools.GetChildList(transform, hideInactive);
 		int n = children.Count, cols = columns > 0 ? columns : Mathf.Max(n, 1);
 		Bounds[] b = new Bounds[n];
 		float[] colW = new float[cols], rowH = new float[(n + cols - 1) / cols];

@@ -11,7 +11,6 @@ public class UIInput : MonoBehaviour
 
 	public UILabel label;
 	public InputType inputType = InputType.Standard;
-	public int characterLimit;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
@@ -23,7 +22,6 @@ public class UIInput : MonoBehaviour
 		set
 		{
 			string v = value ?? "";
-			if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
 			if (mValue == v) return;
 			mValue = v;
 			UpdateLabel();

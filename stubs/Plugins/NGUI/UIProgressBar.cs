@@ -4,22 +4,16 @@ using UnityEngine;
 
 public class UIProgressBar : MonoBehaviour
 {
-	public enum FillDirection { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-
 	public static UIProgressBar current;
 
 	public Transform thumb;
-	public UIWidget foregroundWidget;
-	public UIWidget backgroundWidget;
-	public FillDirection fillDirection = FillDirection.LeftToRight;
-	public int numberOfSteps;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] protected float mValue = 1f;
 
 	public float value
 	{
-		get { return numberOfSteps > 1 ? Mathf.Round(mValue * (numberOfSteps - 1)) / (numberOfSteps - 1) : mValue; }
+		get { return mValue; }
 		set
 		{
 			float v = Mathf.Clamp01(value);

@@ -3,15 +3,14 @@ using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
 {
-	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
+	public enum Movement { Horizontal, Vertical, Unrestricted }
 
 	public Movement movement = Movement.Horizontal;
-	public Vector2 customMovement = new Vector2(1f, 0f);
 	public float scrollWheelFactor = 0.25f;
 
 	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
-	public bool canMoveHorizontally { get { return movement == Movement.Horizontal || movement == Movement.Unrestricted || (movement == Movement.Custom && customMovement.x != 0f); } }
-	public bool canMoveVertically { get { return movement == Movement.Vertical || movement == Movement.Unrestricted || (movement == Movement.Custom && customMovement.y != 0f); } }
+	public bool canMoveHorizontally { get { return movement == Movement.Horizontal || movement == Movement.Unrestricted; } }
+	public bool canMoveVertically { get { return movement == Movement.Vertical || movement == Movement.Unrestricted; } }
 	public Bounds bounds { get { return NGUIMath.CalculateRelativeWidgetBounds(transform, transform); } }
 
 	public void ResetPosition() { SetDragAmount(0f, 0f, false); }
@@ -71,7 +70,7 @@ public class SpringPanel : MonoBehaviour
 	void Update()
 	{
 		Vector3 before = transform.localPosition;
-		Vector3 after = NGUIMath.SpringLerp(before, target, strength, Time.deltaTime);
+		Vector3 after = NGUIMath.SpringLerp(before, target, strength, Time.unscaledDeltaTime);
 		bool done = (after - target).sqrMagnitude < 0.01f;
 		if (done) after = target;
 		transform.localPosition = after;
@@ -95,7 +94,7 @@ public class UICenterOnChild : MonoBehaviour
 	public OnCenterCallback onCenter;
 	public OnCenterCallback onCenterStart;
 
-	GameObject mCenteredObject;
+	[System.NonSerialized] GameObject mCenteredObject;
 
 	public GameObject centeredObject { get { return mCenteredObject; } }
 

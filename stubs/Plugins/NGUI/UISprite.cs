@@ -9,8 +9,6 @@ public class UISprite : UIWidget
 
 	public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
 	public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
-	public bool isValid { get { return GetAtlasSprite() != null; } }
-	public override Material material { get { return mAtlas != null ? mAtlas.spriteMaterial : base.material; } set { base.material = value; } }
 
 	public UISpriteData GetAtlasSprite() { return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null; }
 
@@ -27,18 +25,16 @@ public class UISprite : UIWidget
 public class UITexture : UIWidget
 {
 	[SerializeField] Texture mTexture;
-	[SerializeField] Rect mRect = new Rect(0f, 0f, 1f, 1f);
 
 	public override Texture mainTexture { get { return mTexture != null ? mTexture : base.mainTexture; } set { mTexture = value; } }
-	public Rect uvRect { get { return mRect; } set { mRect = value; } }
 
 	public override void MakePixelPerfect()
 	{
 		base.MakePixelPerfect();
 		Texture tex = mainTexture;
 		if (tex == null) return;
-		width = Mathf.RoundToInt(tex.width * mRect.width);
-		height = Mathf.RoundToInt(tex.height * mRect.height);
+		width = tex.width;
+		height = tex.height;
 	}
 }
 
@@ -50,10 +46,6 @@ public class UISpriteData
 	public int y;
 	public int width;
 	public int height;
-	public int borderLeft;
-	public int borderRight;
-	public int borderTop;
-	public int borderBottom;
 	public int paddingLeft;
 	public int paddingRight;
 	public int paddingTop;
@@ -71,7 +63,6 @@ public class UIAtlas : MonoBehaviour
 	public Material spriteMaterial { get { return mReplacement != null ? mReplacement.spriteMaterial : material; } set { if (mReplacement != null) mReplacement.spriteMaterial = value; else material = value; } }
 	public List<UISpriteData> spriteList { get { return mReplacement != null ? mReplacement.spriteList : mSprites; } set { if (mReplacement != null) mReplacement.spriteList = value; else mSprites = value; } }
 	public float pixelSize { get { return mReplacement != null ? mReplacement.pixelSize : mPixelSize; } set { if (mReplacement != null) mReplacement.pixelSize = value; else mPixelSize = value; } }
-	public Texture texture { get { Material m = spriteMaterial; return m != null ? m.mainTexture : null; } }
 
 	public UISpriteData GetSprite(string name)
 	{
@@ -88,20 +79,18 @@ public class UISpriteAnimation : MonoBehaviour
 	public string namePrefix = "";
 	public bool loop = true;
 
-	UISprite mSprite;
-	float mDelta;
-	int mIndex;
-	bool mActive = true;
-	List<string> mSpriteNames = new List<string>();
-
-	public bool isPlaying { get { return mActive; } }
+	[System.NonSerialized] UISprite mSprite;
+	[System.NonSerialized] float mDelta;
+	[System.NonSerialized] int mIndex;
+	[System.NonSerialized] bool mActive = true;
+	[System.NonSerialized] List<string> mSpriteNames = new List<string>();
 
 	void Start() { RebuildSpriteList(); }
 
 	void Update()
 	{
 		if (!mActive || mSpriteNames.Count < 2 || framesPerSecond <= 0) return;
-		mDelta += Time.deltaTime;
+		mDelta += Time.unscaledDeltaTime;
 		float rate = 1f / framesPerSecond;
 		while (mActive && mDelta >= rate)
 		{
@@ -119,9 +108,6 @@ public class UISpriteAnimation : MonoBehaviour
 		foreach (string n in mSprite.atlas.GetListOfSprites()) if (n.StartsWith(namePrefix)) mSpriteNames.Add(n);
 		mSpriteNames.Sort();
 	}
-
-	public void Play() { mActive = true; }
-	public void Pause() { mActive = false; }
 
 	public void Reset()
 	{

@@ -14,17 +14,16 @@ public abstract class UITweener : MonoBehaviour
 	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1f;
-	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 
-	bool mStarted;
-	float mStartTime;
-	float mDuration;
-	float mAmountPerDelta = 1000f;
-	float mFactor;
-	List<EventDelegate> mTemp;
+	[System.NonSerialized] bool mStarted;
+	[System.NonSerialized] float mStartTime;
+	[System.NonSerialized] float mDuration;
+	[System.NonSerialized] float mAmountPerDelta = 1000f;
+	[System.NonSerialized] float mFactor;
+	[System.NonSerialized] List<EventDelegate> mTemp;
 
 	public float amountPerDelta
 	{
@@ -38,8 +37,6 @@ public abstract class UITweener : MonoBehaviour
 			return mAmountPerDelta;
 		}
 	}
-
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
 
 	protected virtual void Start() { Update(); }
 
@@ -72,11 +69,6 @@ public abstract class UITweener : MonoBehaviour
 		if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished)) eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		current = null;
 	}
-
-	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-	public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
-	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
 
 	public void RemoveOnFinished(EventDelegate del)
 	{
@@ -118,7 +110,6 @@ public abstract class UITweener : MonoBehaviour
 
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }
-	public void Toggle() { if (mFactor > 0f) mAmountPerDelta = -amountPerDelta; else mAmountPerDelta = Mathf.Abs(amountPerDelta); enabled = true; }
 
 	public void ResetToBeginning()
 	{

@@ -4,7 +4,6 @@ using UnityEngine;
 public abstract class UIRect : MonoBehaviour
 {
 	public GameObject cachedGameObject { get { return gameObject; } }
-	public Transform cachedTransform { get { return transform; } }
 	public abstract float alpha { get; set; }
 
 	public UIRect parent { get { Transform p = transform.parent; return p != null ? NGUITools.FindInParents<UIRect>(p.gameObject) : null; } }
