@@ -1,7 +1,6 @@
 using ObjectPersistence;
 using System.Globalization;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// MLBuck UIElement
