@@ -39,7 +39,7 @@ namespace UnityEngine
 	public partial class MeshFilter : Component
 	{
 		private Mesh shared;
-		private bool own;
+		[System.NonSerialized] private bool own;
 
 		public Mesh sharedMesh { get { return shared; } set { shared = value; own = false; } }
 

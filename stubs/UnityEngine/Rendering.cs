@@ -24,7 +24,7 @@ namespace UnityEngine
 	public partial class Renderer : Component
 	{
 		private Material[] shared = new Material[0];
-		private Material[] owned = new Material[0];
+		[NonSerialized] private Material[] owned = new Material[0];
 
 		public bool enabled { get; set; } = true;
 		public bool receiveShadows { get; set; } = true;
@@ -33,9 +33,9 @@ namespace UnityEngine
 		public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
 		public MotionVectorGenerationMode motionVectorGenerationMode { get; set; }
 
-		public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } set { if (shared.Length == 0) sharedMaterials = new[] { value }; else shared[0] = value; } }
+		public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } set { if (shared.Length == 0) sharedMaterials = new[] { value }; else { shared[0] = value; Array.Resize(ref owned, shared.Length); } } }
 
-		public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } set { shared = (Material[])(value ?? new Material[0]).Clone(); owned = new Material[shared.Length]; } }
+		public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } set { shared = (Material[])(value ?? new Material[0]).Clone(); Array.Resize(ref owned, shared.Length); } }
 
 		/// <summary>This renderer's own copy of its first material, made on first use as Unity does.</summary>
 		public Material material
@@ -52,6 +52,7 @@ namespace UnityEngine
 
 		private Material Own(int i)
 		{
+			if (owned.Length != shared.Length) Array.Resize(ref owned, shared.Length);
 			if (shared[i] != null && !ReferenceEquals(owned[i], shared[i]))
 				owned[i] = shared[i] = new Material(shared[i]) { name = shared[i].name + " (Instance)" };
 			return shared[i];
