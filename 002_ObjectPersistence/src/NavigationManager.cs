@@ -1,10 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using ObjectPersistence;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using DG.Tweening;
-using CYVERA.Network;
 
 public class NavigationManager : MonoBehaviour
 {

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+// Lets one listener (a gameplay camera's) stand in for the others for a while, then gives the others back.
+public static class AudioListenerManager
+{
+	private static AudioListener overrideListener;
+	private static AudioListener[] disabled = new AudioListener[0];
+
+	public static AudioListener Current { get { return overrideListener; } }
+
+	public static void OverrideListener(AudioListener listener)
+	{
+		RevertListener();
+		if (listener == null)
+			return;
+		overrideListener = listener;
+		AudioListener[] all = (AudioListener[])Object.FindObjectsOfType(typeof(AudioListener));
+		disabled = System.Array.FindAll(all, l => l != listener && l.enabled);
+		foreach (AudioListener l in disabled)
+			l.enabled = false;
+		listener.enabled = true;
+	}
+
+	public static void RevertListener()
+	{
+		foreach (AudioListener l in disabled)
+			if (l != null)
+				l.enabled = true;
+		disabled = new AudioListener[0];
+		overrideListener = null;
+	}
+}

@@ -1,0 +1,8 @@
+// The buttons a modal popup offers.
+public enum PopupButtons
+{
+	OK,
+	Cancel,
+	OKCancel,
+	YesNo
+}

@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+// Creates the game's popups in code: the popup object with its backing, labels and buttons, each button's
+// UIButton wired to the popup's handler for it.
+public static class PopupFactory
+{
+	private static readonly Vector2 DefaultSize = new Vector2(300f, 200f);
+	private static bool modalActive;
+
+	public static bool IsModalPopupActive
+	{
+		get { return modalActive || UnityEngine.Object.FindObjectOfType(typeof(ModalPopup)) != null; }
+		set { modalActive = value; }
+	}
+
+	public static bool IsLabelPopupActive
+	{
+		get { return UnityEngine.Object.FindObjectOfType(typeof(LabelPopup)) != null; }
+	}
+
+	public static ModalPopup CreateModalPopup(string text, PopupButtons buttons, params object[] args)
+	{
+		return CreateModalPopup(text, string.Empty, DefaultSize, buttons, args);
+	}
+
+	public static ModalPopup CreateModalPopup(string text, string title, PopupButtons buttons, params object[] args)
+	{
+		return CreateModalPopup(text, title, DefaultSize, buttons, args);
+	}
+
+	public static ModalPopup CreateModalPopup(string text, string title, Vector2 size, PopupButtons buttons, params object[] args)
+	{
+		return Build<ModalPopup>("ModalPopup", text, title, size, buttons, args);
+	}
+
+	public static ModalPopup CreateModalErrorPopup(string text, PopupButtons buttons, params object[] args)
+	{
+		return CreateModalPopup(text, "Error", DefaultSize, buttons, args);
+	}
+
+	public static ModalPopup CreateModalErrorPopup(string text, Vector2 size, PopupButtons buttons, params object[] args)
+	{
+		return CreateModalPopup(text, "Error", size, buttons, args);
+	}
+
+	public static ModalPopup CreateLocalizedPopup(string textKey, string titleKey, PopupButtons buttons)
+	{
+		return CreateModalPopup(Localization.Localize(textKey), Localization.Localize(titleKey), buttons);
+	}
+
+	public static ChallengePopup CreateChallengePopup(string text, string title, string facebookId, Vector2 size)
+	{
+		ChallengePopup popup = Build<ChallengePopup>("ChallengePopup", text, title, size, PopupButtons.OKCancel, null);
+		popup.facebookId = facebookId;
+		return popup;
+	}
+
+	public static DailyRewardPopup CreateDailyRewardPopup(int day)
+	{
+		DailyRewardPopup popup = Build<DailyRewardPopup>("DailyRewardPopup", "Come back each day for a bigger reward!", "DAY " + (day + 1), DefaultSize, PopupButtons.OK, null);
+		popup.day = day;
+		popup.okButton.GetComponentInChildren<UILabel>().text = "COLLECT";
+		return popup;
+	}
+
+	public static ModalPopup CreateDoubleRewardsPopup()
+	{
+		return CreateModalPopup("Watch a video to double your rewards?", "Double Rewards", PopupButtons.YesNo);
+	}
+
+	public static void ShowVideoAdError(Action callback)
+	{
+		ModalPopup popup = CreateModalPopup("No video is available right now. Please try again later.", "Video", PopupButtons.OK);
+		popup.GetResult(result =>
+		{
+			popup.Close();
+			if (callback != null)
+				callback();
+		});
+	}
+
+	public static LabelPopup CreateLabelPopup(string text, float timeout, string timeoutMessage)
+	{
+		return CreateLabelPopup(text, timeout, timeoutMessage, null, false);
+	}
+
+	public static LabelPopup CreateLabelPopup(string text, float timeout, string timeoutMessage, Action<string> onTimeout)
+	{
+		return CreateLabelPopup(text, timeout, timeoutMessage, onTimeout, false);
+	}
+
+	/// <summary>A "please wait" popup; showWheel adds a loading wheel.</summary>
+	public static LabelPopup CreateLabelPopup(string text, float timeout, string timeoutMessage, Action<string> onTimeout, bool showWheel)
+	{
+		GameObject go = new GameObject("LabelPopup");
+		go.AddComponent<UIPanel>();
+		LabelPopup popup = go.AddComponent<LabelPopup>();
+		popup.textLabel = AddLabel(go, "Text", text);
+		popup.timeout = timeout;
+		popup.timeoutMessage = timeoutMessage;
+		popup.onTimeout = onTimeout;
+		if (showWheel)
+			AddLoadingWheel(go);
+		return popup;
+	}
+
+	/// <summary>A popup that blocks input while something loads, with no text of its own unless given.</summary>
+	public static LabelPopup CreateLoadingBlocker(string text, float timeout, bool showWheel)
+	{
+		LabelPopup popup = CreateLabelPopup(text, timeout, string.Empty, null, showWheel);
+		popup.gameObject.name = "LoadingBlocker";
+		return popup;
+	}
+
+	public static void CloseAllLabelPopups()
+	{
+		foreach (LabelPopup popup in (LabelPopup[])UnityEngine.Object.FindObjectsOfType(typeof(LabelPopup)))
+			popup.Close();
+	}
+
+	public static DownloadPopup CreateDownloadPopup(string text, bool slowWarning)
+	{
+		GameObject go = new GameObject("DownloadPopup");
+		go.AddComponent<UIPanel>();
+		DownloadPopup popup = go.AddComponent<DownloadPopup>();
+		popup.textLabel = AddLabel(go, "Text", text);
+		popup.progressLabel = AddLabel(go, "Progress", "0%");
+		popup.slowWarningLabel = AddLabel(go, "SlowWarning", popup.slowWarningText);
+		popup.progressBar = new GameObject("ProgressBar").AddComponent<UIProgressBar>();
+		popup.progressBar.transform.parent = go.transform;
+		if (slowWarning)
+			popup.ShowSlowWarning(string.Empty);
+		else
+			popup.HideSlowWarning();
+		return popup;
+	}
+
+	public static OnboardingPopup CreateOnboardingPopup(string title, string message)
+	{
+		return CreateOnboardingPopup(title, message, null);
+	}
+
+	public static OnboardingPopup CreateOnboardingPopup(string title, string message, Action callback)
+	{
+		GameObject go = new GameObject("OnboardingPopup");
+		go.AddComponent<UIPanel>();
+		OnboardingPopup popup = go.AddComponent<OnboardingPopup>();
+		SetSerialized(popup, "titleLabel", AddLabel(go, "Title", string.Empty));
+		SetSerialized(popup, "messageBody", AddLabel(go, "Message", string.Empty));
+		AddButton(go, "OkButton", "OK", popup, "OkClick", PopupResult.OK);
+		popup.ShowMessage(title, message, callback);
+		return popup;
+	}
+
+	private static T Build<T>(string name, string text, string title, Vector2 size, PopupButtons buttons, object[] args) where T : ModalPopup
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<UIPanel>();
+		T popup = go.AddComponent<T>();
+		popup.backing = new GameObject("Backing").AddComponent<UISprite>();
+		popup.backing.transform.parent = go.transform;
+		popup.backing.width = (int)size.x;
+		popup.backing.height = (int)size.y;
+		popup.titleLabel = AddLabel(go, "Title", title ?? string.Empty);
+		popup.textLabel = AddLabel(go, "Text", args != null && args.Length > 0 ? string.Format(text, args) : text);
+		switch (buttons)
+		{
+			case PopupButtons.OK:
+				popup.okButton = AddButton(go, "OKButton", "OK", popup, "OnOKClicked", PopupResult.OK);
+				break;
+			case PopupButtons.Cancel:
+				popup.cancelButton = AddButton(go, "CancelButton", "Cancel", popup, "OnCancelClicked", PopupResult.Cancel);
+				break;
+			case PopupButtons.OKCancel:
+				popup.okButton = AddButton(go, "OKButton", "OK", popup, "OnOKClicked", PopupResult.OK);
+				popup.cancelButton = AddButton(go, "CancelButton", "Cancel", popup, "OnCancelClicked", PopupResult.Cancel);
+				break;
+			case PopupButtons.YesNo:
+				popup.yesButton = AddButton(go, "YesButton", "Yes", popup, "OnYesClicked", PopupResult.Yes);
+				popup.noButton = AddButton(go, "NoButton", "No", popup, "OnNoClicked", PopupResult.No);
+				break;
+		}
+		return popup;
+	}
+
+	private static UILabel AddLabel(GameObject parent, string name, string text)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		UILabel label = go.AddComponent<UILabel>();
+		label.text = text;
+		return label;
+	}
+
+	private static UIButton AddButton(GameObject parent, string name, string text, MonoBehaviour handler, string method, PopupResult result)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.AddComponent<UISprite>();
+		UIButton button = go.AddComponent<UIButton>();
+		EventDelegate.Add(button.onClick, new EventDelegate(handler, method));
+		SetSerialized(go.AddComponent<PopupButton>(), "result", result);
+		go.AddComponent<UIAudioSFX>();
+		AddLabel(go, "Label", text);
+		return button;
+	}
+
+	private static void AddLoadingWheel(GameObject parent)
+	{
+		GameObject go = new GameObject("LoadingWheel");
+		go.transform.parent = parent.transform;
+		LoadingWheel wheel = go.AddComponent<LoadingWheel>();
+		wheel.m_spinningObject = go.AddComponent<UISprite>();
+		wheel.m_loadingText = AddLabel(go, "Label", "Loading...");
+	}
+
+	/// <summary>Sets a serialized private field as a prefab would hold it.</summary>
+	private static void SetSerialized(object component, string field, object value)
+	{
+		component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(component, value);
+	}
+}

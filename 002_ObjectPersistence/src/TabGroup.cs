@@ -1,0 +1,17 @@
+using UnityEngine;
+
+// A row of tabs; pressing one makes it the group's only active tab.
+public class TabGroup : MonoBehaviour
+{
+	private void Start()
+	{
+		foreach (TabButton tab in GetComponentsInChildren<TabButton>(true))
+			tab.OnTabClicked += Select;
+	}
+
+	public void Select(TabButton selected)
+	{
+		foreach (TabButton tab in GetComponentsInChildren<TabButton>(true))
+			tab.SetActiveState(tab == selected);
+	}
+}

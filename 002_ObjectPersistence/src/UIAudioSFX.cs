@@ -1,0 +1,13 @@
+using UnityEngine;
+
+// Plays a sound when its button is clicked, while enabled.
+public class UIAudioSFX : MonoBehaviour
+{
+	public string audioID = "UI_Click";
+
+	private void OnClick()
+	{
+		if (enabled && !string.IsNullOrEmpty(audioID))
+			AudioController.Play(audioID);
+	}
+}

@@ -1,0 +1,57 @@
+using System;
+using UnityEngine;
+
+// Counts a label's number up (or down) from one value to another over a time, reporting each value and the end.
+public class UIRollUpLabel : MonoBehaviour
+{
+	public Action<object> onUpdate;
+	public Action onComplete;
+
+	private float from;
+	private float to;
+	private float duration;
+	private float elapsed;
+	private iTween.EaseType easeType;
+
+	public static UIRollUpLabel Begin(GameObject go, float from, float to, float duration)
+	{
+		return Begin(go, from, to, duration, iTween.EaseType.linear);
+	}
+
+	public static UIRollUpLabel Begin(GameObject go, float from, float to, float duration, iTween.EaseType easeType)
+	{
+		UIRollUpLabel roll = go.GetComponent<UIRollUpLabel>();
+		if (roll == null)
+			roll = go.AddComponent<UIRollUpLabel>();
+		roll.from = from;
+		roll.to = to;
+		roll.duration = duration;
+		roll.easeType = easeType;
+		roll.elapsed = 0f;
+		roll.onUpdate = null;
+		roll.onComplete = null;
+		roll.enabled = true;
+		return roll;
+	}
+
+	private void Update()
+	{
+		elapsed += Time.deltaTime;
+		float t = duration > 0f ? Mathf.Clamp01(elapsed / duration) : 1f;
+		if (easeType == iTween.EaseType.easeOutCubic)
+			t = 1f - (1f - t) * (1f - t) * (1f - t);
+		else if (easeType == iTween.EaseType.easeOutQuad)
+			t = 1f - (1f - t) * (1f - t);
+		int value = Mathf.RoundToInt(from + (to - from) * t);
+		UILabel label = GetComponent<UILabel>();
+		if (label != null)
+			label.text = value.ToString();
+		if (onUpdate != null)
+			onUpdate(value);
+		if (elapsed < duration)
+			return;
+		enabled = false;
+		if (onComplete != null)
+			onComplete();
+	}
+}
