@@ -1,13 +1,66 @@
 // The host's link to the game's UI: which button a tap presses, where typed text goes, and what `look` shows.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static class Buttons
 {
 	/// <summary>Presses the button wired to that handler; false when the scene wires none.</summary>
-	public static bool Press(Component handlerOwner, string method) { return false; }
+	public static bool Press(Component handlerOwner, string method)
+	{
+		foreach (UIButton button in Live<UIButton>())
+			if (button.onClick.Exists(d => d != null && d.target == handlerOwner && d.methodName == method))
+				return Click(button.gameObject);
+		foreach (UIButtonMessage message in Live<UIButtonMessage>())
+			if ((message.target != null ? message.target : message.gameObject) == handlerOwner.gameObject && message.functionName == method)
+				return Click(message.gameObject);
+		return false;
+	}
 
-	public static bool Type(Component input, string text) { return false; }
+	private static bool Click(GameObject button)
+	{
+		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		return true;
+	}
 
-	public static IEnumerable<string> Look() { yield break; }
+	/// <summary>Types the text into that input (onChange), then submits it (onSubmit).</summary>
+	public static bool Type(Component input, string text)
+	{
+		UIInput field = input as UIInput;
+		if (field == null) return false;
+		field.value = text;
+		field.Submit();
+		return true;
+	}
+
+	/// <summary>The current screen, the persistent screens, the open popups, then the path and text of each active label.</summary>
+	public static IEnumerable<string> Look()
+	{
+		if (ScreenManager.Instance != null)
+		{
+			yield return "screen: " + ScreenManager.GetCurrentScreenName();
+			string[] persistent = ScreenManager.Instance.persistentScreens.Where(n => ScreenManager.GetLoadedScreen(n) != null && ScreenManager.GetLoadedScreen(n).IsShowing).ToArray();
+			if (persistent.Length > 0) yield return "persistent: " + string.Join(", ", persistent);
+		}
+		string[] popups = Live<MonoBehaviour>().Where(IsPopup).Select(p => p.GetType().Name).ToArray();
+		if (popups.Length > 0) yield return "popups: " + string.Join(", ", popups);
+		foreach (UILabel label in Live<UILabel>())
+			if (!string.IsNullOrEmpty(label.text))
+				yield return Path(label.transform) + ": " + label.text.Replace("\n", " / ");
+	}
+
+	private static bool IsPopup(MonoBehaviour b)
+	{
+		return b is ModalPopup || b is LabelPopup || b is DownloadPopup || b.GetType().Name.EndsWith("Popup");
+	}
+
+	private static IEnumerable<T> Live<T>() where T : Component
+	{
+		return Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(c => c.gameObject.activeInHierarchy);
+	}
+
+	private static string Path(Transform t)
+	{
+		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+	}
 }

@@ -14,7 +14,7 @@ public static class AudioListenerManager
 		if (listener == null)
 			return;
 		overrideListener = listener;
-		AudioListener[] all = (AudioListener[])Object.FindObjectsOfType(typeof(AudioListener));
+		AudioListener[] all = Object.FindObjectsOfType<AudioListener>();
 		disabled = System.Array.FindAll(all, l => l != listener && l.enabled);
 		foreach (AudioListener l in disabled)
 			l.enabled = false;

@@ -116,7 +116,7 @@ public static class PopupFactory
 
 	public static void CloseAllLabelPopups()
 	{
-		foreach (LabelPopup popup in (LabelPopup[])UnityEngine.Object.FindObjectsOfType(typeof(LabelPopup)))
+		foreach (LabelPopup popup in UnityEngine.Object.FindObjectsOfType<LabelPopup>())
 			popup.Close();
 	}
 

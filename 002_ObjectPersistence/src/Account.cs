@@ -1,0 +1,38 @@
+using UnityEngine;
+
+// The account screen: sign in with a CYVERA account, pick a nickname or redeem a promo code, then back to the
+// screen the player came from (lastScreen).
+public class Account : ScreenBase
+{
+	public static string lastScreen = "MainMenu";
+
+	private static Account instance;
+
+	public static Account Instance { get { return instance; } }
+
+	public override void OnAwake()
+	{
+		instance = this;
+	}
+
+	public static void Show()
+	{
+		string current = ScreenManager.GetCurrentScreenName();
+		if (current != "Account" && current != "Login" && current != "EnterNickname" && !string.IsNullOrEmpty(current))
+			lastScreen = current;
+		ScreenManager.ShowScreen("Account", false);
+	}
+
+	public override void OnBack()
+	{
+		ScreenManager.ShowScreen(lastScreen, true);
+	}
+
+	public void OnBackClicked() { OnBack(); }
+
+	public void OnLoginClicked() { ScreenManager.ShowScreen("Login", false); }
+
+	public void OnNicknameClicked() { ScreenManager.ShowScreen("EnterNickname", false); }
+
+	public void OnPromoCodeClicked() { ScreenManager.ShowScreen("PromoCode", false); }
+}
