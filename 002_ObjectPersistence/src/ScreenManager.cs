@@ -32,8 +32,11 @@ public class ScreenManager : MonoBehaviour
 	public string[] barScreens = { "NavBar", "BottomNav" };
 
 	[SerializeField] private Background background;
-	[SerializeField] private GameObject loadingScreenContent;
-	[SerializeField] private GameObject splashScreenContent;
+
+	/// <summary>The scene's splash content, told ReadyToAdvance once the front end is loaded; none: the default screen shows.</summary>
+	public GameObject SplashScreen { get; set; }
+
+	public GameObject LoadingScreenObject { get; set; }
 
 	public static ScreenManager Instance { get { return instance; } }
 
@@ -73,8 +76,8 @@ public class ScreenManager : MonoBehaviour
 	private IEnumerator Start()
 	{
 		yield return StartCoroutine(LoadScreenGroupAsync(FrontEndScreenGroup, LoadMode.Additive));
-		if (splashScreenContent != null && splashScreenContent.activeInHierarchy)
-			splashScreenContent.SendMessage("ReadyToAdvance");
+		if (SplashScreen != null && SplashScreen.activeInHierarchy)
+			SplashScreen.SendMessage("ReadyToAdvance");
 		else
 			ShowScreen(defaultScreen, false);
 	}
@@ -242,15 +245,15 @@ public class ScreenManager : MonoBehaviour
 
 	public static void ShowLoadingScreen(bool show)
 	{
-		if (instance.loadingScreenContent != null)
-			instance.loadingScreenContent.SetActive(show);
+		if (instance.LoadingScreenObject != null)
+			instance.LoadingScreenObject.SetActive(show);
 	}
 
 	public static void DoneWithSplashScreen()
 	{
 		instance.isLoadingForTheFirstTime = false;
-		if (instance.splashScreenContent != null)
-			instance.splashScreenContent.SetActive(false);
+		if (instance.SplashScreen != null)
+			instance.SplashScreen.SetActive(false);
 	}
 
 	public IEnumerator RestoreTextures(bool unloadUnused)

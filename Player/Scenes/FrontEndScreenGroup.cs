@@ -1,0 +1,30 @@
+// FrontEndScreenGroup: the front end's screens, one root object each, named as the code shows them.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	private static void FrontEndScreenGroup()
+	{
+		MainMenu menu = new GameObject("MainMenu").AddComponent<MainMenu>();
+		Button(menu, "PlayButton", "OnPlayClicked", "PLAY");
+		Button(menu, "SeasonPassButton", "OnSeasonPassClicked", "SEASON PASS");
+		Button(menu, "NewsButton", "OnNewsClicked", "NEWS");
+		Button(menu, "RankingButton", "OnRankingClicked", "RANKING");
+		Button(menu, "OptionsButton", "OnOptionsClicked", "OPTIONS");
+		Button(menu, "TutorialButton", "OnTutorialClicked", "TUTORIAL");
+		Button(menu, "AccountButton", "OnAccountClicked", "ACCOUNT");
+
+		Account account = new GameObject("Account").AddComponent<Account>();
+		Button(account, "LoginButton", "OnLoginClicked", "SIGN IN");
+		Button(account, "NicknameButton", "OnNicknameClicked", "NICKNAME");
+		Button(account, "PromoCodeButton", "OnPromoCodeClicked", "PROMO CODE");
+		Button(account, "BackButton", "OnBackClicked", "BACK");
+
+		foreach (string name in new[] { "PlayerHub", "Inventory", "ItemSelect", "Store", "Objectives", "SeasonPassScreen", "Inbox", "NewsFeed",
+			"Options", "Ranking", "Login", "EnterNickname", "TutorialMode", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
+			"TournamentScreen", "PlayerSelect" })
+			AddScreen(name, name);
+		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
+			AddScreen(name, "ScreenBaseTemplate");
+	}
+}
