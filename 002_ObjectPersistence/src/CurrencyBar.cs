@@ -21,6 +21,7 @@ public class CurrencyBar : MonoBehaviour
 	{
 		instance = this;
 		backing.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	public static void Show()

@@ -20,7 +20,6 @@ public static partial class Scenes
 		bar.bucksLabel = Label(bar.gameObject, "Bucks/Label", "");
 		bar.ticketsLabel = Label(bar.gameObject, "Tickets/Label", "");
 		bar.statsButton = Button(bar, "StatsButton", "OnStatsClicked", "STATS");
-		bar.gameObject.SetActive(false);
 
 		BuildNavBar();
 		BottomNav nav = new GameObject("BottomNav").AddComponent<BottomNav>();
