@@ -54,6 +54,7 @@ public class Inventory : ScreenBase
 
     public enum TutorialState
     {
+        NotStarted,
         Start,
         StartReturningUser,
         Pack,

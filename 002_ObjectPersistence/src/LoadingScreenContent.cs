@@ -1,5 +1,5 @@
 using AssetBundles;
-using DatabaseManager;
+using static DatabaseManager;
 using CYVERA.Analytics;
 using System;
 using System.Collections;

@@ -63,7 +63,7 @@ public class PlayerSelectItemCard : MonoBehaviour
 
         if (!Owned)
         {
-            if (m_equipment.CostType == EquipmentStore.CurrencyType.Coins)
+            if (m_equipment.CostType == Currency.Type.Coins)
             {
                 NGUITools.SetActive(coinIcon, true);
                 NGUITools.SetActive(buckIcon, false);

@@ -230,7 +230,7 @@ public class PromoCode : MonoBehaviour {
                     }
                 }
 
-            if (promoCodeData.PackType != CardPackManager.PackType.undefined)
+            if (promoCodeData.PackType != PackData.PackType.None)
             {
                 PackData packData = CardPackManager.Instance.GetPackConfigByType(promoCodeData.PackType, promoCodeData.PackName);
                 builder.AppendFormat(", {0}", packData.PackName);
@@ -243,7 +243,7 @@ public class PromoCode : MonoBehaviour {
             {
                 popup.Close();
 
-                if (promoCodeData.PackType != CardPackManager.PackType.undefined)
+                if (promoCodeData.PackType != PackData.PackType.None)
                 {
                     PackData packData = CardPackManager.Instance.GetPackConfigByType(promoCodeData.PackType, promoCodeData.PackName);
 

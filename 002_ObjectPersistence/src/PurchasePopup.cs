@@ -491,7 +491,7 @@ public class PurchasePopup : MonoBehaviour {
     private void SetUpConsumableSprites(ObjectPersistence.IConsumable consumable)
     {
         bool isOneTime = true;
-        if(consumable.Type == ObjectPersistence.ConsumableStore.eConsumableType.Fillable)
+        if(consumable.Type == ObjectPersistence.ConsumableStore.eType.Passive)
         {
             isOneTime = false;
         }
@@ -504,7 +504,7 @@ public class PurchasePopup : MonoBehaviour {
         }
         else
         {
-            if(consumable.DurationType == ObjectPersistence.ConsumableStore.eDurationType.Forever)
+            if(consumable.DurationType == ObjectPersistence.ConsumableStore.eDurationType.None)
             {
                 consumableFillableSprite.gameObject.SetActive(false);
                 consumableFullGameSprite.gameObject.SetActive(true);

@@ -70,7 +70,7 @@ public class ResultScreenRewardPanel : ResultScreenPanel
 
 	[SerializeField] int derbyPlaceDebug = 1;
 	[SerializeField] int derbyRewardAmountDebug = 5;
-	[SerializeField] ObjectPersistence.DerbyReward.eType derbyRewardTypeDebug = ObjectPersistence.DerbyReward.eType.SeltaLor;
+	[SerializeField] DerbyReward.eType derbyRewardTypeDebug = DerbyReward.eType.SeltaLor;
 
 	bool IsDebugMode 
 	{
@@ -89,7 +89,7 @@ public class ResultScreenRewardPanel : ResultScreenPanel
 			{
 				rewardTotal+= arcadeRewardValue;
 			} 
-			else if( gameMode == eGameMode.Authentic && derbyRewardType == ObjectPersistence.DerbyReward.eType.Coins )	          
+			else if( gameMode == eGameMode.Authentic && derbyRewardType == DerbyReward.eType.Coins )	          
 			{
 				rewardTotal += derbyRewardAmount;
 			}
@@ -101,7 +101,7 @@ public class ResultScreenRewardPanel : ResultScreenPanel
 	{
 		get
 		{
-			return gameMode == eGameMode.Authentic && derbyRewardType == ObjectPersistence.DerbyReward.eType.SeltaLor ? derbyRewardAmount : 0;
+			return gameMode == eGameMode.Authentic && derbyRewardType == DerbyReward.eType.SeltaLor ? derbyRewardAmount : 0;
         }
 	}
 
@@ -358,8 +358,8 @@ public class ResultScreenRewardPanel : ResultScreenPanel
 	{
 		NGUITools.SetActive( victoryBlock, true );
 		NGUITools.SetActive( cardPack.gameObject, false );
-		NGUITools.SetActive( buckImage.gameObject, derbyRewardType == ObjectPersistence.DerbyReward.eType.SeltaLor);
-		NGUITools.SetActive( coinImage.gameObject, derbyRewardType == ObjectPersistence.DerbyReward.eType.Coins );
+		NGUITools.SetActive( buckImage.gameObject, derbyRewardType == DerbyReward.eType.SeltaLor);
+		NGUITools.SetActive( coinImage.gameObject, derbyRewardType == DerbyReward.eType.Coins );
 
 		rewardAmount.text = derbyRewardAmount.ToString("n0");
 		victoryTextLabel.text = string.Format("{0} PLACE!", CircleClock.AddOrdinal( derbyPlace ));
@@ -368,7 +368,7 @@ public class ResultScreenRewardPanel : ResultScreenPanel
 
 		if( !IsDebugMode ) 
 		{
-			if( derbyRewardType == ObjectPersistence.DerbyReward.eType.Coins ) 
+			if( derbyRewardType == DerbyReward.eType.Coins ) 
 			{
 				DatabaseManager.ActiveUser.Coins += derbyRewardAmount;
 			}

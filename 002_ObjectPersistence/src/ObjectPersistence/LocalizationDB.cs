@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using ContentManagementSystem;
 using UnityEngine;
 
 namespace ObjectPersistence

@@ -41,6 +41,8 @@ namespace ObjectPersistence
         public readonly TunableEquipmentLevels EquipmentCardLevels;
         public readonly TunableUniformLevels UniformLevels;
         public readonly List<TunableShardTransfer> ShardTransfers;
+        public readonly TunableSaleActive SaleActive;
+        public readonly TunableSaleActive SaleActiveAndroid;
         public RevenueTrackingFormat revenueTrackingFormat;
         public float CanadianDollarConversion;
         public string DoNotSellUrl;
@@ -70,6 +72,8 @@ namespace ObjectPersistence
                 DailyReward = rootNode.Element("DailyReward").Elements("Day").Select(rewardElement => new TunableReward(rewardElement)).ToList();
             }
             AppRating = new TunableAppRating( rootNode.Element( "AppRating" ) );
+            SaleActive = new TunableSaleActive( rootNode.Element( "SaleActive" ) );
+            SaleActiveAndroid = new TunableSaleActive( rootNode.Element( "SaleActiveAndroid" ) );
             TipTime = Convert.ToInt32( rootNode.Element( "TipTime" ).Attribute( "durationSeconds" ).Value );
             Onboarding = new TunableOnboarding( rootNode.Element( "Onboarding" ) ); 
             string tagName = "AdProviders";

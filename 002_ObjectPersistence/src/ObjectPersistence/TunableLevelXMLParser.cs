@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using System;
 using System.Linq;
-using ContentManagementSystem;
 
 namespace ObjectPersistence
 {

@@ -1,0 +1,18 @@
+namespace ObjectPersistence
+{
+	/// <summary>
+	/// The arcade objectives of each stadium, as the arcade objectives manager keeps them.
+	/// </summary>
+	public class ObjectivesDB
+	{
+		public ObjectiveDataGroup GetActiveObjective(ArcadeObjectivesManager.Difficulty difficulty, int stadiumId)
+		{
+			return ArcadeObjectivesManager.GetActiveObjective((int)difficulty, stadiumId);
+		}
+
+		public bool IsStadiumSupported(int stadiumId)
+		{
+			return ArcadeObjectivesManager.GetActiveObjective(0, stadiumId) != null;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+public enum eGameMode
+{
+    Arcade,
+    Authentic,
+    Live,
+    Tutorial,
+    Onboarding,
+    HeadToHead,
+    Any,
+    Unknown
+}

@@ -1,0 +1,5 @@
+public enum ePlayMode
+{
+    SinglePlayer,
+    MultiPlayer
+}
