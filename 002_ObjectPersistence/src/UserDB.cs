@@ -115,6 +115,7 @@ public class UserDB : MonoBehaviour
     public bool LoadFromFile(bool binary)
     {
         bool success = true;
+        _user_0 = null;
 
         success = userStoreObject.LoadFromFile(userXmlFile);
 
@@ -153,6 +154,7 @@ public class UserDB : MonoBehaviour
 
     public bool LoadFromBackupFile(string fileName, Encryption.eEncryptionMode mode)
     {
+        _user_0 = null;
         return userStoreObject.LoadFromFile(fileName, mode);
     }
 

@@ -122,7 +122,7 @@ namespace ObjectPersistence
             FBAccessToken = Text(element, "FBAccessToken");
             PushToken = Text(element, "PushToken");
             string savedVersion = Text(element, "GameVersion");
-            if (savedVersion != CURRENT_VERSION)
+            if (savedVersion.Length > 0 && savedVersion != CURRENT_VERSION)
             {
                 Debug.Log("User save of version '" + savedVersion + "' read by version " + CURRENT_VERSION);
             }

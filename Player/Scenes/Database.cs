@@ -1,0 +1,50 @@
+// The database the Master scene holds: DatabaseManager, and under it each database with its built-in data
+// (Resources/, else the playerdata bundle of Content/). Not a scene: the Master builder calls it.
+using System.IO;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	private static Component Database()
+	{
+		Component manager = AddObject("DatabaseManager", "DatabaseManager");
+		if (manager == null) return null;
+		Set(manager, "m_inAppPurchaseXml", DataText("InAppPurchases"));
+		DataChild(manager, "UserDB", "userXml", "UserDB");
+		DataChild(manager, "ErrorDb", "errorXml", "Errors");
+		DataChild(manager, "ObjectPersistence.AchievementsDB", "achievementsXml", "Achievements");
+		Set(DataChild(manager, "PlayerDB", "playerXml", "Players"), "teamXml", DataText("Teams"));
+		DataChild(manager, "YearDB", "m_yearDataTextAsset", "Years");
+		DataChild(manager, "ObjectPersistence.StadiumDB", "m_stadiumsTextAsset", "Stadiums");
+		DataChild(manager, "ObjectPersistence.TunableDB", "m_tunableXml", "Tunable");
+		DataChild(manager, "ObjectPersistence.BannedWordsDB", "m_bannedWordsXml", "BannedWords");
+		DataChild(manager, "ObjectPersistence.EquipmentDb", "m_equipmentXml", "Equipment");
+		DataChild(manager, "ObjectPersistence.ConsumableDb", "m_consumablesXml", "Consumables");
+		Component localization = DataChild(manager, "ObjectPersistence.LocalizationDB", null, null);
+		Set(localization, "m_languages", new[] { DataText("English") });
+		return manager;
+	}
+
+	private static Component DataChild(Component parent, string className, string field, string data)
+	{
+		Component db = Child(parent.gameObject, className.Substring(className.LastIndexOf('.') + 1)).AddComponent(typeof(ScreenBase).Assembly.GetType(className));
+		if (field != null) Set(db, field, DataText(data));
+		return db;
+	}
+
+	private static Component DataObject(string name, string className, string field, string data)
+	{
+		Component db = AddObject(name, className);
+		if (db != null) Set(db, field, DataText(data));
+		return db;
+	}
+
+	/// <summary>A database's built-in text: Resources/ first, else the CMS's playerdata bundle in Content/.</summary>
+	private static TextAsset DataText(string name)
+	{
+		TextAsset asset = Resources.Load<TextAsset>(name);
+		string bundled = Path.Combine(System.AppContext.BaseDirectory, "Content", "playerdata", name + ".xml");
+		if (asset == null && File.Exists(bundled)) asset = new TextAsset(File.ReadAllText(bundled)) { name = name };
+		return asset;
+	}
+}

@@ -1,0 +1,16 @@
+// DeviceCheck: the launch check of the save - DeviceCheck and the user, error, achievements and localization
+// databases it checks, each with its data from Resources/.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	private static void DeviceCheck()
+	{
+		DataObject("UserDB", "UserDB", "userXml", "UserDB");
+		DataObject("ErrorDb", "ErrorDb", "errorXml", "Errors");
+		DataObject("AchievementsDB", "ObjectPersistence.AchievementsDB", "achievementsXml", "Achievements");
+		Component localization = AddObject("LocalizationDB", "ObjectPersistence.LocalizationDB");
+		if (localization != null) Set(localization, "m_languages", new[] { DataText("English") });
+		AddObject("DeviceCheck", "DeviceCheck");
+	}
+}
