@@ -15,6 +15,7 @@ public class DataTests : IDisposable
 
 	public DataTests()
 	{
+		DestroyAll();
 		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
 		Application.logMessageReceived += Listen;
 		Scenes.Register();
@@ -23,10 +24,18 @@ public class DataTests : IDisposable
 	public void Dispose()
 	{
 		Application.logMessageReceived -= Listen;
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
+		DestroyAll();
 		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
 		Directory.Delete(dataPath, true);
+	}
+
+	/// <summary>Each test starts from an empty world: what earlier tests left, kept through scene loads too, goes.</summary>
+	private static void DestroyAll()
+	{
+		SceneManager.RegisterScene("DataTestsEmpty", () => { });
+		SceneManager.Build("DataTestsEmpty", LoadSceneMode.Single);
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
 	}
 
 	private void Listen(string text, string stack, LogType type) { logs.Add(text); }

@@ -822,9 +822,15 @@ namespace ObjectPersistence
             return uniform != null && (m_uniformsOwned.Any(u => u.Matches(uniform)) || (uniform.id >= 0 && ShardManager.Instance.IsItemOwned(ShardData.ShardType.Uniform, uniform.id)));
         }
 
+        /// <summary>The player's default uniform; null until the CMS has loaded the uniforms (they are unlocked then, for every owned player).</summary>
+        private static UniformData DefaultUniform(Player player)
+        {
+            return UniformDataManager.Instance.GetAllUniforms() == null ? null : UniformDataManager.Instance.GetDefaultUniformForPlayer(player);
+        }
+
         public void UnlockDefaultUniformForPlayer(Player player)
         {
-            UniformData uniform = UniformDataManager.Instance.GetDefaultUniformForPlayer(player);
+            UniformData uniform = DefaultUniform(player);
             if (uniform != null && !m_uniformsOwned.Any(u => u.Matches(uniform)))
             {
                 m_uniformsOwned.Add(uniform);
@@ -851,7 +857,7 @@ namespace ObjectPersistence
             {
                 return choice.Uniform;
             }
-            return UniformDataManager.Instance.GetDefaultUniformForPlayer(DatabaseManager.PlayerDb.GetPlayer(PlayerUsed));
+            return DefaultUniform(DatabaseManager.PlayerDb.GetPlayer(PlayerUsed));
         }
 
         public void SetActiveUniform(UniformData uniform)
