@@ -25,11 +25,6 @@ namespace ObjectPersistence
         private static eEncryptionMode m_mode = eEncryptionMode.Old;
         private static readonly byte[][] m_keys = new byte[2][];
 
-        public static eEncryptionMode Mode
-        {
-            get { return m_mode; }
-        }
-
         public static void SetEncryptionMode(eEncryptionMode mode)
         {
             m_mode = mode;
@@ -49,7 +44,7 @@ namespace ObjectPersistence
             }
         }
 
-        public static byte[] Encrypt(byte[] plain)
+        private static byte[] Encrypt(byte[] plain)
         {
             byte[] key = Key;
             using (Aes aes = Aes.Create())
@@ -67,7 +62,7 @@ namespace ObjectPersistence
         }
 
         /// <summary>Throws CryptographicException when the data was not encrypted with the current mode's key or was altered.</summary>
-        public static byte[] Decrypt(byte[] data)
+        private static byte[] Decrypt(byte[] data)
         {
             byte[] key = Key;
             if (data == null || data.Length < IV_SIZE + 16 + MAC_SIZE || (data.Length - IV_SIZE - MAC_SIZE) % 16 != 0)
