@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using CYVERA;
 using CYVERA.Network;
+using ObjectPersistence;
+using Prime31;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
@@ -69,6 +71,7 @@ public class DerbyNetwork : MonoBehaviour
 	public string FacebookName { get; private set; }
 
 	public event Action<bool> SmartFoxConnectedAction;
+	public event Action<UserTrackerResponse> UpdateUserTrackerHandler;
 	public event Action ServerConnectionLostEvent;
 	public event Action OnServerKick;
 	public event Action OnSilentReconnectSuccess;
@@ -395,6 +398,42 @@ public class DerbyNetwork : MonoBehaviour
 	#endregion
 
 	#region Requests
+
+	public ServerRequest SendRedeemPromoCodeRequest(TunablePromoCode promo, string fullCode, Action<PromoCodeResponse> callback)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("campaign_id", promo.Id);
+		data.PutUtfString("code", fullCode);
+		data.PutBool("social", promo.IsSocial);
+		return Send("redeem_promo_code", data, reply => callback(PromoCodeResponse.CreateFromSFSObject(reply)));
+	}
+
+	public void GetInAppPurchases(List<string> productIds)
+	{
+		GoogleIAB.queryInventory(productIds.ToArray());
+	}
+
+	public void RecordPlayerPurchase(IIapItem item, Action<RecordPlayerPurchaseResponse> callback)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("product_id", item.ProductID);
+		data.PutUtfString("name", item.Name);
+		data.PutFloat("price", item.RealDollarCost);
+		data.PutUtfString("display_price", item.DisplayPrice);
+		data.PutUtfString("country_code", item.CountryCode);
+		Send("record_player_purchase", data, reply => callback(RecordPlayerPurchaseResponse.CreateFromSFSObject(reply)));
+	}
+
+	public void UpdateUserTrackerData()
+	{
+		Send("update_user_tracker", new SFSObject(), reply =>
+		{
+			if (UpdateUserTrackerHandler != null)
+			{
+				UpdateUserTrackerHandler(UserTrackerResponse.CreateFromSFSObject(reply));
+			}
+		});
+	}
 
 	public void GetUserTrackerData(Action<UserTrackerResponse> callback)
 	{
