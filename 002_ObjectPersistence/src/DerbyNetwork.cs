@@ -95,6 +95,7 @@ public class DerbyNetwork : MonoBehaviour
 	readonly List<PendingRequest> pending = new List<PendingRequest>();
 	readonly List<ExtensionRequest> outbox = new List<ExtensionRequest>();
 	readonly List<Action<LoginResult>> loginCallbacks = new List<Action<LoginResult>>();
+	Action<LoginResult> manualLoginCallback;
 
 	void Awake()
 	{
@@ -314,6 +315,48 @@ public class DerbyNetwork : MonoBehaviour
 			}
 			callback(loggedInToFacebook ? LoginResult.Success : LoginResult.Failure);
 		});
+	}
+
+	// Signs in with a CYVERA account; the manual login flow hands the result to whoever asked for it, else a refusal shows here.
+	public void Login(string email, string password)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("email", email);
+		data.PutUtfString("password", password);
+		Send("cyvera_login", data, reply =>
+		{
+			loggedInToCyvera = GenericResponse.CreateFromSFSObject(reply).Status == ResponseStatus.Succeeded;
+			if (loggedInToCyvera)
+			{
+				User.OktaId = reply.GetUtfString("okta_id");
+			}
+			Action<LoginResult> callback = manualLoginCallback;
+			manualLoginCallback = null;
+			if (callback != null)
+			{
+				callback(loggedInToCyvera ? LoginResult.Success : LoginResult.Failure);
+				return;
+			}
+			PopupFactory.CloseAllLabelPopups();
+			if (loggedInToCyvera)
+			{
+				Account.Show();
+				return;
+			}
+			ModalPopup popup = PopupFactory.CreateModalErrorPopup(reply.GetUtfString("reason"), PopupButtons.OK);
+			popup.GetResult(result =>
+			{
+				popup.Close();
+				Account.Show();
+			});
+		});
+	}
+
+	public void RequestCYVERAManualLogin(Action<LoginResult> callback)
+	{
+		manualLoginCallback = callback;
+		UseManualLoginFlow = true;
+		ScreenManager.ShowScreen("Login", false);
 	}
 
 	public void FacebookLogout()
