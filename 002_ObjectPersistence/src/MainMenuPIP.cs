@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using AssetBundleData;
+using static ContentManagementSystem.AssetBundleData;
 using ContentManagementSystem;
 using CYVERA.Analytics;
 using ObjectPersistence;

@@ -294,7 +294,7 @@ public class PlayerModel : MonoBehaviour
 					}
 					else
 					{
-						if(this.m_playerMetaData.facialHair == PlayerData.eFacialHair.None)
+						if(this.m_playerMetaData.facialHair == PlayerData.FacialHairType.None)
 						{
 							this.defaultMaterial.SetTexture("_BeardAlbedoMap", null);
 						}
@@ -567,7 +567,7 @@ public class PlayerModel : MonoBehaviour
 	{
 		m_animator.runtimeAnimatorController = m_bodyTypes[0].AnimatorController;
 
-		if (this.m_player.Model == OP.Player.eModel.Regular)
+		if (this.m_player.Model == 0)
 		{
 			foreach (var body in m_bodyTypes[0].LODCollection)
 			{

@@ -16,7 +16,7 @@ public class UniformLetterGenerator : MonoBehaviour
     [SerializeField] private TextMeshProUGUI numberText = null;
 
 	[Header("NEW FONT SYSTEM")]
-	[SerializeField] private LetterPrintArc playerNamePrint = null;
+	[SerializeField] private LetterPrintArch playerNamePrint = null;
 	[SerializeField] private LetterPrintFlat playerNumberPrint = null;
 	[SerializeField] private LetterPrintFlat playerFrontNumberPrint = null;
 	
@@ -63,7 +63,7 @@ public class UniformLetterGenerator : MonoBehaviour
 		}
 		
 
-		Instance.playerNamePrint.text = playerNameString;
+		Instance.playerNamePrint.label = playerNameString;
 		Instance.playerNumberPrint.label = playerNumberString;
 		Instance.playerFrontNumberPrint.label = playerNumberString;
 		

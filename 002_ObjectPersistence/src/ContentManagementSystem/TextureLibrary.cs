@@ -217,13 +217,13 @@ namespace ContentManagementSystem
 
         public static Texture GetASGJerseyTexture(int year, ObjectPersistence.Team.eLeague league)
         {
-            string textureName = string.Format("{0}_jersey_{1}", year, league == ObjectPersistence.Team.eLeague.NL ? "NL" : "AL").ToLower();
+            string textureName = string.Format("{0}_jersey_{1}", year, league == ObjectPersistence.Team.eLeague.National ? "NL" : "AL").ToLower();
             return GetTextureFromDictionary(textureName);
         }
 
         public static Texture GetASGPantsTexture(int year, ObjectPersistence.Team.eLeague league)
         {
-            string textureName = string.Format("{0}_pants_{1}", year, league == ObjectPersistence.Team.eLeague.NL ? "NL" : "AL").ToLower();
+            string textureName = string.Format("{0}_pants_{1}", year, league == ObjectPersistence.Team.eLeague.National ? "NL" : "AL").ToLower();
             return GetTextureFromDictionary(textureName);
         }
 

@@ -177,7 +177,8 @@ namespace ObjectPersistence
 			Diamond,
 			Legendary,
 			Champion,
-			Custom
+			Custom,
+			Ember
 		}
 	}
 }

@@ -21,7 +21,8 @@ namespace ObjectPersistence
 			Stadium,
 			Wildcard,
 			Uniform,
-			None
+			None,
+			Unknown
 		}
 		
 		public ShardType Type;
@@ -112,7 +113,8 @@ namespace ObjectPersistence
 			Epic,
 			Legend,
 			Classic,
-			Unknown
+			Unknown,
+			Super_Legendary
 		}
 		
 		public static RarityType ParseRarity( string rarityString )
