@@ -45,5 +45,4 @@ public class ContentTests
 		Assert.Equal(centers[0].y, centers[7].y, 3);
 		Assert.True(centers[3].y > centers[0].y + 0.05f, "the middle of the name rides higher than its ends");
 	}
-
 }
