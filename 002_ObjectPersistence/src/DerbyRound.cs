@@ -86,6 +86,7 @@ public class DerbyRound
 
 	public enum eRoundState
 	{
+		Blank,
 		NotStarted,
 		InProgress,
 		WaitingToComplete,

@@ -149,7 +149,7 @@ public class LoadingScreen : ScreenBase
 					continue;
 				}
 
-				if( consumable.Type == EquipmentBase.EquipmentType.Active )
+				if( consumable.Type == ConsumableStore.eType.Active )
 				{
 					AchievementsManager.Instance.EvaluateConsumableUsed( ticketId );
 

@@ -325,7 +325,7 @@ public class PlayerSelectState : PregameUIState
     {
         waitingForServerResponse = false;
 
-        if (response.Status == EnterDerbyResponse.eStatus.OK)
+        if (response.Status == ResponseStatus.Succeeded)
         {
             if (DatabaseManager.ActiveUser.Tickets > 0)
             {

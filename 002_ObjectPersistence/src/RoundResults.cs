@@ -396,7 +396,7 @@ public class RoundResults : ScreenBase
 		}
 		m_introBoard = false; // if we are going through the loop, don't play the intro sequences anymore
 
-		if ( GameMode.GetPlayMode() == GameMode.ePlayMode.SP_DERBY )
+		if ( GameMode.GetPlayMode() == ePlayMode.SinglePlayer )
 		{
 			if (AuthenticAI.Instance.DerbyComplete)
 			{

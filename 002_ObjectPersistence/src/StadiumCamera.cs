@@ -78,7 +78,7 @@ public class StadiumCamera : MonoBehaviour {
         m_startFov = m_camera.fieldOfView;
         
         PlayerDB db = DatabaseManager.PlayerDb;
-        PlayerDataModel playerData = db.GetPlayer(DatabaseManager.ActiveUser.PlayerUsed);
+        ObjectPersistence.Player playerData = db.GetPlayer(DatabaseManager.ActiveUser.PlayerUsed);
         if (playerData.ShouldBatLeft) {
             m_cameraFollowObject.transform.position = new Vector3(-53.0f, 11.0f, 85.0f);
             m_leftHanded = true;
@@ -296,7 +296,7 @@ public class StadiumCamera : MonoBehaviour {
 public static class StadiumCameraExtensions {
     public static void StartingCamera(float time, GameObject camera, GameObject followObject) {
         PlayerDB db = DatabaseManager.PlayerDb;
-        PlayerDataModel playerData = db.GetPlayer(DatabaseManager.ActiveUser.PlayerUsed);
+        ObjectPersistence.Player playerData = db.GetPlayer(DatabaseManager.ActiveUser.PlayerUsed);
         if (playerData.ShouldBatLeft) {
             iTween.MoveTo(camera, iTween.Hash("path", iTweenPath.GetPath("CameraPathLH"), "time", time, "easetype", iTween.EaseType.easeOutQuad));
             iTween.MoveTo(followObject, iTween.Hash("path", iTweenPath.GetPath("CameraFollowPathLH"), "time", time, "easetype", iTween.EaseType.easeOutCubic));

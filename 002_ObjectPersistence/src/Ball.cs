@@ -1,0 +1,12 @@
+// The ball of the authentic derby: a swing that is not a home run is an out; a home run shows its distance.
+public class Ball : BallBase
+{
+	protected override void OnHomeRun(HomeRunData homeRun, bool isRecord)
+	{
+		Hud hud = ScreenManager.GetLoadedScreen<Hud>("Hud");
+		if (hud != null)
+		{
+			hud.ShowHomeRun(homeRun, 0, 0, 1, isRecord, true);
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+// Turns its object towards the target a little each frame.
+public class SmoothLookAt : MonoBehaviour
+{
+	public Transform target;
+	public float damping = 6.0f;
+
+	private void LateUpdate()
+	{
+		if (target != null && target.position != transform.position)
+		{
+			Quaternion look = Quaternion.LookRotation(target.position - transform.position);
+			transform.rotation = Quaternion.Slerp(transform.rotation, look, Time.deltaTime * damping);
+		}
+	}
+}
