@@ -4,7 +4,7 @@ using UnityEngine;
 using ObjectPersistence;
 
 // The single player derby: the user's batter and the computer's, half from each league, in rounds. The computer's
-// batters swing the same swing as the user's, with their own power and contact; in each round but the final the
+// batters swing the same swing as the user's, with their own power and contact, their timing and aim a little off; in each round but the final the
 // best of each league advance, and the final's best is the champion.
 public class AuthenticAI : MonoBehaviour
 {
@@ -153,8 +153,8 @@ public class AuthenticAI : MonoBehaviour
 		int outsPerRound = GameManagerBase.Instance.OutsPerRound;
 		while (outs < outsPerRound)
 		{
-			float timing = Random.Range(-1.2f, 1.2f) * BallBase.TimingWindow(contact);
-			Vector2 aim = Random.insideUnitCircle * 1.2f * BallBase.ContactRadius(contact);
+			float timing = 0.5f * Gauss() * BallBase.TimingWindow(contact);
+			Vector2 aim = 0.5f * new Vector2(Gauss(), Gauss()) * BallBase.ContactRadius(contact);
 			if (BallBase.Hit(timing, aim, power, contact, m_pitchSpeed, batter.m_player.ShouldBatLeft, out exitVelocity, out launchAngle, out yaw, out distance)
 				&& Mathf.Abs(yaw) <= BallBase.FOUL_ANGLE && distance >= BallBase.FenceDistance(yaw))
 			{
@@ -169,6 +169,11 @@ public class AuthenticAI : MonoBehaviour
 		++batter.m_attempts;
 		batter.m_homeRuns = homeRuns;
 		batter.m_longestHR = Mathf.RoundToInt(longest);
+	}
+
+	private static float Gauss()
+	{
+		return Mathf.Sqrt(-2f * Mathf.Log(1f - Random.value)) * Mathf.Cos(2f * Mathf.PI * Random.value);
 	}
 
 	public void StartHumanAtBat()

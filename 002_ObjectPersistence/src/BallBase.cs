@@ -214,7 +214,7 @@ public class BallBase : MonoBehaviour
 		Vector2 aim = new Vector2(reticule.x, reticule.y) - m_plateCrossing;
 		float timing = Time.time - m_arrivalTime;
 		float exitVelocity, launchAngle, yaw, distance;
-		bool contact = m_state == ePitchState.ToPlate && Hit(timing, aim, BatterPower(), BatterContact(), m_pitchSpeed, BatsLeft(), out exitVelocity, out launchAngle, out yaw, out distance);
+		bool contact = Hit(timing, aim, BatterPower(), BatterContact(), m_pitchSpeed, BatsLeft(), out exitVelocity, out launchAngle, out yaw, out distance) && m_state == ePitchState.ToPlate;
 		StatsTracker.Instance.IncrementStat(StatsTracker.eStatType.Swings, 1);
 		StatsTracker.Instance.IncrementStat(StatsTracker.eStatType.RoundSwings, 1);
 		if (!contact)
@@ -436,9 +436,9 @@ public class BallBase : MonoBehaviour
 		{
 			return false;
 		}
-		float quality = 1f - 0.5f * Mathf.Abs(t) - 0.5f * a.magnitude;
-		exitVelocity = 40f + 0.15f * pitchSpeedMph + (30f + 0.35f * Mathf.Max(power, 0f)) * quality;
-		launchAngle = Mathf.Clamp(25f - 60f * a.y, -20f, 75f);
+		float quality = 1f - 0.3f * Mathf.Abs(t) - 0.3f * a.magnitude;
+		exitVelocity = 50f + 0.15f * pitchSpeedMph + (25f + 0.35f * Mathf.Max(power, 0f)) * quality;
+		launchAngle = Mathf.Clamp(28f - 50f * a.y, -20f, 75f);
 		yaw = (batsLeft ? -1f : 1f) * 50f * t + 15f * a.x;
 		float v = exitVelocity * 0.44704f;
 		distance = Mathf.Max(0f, v * v * Mathf.Sin(2f * launchAngle * Mathf.Deg2Rad) / 9.81f) * 3.2808f * 0.68f;
