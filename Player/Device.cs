@@ -2,6 +2,7 @@
 //   tap Component.Method [arg]   presses the button the scene wires to that handler (else calls it, as the button would)
 //   tap path/to/object           touches that object: it gets OnClick
 //   type Component.field text    types text into that input
+//   swing x y                    a finger touches the screen's middle, drags to (x, y) and lets go there, a frame each
 //   wait seconds                 lets that much game time run
 //   look                         prints what a person would see
 using System;
@@ -28,6 +29,7 @@ public class Device
 			case "look": Look(); break;
 			case "tap": Tap(target, rest); PlayerLoop.RunFrame(); break;
 			case "type": Type(target, rest ?? ""); PlayerLoop.RunFrame(); break;
+			case "swing": Swing(float.Parse(target, System.Globalization.CultureInfo.InvariantCulture), float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
 			default: output.WriteLine("unknown command: " + command); break;
 		}
 	}
@@ -75,6 +77,18 @@ public class Device
 		FieldInfo f = instance?.GetType().GetField(target.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		if (f == null || !(f.GetValue(instance) is Component input)) { output.WriteLine("no input " + target); return; }
 		if (!Buttons.Type(input, text)) output.WriteLine(target + " is no input");
+	}
+
+	/// <summary>A swing as the batter's finger makes it: down at the screen's middle, dragged to (x, y), lifted there.</summary>
+	public static void Swing(float x, float y)
+	{
+		var aim = new Vector2(x, y);
+		Input.Finger(0, new Vector2(Screen.width / 2f, Screen.height / 2f), TouchPhase.Began);
+		PlayerLoop.RunFrame();
+		Input.Finger(0, aim, TouchPhase.Moved);
+		PlayerLoop.RunFrame();
+		Input.Finger(0, aim, TouchPhase.Ended);
+		PlayerLoop.RunFrame();
 	}
 
 	private void Look()

@@ -64,6 +64,7 @@ public class PostGameArcade : ScreenBase
 
     private void OnNextClicked()
     {
-        ScreenManager.ShowScreen("CoinsEarned", false);
+        PlayerPrefs.SetString("OverrideDefaultScreen", "ResultScreen");
+        ScreenManager.LoadToFrontEnd();
     }
 }
