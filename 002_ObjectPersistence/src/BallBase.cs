@@ -33,7 +33,7 @@ public class BallBase : MonoBehaviour
 	protected ePitchState m_state;
 	protected Vector3[] m_path;
 	protected Vector2 m_plateCrossing;
-	protected float m_pitchSpeed;
+	protected float m_pitchSpeed, m_power, m_contact;
 	protected float m_releaseTime, m_arrivalTime, m_landTime;
 	protected eBallType m_ballType = eBallType.Default;
 	protected int m_hrCount, m_hrStreak, m_bestHRStreak, m_swings;
@@ -138,6 +138,8 @@ public class BallBase : MonoBehaviour
 	{
 		m_path = path;
 		m_pitchSpeed = speedMph;
+		m_power = BatterPower();
+		m_contact = BatterContact();
 		m_plateCrossing = new Vector2(path[2].x, path[2].y);
 		m_releaseTime = Time.time + windup;
 		m_arrivalTime = m_releaseTime + PathLength(path, 2) / (speedMph * 0.44704f);
@@ -185,7 +187,7 @@ public class BallBase : MonoBehaviour
 			transform.position = progress < 1f ? Vector3.Lerp(m_path[0], m_path[2], progress) : Vector3.Lerp(m_path[2], m_path[3], Mathf.Clamp01(progress - 1f));
 
 			// A pitch the batter lets go by: no swing has started by the time it is past the plate and the swing's reach.
-			if (Time.time > m_arrivalTime + TimingWindow(100f) && !TouchManager.UserTriggeredSwing && !Swung)
+			if (Time.time > m_arrivalTime + TimingWindow(m_contact) && !TouchManager.UserTriggeredSwing && !Swung)
 			{
 				PlayerModel.NotSwinged(true);
 				m_state = ePitchState.Done;
@@ -214,7 +216,7 @@ public class BallBase : MonoBehaviour
 		Vector2 aim = new Vector2(reticule.x, reticule.y) - m_plateCrossing;
 		float timing = Time.time - m_arrivalTime;
 		float exitVelocity, launchAngle, yaw, distance;
-		bool contact = Hit(timing, aim, BatterPower(), BatterContact(), m_pitchSpeed, BatsLeft(), out exitVelocity, out launchAngle, out yaw, out distance) && m_state == ePitchState.ToPlate;
+		bool contact = Hit(timing, aim, m_power, m_contact, m_pitchSpeed, BatsLeft(), out exitVelocity, out launchAngle, out yaw, out distance) && m_state == ePitchState.ToPlate;
 		StatsTracker.Instance.IncrementStat(StatsTracker.eStatType.Swings, 1);
 		StatsTracker.Instance.IncrementStat(StatsTracker.eStatType.RoundSwings, 1);
 		if (!contact)

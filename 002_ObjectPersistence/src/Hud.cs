@@ -52,6 +52,13 @@ public class Hud : ScreenBase
 		GameManagerBase.Instance.StartAtBat();
 	}
 
+	// A home run's banner does not outlast the Hud (a pause hides it).
+	protected override void OnHide()
+	{
+		isHomeRunPlaying = false;
+		FadeHud(1.0f);
+	}
+
 	public override void OnUpdate()
 	{
 		BallBase ball = BallBase.Instance;
