@@ -24,6 +24,7 @@ public class BallArcade : BallBase
 		m_totalPoints += homeRun.Points;
 		StatsTracker.Instance.SetStat(StatsTracker.eStatType.Score, m_totalPoints);
 		Timer.Instance.HRCount = m_hrCount;
+		ArcadeObjectivesManager.Instance.HomeRunHit(homeRun, m_hrStreak, m_totalPoints, DatabaseManager.ActiveUser.StadiumUsed);
 		Hud hud = ScreenManager.GetLoadedScreen<Hud>("Hud");
 		if (hud != null)
 		{

@@ -92,6 +92,7 @@ public class GameManagerBase : MonoBehaviour
 		if (GameMode.GetGameMode() == eGameMode.Arcade)
 		{
 			Timer.Instance.StartTimer = true;
+			ArcadeObjectivesManager.Instance.StartGame(DatabaseManager.ActiveUser.StadiumUsed);
 		}
 		else
 		{

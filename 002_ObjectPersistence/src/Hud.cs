@@ -171,6 +171,7 @@ public class Hud : ScreenBase
 
 		if (arcade)
 		{
+			ArcadeObjectivesManager.Instance.SaveObjectivesProgress();
 			ScreenManager.ShowScreen("PostGameArcade", false);
 		}
 		else
