@@ -3,6 +3,9 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	/// <summary>The game's screens (Player/Scenes/GameScreens.cs): the Hud, pause menu, tutorials, board and results.</summary>
+	static partial void BuildGameScreens(string scene);
+
 	private static void FrontEndScreenGroup()
 	{
 		MainMenu menu = new GameObject("MainMenu").AddComponent<MainMenu>();
@@ -26,5 +29,6 @@ public static partial class Scenes
 			AddScreen(name, name);
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
+		BuildGameScreens("FrontEndScreenGroup");
 	}
 }
