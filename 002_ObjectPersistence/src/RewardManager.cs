@@ -333,7 +333,8 @@ public class RewardManager
                 completeCallback.Invoke();
             }
         } else {
-            if (DatabaseManager.ActiveUser.ConsecutiveDaysCount >= DatabaseManager.TunableDB.TunableData.DailyReward.Count) {
+            if (DatabaseManager.ActiveUser.ConsecutiveDaysCount >= DatabaseManager.TunableDB.TunableData.DailyReward.Count
+                || DatabaseManager.ActiveUser.LastCheckinTime < TimeUtil.Now().Date.AddDays(-1)) { //a missed day breaks the streak
                 DatabaseManager.ActiveUser.ConsecutiveDaysCount = 0;
             }
 
