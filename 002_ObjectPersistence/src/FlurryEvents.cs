@@ -1,6 +1,6 @@
-using UnityEngine;
+using System.Collections.Generic;
 
-public static class FlurryEvents
+public class FlurryEvents
 {
 	public static string Key_iOS = "YOUR_FLURRY_IOS_KEY";
 	public static string Key_Android = "YOUR_FLURRY_ANDROID_KEY";
@@ -408,4 +408,13 @@ public static class FlurryEvents
 	public static string GDPR_ForgetConfirmFirst = "GDPR_ForgetConfirmFirst";
 	public static string GDPR_ForgetConfirmSecond = "GDPR_ForgetConfirmSecond";
 	
+	public static void LogEvent(string eventName, Dictionary<string, string> parameters)
+	{
+		FlurrySDK.Flurry.LogEvent(eventName, parameters);
+	}
+
+	public static void LogEvent(string eventName, bool timed)
+	{
+		FlurrySDK.Flurry.LogEvent(eventName, timed);
+	}
 }

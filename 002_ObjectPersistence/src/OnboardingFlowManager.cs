@@ -6,6 +6,14 @@ using UnityEngine;
 // It is also important to note that we will keep a separate state track for crossboarders and our new users
 
 public class OnboardingFlowManager {
+  public enum TutorialFlow {
+    STATE_7 = (int)Inventory.TutorialState.FirstGame
+  }
+
+  public enum eTutorialState {
+    Upgrade_Ghost_Peek_Button = (int)Inventory.TutorialState.BattingTutorial
+  }
+
   static OnboardingFlowManager instance;
   System.Action lastMessageAction;
 

@@ -10,6 +10,7 @@ public class OnboardingManager : MonoBehaviour
 	public enum eStage
 	{
 		NotStarted,
+		Start,
 		Intro,
 		Inventory,
 		Update,

@@ -21,6 +21,11 @@ namespace ObjectPersistence {
 			Boot
 		}
 
+		public static class PlatformType
+		{
+			public const DisplayPlatforms Any = InterstitialTargetPlatformType.Any;
+		}
+
         public readonly int Id;
 		public readonly bool Active;
 		public readonly DateTime DisplayStartDate;

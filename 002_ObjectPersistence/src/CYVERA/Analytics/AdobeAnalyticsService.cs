@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 using ObjectPersistence;
-using ObjectPersistence.GameplayData.TeamData;
-using ObjectPersistence.PlayerData;
 
 namespace CYVERA.Analytics
 {

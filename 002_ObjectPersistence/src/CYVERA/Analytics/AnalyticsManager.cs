@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using CYVERA.Analytics;
 using ObjectPersistence;
-using ObjectPersistence.Equipment;
 
 namespace CYVERA.Analytics
 {
