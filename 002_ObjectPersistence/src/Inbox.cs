@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CYVERA.Analytics;
-using CYVERA.Services;
 using ObjectPersistence;
 using UnityEngine;
 
