@@ -1,0 +1,57 @@
+using System;
+using UnityEngine;
+
+// The ads stand-in: no ad network is reached, so no video, offer wall or news feed ad is ever available.
+public class AdManager
+{
+    public static class Placements
+    {
+        public const string PACK_UPGRADE = "pack_upgrade";
+        public const string PACK_TIMER_REDUCTION = "pack_timer_reduction";
+        public const string DOUBLE_REWARDS = "double_rewards";
+        public const string OBJECTIVE_SKIP = "objective_skip";
+        public const string MAIN_MENU_PIP_COINS = "main_menu_pip_coins";
+        public const string MAIN_MENU_PIP_BUCKS = "main_menu_pip_bucks";
+    }
+
+    public class ClickableAd
+    {
+        public Texture2D m_texture;
+        public string m_link = string.Empty;
+    }
+
+    public static int adRewardCoins = 400;
+    public static int adRewardSeltaLor = 1;
+
+    private static readonly AdManager instance = new AdManager();
+
+    public static AdManager Instance { get { return instance; } }
+
+    public static bool IsRewardedVideoAvailable(string placement = "")
+    {
+        return false;
+    }
+
+    public static bool OfferWallAvailable()
+    {
+        return false;
+    }
+
+    public static void ShowRewardVideo(Action<bool> callback, string placement = "")
+    {
+        Debug.Log("AdManager: no rewarded video available for " + placement);
+        if (callback != null)
+            callback(false);
+    }
+
+    public static void DisplayNoAdsAvailablePopup()
+    {
+        ModalPopup popup = PopupFactory.CreateModalPopup("No videos are available right now. Please try again later.", "No Videos", PopupButtons.OK);
+        popup.GetResult(result => popup.Close());
+    }
+
+    public ClickableAd GetNewsFeedAd()
+    {
+        return new ClickableAd();
+    }
+}

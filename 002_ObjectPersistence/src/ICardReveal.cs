@@ -1,0 +1,6 @@
+public interface ICardReveal
+{
+	void SetSkipped();
+
+	void UpdateStats(bool animate);
+}
