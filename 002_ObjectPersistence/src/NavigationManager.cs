@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using ObjectPersistence;
 using UnityEngine;
-using DG.Tweening;
-using CYVERA.Network;
 
 public class NavigationManager : MonoBehaviour
 {
