@@ -1,0 +1,8 @@
+public static class Consumables
+{
+    public enum eScreenState
+    {
+        Players,
+        Consumables
+    }
+}
