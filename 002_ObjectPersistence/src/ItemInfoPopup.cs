@@ -34,12 +34,6 @@ public class ItemInfoPopup : MonoBehaviour
     IConsumable currentBoost;
     UniformData currentUniform;
 
-    public static bool IsOwned(IEquipment equipment)
-    {
-        ShardData shardData = ShardManager.Instance.GetShardByTypeAndId(ShardManager.EquipmentToShardTypeConversion(equipment.Type), equipment.Id);
-        return DatabaseManager.ActiveUser.OwnsEquipment(equipment) || ShardManager.Instance.IsItemOwned(shardData);
-    }
-
     public void ShowEquipment(IEquipment equipment)
     {
         Clear();
@@ -52,7 +46,7 @@ public class ItemInfoPopup : MonoBehaviour
         descriptionLabel.text = equipment.Description;
         statsLabel.text = string.Format("POWER {0} / CONTACT {1}", ShardManager.Instance.GetEquipmentPower(equipment), ShardManager.Instance.GetEquipmentContact(equipment));
 
-        if (IsOwned(equipment))
+        if (DatabaseManager.ActiveUser.OwnsEquipment(equipment))
         {
             ShowEquipButton(DatabaseManager.ActiveUser.IsUsingEquipment(equipment));
             if (ShardManager.Instance.UpgradeAvailable(shardType, equipment.Id))
@@ -190,23 +184,18 @@ public class ItemInfoPopup : MonoBehaviour
         int balance = costType == Currency.Type.Coins ? DatabaseManager.ActiveUser.Coins : DatabaseManager.ActiveUser.SeltaLor;
         if (balance < cost)
         {
-            PopupFactory.ShowCurrencyError(costType, () => { });
+            Market.ShowCurrencyError(costType, () => { });
             return;
         }
 
-        if (costType == Currency.Type.Coins)
-            DatabaseManager.ActiveUser.Coins -= cost;
-        else
-            DatabaseManager.ActiveUser.SeltaLor -= cost;
-
         if (currentEquipment != null)
         {
-            ShardManager.Instance.PurchaseItem(ShardManager.EquipmentToShardTypeConversion(currentEquipment.Type), currentEquipment.Rarity, currentEquipment.Id);
-            DatabaseManager.ActiveUser.PurchaseEquipment(currentEquipment.Id, currentEquipment.Type);
+            if (DatabaseManager.ActiveUser.PurchaseEquipment(currentEquipment.Id, currentEquipment.Type))
+                ShardManager.Instance.PurchaseItem(ShardManager.EquipmentToShardTypeConversion(currentEquipment.Type), currentEquipment.Rarity, currentEquipment.Id);
         }
         else
         {
-            DatabaseManager.ActiveUser.AddConsumable(currentBoost.Id, 1);
+            DatabaseManager.ActiveUser.PurchaseConsumable(currentBoost.Id);
         }
         AudioController.Play("UI_CashRegister");
         SaveAndRefresh();
@@ -220,7 +209,7 @@ public class ItemInfoPopup : MonoBehaviour
         }
         else
         {
-            PopupFactory.ShowCurrencyError(Currency.Type.Coins, () => { });
+            Market.ShowCurrencyError(Currency.Type.Coins, () => { });
         }
     }
 
@@ -228,8 +217,7 @@ public class ItemInfoPopup : MonoBehaviour
     {
         if (currentEquipment != null)
         {
-            if (ShardManager.Instance.UnlockItem(ShardManager.EquipmentToShardTypeConversion(currentEquipment.Type), currentEquipment.Rarity, currentEquipment.Id))
-                DatabaseManager.ActiveUser.PurchaseEquipment(currentEquipment.Id, currentEquipment.Type);
+            ShardManager.Instance.UnlockItem(ShardManager.EquipmentToShardTypeConversion(currentEquipment.Type), currentEquipment.Rarity, currentEquipment.Id);
         }
         else if (currentUniform != null)
         {

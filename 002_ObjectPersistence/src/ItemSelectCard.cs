@@ -37,7 +37,7 @@ public class ItemSelectCard : MonoBehaviour
 	public void BuildCard(IEquipment equipment)
 	{
 		m_equipment = equipment;
-		m_owned = ItemInfoPopup.IsOwned(equipment);
+		m_owned = DatabaseManager.ActiveUser.OwnsEquipment(equipment);
 		m_equipped = DatabaseManager.ActiveUser.IsUsingEquipment(equipment);
 		ShardData shardData = CurrentShard();
 		m_level = shardData == null ? 0 : shardData.Level;
@@ -62,7 +62,7 @@ public class ItemSelectCard : MonoBehaviour
 	public bool CardHasChanged()
 	{
 		ShardData shardData = CurrentShard();
-		return m_owned != ItemInfoPopup.IsOwned(m_equipment)
+		return m_owned != DatabaseManager.ActiveUser.OwnsEquipment(m_equipment)
 			|| m_equipped != DatabaseManager.ActiveUser.IsUsingEquipment(m_equipment)
 			|| m_level != (shardData == null ? 0 : shardData.Level)
 			|| m_shards != (shardData == null ? 0 : shardData.Shards);
