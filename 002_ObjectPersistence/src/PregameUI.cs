@@ -4,7 +4,6 @@ using UnityEngine;
 using ObjectPersistence;
 using System;
 using CYVERA.Analytics;
-using ObjectPersistence.ParticleEffects;
 
 public class PregameUI : ScreenBase
 {

@@ -1,4 +1,3 @@
-using CYVERA.Localization;
 using Prime31;
 using System;
 using System.Collections.Generic;
