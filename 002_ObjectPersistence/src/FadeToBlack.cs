@@ -18,7 +18,7 @@ public class FadeToBlack : MonoBehaviour
 		base.gameObject.SetActive(true);
 	}
 
-	public static void FadeIn(float time, float delay, iTween.EaseType easeType, Action completeFunc, GameObject content)
+	public static void FadeIn(float time, float delay, iTween.EaseType easeType = iTween.EaseType.easeInExpo, Action completeFunc = null, GameObject content = null)
 	{
 		FadeToBlack.Instance.AttachContent(content);
 		FadeToBlack.Instance.AddFade(true, time, delay, easeType, completeFunc);

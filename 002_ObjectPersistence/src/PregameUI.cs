@@ -520,7 +520,7 @@ public class PregameUI : ScreenBase
             else if ( DatabaseManager.ActiveUser.InventoryTutorialState == Inventory.TutorialState.BoostSelectable)
             {
                 IConsumable passiveReplicant = DatabaseManager.ConsumableDb.GetConsumable(12);
-                if (passiveReplicant.CostType == CurrencyType.Coins)
+                if (passiveReplicant.CostType == Currency.Type.Coins)
                 {
                     DatabaseManager.ActiveUser.Coins += passiveReplicant.Cost;
                 }
