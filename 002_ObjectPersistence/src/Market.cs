@@ -19,6 +19,7 @@ public class Market : ScreenBase
     [SerializeField] private MarketBlock coinBlock;
     [SerializeField] private MarketBlock buckBlock;
     [SerializeField] private PackDetailPopup packDetailPopup;
+    [SerializeField] private PackSummaryScreen packSummary;
 
     private static string pendingPackName;
     private static int pendingBundleId = -1;
@@ -253,7 +254,18 @@ public class Market : ScreenBase
         ShardCardPack cardPack = CardPackManager.Instance.GeneratePack(packData);
         SaveUser();
         AnalyticsManager.TrackMarketPackPurchase(packData.PackName);
-        OpenPack(packData, cardPack, BuildBlocks);
+        OpenPack(packData, cardPack, () =>
+        {
+            ShowSummary(cardPack);
+            BuildBlocks();
+        });
+    }
+
+    private void ShowSummary(ShardCardPack cardPack)
+    {
+        PackSummaryScreen summary = NGUITools.AddChild(gameObject, packSummary.gameObject).GetComponent<PackSummaryScreen>();
+        summary.OnSummaryComplete += () => Destroy(summary.gameObject);
+        summary.ShowSummary(cardPack);
     }
 
     private void PurchaseBundle(MarketBundle bundle)
@@ -276,7 +288,12 @@ public class Market : ScreenBase
             BuildBlocks();
             return;
         }
-        OpenPack(packs.Dequeue(), cardPacks.Dequeue(), () => OpenPacks(packs, cardPacks));
+        ShardCardPack cardPack = cardPacks.Dequeue();
+        OpenPack(packs.Dequeue(), cardPack, () =>
+        {
+            ShowSummary(cardPack);
+            OpenPacks(packs, cardPacks);
+        });
     }
 
     private void PurchaseCard(UserMarketCard card)
