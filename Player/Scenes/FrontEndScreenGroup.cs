@@ -3,6 +3,9 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	/// <summary>The store's screens (Player/Scenes/StoreScreens.cs): the market, player hub, item select, player collection.</summary>
+	static partial void BuildStoreScreens(string scene);
+
 	private static void FrontEndScreenGroup()
 	{
 		MainMenu menu = new GameObject("MainMenu").AddComponent<MainMenu>();
@@ -20,10 +23,11 @@ public static partial class Scenes
 		Button(account, "PromoCodeButton", "OnPromoCodeClicked", "PROMO CODE");
 		Button(account, "BackButton", "OnBackClicked", "BACK");
 
-		foreach (string name in new[] { "PlayerHub", "Inventory", "ItemSelect", "Store", "Objectives", "SeasonPassScreen", "Inbox", "NewsFeed",
+		foreach (string name in new[] { "Inventory", "Objectives", "SeasonPassScreen", "Inbox", "NewsFeed",
 			"Options", "Ranking", "Login", "EnterNickname", "TutorialMode", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
-			"TournamentScreen", "PlayerSelect" })
+			"TournamentScreen" })
 			AddScreen(name, name);
+		BuildStoreScreens("FrontEndScreenGroup");
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
 	}

@@ -28,6 +28,7 @@ public static partial class Scenes
 			NavButton(nav, "Inbox", "OnInboxClicked", "INBOX") };
 		foreach (string name in new[] { "LeftDropDown", "CurrencyStore", "PopupDraggableContent", "ModalTutorials", "LoadingScreen", "Hud", "PauseMenu" })
 			AddScreen(name, name);
+		BuildStoreScreens("Master");
 	}
 
 	private static BottomNav.NavButton NavButton(BottomNav nav, string screen, string method, string text)
