@@ -29,6 +29,7 @@ public static partial class Scenes
 		foreach (string name in new[] { "LeftDropDown", "CurrencyStore", "PopupDraggableContent", "ModalTutorials", "LoadingScreen", "Hud", "PauseMenu" })
 			AddScreen(name, name);
 		BuildGameScreens("Master");
+		BuildStoreScreens("Master");
 	}
 
 	private static BottomNav.NavButton NavButton(BottomNav nav, string screen, string method, string text)
