@@ -1,4 +1,3 @@
-using UnityEngine;
 using System.Xml.Linq;
 using System;
 using System.Globalization;
@@ -19,6 +18,11 @@ namespace ObjectPersistence {
 			Once,
 			Daily,
 			Boot
+		}
+
+		public static class PlatformType
+		{
+			public const DisplayPlatforms Any = InterstitialTargetPlatformType.Any;
 		}
 
         public readonly int Id;
