@@ -22,7 +22,6 @@ public class DerbyNetwork : MonoBehaviour
 	public const float IAP_TIMEOUT_SEC = 30f;
 
 	const string ZONE = "HomeRunDerby";
-	const string DEVICE_ID_KEY = "DerbyNetworkDeviceId";
 
 	public enum Locations { LOCAL, DEV, QA, DOWNLOADIMAGE, PRODUCTION }
 
@@ -184,6 +183,7 @@ public class DerbyNetwork : MonoBehaviour
 		Connect(showErrors);
 	}
 
+	// Logs in without popups; then sends what the player did offline when asked to.
 	public IEnumerator SilentLoginCoroutine(bool updateUserTracker)
 	{
 		Connect(false);
@@ -192,6 +192,15 @@ public class DerbyNetwork : MonoBehaviour
 		{
 			yield return null;
 		}
+		if (updateUserTracker && IsLoggedIn())
+		{
+			UpdateUserTrackerData();
+		}
+	}
+
+	void ApplyConfig(ISFSObject config)
+	{
+		ConfigurationManager.ApplyConfigOverrides(config);
 	}
 
 	public void Logout()
@@ -215,7 +224,9 @@ public class DerbyNetwork : MonoBehaviour
 				OnSilentReconnectSuccess();
 			}
 			reconnecting = false;
-			sfs.Send(new LoginRequest(DeviceId(), string.Empty, ZONE));
+			ISFSObject data = new SFSObject();
+			data.PutUtfString("cyvera_nickname", DatabaseManager.ActiveUser.Username);
+			sfs.Send(new LoginRequest(Utilities.GetUniqueDeviceIdentifer(), string.Empty, ZONE, data));
 		}
 		else
 		{
@@ -233,6 +244,7 @@ public class DerbyNetwork : MonoBehaviour
 			sfs.Send(request);
 		}
 		outbox.Clear();
+		Send("get_admin_config", null, ApplyConfig);
 		LoginDone(true);
 	}
 
@@ -288,15 +300,6 @@ public class DerbyNetwork : MonoBehaviour
 		{
 			SmartFoxConnectedAction(success);
 		}
-	}
-
-	static string DeviceId()
-	{
-		if (!PlayerPrefs.HasKey(DEVICE_ID_KEY))
-		{
-			PlayerPrefs.SetString(DEVICE_ID_KEY, Guid.NewGuid().ToString("N"));
-		}
-		return PlayerPrefs.GetString(DEVICE_ID_KEY);
 	}
 
 	#endregion
@@ -359,6 +362,38 @@ public class DerbyNetwork : MonoBehaviour
 		ScreenManager.ShowScreen("Login", false);
 	}
 
+	// A nickname that BannedWordsDB's words would scrub is refused here; the server refuses one already taken.
+	public void SaveNickname(string nickname)
+	{
+		if (DatabaseManager.BannedWords.wordData.ScrubWord(nickname) != nickname)
+		{
+			RefuseNickname(10012);
+			return;
+		}
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("cyvera_nickname", nickname);
+		Send("save_nickname", data, reply =>
+		{
+			if (GenericResponse.CreateFromSFSObject(reply).Status == ResponseStatus.Failed)
+			{
+				RefuseNickname(reply.GetUtfString("reason") == "taken" ? 10011 : 10012);
+				return;
+			}
+			User.CyveraNickname = reply.GetUtfString("cyvera_nickname");
+			DatabaseManager.ActiveUser.Username = User.CyveraNickname;
+			DatabaseManager.UserDb.SaveList();
+			PopupFactory.CloseAllLabelPopups();
+			ScreenManager.ShowScreen(Account.lastScreen, true);
+		});
+	}
+
+	void RefuseNickname(int error)
+	{
+		PopupFactory.CloseAllLabelPopups();
+		ModalPopup popup = PopupFactory.CreateModalErrorPopup(DatabaseManager.ErrorDb.PostError(error), PopupButtons.OK);
+		popup.GetResult(result => popup.Close());
+	}
+
 	public void FacebookLogout()
 	{
 		loggedInToFacebook = false;
@@ -378,6 +413,28 @@ public class DerbyNetwork : MonoBehaviour
 	#endregion
 
 	#region Head to head
+
+	// Queues for a game with the player, equipment and stadium in use; the server answers with the game when it pairs him.
+	public void TryJoinGame()
+	{
+		User user = DatabaseManager.ActiveUser;
+		ISFSObject data = new SFSObject();
+		data.PutInt("stadium_id", user.StadiumUsed);
+		data.PutUtfString("game_mode", GameMode.GetGameMode().ToString());
+		data.PutUtfStringArray("equipment", new[] {
+			new H2HEquipment(H2HEquipment.eType.Player, user.PlayerUsed, 0).ToJson(),
+			new H2HEquipment(H2HEquipment.eType.Bat, user.ActiveBat, 0).ToJson(),
+			new H2HEquipment(H2HEquipment.eType.Glove, user.ActiveGlove, 0).ToJson(),
+			new H2HEquipment(H2HEquipment.eType.Cleat, user.ActiveCleat, 0).ToJson() });
+		Send("join_game_queue", data, reply =>
+		{
+			EventHandler<SmartFoxEventArgs> handler = EnterDerbyResponse.CreateFromSFSObject(reply).Status == ResponseStatus.Succeeded ? EnterGameQueueHandler : JoinGameErrorHandler;
+			if (handler != null)
+			{
+				handler(this, new SmartFoxEventArgs(reply));
+			}
+		});
+	}
 
 	public void ExitGameQueue()
 	{
@@ -467,15 +524,82 @@ public class DerbyNetwork : MonoBehaviour
 		Send("record_player_purchase", data, reply => callback(RecordPlayerPurchaseResponse.CreateFromSFSObject(reply)));
 	}
 
+	// Sends the player's wallet, collection and records for the server to keep.
 	public void UpdateUserTrackerData()
 	{
-		Send("update_user_tracker", new SFSObject(), reply =>
+		User user = DatabaseManager.ActiveUser;
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("uu_id", Utilities.GetUniqueDeviceIdentifer());
+		data.PutInt("user_coins", user.Coins);
+		data.PutInt("user_seltalor", user.SeltaLor);
+		data.PutUtfString("players_owned", Utilities.ToCSV(user.PlayersOwned));
+		data.PutUtfString("bats_owned", Utilities.ToCSV(user.BatsOwned));
+		data.PutUtfString("gloves_owned", Utilities.ToCSV(user.GlovesOwned));
+		data.PutUtfString("cleats_owned", Utilities.ToCSV(user.CleatsOwned));
+		data.PutUtfString("stadiums_owned", Utilities.ToCSV(user.StadiumsOwned));
+		data.PutInt("consumables_unlocked", user.ConsumableSlotsUnlocked);
+		data.PutUtfString("mp_arcade", Utilities.ToCSV(user.StatsMPArcade));
+		data.PutUtfString("sp_arcade", Utilities.ToCSV(user.StatsSPArcade));
+		data.PutUtfString("mp_authentic", Utilities.ToCSV(user.StatsMPAuthentic));
+		data.PutUtfString("sp_authentic", Utilities.ToCSV(user.StatsSPAuthentic));
+		data.PutUtfString("record_mp_arcade", Utilities.ToCSV(user.RecordsArcadeMulti));
+		data.PutUtfString("record_sp_arcade", Utilities.ToCSV(user.RecordsArcadeSingle));
+		data.PutUtfString("record_mp_authentic", Utilities.ToCSV(user.RecordsAuthenticMulti));
+		data.PutUtfString("record_sp_authentic", Utilities.ToCSV(user.RecordsAuthenticSingle));
+		Send("update_user_tracker", data, reply =>
 		{
 			if (UpdateUserTrackerHandler != null)
 			{
 				UpdateUserTrackerHandler(UserTrackerResponse.CreateFromSFSObject(reply));
 			}
 		});
+	}
+
+	public void HandleUpdateUserTracker(UserTrackerResponse response)
+	{
+		UpdateUserTrackerHandler -= HandleUpdateUserTracker;
+		if (response.Status == ResponseStatus.Succeeded && response.UserTrackerData.hackDetected)
+		{
+			ModalPopup popup = PopupFactory.CreateModalErrorPopup(DatabaseManager.ErrorDb.PostError(30004), PopupButtons.OK);
+			popup.GetResult(result => popup.Close());
+		}
+	}
+
+	public ServerRequest GetTournament(Action<TournamentResponse> callback, int tournamentType)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutInt("type", tournamentType);
+		return Send("get_tournament", data, reply => callback(TournamentResponse.CreateFromSFSObject(reply)));
+	}
+
+	public void UpdateTournamentPlayerStatus(Action<TournamentResponse> callback, int tournamentId, TournamentPlayer.TournamentPlayerStatus status)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutInt("tournament_id", tournamentId);
+		data.PutInt("status", (int)status);
+		Send("update_tournament_player_status", data, reply => callback(TournamentResponse.CreateFromSFSObject(reply)));
+	}
+
+	// The players of a tournament in a reward tier (-1: all), at most limit of them (0: no limit).
+	public void GetTournamentPlayers(Action<TournamentPlayerResponse> callback, int tournamentId, int limit, int tier)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutInt("tournament_id", tournamentId);
+		data.PutInt("limit", limit);
+		data.PutInt("tier", tier);
+		Send("get_tournament_players", data, reply => callback(TournamentPlayerResponse.CreateFromSFSObject(reply)));
+	}
+
+	public void GetLeaderboard(LeaderboardMode mode, Action<List<LeaderboardRecord>> callback)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("mode", mode.ToString());
+		Send("get_leaderboard", data, reply => callback(reply.GetSFSArray("records").ToList<LeaderboardRecord>(LeaderboardRecord.CreateFromSFSObject)));
+	}
+
+	public void GetPlayerMessages(Action<PlayerMessagesResponse> callback)
+	{
+		Send("get_player_messages", null, reply => callback(PlayerMessagesResponse.CreateFromSFSObject(reply)));
 	}
 
 	public void GetUserTrackerData(Action<UserTrackerResponse> callback)
@@ -538,6 +662,7 @@ public class DerbyNetwork : MonoBehaviour
 			case "abort_game": handler = AbortGameHandler; break;
 			case "game_relink": handler = GameRelinkHandler; break;
 			case "game_expired": handler = GameExpiredHandler; break;
+			case "admin_config": ApplyConfig(data); break;
 			default: Debug.LogWarning("DerbyNetwork: unexpected '" + command + "' from the server"); break;
 		}
 		if (handler != null)

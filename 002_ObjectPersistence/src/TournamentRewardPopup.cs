@@ -1,5 +1,4 @@
 using UnityEngine;
-using CYVERA.Services;
 using ObjectPersistence;
 
 public class TournamentRewardPopup : MonoBehaviour 

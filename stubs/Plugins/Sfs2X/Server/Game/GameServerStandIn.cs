@@ -60,7 +60,7 @@ namespace Sfs2X.Server.Game
 			InstallTournaments();
 		}
 
-		// The device's login name keeps its player for the run.
+		// The device's login name keeps its player for the run; a nickname the device kept comes back with it when free.
 		ISFSObject Login(SfsServerStandIn.Session session, ISFSObject parameters)
 		{
 			Player player;
@@ -69,6 +69,9 @@ namespace Sfs2X.Server.Game
 				player = NewPlayer(false);
 				playersByLogin[session.User.Name] = player;
 			}
+			string nickname = parameters.GetUtfString("cyvera_nickname");
+			if (player.Nickname.Length == 0 && !string.IsNullOrEmpty(nickname) && !players.Any(o => string.Equals(o.Nickname, nickname, StringComparison.OrdinalIgnoreCase)))
+				player.Nickname = nickname;
 			session.Properties["player"] = player;
 			return PlayerInfo(player);
 		}
