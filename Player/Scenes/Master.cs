@@ -7,6 +7,7 @@ public static partial class Scenes
 	private static void Master()
 	{
 		Database();
+		ContentSystem();
 		ScreenManager manager = new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		new GameObject("AudioManager").AddComponent<AudioManager>();
 		new GameObject("Background").AddComponent<Background>();

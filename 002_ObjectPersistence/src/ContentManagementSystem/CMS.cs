@@ -142,6 +142,7 @@ namespace ContentManagementSystem
 			DebugPrint("Application.dataPath: " + Application.dataPath);
 			DebugPrint("Application.persistentDataPath: " + Application.persistentDataPath);
 			DebugPrint("Application.temporaryCachePath: " + Application.temporaryCachePath);
+			StartCMS();
 		}
 		
 		private void ShowDownloadPopup(string text, float progress) {
