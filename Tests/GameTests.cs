@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ObjectPersistence;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class GameTests : IDisposable
+{
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-game-tests-" + Guid.NewGuid().ToString("N"));
+	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
+
+	public GameTests()
+	{
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
+		Scenes.Register();
+		SceneManager.Build("Master", LoadSceneMode.Single);
+		for (int i = 0; i < 300 && !DatabaseManager.IsReady(); i++)
+			PlayerLoop.RunFrame();
+	}
+
+	public void Dispose()
+	{
+		Time.timeScale = 1f;
+		SceneManager.RegisterScene("GameTestsEmpty", () => { });
+		SceneManager.Build("GameTestsEmpty", LoadSceneMode.Single);
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
+		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+	}
+
+	// A game as the loading screen starts it: MainScene, the mode's holder awake, the cameras set.
+	private static void StartGame(eGameMode mode)
+	{
+		GameMode.SetGameMode(mode);
+		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
+		StatsTracker.Instance.Reset();
+		SceneManager.Build("MainScene", LoadSceneMode.Additive);
+		GameObject.Find("/GameModes").GetComponent<GetGameObjectForMode>().GameObjectForMode().SetActive(true);
+		Camera.main.GetComponent<MoveCamera>().InitCameras();
+		UnityEngine.Object.FindObjectOfType<Paths>().testPath = 0;
+	}
+
+	private static void RunUntil(Func<bool> done, float seconds)
+	{
+		for (float t = 0f; t < seconds && !done(); t += PlayerLoop.FrameStep)
+			PlayerLoop.RunFrame();
+	}
+
+	// Waits for the next pitch, lets the finger go the given seconds before the ball reaches the plate less the
+	// swing's half second, and plays on until the swing has met the ball or missed it.
+	private static BallBase SwingAt(float x, float y, float early)
+	{
+		BallBase ball = BallBase.Instance;
+		RunUntil(() => Pitcher.Instance.PitchAnimStart, 10f);
+		Vector3[] path = GameManagerBase.Instance.GetPath().nodes.ToArray();
+		float flight = (Vector3.Distance(path[0], path[1]) + Vector3.Distance(path[1], path[2])) / (GameManagerBase.Instance.PitchSpeed * 0.44704f);
+		PlayerLoop.RunFor(Pitcher.Instance.WindupTime + flight - 0.5f - 3 * PlayerLoop.FrameStep - early);
+		Device.Swing(x, y);
+		RunUntil(() => ball.Swung, 2f);
+		return ball;
+	}
+
+	[Fact]
+	public void ARoundOfTheDerbyRunsThroughTheLoopAndEachSwingsTimingAndAimDecideItsOutcome()
+	{
+		UnityEngine.Random.InitState(11);
+		StartGame(eGameMode.Authentic);
+		AuthenticAI derby = AuthenticAI.Instance;
+		derby.StartNextRound();
+		bool simmed;
+		while (!derby.SimulatePlayer(out simmed)) { }
+		derby.StartHumanAtBat();
+		ScreenManager.ShowScreen("Hud", false);
+
+		BallBase ball = SwingAt(667f, 375f, 0f);
+		Assert.True(ball.HitHRCollider);
+		float onTime = ball.Distance;
+		Assert.True(onTime >= BallBase.FenceDistance(ball.Yaw));
+		RunUntil(() => ball.PitchState == BallBase.ePitchState.Idle, 15f);
+		Assert.Equal(1, ball.HRCount);
+		Assert.Equal(Hud.RoundDistance(onTime).ToString(), GameObject.Find("Hud/HomeRunHud/distanceFt").GetComponent<UILabel>().text.Trim());
+
+		ball = SwingAt(667f, 375f, 0.12f);
+		Assert.True(ball.Distance > 0f && ball.Distance < onTime);
+		Assert.True(ball.Yaw < -10f);
+
+		ball = SwingAt(667f, 520f, 0f);
+		Assert.True(ball.BallOut);
+		Assert.Equal(0f, ball.Distance);
+
+		while (GameManagerBase.Instance.IsAtBat)
+			SwingAt(667f, 520f, 0f);
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "RoundResults", 5f);
+		Assert.Equal("RoundResults", ScreenManager.GetCurrentScreenName());
+		DerbyRound.PlayerInRound user = derby.GetCurrentRound().m_players.Find(p => p.m_player.Id == DatabaseManager.ActiveUser.PlayerUsed);
+		Assert.Equal(ball.HRCount, user.m_homeRuns);
+		Assert.Equal(GameManagerBase.Instance.OutsPerRound, (int)StatsTracker.Instance.GetStat(StatsTracker.eStatType.RoundOuts));
+	}
+
+	[Fact]
+	public void TheDerbyRanksByHomeRunsThenLongestThenTheUserThenBattingOrderKeepingLeaguesApartBeforeTheFinal()
+	{
+		List<Player> players = DatabaseManager.PlayerDb.GetPlayers().OrderBy(p => p.Id).ToList();
+		var round = new DerbyRound(players, 2);
+		int[] homeRuns = { 4, 6, 4, 6, 4 };
+		int[] longest = { 420, 410, 420, 405, 440 };
+		for (int i = 0; i < players.Count; i++)
+		{
+			round.m_players[i].m_homeRuns = homeRuns[i];
+			round.m_players[i].m_longestHR = longest[i];
+		}
+		DatabaseManager.ActiveUser.PlayerUsed = players[2].Id;
+
+		List<DerbyRound.PlayerInRound> ranked = AuthenticAI.Rank(round, false);
+		Assert.True(ranked.TakeWhile(p => p.m_player.Team.League == Team.eLeague.National).Count()
+			== players.Count(p => p.Team.League == Team.eLeague.National));
+		List<DerbyRound.PlayerInRound> final = AuthenticAI.Rank(round, true);
+		Assert.Equal(new[] { 1, 3, 4, 2, 0 }, final.Select(p => p.m_battingOrder));
+
+		List<DerbyRound.PlayerInRound> advancing = AuthenticAI.Advancing(round, false);
+		Assert.Equal(2, advancing.Count);
+		Assert.Equal(new[] { Team.eLeague.National, Team.eLeague.American }, advancing.Select(p => p.m_player.Team.League));
+		Assert.All(advancing, p => Assert.Equal(ranked.First(r => r.m_player.Team.League == p.m_player.Team.League), p));
+	}
+
+	[Fact]
+	public void TheDerbysResultsTallyTheGameAndAwardTheirEarningsToTheSavedUser()
+	{
+		User user = DatabaseManager.ActiveUser;
+		int coins = user.Coins, bucks = user.SeltaLor;
+		StatsTracker stats = StatsTracker.Instance;
+		GameMode.SetGameMode(eGameMode.Authentic);
+		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
+		stats.Reset();
+		stats.SetStat(StatsTracker.eStatType.Placed, 1);
+		stats.SetStat(StatsTracker.eStatType.HRTotal, 9);
+		stats.SetStat(StatsTracker.eStatType.HRStreak, 4);
+		stats.SetStat(StatsTracker.eStatType.LongestHR, 452);
+		stats.SetStat(StatsTracker.eStatType.TotalDistance, 3800);
+		RunUntil(() => ScreenManager.GetLoadedScreen("DerbyResults") != null, 5f);
+
+		ScreenManager.ShowScreen("DerbyResults", false);
+		DerbyResultsPanel panel = ScreenManager.GetLoadedScreen<DerbyResults>("DerbyResults").GetResultsPanel();
+		RunUntil(() => user.Coins != coins || user.SeltaLor != bucks, 30f);
+
+		TunableReward first = DatabaseManager.TunableDB.TunableData.DerbySPRewards.Find(r => r.Value == 1);
+		Assert.True(panel.EarningsCoins + panel.EarningsSeltaLor > first.Amount);
+		Assert.Equal(coins + panel.EarningsCoins, user.Coins);
+		Assert.Equal(bucks + panel.EarningsSeltaLor, user.SeltaLor);
+		DatabaseManager.UserDb.Init(false);
+		Assert.Equal(coins + panel.EarningsCoins, DatabaseManager.ActiveUser.Coins);
+	}
+}
