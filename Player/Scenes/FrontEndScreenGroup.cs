@@ -5,6 +5,8 @@ public static partial class Scenes
 {
 	/// <summary>The game's screens (Player/Scenes/GameScreens.cs): the Hud, pause menu, tutorials, board and results.</summary>
 	static partial void BuildGameScreens(string scene);
+	/// <summary>The store's screens (Player/Scenes/StoreScreens.cs): the market, player hub, item select, player collection.</summary>
+	static partial void BuildStoreScreens(string scene);
 
 	private static void FrontEndScreenGroup()
 	{
@@ -23,10 +25,11 @@ public static partial class Scenes
 		Button(account, "PromoCodeButton", "OnPromoCodeClicked", "PROMO CODE");
 		Button(account, "BackButton", "OnBackClicked", "BACK");
 
-		foreach (string name in new[] { "PlayerHub", "Inventory", "ItemSelect", "Store", "Objectives", "SeasonPassScreen", "Inbox", "NewsFeed",
+		foreach (string name in new[] { "Inventory", "Objectives", "SeasonPassScreen", "Inbox", "NewsFeed",
 			"Options", "Ranking", "Login", "EnterNickname", "TutorialMode", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
-			"TournamentScreen", "PlayerSelect" })
+			"TournamentScreen" })
 			AddScreen(name, name);
+		BuildStoreScreens("FrontEndScreenGroup");
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
 		BuildGameScreens("FrontEndScreenGroup");

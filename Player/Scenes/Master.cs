@@ -6,7 +6,7 @@ public static partial class Scenes
 {
 	private static void Master()
 	{
-		AddObject("DatabaseManager", "DatabaseManager");
+		Database();
 		ScreenManager manager = new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		new GameObject("AudioManager").AddComponent<AudioManager>();
 		new GameObject("Background").AddComponent<Background>();
@@ -29,6 +29,7 @@ public static partial class Scenes
 		foreach (string name in new[] { "LeftDropDown", "CurrencyStore", "PopupDraggableContent", "ModalTutorials", "LoadingScreen", "Hud", "PauseMenu" })
 			AddScreen(name, name);
 		BuildGameScreens("Master");
+		BuildStoreScreens("Master");
 	}
 
 	private static BottomNav.NavButton NavButton(BottomNav nav, string screen, string method, string text)
