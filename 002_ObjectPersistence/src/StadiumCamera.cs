@@ -187,7 +187,7 @@ public class StadiumCamera : MonoBehaviour {
     // Enumerated Types
     //
     public enum eSlowMotionCameraType { None, OrbitAround, SideShotPullingAway, AboveAndBehind }
-    public enum eOnboardingMode { None, StadiumShot, WalkupShotLeftHanded, WalkupShotRightHanded }
+    public enum eOnboardingMode { None, StadiumShot, WalkupShotLeftHanded, WalkupShotRightHanded, Intro }
 
     // Private Methods
     //
