@@ -38,10 +38,13 @@ public class GameTests : IDisposable
 		GameMode.SetGameMode(mode);
 		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
 		StatsTracker.Instance.Reset();
+		ScreenManager.Instance.StartCoroutine(ScreenManager.LoadScreenGroupAsync("GameplayScreenGroup", ScreenManager.LoadMode.Replace));
+		RunUntil(() => ScreenManager.GetLoadedScreen("RoundResults") != null, 2f);
 		SceneManager.Build("MainScene", LoadSceneMode.Additive);
 		GameObject.Find("/GameModes").GetComponent<GetGameObjectForMode>().GameObjectForMode().SetActive(true);
 		Camera.main.GetComponent<MoveCamera>().InitCameras();
 		UnityEngine.Object.FindObjectOfType<Paths>().testPath = 0;
+		PlayerLoop.RunFrame();
 	}
 
 	private static void RunUntil(Func<bool> done, float seconds)
@@ -55,7 +58,7 @@ public class GameTests : IDisposable
 	private static BallBase SwingAt(float x, float y, float early)
 	{
 		BallBase ball = BallBase.Instance;
-		RunUntil(() => Pitcher.Instance.PitchAnimStart, 10f);
+		RunUntil(() => ball.PitchState == BallBase.ePitchState.Windup && !ball.Swung, 20f);
 		Vector3[] path = GameManagerBase.Instance.GetPath().nodes.ToArray();
 		float flight = (Vector3.Distance(path[0], path[1]) + Vector3.Distance(path[1], path[2])) / (GameManagerBase.Instance.PitchSpeed * 0.44704f);
 		PlayerLoop.RunFor(Pitcher.Instance.WindupTime + flight - 0.5f - 3 * PlayerLoop.FrameStep - early);

@@ -155,6 +155,7 @@ public class GameManagerBase : MonoBehaviour
 				yield return null;
 			}
 			Pitcher.Instance.PitchComplete();
+			yield return new WaitForSeconds(1.0f);
 			while (hud.isHomeRunPlaying)
 			{
 				yield return null;
@@ -162,7 +163,6 @@ public class GameManagerBase : MonoBehaviour
 
 			if (UsesAuthenticAI && ball.Outs >= m_outsPerRound)
 			{
-				yield return new WaitForSeconds(1.0f);
 				EndRound();
 				yield break;
 			}
