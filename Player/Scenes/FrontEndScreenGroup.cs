@@ -7,6 +7,8 @@ public static partial class Scenes
 	static partial void BuildGameScreens(string scene);
 	/// <summary>The store's screens (Player/Scenes/StoreScreens.cs): the market, player hub, item select, player collection.</summary>
 	static partial void BuildStoreScreens(string scene);
+	/// <summary>The progression screens' insides (Player/Scenes/ProgressScreens.cs): objectives and the results' objective notification.</summary>
+	static partial void BuildProgressScreens(string scene);
 
 	private static void FrontEndScreenGroup()
 	{
@@ -33,5 +35,6 @@ public static partial class Scenes
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
 		BuildGameScreens("FrontEndScreenGroup");
+		BuildProgressScreens("FrontEndScreenGroup");
 	}
 }

@@ -1,13 +1,22 @@
 // The progression screens' insides, as their prefabs hold them: the objectives screen's series reward, daily and
-// series objective slots and daily progress, each with its own labels, bars, buttons, clocks and badges.
+// series objective slots and daily progress, and the results' objective notification, each with its own labels,
+// bars, buttons, clocks and badges.
 using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
 {
-	private static void BuildObjectives()
+	static partial void BuildProgressScreens(string scene)
 	{
-		Objectives screen = Object.FindObjectOfType<Objectives>();
+		if (scene != "FrontEndScreenGroup")
+			return;
+		BuildObjectives(GameObject.Find("Objectives").GetComponent<Objectives>());
+		foreach (HudObjectiveNotification notification in Object.FindObjectsOfType<HudObjectiveNotification>())
+			Parts(notification).gameObject.AddComponent<UIWidget>();
+	}
+
+	private static void BuildObjectives(Objectives screen)
+	{
 		SeriesRewardSlot reward = Child(screen.gameObject, "SeriesReward").AddComponent<SeriesRewardSlot>();
 		Set(reward, "collectButton", Button(screen, "SeriesReward/Collect", "OnSeriesCollectClick", "COLLECT"));
 		Set(screen, "seriesRewardSlot", Parts(ProgressBlock(reward)));
