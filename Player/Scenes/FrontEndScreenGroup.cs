@@ -9,6 +9,8 @@ public static partial class Scenes
 	static partial void BuildStoreScreens(string scene);
 	/// <summary>The progression screens' insides (Player/Scenes/ProgressScreens.cs): objectives and the results' objective notification.</summary>
 	static partial void BuildProgressScreens(string scene);
+	/// <summary>The season pass screen's insides (Player/Scenes/SeasonPassScreens.cs): milestone path and pass popup.</summary>
+	static partial void BuildSeasonPassScreens(string scene);
 
 	private static void FrontEndScreenGroup()
 	{
@@ -36,5 +38,6 @@ public static partial class Scenes
 			AddScreen(name, "ScreenBaseTemplate");
 		BuildGameScreens("FrontEndScreenGroup");
 		BuildProgressScreens("FrontEndScreenGroup");
+		BuildSeasonPassScreens("FrontEndScreenGroup");
 	}
 }

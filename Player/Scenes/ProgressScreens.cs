@@ -57,8 +57,10 @@ public static partial class Scenes
 
 	// Each script reference a prefab holds that the builder left unset, as a child of its own named after the field
 	// (the game's scripts get theirs in turn); a badge's sprite comes with its atlas.
-	private static T Parts<T>(T component) where T : Component
+	private static T Parts<T>(T component, int depth = 0) where T : Component
 	{
+		if (depth > 4)
+			return component;
 		foreach (FieldInfo f in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 		{
 			if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract || (Object)f.GetValue(component) != null
@@ -70,7 +72,7 @@ public static partial class Scenes
 			Component part = go.AddComponent(f.FieldType);
 			f.SetValue(component, part);
 			if (f.FieldType.Assembly == typeof(ScreenBase).Assembly)
-				Parts(part);
+				Parts(part, depth + 1);
 		}
 		return component;
 	}
