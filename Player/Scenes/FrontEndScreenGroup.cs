@@ -7,6 +7,10 @@ public static partial class Scenes
 	static partial void BuildGameScreens(string scene);
 	/// <summary>The store's screens (Player/Scenes/StoreScreens.cs): the market, player hub, item select, player collection.</summary>
 	static partial void BuildStoreScreens(string scene);
+	/// <summary>The progression screens' insides (Player/Scenes/ProgressScreens.cs): objectives and the results' objective notification.</summary>
+	static partial void BuildProgressScreens(string scene);
+	/// <summary>The season pass screen's insides (Player/Scenes/SeasonPassScreens.cs): milestone path and pass popup.</summary>
+	static partial void BuildSeasonPassScreens(string scene);
 
 	private static void FrontEndScreenGroup()
 	{
@@ -33,5 +37,7 @@ public static partial class Scenes
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
 		BuildGameScreens("FrontEndScreenGroup");
+		BuildProgressScreens("FrontEndScreenGroup");
+		BuildSeasonPassScreens("FrontEndScreenGroup");
 	}
 }
