@@ -7,6 +7,8 @@ public static partial class Scenes
 	static partial void BuildGameScreens(string scene);
 	/// <summary>The store's screens (Player/Scenes/StoreScreens.cs): the market, player hub, item select, player collection.</summary>
 	static partial void BuildStoreScreens(string scene);
+	/// <summary>The news area's objects (Player/Scenes/NewsScreens.cs): the inbox, the news feed, the interstitial manager.</summary>
+	static partial void BuildNewsScreens(string scene);
 
 	private static void FrontEndScreenGroup()
 	{
@@ -33,5 +35,6 @@ public static partial class Scenes
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
 		BuildGameScreens("FrontEndScreenGroup");
+		BuildNewsScreens("FrontEndScreenGroup");
 	}
 }
