@@ -229,7 +229,7 @@ public class OnboardingManager : MonoBehaviour
 
 	private void StartGame()
 	{
-		FadeToBlack.FadeOut(2.0f, 0.0f, iTween.EaseType.linear, IntroFadeOutComplete, null);
+		FadeToBlack.FadeOut(2.0f, 0.0f, iTween.EaseType.linear, IntroFadeOutComplete);
 		TouchManager.Instance.PreGameScreen = false;
 		PlayerModel model = FindObjectOfType(typeof(PlayerModel)) as PlayerModel;
 		model.PreGameScreenClicked(true);
