@@ -11,6 +11,8 @@ public static partial class Scenes
 	static partial void BuildProgressScreens(string scene);
 	/// <summary>The season pass screen's insides (Player/Scenes/SeasonPassScreens.cs): milestone path and pass popup.</summary>
 	static partial void BuildSeasonPassScreens(string scene);
+	/// <summary>The news area's objects (Player/Scenes/NewsScreens.cs): the inbox, the news feed, the interstitial manager.</summary>
+	static partial void BuildNewsScreens(string scene);
 
 	private static void FrontEndScreenGroup()
 	{
@@ -39,5 +41,6 @@ public static partial class Scenes
 		BuildGameScreens("FrontEndScreenGroup");
 		BuildProgressScreens("FrontEndScreenGroup");
 		BuildSeasonPassScreens("FrontEndScreenGroup");
+		BuildNewsScreens("FrontEndScreenGroup");
 	}
 }
