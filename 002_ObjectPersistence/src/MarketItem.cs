@@ -85,9 +85,10 @@ public class MarketItem : MonoBehaviour
         Show(name, item.Description, !string.IsNullOrEmpty(item.DisplayPrice) ? item.DisplayPrice : string.Format(CultureInfo.GetCultureInfo("en-US"), "{0:C}", item.RealDollarCost), null);
     }
 
-    private void Show(string name, string description, string price, Currency.Type? currencyType)
+    private void Show(string title, string description, string price, Currency.Type? currencyType)
     {
-        nameLabel.text = name.ToUpper();
+        gameObject.name = title;
+        nameLabel.text = title.ToUpper();
         descriptionLabel.text = description ?? string.Empty;
         priceLabel.text = price;
         NGUITools.SetActive(currencyIcon.gameObject, currencyType.HasValue);
