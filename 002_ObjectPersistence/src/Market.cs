@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using CYVERA.Analytics;
 using ObjectPersistence;
 using UnityEngine;
@@ -12,6 +13,7 @@ public class Market : ScreenBase
     public const string SCREEN_NAME = "Market";
     public const string PACK_OPEN_POPUP = "PackOpenPopup";
     private const int DAILY_CARD_COUNT = 3;
+    private const string DAILY_CARDS_PREF = "MarketDailyCards";
 
     [SerializeField] private MarketBlock bundleBlock;
     [SerializeField] private MarketBlock dailyCardBlock;
@@ -21,6 +23,7 @@ public class Market : ScreenBase
     [SerializeField] private PackDetailPopup packDetailPopup;
     [SerializeField] private PackSummaryScreen packSummary;
 
+    private List<UserMarketCard> dailyCards;
     private static string pendingPackName;
     private static int pendingBundleId = -1;
 
@@ -126,7 +129,8 @@ public class Market : ScreenBase
         ClearBlock(bundleBlock);
         bundleBlock.ShowBundles(CardPackManager.Instance.MarketBundles.Where(bundle => ShouldShowBundle(bundle.id, true)).ToList());
         ClearBlock(dailyCardBlock);
-        dailyCardBlock.ShowMarketCards(RefreshDailyCards());
+        dailyCards = RefreshDailyCards();
+        dailyCardBlock.ShowMarketCards(dailyCards);
         ClearBlock(packBlock);
         packBlock.ShowMarketPacks(CardPackManager.Instance.MarketPacks.Where(pack => pack.IsActive).ToList(), "Card Packs");
         ClearBlock(coinBlock);
@@ -151,22 +155,29 @@ public class Market : ScreenBase
         block.marketItems.Clear();
     }
 
+    // The day's offers and whether each was bought, kept with the device's settings until they run out.
     private static List<UserMarketCard> RefreshDailyCards()
     {
-        List<UserMarketCard> cards = DatabaseManager.ActiveUser.MarketCards;
+        string saved = PlayerPrefs.GetString(DAILY_CARDS_PREF, string.Empty);
+        List<UserMarketCard> cards = string.IsNullOrEmpty(saved) ? new List<UserMarketCard>() : XElement.Parse(saved).Elements().Select(UserMarketCard.ParseFromXml).ToList();
         if (cards.Count == 0 || cards[0].TimeRemaining <= TimeSpan.Zero)
         {
-            cards.Clear();
             DateTime end = TimeUtil.Now().Date.AddDays(1);
-            IEnumerable<MarketCard> offers = CardPackManager.Instance.MarketCards
+            cards = CardPackManager.Instance.MarketCards
                 .Where(card => card.card.type != ShardData.ShardType.Stadium || !DatabaseManager.ActiveUser.OwnsStadium(card.card.id))
                 .OrderBy(card => UnityEngine.Random.value)
-                .Take(DAILY_CARD_COUNT);
-            foreach (MarketCard offer in offers)
-                cards.Add(new UserMarketCard { marketCard = offer, endTime = end });
-            DatabaseManager.UserDb.SaveList();
+                .Take(DAILY_CARD_COUNT)
+                .Select(offer => new UserMarketCard { marketCard = offer, endTime = end })
+                .ToList();
+            SaveDailyCards(cards);
         }
         return cards;
+    }
+
+    private static void SaveDailyCards(List<UserMarketCard> cards)
+    {
+        PlayerPrefs.SetString(DAILY_CARDS_PREF, new XElement("MarketCards", cards.Select(card => card.ToXml())).ToString(SaveOptions.DisableFormatting));
+        PlayerPrefs.Save();
     }
 
     private void HandleItemClick(MarketItem item)
@@ -303,6 +314,7 @@ public class Market : ScreenBase
 
         Grant(card.marketCard.card);
         card.purchased = true;
+        SaveDailyCards(dailyCards);
         SaveUser();
         BuildBlocks();
         ModalPopup popup = PopupFactory.CreateModalPopup(string.Format("{0} purchased!", CardName(card.marketCard.card)), PopupButtons.OK);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ContentManagementSystem.MessageData;
 
 public class PlayerHeadSimpleTexture : MonoBehaviour
 {
