@@ -56,8 +56,8 @@ public class Achievements : MonoBehaviour
 				continue;
 			}
 
-			UILabel row = NGUITools.AddChild(m_grid.gameObject).AddComponent<UILabel>();
-			row.name = achievement.ID;
+			UILabel row = new GameObject(achievement.ID).AddComponent<UILabel>();
+			row.transform.SetParent(m_grid.transform, false);
 			string progress = achievement.Unlocked ? "UNLOCKED" : achievement.Incremental ? string.Format("{0}/{1}", achievement.CurrentStep, achievement.Steps) : "LOCKED";
 			row.text = string.Format("{0}: {1} ({2})", achievement.Title, achievement.Description, progress);
 		}

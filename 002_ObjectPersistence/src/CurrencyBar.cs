@@ -1,7 +1,9 @@
+using System.Collections;
+using ObjectPersistence;
 using UnityEngine;
 
-// The bar at the top of the front end: the player's stats button (opens the left drop-down) and currencies;
-// its buttons are disabled while a drop-down or the results are over it.
+// The bar at the top of the front end: the player's stats button (name and level; opens the left drop-down) and the
+// user's coins, bucks and tickets; its buttons are disabled while a drop-down, the currency store or the results are over it.
 public class CurrencyBar : MonoBehaviour
 {
 	private static CurrencyBar instance;
@@ -13,6 +15,7 @@ public class CurrencyBar : MonoBehaviour
 	public UILabel ticketsLabel;
 	public GameObject backing;
 	public UIButton statsButton;
+	public PlayerStats playerStats;
 	public UIButton[] currencyButtons = new UIButton[0];
 
 	public bool SuspendPlayerLevelUpdate { get; set; }
@@ -22,6 +25,46 @@ public class CurrencyBar : MonoBehaviour
 		instance = this;
 		backing.SetActive(false);
 		gameObject.SetActive(false);
+	}
+
+	private void OnEnable()
+	{
+		StartCoroutine(UpdatePlayerStats());
+	}
+
+	private void Update()
+	{
+		if (!DatabaseManager.IsReady())
+			return;
+		User user = DatabaseManager.ActiveUser;
+		coinsLabel.text = user.Coins.ToString("N0");
+		bucksLabel.text = user.SeltaLor.ToString("N0");
+		ticketsLabel.text = user.Tickets.ToString();
+	}
+
+	/// <summary>Brings the player's name and level up to date (not while a level bar animation is running).</summary>
+	public IEnumerator UpdatePlayerStats()
+	{
+		while (!DatabaseManager.IsReady())
+			yield return null;
+		if (!SuspendPlayerLevelUpdate)
+			playerStats.UpdatePlayerLevel();
+		playerStats.UpdatePlayerProfileName();
+		Update();
+	}
+
+	/// <summary>Adds the distance to the player's level, filling the level bar over that time.</summary>
+	public void UpdatePlayerLevelBar(int distance, float animTime)
+	{
+		playerStats.AnimateLevelBar(distance, animTime);
+	}
+
+	/// <summary>Opens the currency store at that currency's page over a backing.</summary>
+	public void PurchaseCurrency(Currency.Type type)
+	{
+		backing.SetActive(true);
+		SetButtons(true, false);
+		CurrencyStore.Show(type == Currency.Type.Coins ? CurrencyStore.Page.Coins : CurrencyStore.Page.SeltaLor);
 	}
 
 	public static void Show()

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-// A popup with a title, a text and its buttons (OK, Cancel, Yes, No); the GetResult callback gets the button pressed.
+// A popup with a title, a text and its buttons (OK, Cancel, Yes, No, Later); the GetResult callback gets the button pressed.
 public class ModalPopup : MonoBehaviour
 {
 	public UILabel titleLabel;
@@ -47,6 +47,8 @@ public class ModalPopup : MonoBehaviour
 	public void OnYesClicked() { Press(PopupResult.Yes); }
 
 	public void OnNoClicked() { Press(PopupResult.No); }
+
+	public void OnLaterClicked() { Press(PopupResult.Later); }
 
 	protected void Press(PopupResult result)
 	{

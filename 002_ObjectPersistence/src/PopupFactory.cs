@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ObjectPersistence;
 using UnityEngine;
 
 // Creates the game's popups in code: the popup object with its backing, labels and buttons, each button's
@@ -65,9 +66,84 @@ public static class PopupFactory
 		return popup;
 	}
 
+	/// <summary>Yes watches a video; the second button, "No Thanks", answers Later.</summary>
 	public static ModalPopup CreateDoubleRewardsPopup()
 	{
-		return CreateModalPopup("Watch a video to double your rewards?", "Double Rewards", PopupButtons.YesNo);
+		ModalPopup popup = CreateModalPopup("Watch a video to double your rewards?", "Double Rewards", PopupButtons.YesNo);
+		popup.noButton.onClick.Clear();
+		EventDelegate.Add(popup.noButton.onClick, new EventDelegate(popup, "OnLaterClicked"));
+		SetSerialized(popup.noButton.GetComponent<PopupButton>(), "result", PopupResult.Later);
+		popup.noButton.GetComponentInChildren<UILabel>().text = "No Thanks";
+		return popup;
+	}
+
+	/// <summary>The not-enough-currency popup, as the market shows it.</summary>
+	public static void ShowCurrencyError(Currency.Type currencyType, Action onClose)
+	{
+		Market.ShowCurrencyError(currencyType, onClose);
+	}
+
+	public static void OpenCardPacks(string packName, Action onComplete)
+	{
+		OpenCardPacks(new List<string> { packName }, onComplete);
+	}
+
+	/// <summary>Deals each named pack and opens it in the pack open popup, one after the other; onComplete runs after the last.</summary>
+	public static void OpenCardPacks(List<string> packNames, Action onComplete = null)
+	{
+		if (packNames.Count == 0)
+		{
+			if (onComplete != null)
+				onComplete();
+			return;
+		}
+		PackData packData = CardPackManager.Instance.GetPackConfigByName(packNames[0]);
+		List<string> rest = packNames.GetRange(1, packNames.Count - 1);
+		if (packData == null)
+		{
+			Debug.LogError("PopupFactory: no pack named " + packNames[0]);
+			OpenCardPacks(rest, onComplete);
+			return;
+		}
+		Market.OpenPack(packData, CardPackManager.Instance.GeneratePack(packData), () => OpenCardPacks(rest, onComplete));
+	}
+
+	/// <summary>The purchase popup offering to skip an objective for its skip cost (buy, cancel, or a video for currency).</summary>
+	public static PurchasePopup CreateSkipObjectivePopup(ObjectiveDataGroup objective)
+	{
+		GameObject go = new GameObject("PurchasePopup");
+		go.AddComponent<UIPanel>();
+		PurchasePopup popup = go.AddComponent<PurchasePopup>();
+		foreach (string sprite in new[] { "backing", "itemIcon", "genericIcon" })
+			SetSerialized(popup, sprite, AddChild(go, sprite).AddComponent<UISprite>());
+		foreach (string root in new[] { "statRoot", "multiPurchaseRoot" })
+			SetSerialized(popup, root, AddChild(go, root));
+		foreach (string label in new[] { "nameLabel", "descriptionLabel", "costLabel" })
+			SetSerialized(popup, label, AddLabel(go, label, string.Empty));
+		UIButton buy = AddButton(go, "PurchaseButton", "BUY", popup, "OnButtonClicked", PopupResult.OK);
+		SetSerialized(popup, "purchaseButtonRoot", buy.GetComponent<UISprite>());
+		SetSerialized(popup, "purchaseButtonLabel", buy.GetComponentInChildren<UILabel>());
+		AddButton(go, "CancelButton", "CANCEL", popup, "OnButtonClicked", PopupResult.Cancel);
+		SetSerialized(popup, "adButtonLabel", AddButton(go, "AdButton", string.Empty, popup, "OnAdButtonClicked", PopupResult.Ad).GetComponentInChildren<UILabel>());
+		popup.SetUpForSkipObjective(objective);
+		return popup;
+	}
+
+	/// <summary>The rate-app popup: rate now (OK), not now (Later), never (Cancel).</summary>
+	public static RateAppPopup CreateRateAppPopup(string text)
+	{
+		GameObject go = new GameObject("RateAppPopup");
+		go.AddComponent<UIPanel>();
+		RateAppPopup popup = go.AddComponent<RateAppPopup>();
+		popup.backing = AddChild(go, "Backing").AddComponent<UISprite>();
+		popup.backing.transform.localScale = new Vector3(DefaultSize.x, DefaultSize.y, 1f);
+		popup.popupImage = AddChild(go, "Image").AddComponent<UISprite>();
+		popup.textLabel = AddLabel(go, "Text", string.Empty);
+		popup.Text = text;
+		popup.rateAppButton = AddButton(go, "RateAppButton", "RATE NOW", popup, "OnButtonClicked", PopupResult.OK);
+		popup.notNowButton = AddButton(go, "NotNowButton", "NOT NOW", popup, "OnButtonClicked", PopupResult.Later);
+		popup.neverButton = AddButton(go, "NeverButton", "NEVER", popup, "OnButtonClicked", PopupResult.Cancel);
+		return popup;
 	}
 
 	public static void ShowVideoAdError(Action callback)
@@ -185,11 +261,16 @@ public static class PopupFactory
 		return popup;
 	}
 
-	private static UILabel AddLabel(GameObject parent, string name, string text)
+	private static GameObject AddChild(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
-		UILabel label = go.AddComponent<UILabel>();
+		return go;
+	}
+
+	private static UILabel AddLabel(GameObject parent, string name, string text)
+	{
+		UILabel label = AddChild(parent, name).AddComponent<UILabel>();
 		label.text = text;
 		return label;
 	}

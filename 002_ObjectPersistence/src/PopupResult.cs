@@ -6,5 +6,6 @@ public enum PopupResult
 	Cancel,
 	Yes,
 	No,
+	Later,
 	Ad
 }

@@ -38,6 +38,8 @@ public class ScreenManager : MonoBehaviour
 
 	public GameObject LoadingScreenObject { get; set; }
 
+	public static LoadingScreenContent LoadingScreenContent { get { return instance.LoadingScreenObject.GetComponent<LoadingScreenContent>(); } }
+
 	public static ScreenManager Instance { get { return instance; } }
 
 	public static Background Background { get { return instance.background; } }

@@ -19,6 +19,11 @@ public class StadiumCard : MonoBehaviour
 
 	public event Action<StadiumDBData> OnCardClick;
 
+	public int GetStadiumID()
+	{
+		return m_stadiumData.Id;
+	}
+
 	public void BuildEntry( StadiumDBData stadiumData, bool owned)
 	{
 		m_stadiumData = stadiumData;
