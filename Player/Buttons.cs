@@ -33,7 +33,7 @@ public static class Buttons
 		return true;
 	}
 
-	/// <summary>The current screen, the persistent screens, the open popups, then the path and text of each active label.</summary>
+	/// <summary>The current screen, the persistent screens, the open popups, the player model shown, then the path and text of each active label.</summary>
 	public static IEnumerable<string> Look()
 	{
 		if (ScreenManager.Instance != null)
@@ -44,6 +44,8 @@ public static class Buttons
 		}
 		string[] popups = Live<MonoBehaviour>().Where(IsPopup).Select(p => p.GetType().Name).ToArray();
 		if (popups.Length > 0) yield return "popups: " + string.Join(", ", popups);
+		foreach (MonoBehaviour overlay in Live<MonoBehaviour>().Where(b => b.GetType().Name == "PlayerModelOverlay"))
+			yield return "player model: " + overlay;
 		foreach (UILabel label in Live<UILabel>())
 			if (!string.IsNullOrEmpty(label.text))
 				yield return Path(label.transform) + ": " + label.text.Replace("\n", " / ");

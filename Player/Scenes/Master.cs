@@ -4,6 +4,9 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	/// <summary>The player model overlay (Player/Scenes/ModelOverlay.cs): the front end's player model and its preview panel.</summary>
+	static partial void BuildPlayerModelOverlay();
+
 	private static void Master()
 	{
 		Database();
@@ -11,7 +14,13 @@ public static partial class Scenes
 		new GameObject("AudioManager").AddComponent<AudioManager>();
 		new GameObject("Background").AddComponent<Background>();
 		Component splash = AddObject("SplashScreenContent", "SplashScreenContent");
-		if (splash != null) manager.SplashScreen = splash.gameObject;
+		if (splash != null)
+		{
+			manager.SplashScreen = splash.gameObject;
+			UITexture players = Set(splash, "m_players", Child(splash.gameObject, "Players").AddComponent<UITexture>());
+			players.gameObject.AddComponent<UIStretch>();
+			players.gameObject.AddComponent<UIAnchor>();
+		}
 		Component loading = AddObject("LoadingScreenContent", "LoadingScreenContent");
 		if (loading != null) { manager.LoadingScreenObject = loading.gameObject; loading.gameObject.SetActive(false); }
 
@@ -30,6 +39,7 @@ public static partial class Scenes
 			AddScreen(name, name);
 		BuildGameScreens("Master");
 		BuildStoreScreens("Master");
+		BuildPlayerModelOverlay();
 	}
 
 	private static BottomNav.NavButton NavButton(BottomNav nav, string screen, string method, string text)
