@@ -26,12 +26,36 @@ public static partial class Scenes
 		Button(account, "BackButton", "OnBackClicked", "BACK");
 
 		foreach (string name in new[] { "Inventory", "Objectives", "SeasonPassScreen", "Inbox", "NewsFeed",
-			"Options", "Ranking", "Login", "EnterNickname", "TutorialMode", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
+			"Ranking", "Login", "EnterNickname", "TutorialMode", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
 			"TournamentScreen" })
 			AddScreen(name, name);
+		OptionsScreen(AddScreen("Options", "Options"));
 		BuildStoreScreens("FrontEndScreenGroup");
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
 		BuildGameScreens("FrontEndScreenGroup");
+	}
+
+	/// <summary>The options screen's switches (a knob the player drags; its release sends OnButtonRelease), version label and buttons.</summary>
+	private static void OptionsScreen(Component options)
+	{
+		if (options == null) return;
+		foreach (string name in new[] { "Facebook", "CYVERAAccount", "Controls", "Music", "SFX" })
+		{
+			Option option = Set(options, "m_option" + name, Child(options.gameObject, name).AddComponent<Option>());
+			option.m_button = Child(option.gameObject, "Knob");
+			option.m_button.AddComponent<BoxCollider>();
+			UIButtonMessage release = option.m_button.AddComponent<UIButtonMessage>();
+			release.target = option.gameObject;
+			release.functionName = "OnButtonRelease";
+			option.m_buttonDot = Child(option.m_button, "Dot").AddComponent<UISprite>();
+			option.m_buttonOnLabel = Label(option.gameObject, "On", "ON");
+			option.m_buttonOffLabel = Label(option.gameObject, "Off", "OFF");
+		}
+		Set(options, "m_versionLabel", Label(options.gameObject, "Version", ""));
+		Set(options, "m_creditsButton", Button(options, "CreditsButton", "OnCreditsClicked", "CREDITS").gameObject);
+		Set(options, "m_restoreButton", Button(options, "RestoreButton", "OnRetrievePurchasesClicked", "RESTORE PURCHASES").gameObject);
+		Set(options, "m_tutorialButton", Button(options, "TutorialButton", "OnTutorialClicked", "TUTORIAL").gameObject);
+		Button(options, "BackButton", "OnBackClicked", "BACK");
 	}
 }

@@ -20,6 +20,9 @@ public static partial class Scenes
 			UITexture players = Set(splash, "m_players", Child(splash.gameObject, "Players").AddComponent<UITexture>());
 			players.gameObject.AddComponent<UIStretch>();
 			players.gameObject.AddComponent<UIAnchor>();
+			Set(splash, "onboardButtons", Child(splash.gameObject, "OnboardButtons").AddComponent<UIWidget>());
+			Set(splash, "tutorialButtonText", Button(splash, "OnboardButtons/TutorialButton", "OnAdvanceClicked", "START TUTORIAL").GetComponentInChildren<UILabel>());
+			Button(splash, "OnboardButtons/SignInButton", "SignInClicked", "SIGN IN");
 		}
 		Component loading = AddObject("LoadingScreenContent", "LoadingScreenContent");
 		if (loading != null) { manager.LoadingScreenObject = loading.gameObject; loading.gameObject.SetActive(false); }
@@ -35,11 +38,30 @@ public static partial class Scenes
 		nav.buttons = new[] { NavButton(nav, "MainMenu", "OnHomeClicked", "HOME"), NavButton(nav, "PlayerHub", "OnPlayerHubClicked", "PLAYERS"),
 			NavButton(nav, "Store", "OnStoreClicked", "STORE"), NavButton(nav, "Objectives", "OnObjectivesClicked", "OBJECTIVES"),
 			NavButton(nav, "Inbox", "OnInboxClicked", "INBOX") };
-		foreach (string name in new[] { "LeftDropDown", "CurrencyStore", "PopupDraggableContent", "ModalTutorials", "LoadingScreen", "Hud", "PauseMenu" })
+		LeftDropDownScreen(AddScreen("LeftDropDown", "LeftDropDown"));
+		foreach (string name in new[] { "CurrencyStore", "PopupDraggableContent", "ModalTutorials", "LoadingScreen", "Hud", "PauseMenu" })
 			AddScreen(name, name);
 		BuildGameScreens("Master");
 		BuildStoreScreens("Master");
 		BuildPlayerModelOverlay();
+	}
+
+	/// <summary>The left drop-down's tabs (stats, achievements, the platform's achievements) and its platform badge.</summary>
+	private static void LeftDropDownScreen(Component dropDown)
+	{
+		if (dropDown == null) return;
+		var tabs = new[] { ("m_statsButton", "OnStatsClicked", "STATS"), ("m_achievementsButton", "OnAchievementsClicked", "ACHIEVEMENTS"),
+			("m_platformAchievementsButton", "OnPlatformAchievementsClicked", null) };
+		var tabButtons = new TabButton[tabs.Length];
+		for (int i = 0; i < tabs.Length; i++)
+		{
+			UIButton button = Set(dropDown, tabs[i].Item1, Button(dropDown, "Tabs/" + tabs[i].Item1.Substring(2), tabs[i].Item2, tabs[i].Item3));
+			tabButtons[i] = button.gameObject.AddComponent<TabButton>();
+		}
+		Set(dropDown, "tabButtons", tabButtons);
+		GameObject platform = Child(dropDown.gameObject, "Tabs/platformAchievementsButton");
+		Set(dropDown, "m_platformAchievementsIcon", Child(platform, "Icon").AddComponent<UISprite>());
+		Set(dropDown, "m_platformAchievementslabel", Label(platform, "Label", ""));
 	}
 
 	private static BottomNav.NavButton NavButton(BottomNav nav, string screen, string method, string text)
