@@ -243,6 +243,7 @@ public class BallBase : MonoBehaviour
 		}
 		PlayerModel.SwingIsMiss(false);
 		GameEventManager.OnHitBall();
+		ShowResult(BallIsFoul ? "FOUL" : "HIT");
 
 		float speed = exitVelocity * 0.44704f;
 		GetComponent<Rigidbody>().WakeUp();

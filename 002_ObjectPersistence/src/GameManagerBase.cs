@@ -76,13 +76,9 @@ public class GameManagerBase : MonoBehaviour
 		}
 	}
 
-	// The Hud is up: the batter steps in, unless already at the plate (back from a pause or a tutorial).
+	// The Hud is up for a new turn at the plate: the batter steps in.
 	public void StartAtBat()
 	{
-		if (m_atBat)
-		{
-			return;
-		}
 		m_atBat = true;
 		StatsTracker.Instance.SetStat(StatsTracker.eStatType.RoundHRTotal, 0);
 		StatsTracker.Instance.SetStat(StatsTracker.eStatType.RoundSwings, 0);

@@ -49,7 +49,11 @@ public class Hud : ScreenBase
 		NGUITools.SetActive(m_pointsLabel.gameObject, arcade);
 		NGUITools.SetActive(m_totalPoints.gameObject, arcade);
 		NGUITools.SetActive(battingTutorialHud.gameObject, GameMode.GetGameMode() == eGameMode.Onboarding);
-		GameManagerBase.Instance.StartAtBat();
+		if (!GameManagerBase.Instance.IsAtBat)
+		{
+			m_canPause = true;
+			GameManagerBase.Instance.StartAtBat();
+		}
 	}
 
 	// A home run's banner does not outlast the Hud (a pause hides it).
@@ -65,6 +69,10 @@ public class Hud : ScreenBase
 		if (ball == null || Timer.Instance == null)
 		{
 			return;
+		}
+		if (!isHomeRunPlaying && m_homeRunHud.gameObject.activeSelf)
+		{
+			NGUITools.SetActive(m_homeRunHud.gameObject, false);
 		}
 		m_homeRunsLabel.text = "HR " + ball.HRCount;
 		if (GameMode.GetGameMode() != eGameMode.Arcade)
@@ -100,6 +108,7 @@ public class Hud : ScreenBase
 		m_resultLabel.text = "HOME RUN " + RoundDistance(homeRun.Distance) + " FT";
 		isHomeRunPlaying = true;
 		FadeHud(0.7f);
+		NGUITools.SetActive(m_homeRunHud.gameObject, true);
 		m_homeRunHud.StartCoroutine(m_homeRunHud.StartHomeRunAnimation(distancePoints.ToString(), RoundDistance(homeRun.Distance).ToString(),
 			streakPoints.ToString(), multiplier.ToString(), ball.PitchAngle.ToString("0.0"), ball.Magnitude.ToString("0.0"),
 			multiplier > 1, isRecord, isAuthentic, homeRun.BallType, 1));
@@ -130,7 +139,7 @@ public class Hud : ScreenBase
 		}
 		m_pauseButton.isEnabled = false;
 		GameManagerBase.Pause();
-		ScreenManager.ShowScreen("PauseMenu", true);
+		ScreenManager.ShowScreen("PauseMenu", false);
 	}
 
 	public void ResumeGame()

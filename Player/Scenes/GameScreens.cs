@@ -50,6 +50,7 @@ public static partial class Scenes
 		foreach (string label in new[] { "m_distancePoints", "m_distanceFt", "m_hrStreakPoints", "m_hrMultiplier", "m_bonusBallLabel", "m_bonusBallReward", "m_launchAngle", "m_exitVelocity", "m_newRecord" })
 			Set(homeRun, label, Label(homeRun.gameObject, label.Substring(2), ""));
 		Set(hud, "m_homeRunHud", homeRun);
+		homeRun.gameObject.SetActive(false);
 
 		BattingTutorialHud lesson = Child(hud.gameObject, "BattingTutorial").AddComponent<BattingTutorialHud>();
 		Set(lesson, "m_message", Label(lesson.gameObject, "Message", ""));
