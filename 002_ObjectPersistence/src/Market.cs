@@ -286,24 +286,32 @@ public class Market : ScreenBase
 
         foreach (ShardCardData card in bundle.cards)
             Grant(card);
-        Queue<PackData> packs = new Queue<PackData>(bundle.packs.Select(CardPackManager.Instance.GetPackConfigByName).Where(pack => pack != null));
-        Queue<ShardCardPack> cardPacks = new Queue<ShardCardPack>(packs.Select(CardPackManager.Instance.GeneratePack));
-        SaveUser();
-        OpenPacks(packs, cardPacks);
+        OpenPacks(bundle.packs, BuildBlocks, ShowSummary);
     }
 
-    private void OpenPacks(Queue<PackData> packs, Queue<ShardCardPack> cardPacks)
+    /// <summary>Deals the named packs (kept unopened and saved until each opening is saved) and opens them one after another.</summary>
+    public static void OpenPacks(List<string> packNames, Action onComplete, Action<ShardCardPack> onPackOpened = null)
+    {
+        Queue<PackData> packs = new Queue<PackData>(packNames.Select(CardPackManager.Instance.GetPackConfigByName).Where(pack => pack != null));
+        Queue<ShardCardPack> cardPacks = new Queue<ShardCardPack>(packs.Select(CardPackManager.Instance.GeneratePack));
+        SaveUser();
+        OpenNext(packs, cardPacks, onComplete, onPackOpened);
+    }
+
+    private static void OpenNext(Queue<PackData> packs, Queue<ShardCardPack> cardPacks, Action onComplete, Action<ShardCardPack> onPackOpened)
     {
         if (packs.Count == 0)
         {
-            BuildBlocks();
+            if (onComplete != null)
+                onComplete();
             return;
         }
         ShardCardPack cardPack = cardPacks.Dequeue();
         OpenPack(packs.Dequeue(), cardPack, () =>
         {
-            ShowSummary(cardPack);
-            OpenPacks(packs, cardPacks);
+            if (onPackOpened != null)
+                onPackOpened(cardPack);
+            OpenNext(packs, cardPacks, onComplete, onPackOpened);
         });
     }
 
