@@ -134,6 +134,33 @@ public class ProgressTests : IDisposable
 	}
 
 	[Fact]
+	public void AnAchievementUnlocksWhenItsConditionIsMetIsShownAndSaved()
+	{
+		Launch();
+		AchievementsDB achievements = UnityEngine.Object.FindObjectOfType<AchievementsDB>();
+		AchievementsManager.Instance.Init();
+		AchievementsManager.Instance.EvaluateMultiplayerGameResultsFE(true);
+		AchievementsManager.Instance.EvaluateMultiplayerGameResultsFE(true);
+		AchievementsManager.Instance.EvaluateMultiplayerGameResultsFE(false);
+		AchievementsManager.Instance.EvaluatePurchaseEquipment(EquipmentStore.eEquipmentType.Bat);
+		Assert.Equal(0, achievements.MultiplayerWinStreak);
+		Assert.Equal(2f, achievements.GetAchievement("MultiplayerStreak_3").CurrentStep);
+		Assert.False(achievements.GetAchievement("MultiplayerStreak_3").Unlocked);
+		Assert.True(achievements.GetAchievement("PurchaseBat_1").Unlocked);
+		Assert.False(achievements.GetAchievement("PurchaseGlove_1").Unlocked);
+
+		bool checkedAll = false;
+		AchievementsManager.Instance.CheckNewAchievements(() => checkedAll = true);
+		ModalPopup popup = UnityEngine.Object.FindObjectOfType<ModalPopup>();
+		Assert.Equal("Achievement Unlocked: New Lumber", popup.Title);
+		Assert.True(Buttons.Press(popup, "OnOKClicked"));
+		Assert.True(checkedAll);
+
+		Launch();
+		Assert.True(UnityEngine.Object.FindObjectOfType<AchievementsDB>().GetAchievement("PurchaseBat_1").Unlocked);
+	}
+
+	[Fact]
 	public void ASeasonMilestoneReachedByPointsGivesItsFreeRewardOnceOnly()
 	{
 		User user = Launch();
