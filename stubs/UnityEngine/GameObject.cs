@@ -64,13 +64,18 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
-			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { r.m_Type0, r.m_Type1 })
-					if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+			AddRequired(componentType);
 			Component c = AddComponentNow(componentType);
 			Serializer.ResetFields(c);
 			PlayerLoop.Added(c);
 			return c;
+		}
+
+		internal void AddRequired(Type componentType)
+		{
+			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type t in new[] { r.m_Type0, r.m_Type1 })
+					if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
 		}
 
 		internal Component AddComponentNow(Type componentType)

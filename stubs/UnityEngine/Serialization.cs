@@ -103,6 +103,7 @@ namespace UnityEngine
 						if (found == null && !t.IsAbstract)
 						{
 							GameObject child = Child(c, f.Name);
+							if (t != typeof(Transform)) child.AddRequired(t);
 							found = t == typeof(Transform) ? child.transform : child.AddComponentNow(t);
 							if (!(found is Transform)) { ResetFields(found); components.Add(found); PlayerLoop.Added(found); }
 						}
