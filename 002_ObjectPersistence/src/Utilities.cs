@@ -61,7 +61,7 @@ public static class Utilities
 		return addEllipsis ? text.Substring(0, Math.Max(0, maxLength - 3)) + "..." : text.Substring(0, maxLength);
 	}
 
-	public static string ToOrdinal(int number)
+	public static string ToOrdinal(this int number)
 	{
 		int lastTwo = number % 100;
 		string suffix = (lastTwo >= 11 && lastTwo <= 13) ? "th" : (number % 10 == 1 ? "st" : number % 10 == 2 ? "nd" : number % 10 == 3 ? "rd" : "th");
