@@ -33,6 +33,8 @@ public static partial class Scenes
 		bar.bucksLabel = Label(bar.gameObject, "Bucks/Label", "");
 		bar.ticketsLabel = Label(bar.gameObject, "Tickets/Label", "");
 		bar.statsButton = Button(bar, "StatsButton", "OnStatsClicked", "STATS");
+		bar.playerStats = Child(bar.gameObject, "StatsButton/PlayerStats").AddComponent<PlayerStats>();
+		Set(bar.playerStats, "m_playerName", Label(bar.playerStats.gameObject, "Name", ""));
 
 		BuildNavBar();
 		BottomNav nav = new GameObject("BottomNav").AddComponent<BottomNav>();
