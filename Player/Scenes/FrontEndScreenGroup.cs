@@ -37,6 +37,12 @@ public static partial class Scenes
 			AddScreen(name, name);
 		OptionsScreen(AddScreen("Options", "Options"));
 		BuildStoreScreens("FrontEndScreenGroup");
+		Component promo = AddScreen("PromoCode", "ScreenBaseTemplate");
+		PromoCode code = promo.gameObject.AddComponent<PromoCode>();
+		GameObject codeField = Child(promo.gameObject, "CodeInput");
+		codeField.AddComponent<UIInput>();
+		Set(code, "inputField", codeField.AddComponent<PromoCodeInput>());
+		Button(code, "SubmitButton", "OnSubmitClicked", "SUBMIT");
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
 		BuildGameScreens("FrontEndScreenGroup");
