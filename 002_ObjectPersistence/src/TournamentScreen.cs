@@ -30,7 +30,7 @@ public class TournamentScreen : ScreenBase
 	{
 		GameMode.SetGameMode(eGameMode.HeadToHead);
 		GameMode.SetPlayMode(ePlayMode.MultiPlayer);
-		ScreenManager.ShowScreen("PregameUI", false);
+		PregameUI.GoToMultiPlayerSelect();
 	}
 
 	private void OnCollectClick(TournamentReward reward)

@@ -13,6 +13,8 @@ public static partial class Scenes
 	static partial void BuildSeasonPassScreens(string scene);
 	/// <summary>The news area's objects (Player/Scenes/NewsScreens.cs): the inbox, the news feed, the interstitial manager.</summary>
 	static partial void BuildNewsScreens(string scene);
+	/// <summary>The network area's screens (Player/Scenes/NetScreens.cs): promo code, ranking, tournament, head to head.</summary>
+	static partial void BuildNetScreens(string scene);
 
 	private static void FrontEndScreenGroup()
 	{
@@ -37,18 +39,13 @@ public static partial class Scenes
 			AddScreen(name, name);
 		OptionsScreen(AddScreen("Options", "Options"));
 		BuildStoreScreens("FrontEndScreenGroup");
-		Component promo = AddScreen("PromoCode", "ScreenBaseTemplate");
-		PromoCode code = promo.gameObject.AddComponent<PromoCode>();
-		GameObject codeField = Child(promo.gameObject, "CodeInput");
-		codeField.AddComponent<UIInput>();
-		Set(code, "inputField", codeField.AddComponent<PromoCodeInput>());
-		Button(code, "SubmitButton", "OnSubmitClicked", "SUBMIT");
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
 		BuildGameScreens("FrontEndScreenGroup");
 		BuildProgressScreens("FrontEndScreenGroup");
 		BuildSeasonPassScreens("FrontEndScreenGroup");
 		BuildNewsScreens("FrontEndScreenGroup");
+		BuildNetScreens("FrontEndScreenGroup");
 	}
 
 	/// <summary>The options screen's switches (a knob the player drags; its release sends OnButtonRelease), version label and buttons.</summary>

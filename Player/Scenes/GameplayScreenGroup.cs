@@ -7,5 +7,6 @@ public static partial class Scenes
 		BuildGameScreens("GameplayScreenGroup");
 		foreach (string name in new[] { "HeadToHeadResults", "ObjectivesDropDown" })
 			AddScreen(name, name);
+		BuildNetScreens("GameplayScreenGroup");
 	}
 }

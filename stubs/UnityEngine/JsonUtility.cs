@@ -43,7 +43,9 @@ namespace UnityEngine
 		public static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrEmpty(json)) return null;
-			object target = Activator.CreateInstance(type, true);
+			// Unity's serializer needs no parameterless constructor.
+			object target = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null
+				? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type) : Activator.CreateInstance(type, true);
 			JsonConvert.PopulateObject(json, target, settings);
 			return target;
 		}

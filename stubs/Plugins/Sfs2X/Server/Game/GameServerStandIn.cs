@@ -192,7 +192,10 @@ namespace Sfs2X.Server.Game
 			return reply;
 		}
 
-		// The admin config the client applies: here, the player's messages as inbox messages.
+		// The pack each reward tier of a tournament earns, top tier first.
+		static readonly string[] TierPacks = { "Gold", "Gold", "Silver", "Silver", "Bronze", "Bronze", "Drip", "Drip" };
+
+		// The admin config the client applies: the player's messages as inbox messages, and the tournaments' reward packs.
 		static ISFSObject AdminConfig(Player player)
 		{
 			ISFSArray inbox = new SFSArray();
@@ -206,8 +209,25 @@ namespace Sfs2X.Server.Game
 				i.PutInt("interstitialId", -1);
 				inbox.AddSFSObject(i);
 			}
+			ISFSArray rewards = new SFSArray();
+			for (int tier = 1; tier <= TierPacks.Length; tier++)
+			{
+				ISFSObject r = new SFSObject();
+				r.PutInt("tier", tier);
+				r.PutUtfString("packType", TierPacks[tier - 1]);
+				r.PutInt("count", 1);
+				rewards.AddSFSObject(r);
+			}
+			ISFSArray always = new SFSArray();
+			always.AddSFSObject(new SFSObject());
+			ISFSObject tournamentRewards = new SFSObject();
+			tournamentRewards.PutSFSArray("dates", always);
+			tournamentRewards.PutSFSArray("rewards", rewards);
+			ISFSArray rewardLists = new SFSArray();
+			rewardLists.AddSFSObject(tournamentRewards);
 			ISFSObject reply = Result("ok");
 			reply.PutSFSArray("inboxMessages", inbox);
+			reply.PutSFSArray("tournamentRewards", rewardLists);
 			return reply;
 		}
 	}
