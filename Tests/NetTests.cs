@@ -1,5 +1,11 @@
-using CYVERA.Network;
+using System;
+using System.IO;
+using System.Linq;
 using Sfs2X.Entities.Data;
+using Sfs2X.Server;
+using Sfs2X.Server.Game;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class NetTests
@@ -82,5 +88,62 @@ public class NetTests
 		Assert.Equal(ResponseStatus.Failed, hacked.Status);
 		Assert.True(hacked.UserTrackerData.hackDetected);
 		Assert.False(hacked.UserTrackerData.LegacyDataExists);
+	}
+}
+
+public class NetFlowTests : IDisposable
+{
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-net-tests-" + Guid.NewGuid().ToString("N"));
+	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
+
+	public NetFlowTests()
+	{
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
+		SfsServerStandIn.Instance = new SfsServerStandIn();
+		GameServerStandIn.Install(SfsServerStandIn.Instance);
+		Scenes.Register();
+		SceneManager.Build("Master", LoadSceneMode.Single);
+		for (int i = 0; i < 600 && (!DatabaseManager.IsReady() || ScreenManager.GetLoadedScreen("PromoCode") == null); i++)
+			PlayerLoop.RunFrame();
+	}
+
+	public void Dispose()
+	{
+		SceneManager.RegisterScene("NetTestsEmpty", () => { });
+		SceneManager.Build("NetTestsEmpty", LoadSceneMode.Single);
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
+		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+	}
+
+	// Types the code on the promo code panel, submits it and returns the popup's text once the server has answered.
+	private static string Redeem(string code)
+	{
+		ScreenManager.ShowScreen("PromoCode", false);
+		PlayerLoop.RunFor(0.5f);
+		Buttons.Type(UnityEngine.Object.FindObjectOfType<PromoCodeInput>().GetComponent<UIInput>(), code);
+		UnityEngine.Object.FindObjectOfType<PromoCode>().OnSubmitClicked();
+		PlayerLoop.RunFor(1f);
+		ModalPopup popup = UnityEngine.Object.FindObjectOfType<ModalPopup>();
+		string text = popup.Text;
+		popup.OnOKClicked();
+		PlayerLoop.RunFor(0.5f);
+		return text;
+	}
+
+	[Fact]
+	public void APromoCodeIsRedeemedOnceThenUsedAndAnEmptyOneIsRefused()
+	{
+		int coins = DatabaseManager.ActiveUser.Coins;
+		Assert.StartsWith(Localization.Localize("$PromoCode_Success"), Redeem("hrd1-2x7q"));
+		Assert.Equal(coins + 500, DatabaseManager.ActiveUser.Coins);
+		Assert.True(DerbyNetwork.Instance.IsLoggedIn());
+
+		Assert.Equal(Localization.Localize("$PromoCode_Used"), Redeem("HRD1 2X7Q"));
+		Assert.Equal(Localization.Localize("$PromoCode_Invalid"), Redeem(""));
+		Assert.Equal(coins + 500, DatabaseManager.ActiveUser.Coins);
+		Assert.StartsWith(Localization.Localize("$PromoCode_Success"), Redeem("HRD1-9K2M"));
+		Assert.Equal(coins + 1000, DatabaseManager.ActiveUser.Coins);
 	}
 }
