@@ -89,6 +89,7 @@ public class DerbyNetwork : MonoBehaviour
 
 	SmartFox sfs;
 	bool reconnecting;
+	bool showConnectionErrors;
 	bool loggedInToFacebook;
 	bool loggedInToCyvera;
 	readonly List<PendingRequest> pending = new List<PendingRequest>();
@@ -150,6 +151,7 @@ public class DerbyNetwork : MonoBehaviour
 	// Connects to the game server and logs the device in; SmartFoxConnectedAction tells how it went.
 	public void Connect(bool showErrors = true)
 	{
+		showConnectionErrors = showErrors;
 		if (LoginStatus == LoginStatusType.JOINED)
 		{
 			LoginDone(true);
@@ -289,6 +291,12 @@ public class DerbyNetwork : MonoBehaviour
 		if (!success)
 		{
 			outbox.Clear();
+			if (showConnectionErrors)
+			{
+				PopupFactory.CloseAllLabelPopups();
+				ModalPopup popup = PopupFactory.CreateModalErrorPopup(DatabaseManager.ErrorDb.PostError(10000), PopupButtons.OK);
+				popup.GetResult(result => popup.Close());
+			}
 		}
 		Action<LoginResult>[] callbacks = loginCallbacks.ToArray();
 		loginCallbacks.Clear();
