@@ -25,6 +25,12 @@ public class MainMenu : ScreenBase
 		base.TransitionIn();
 	}
 
+	public override void TransitionInComplete()
+	{
+		base.TransitionInComplete();
+		RewardManager.Instance.CheckDailyRewards(null);
+	}
+
 	public void ShowPackArrow() { packArrow.SetActive(true); }
 
 	public void HidePackArrow() { packArrow.SetActive(false); }

@@ -63,6 +63,13 @@ public static class PopupFactory
 		DailyRewardPopup popup = Build<DailyRewardPopup>("DailyRewardPopup", "Come back each day for a bigger reward!", "DAY " + (day + 1), DefaultSize, PopupButtons.OK, null);
 		popup.day = day;
 		popup.okButton.GetComponentInChildren<UILabel>().text = "COLLECT";
+		List<TunableReward> rewards = DatabaseManager.TunableDB.TunableData.DailyReward;
+		for (int i = 0; i < rewards.Count; i++)
+		{
+			DailyRewardIcon icon = AddChild(popup.gameObject, "Day" + (i + 1)).AddComponent<DailyRewardIcon>();
+			FillSerialized(icon);
+			icon.SetupRewardIcon(rewards[i], i == Math.Min(day, rewards.Count - 1), i < day, false, i, false);
+		}
 		return popup;
 	}
 
@@ -295,6 +302,23 @@ public static class PopupFactory
 		LoadingWheel wheel = go.AddComponent<LoadingWheel>();
 		wheel.m_spinningObject = go.AddComponent<UISprite>();
 		wheel.m_loadingText = AddLabel(go, "Label", "Loading...");
+	}
+
+	/// <summary>Gives each empty serialized widget or object field a child of its own, as the popup's prefab would.</summary>
+	private static void FillSerialized(MonoBehaviour component)
+	{
+		foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+		{
+			if (!field.IsDefined(typeof(SerializeField), false) || field.GetValue(component) != null)
+				continue;
+			GameObject child = AddChild(component.gameObject, field.Name);
+			if (field.FieldType == typeof(GameObject))
+				field.SetValue(component, child);
+			else if (typeof(Component).IsAssignableFrom(field.FieldType))
+				field.SetValue(component, child.AddComponent(field.FieldType));
+			if (field.GetValue(component) is MonoBehaviour inner && !(inner is UIWidget))
+				FillSerialized(inner);
+		}
 	}
 
 	/// <summary>Sets a serialized private field as a prefab would hold it.</summary>
