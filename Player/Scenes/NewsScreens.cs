@@ -128,7 +128,7 @@ public static partial class Scenes
 
 		MainMenuAd ad = Child(prefabs, "NewsAd").AddComponent<MainMenuAd>();
 		ad.m_adTexture = Child(ad.gameObject, "Texture").AddComponent<UITexture>();
-		Button(ad, "Texture", "GoToAddress", null);
+		Button(ad, "Texture", "GoToAddress", "AD");
 		feed.m_newsAdPrefab = ad.gameObject;
 
 		Set(feed, "pipContainer", Child(feed.gameObject, "Pips")).AddComponent<UIGrid>();
