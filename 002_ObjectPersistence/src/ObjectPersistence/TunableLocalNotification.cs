@@ -1,4 +1,3 @@
-using UnityEngine;
 using System.Xml.Linq;
 using System;
 using System.Globalization;
