@@ -25,10 +25,19 @@ public class MainMenu : ScreenBase
 		base.TransitionIn();
 	}
 
+	/// <summary>A returning player gets the day's reward, then the interstitials; a new one goes on with the onboarding.</summary>
 	public override void TransitionInComplete()
 	{
 		base.TransitionInComplete();
-		RewardManager.Instance.CheckDailyRewards(null);
+		OnboardingFlowManager onboarding = OnboardingFlowManager.Instance;
+		if (!onboarding.IsInTutorialMode)
+			RewardManager.Instance.CheckDailyRewards(() => InterstitialManager.Instance.DisplayInterstitials(null));
+		else if (onboarding.TutorialState == Inventory.TutorialState.Start || onboarding.TutorialState == Inventory.TutorialState.StartReturningUser)
+			onboarding.InitMainMenuOnboard();
+		else if (onboarding.TutorialState == Inventory.TutorialState.Pack)
+			ShowPackArrow();
+		else if (onboarding.TutorialState == Inventory.TutorialState.Account)
+			onboarding.ShowAccount();
 	}
 
 	public void ShowPackArrow() { packArrow.SetActive(true); }
@@ -36,6 +45,8 @@ public class MainMenu : ScreenBase
 	public void HidePackArrow() { packArrow.SetActive(false); }
 
 	public void ShowArcadeArrow() { arcadeArrow.SetActive(true); }
+
+	public void OnFreePackClicked() { RewardManager.Instance.OpenDripReward(); }
 
 	public void OnPlayClicked() { ScreenManager.ShowScreen("PregameUI", false); }
 

@@ -24,6 +24,7 @@ public static partial class Scenes
 		Button(menu, "OptionsButton", "OnOptionsClicked", "OPTIONS");
 		Button(menu, "TutorialButton", "OnTutorialClicked", "TUTORIAL");
 		Button(menu, "AccountButton", "OnAccountClicked", "ACCOUNT");
+		Button(menu, "FreePackButton", "OnFreePackClicked", "FREE PACK");
 
 		Account account = new GameObject("Account").AddComponent<Account>();
 		Button(account, "LoginButton", "OnLoginClicked", "SIGN IN");
