@@ -47,7 +47,7 @@ public static class Buttons
 		foreach (MonoBehaviour overlay in Live<MonoBehaviour>().Where(b => b.GetType().Name == "PlayerModelOverlay"))
 			yield return "player model: " + overlay;
 		foreach (UILabel label in Live<UILabel>())
-			if (!string.IsNullOrEmpty(label.text))
+			if (label.isVisible && !string.IsNullOrEmpty(label.text))
 				yield return Path(label.transform) + ": " + label.text.Replace("\n", " / ");
 	}
 
