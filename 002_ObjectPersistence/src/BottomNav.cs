@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The persistent bar at the bottom of the front end: a button per main screen (home, player hub, store, objectives,
-// inbox), the current one highlighted, and a notification badge or an onboarding arrow on a button.
+// inbox), the current one highlighted, and a notification badge (the inbox's while it holds unread messages) or an
+// onboarding arrow on a button.
 public class BottomNav : ScreenBase
 {
 	[System.Serializable]
@@ -40,7 +41,7 @@ public class BottomNav : ScreenBase
 			if (button.highlight != null)
 				button.highlight.SetActive(button.screenName == current);
 			if (button.notification != null)
-				button.notification.SetActive(notifications.Contains(button.screenName) && button.screenName != current);
+				button.notification.SetActive((notifications.Contains(button.screenName) || (button.screenName == "Inbox" && ObjectPersistence.InboxManager.Instance.HasUnreadMessages())) && button.screenName != current);
 			if (button.arrow != null)
 				button.arrow.SetActive(button.screenName == arrowScreen);
 		}

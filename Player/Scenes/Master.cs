@@ -69,7 +69,7 @@ public static partial class Scenes
 	{
 		UIButton button = Button(nav, screen + "Button", method, text);
 		return new BottomNav.NavButton { screenName = screen, highlight = Child(button.gameObject, "Highlight"),
-			notification = Child(button.gameObject, "Notification"), arrow = Child(button.gameObject, "Arrow") };
+			notification = Label(button.gameObject, "Notification", "NEW").gameObject, arrow = Child(button.gameObject, "Arrow") };
 	}
 
 	private static NavBar BuildNavBar()
