@@ -19,6 +19,7 @@ public class RightDropDown : MonoBehaviour
 	{
 		if (instance != null)
 			instance.panel.SetActive(true);
+		DropDownLeaderboards.Show();
 	}
 
 	public static void Hide()

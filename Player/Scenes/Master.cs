@@ -42,11 +42,51 @@ public static partial class Scenes
 			NavButton(nav, "Store", "OnStoreClicked", "STORE"), NavButton(nav, "Objectives", "OnObjectivesClicked", "OBJECTIVES"),
 			NavButton(nav, "Inbox", "OnInboxClicked", "INBOX") };
 		LeftDropDownScreen(AddScreen("LeftDropDown", "LeftDropDown"));
+		BuildRightDropDown();
 		foreach (string name in new[] { "CurrencyStore", "PopupDraggableContent", "ModalTutorials", "LoadingScreen", "Hud", "PauseMenu" })
 			AddScreen(name, name);
 		BuildGameScreens("Master");
 		BuildStoreScreens("Master");
 		BuildPlayerModelOverlay();
+	}
+
+	/// <summary>The right drop-down: its tab, and the leaderboards panel with a table and a row prefab for each mode.</summary>
+	private static void BuildRightDropDown()
+	{
+		RightDropDown dropDown = new GameObject("RightDropDown").AddComponent<RightDropDown>();
+		Button(dropDown, "Tab", "OnTabClicked", "LEADERBOARDS");
+		GameObject panel = Set(dropDown, "panel", Child(dropDown.gameObject, "Panel"));
+		DropDownLeaderboards leaderboards = Child(panel, "Leaderboards").AddComponent<DropDownLeaderboards>();
+		MainLeaderboardPanel main = Child(leaderboards.gameObject, "Main").AddComponent<MainLeaderboardPanel>();
+		main.gameObject.AddComponent<TransitionTargets>();
+		Set(main, "authenticButton", ModeButton(leaderboards.gameObject, main, "AuthenticButton", "ShowAuthenticLeaderboards", "AUTHENTIC"));
+		Set(main, "arcadeButton", ModeButton(leaderboards.gameObject, main, "ArcadeButton", "ShowArcadeLeadboards", "ARCADE"));
+		Set(leaderboards, "m_authenticGrid", Child(main.gameObject, "AuthenticMultiplayerPanel").AddComponent<UIGrid>());
+		Set(leaderboards, "m_arcadeGrid", Child(main.gameObject, "ArcadeMultiplayerPanel").AddComponent<UIGrid>());
+		Set(leaderboards, "m_authenticRowPrefab", LeaderboardRow<LeaderboardResultRow>(leaderboards.gameObject));
+		Set(leaderboards, "m_arcadeRowPrefab", LeaderboardRow<LeaderboardResultRowArcade>(leaderboards.gameObject));
+	}
+
+	/// <summary>A mode tab beside the panels that the main panel switches (its TransitionTargets are its children).</summary>
+	private static MenuButtonType ModeButton(GameObject parent, MonoBehaviour handler, string path, string method, string text)
+	{
+		UIButton button = Child(parent, path).AddComponent<UIButton>();
+		EventDelegate.Add(button.onClick, new EventDelegate(handler, method));
+		Label(button.gameObject, "Label", text);
+		button.gameObject.AddComponent<BoxCollider>();
+		MenuButtonType type = button.gameObject.AddComponent<MenuButtonType>();
+		type.label = button.GetComponentInChildren<UILabel>();
+		return type;
+	}
+
+	private static T LeaderboardRow<T>(GameObject parent) where T : ILeaderboardResultRow
+	{
+		GameObject row = Child(parent, typeof(T).Name + "Prefab");
+		row.SetActive(false);
+		T component = row.AddComponent<T>();
+		foreach (string field in new[] { "rankLabel", "usernameLabel", "winsLabel", "mostHrsLabel", "hrStreakLabel", "longestHrLabel" })
+			Set(component, field, Label(row, field, ""));
+		return component;
 	}
 
 	/// <summary>The left drop-down's tabs (stats, achievements, the platform's achievements) and its platform badge.</summary>
