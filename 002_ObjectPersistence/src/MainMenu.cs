@@ -54,7 +54,7 @@ public class MainMenu : ScreenBase
 
 	public void OnNewsClicked() { ScreenManager.ShowScreen("NewsFeed", false); }
 
-	public void OnRankingClicked() { ScreenManager.ShowScreen("Ranking", false); }
+	public void OnRankingClicked() { ScreenManager.ShowScreen("TournamentScreen", false); }
 
 	public void OnOptionsClicked() { ScreenManager.ShowScreen("Options", false); }
 
