@@ -428,7 +428,8 @@ public class BallBase : MonoBehaviour
 
 	// The swing against the pitch: timing (seconds, late is positive), aim (the bat's point less the ball's, meters).
 	// Early swings pull the ball, late ones push it the other way; a bat under the ball lifts it; a well met ball
-	// leaves the bat faster the more power the batter has. Distance is the carry of a batted ball (feet).
+	// leaves the bat faster the more power the batter has. Distance is the carry of a batted ball (feet), about
+	// six and a half feet for each mile an hour it leaves the bat faster than a bunt, the most at a 45 degree lift.
 	public static bool Hit(float timing, Vector2 aim, float power, float contact, float pitchSpeedMph, bool batsLeft,
 		out float exitVelocity, out float launchAngle, out float yaw, out float distance)
 	{
@@ -440,11 +441,10 @@ public class BallBase : MonoBehaviour
 			return false;
 		}
 		float quality = 1f - 0.3f * Mathf.Abs(t) - 0.3f * a.magnitude;
-		exitVelocity = 50f + 0.15f * pitchSpeedMph + (25f + 0.35f * Mathf.Max(power, 0f)) * quality;
+		exitVelocity = 50f + 0.15f * pitchSpeedMph + (25f + 0.3f * Mathf.Max(power, 0f)) * quality;
 		launchAngle = Mathf.Clamp(28f - 50f * a.y, -20f, 75f);
 		yaw = (batsLeft ? -1f : 1f) * 50f * t + 15f * a.x;
-		float v = exitVelocity * 0.44704f;
-		distance = Mathf.Max(0f, v * v * Mathf.Sin(2f * launchAngle * Mathf.Deg2Rad) / 9.81f) * 3.2808f * 0.68f;
+		distance = 6.6f * Mathf.Max(exitVelocity - 38f, 0f) * Mathf.Sqrt(Mathf.Max(Mathf.Sin(2f * launchAngle * Mathf.Deg2Rad), 0f));
 		return true;
 	}
 }
