@@ -107,7 +107,8 @@ public class GameTests : IDisposable
 	[Fact]
 	public void TheDerbyRanksByHomeRunsThenLongestThenTheUserThenBattingOrderKeepingLeaguesApartBeforeTheFinal()
 	{
-		List<Player> players = DatabaseManager.PlayerDb.GetPlayers().OrderBy(p => p.Id).ToList();
+		List<Player> players = DatabaseManager.PlayerDb.GetPlayersByLeague(Team.eLeague.National).Take(3)
+			.Concat(DatabaseManager.PlayerDb.GetPlayersByLeague(Team.eLeague.American).Take(2)).ToList();
 		var round = new DerbyRound(players, 2);
 		int[] homeRuns = { 4, 6, 4, 6, 4 };
 		int[] longest = { 420, 410, 420, 405, 440 };
@@ -119,8 +120,7 @@ public class GameTests : IDisposable
 		DatabaseManager.ActiveUser.PlayerUsed = players[2].Id;
 
 		List<DerbyRound.PlayerInRound> ranked = AuthenticAI.Rank(round, false);
-		Assert.True(ranked.TakeWhile(p => p.m_player.Team.League == Team.eLeague.National).Count()
-			== players.Count(p => p.Team.League == Team.eLeague.National));
+		Assert.Equal(new[] { 1, 2, 0, 3, 4 }, ranked.Select(p => p.m_battingOrder));
 		List<DerbyRound.PlayerInRound> final = AuthenticAI.Rank(round, true);
 		Assert.Equal(new[] { 1, 3, 4, 2, 0 }, final.Select(p => p.m_battingOrder));
 
