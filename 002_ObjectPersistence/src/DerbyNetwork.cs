@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using CYVERA;
 using CYVERA.Network;
+using ObjectPersistence;
+using Prime31;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
@@ -20,7 +22,6 @@ public class DerbyNetwork : MonoBehaviour
 	public const float IAP_TIMEOUT_SEC = 30f;
 
 	const string ZONE = "HomeRunDerby";
-	const string DEVICE_ID_KEY = "DerbyNetworkDeviceId";
 
 	public enum Locations { LOCAL, DEV, QA, DOWNLOADIMAGE, PRODUCTION }
 
@@ -69,6 +70,7 @@ public class DerbyNetwork : MonoBehaviour
 	public string FacebookName { get; private set; }
 
 	public event Action<bool> SmartFoxConnectedAction;
+	public event Action<UserTrackerResponse> UpdateUserTrackerHandler;
 	public event Action ServerConnectionLostEvent;
 	public event Action OnServerKick;
 	public event Action OnSilentReconnectSuccess;
@@ -92,6 +94,7 @@ public class DerbyNetwork : MonoBehaviour
 	readonly List<PendingRequest> pending = new List<PendingRequest>();
 	readonly List<ExtensionRequest> outbox = new List<ExtensionRequest>();
 	readonly List<Action<LoginResult>> loginCallbacks = new List<Action<LoginResult>>();
+	Action<LoginResult> manualLoginCallback;
 
 	void Awake()
 	{
@@ -180,6 +183,7 @@ public class DerbyNetwork : MonoBehaviour
 		Connect(showErrors);
 	}
 
+	// Logs in without popups; then sends what the player did offline when asked to.
 	public IEnumerator SilentLoginCoroutine(bool updateUserTracker)
 	{
 		Connect(false);
@@ -188,6 +192,15 @@ public class DerbyNetwork : MonoBehaviour
 		{
 			yield return null;
 		}
+		if (updateUserTracker && IsLoggedIn())
+		{
+			UpdateUserTrackerData();
+		}
+	}
+
+	void ApplyConfig(ISFSObject config)
+	{
+		ConfigurationManager.ApplyConfigOverrides(config);
 	}
 
 	public void Logout()
@@ -211,7 +224,9 @@ public class DerbyNetwork : MonoBehaviour
 				OnSilentReconnectSuccess();
 			}
 			reconnecting = false;
-			sfs.Send(new LoginRequest(DeviceId(), string.Empty, ZONE));
+			ISFSObject data = new SFSObject();
+			data.PutUtfString("cyvera_nickname", DatabaseManager.ActiveUser.Username);
+			sfs.Send(new LoginRequest(Utilities.GetUniqueDeviceIdentifer(), string.Empty, ZONE, data));
 		}
 		else
 		{
@@ -229,6 +244,7 @@ public class DerbyNetwork : MonoBehaviour
 			sfs.Send(request);
 		}
 		outbox.Clear();
+		Send("get_admin_config", null, ApplyConfig);
 		LoginDone(true);
 	}
 
@@ -286,15 +302,6 @@ public class DerbyNetwork : MonoBehaviour
 		}
 	}
 
-	static string DeviceId()
-	{
-		if (!PlayerPrefs.HasKey(DEVICE_ID_KEY))
-		{
-			PlayerPrefs.SetString(DEVICE_ID_KEY, Guid.NewGuid().ToString("N"));
-		}
-		return PlayerPrefs.GetString(DEVICE_ID_KEY);
-	}
-
 	#endregion
 
 	#region Sign-in services
@@ -311,6 +318,80 @@ public class DerbyNetwork : MonoBehaviour
 			}
 			callback(loggedInToFacebook ? LoginResult.Success : LoginResult.Failure);
 		});
+	}
+
+	// Signs in with a CYVERA account; the manual login flow hands the result to whoever asked for it, else a refusal shows here.
+	public void Login(string email, string password)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("email", email);
+		data.PutUtfString("password", password);
+		Send("cyvera_login", data, reply =>
+		{
+			loggedInToCyvera = GenericResponse.CreateFromSFSObject(reply).Status == ResponseStatus.Succeeded;
+			if (loggedInToCyvera)
+			{
+				User.OktaId = reply.GetUtfString("okta_id");
+			}
+			Action<LoginResult> callback = manualLoginCallback;
+			manualLoginCallback = null;
+			if (callback != null)
+			{
+				callback(loggedInToCyvera ? LoginResult.Success : LoginResult.Failure);
+				return;
+			}
+			PopupFactory.CloseAllLabelPopups();
+			if (loggedInToCyvera)
+			{
+				Account.Show();
+				return;
+			}
+			ModalPopup popup = PopupFactory.CreateModalErrorPopup(reply.GetUtfString("reason"), PopupButtons.OK);
+			popup.GetResult(result =>
+			{
+				popup.Close();
+				Account.Show();
+			});
+		});
+	}
+
+	public void RequestCYVERAManualLogin(Action<LoginResult> callback)
+	{
+		manualLoginCallback = callback;
+		UseManualLoginFlow = true;
+		ScreenManager.ShowScreen("Login", false);
+	}
+
+	// A nickname that BannedWordsDB's words would scrub is refused here; the server refuses one already taken.
+	public void SaveNickname(string nickname)
+	{
+		if (DatabaseManager.BannedWords.wordData.ScrubWord(nickname) != nickname)
+		{
+			RefuseNickname(10012);
+			return;
+		}
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("cyvera_nickname", nickname);
+		Send("save_nickname", data, reply =>
+		{
+			if (GenericResponse.CreateFromSFSObject(reply).Status == ResponseStatus.Failed)
+			{
+				RefuseNickname(reply.GetUtfString("reason") == "taken" ? 10011 : 10012);
+				return;
+			}
+			User.CyveraNickname = reply.GetUtfString("cyvera_nickname");
+			DatabaseManager.ActiveUser.Username = User.CyveraNickname;
+			DatabaseManager.UserDb.SaveList();
+			PopupFactory.CloseAllLabelPopups();
+			ScreenManager.ShowScreen(Account.lastScreen, true);
+		});
+	}
+
+	void RefuseNickname(int error)
+	{
+		PopupFactory.CloseAllLabelPopups();
+		ModalPopup popup = PopupFactory.CreateModalErrorPopup(DatabaseManager.ErrorDb.PostError(error), PopupButtons.OK);
+		popup.GetResult(result => popup.Close());
 	}
 
 	public void FacebookLogout()
@@ -332,6 +413,28 @@ public class DerbyNetwork : MonoBehaviour
 	#endregion
 
 	#region Head to head
+
+	// Queues for a game with the player, equipment and stadium in use; the server answers with the game when it pairs him.
+	public void TryJoinGame()
+	{
+		User user = DatabaseManager.ActiveUser;
+		ISFSObject data = new SFSObject();
+		data.PutInt("stadium_id", user.StadiumUsed);
+		data.PutUtfString("game_mode", GameMode.GetGameMode().ToString());
+		data.PutUtfStringArray("equipment", new[] {
+			new H2HEquipment(H2HEquipment.eType.Player, user.PlayerUsed, 0).ToJson(),
+			new H2HEquipment(H2HEquipment.eType.Bat, user.ActiveBat, 0).ToJson(),
+			new H2HEquipment(H2HEquipment.eType.Glove, user.ActiveGlove, 0).ToJson(),
+			new H2HEquipment(H2HEquipment.eType.Cleat, user.ActiveCleat, 0).ToJson() });
+		Send("join_game_queue", data, reply =>
+		{
+			EventHandler<SmartFoxEventArgs> handler = EnterDerbyResponse.CreateFromSFSObject(reply).Status == ResponseStatus.Succeeded ? EnterGameQueueHandler : JoinGameErrorHandler;
+			if (handler != null)
+			{
+				handler(this, new SmartFoxEventArgs(reply));
+			}
+		});
+	}
 
 	public void ExitGameQueue()
 	{
@@ -396,6 +499,109 @@ public class DerbyNetwork : MonoBehaviour
 
 	#region Requests
 
+	public ServerRequest SendRedeemPromoCodeRequest(TunablePromoCode promo, string fullCode, Action<PromoCodeResponse> callback)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("campaign_id", promo.Id);
+		data.PutUtfString("code", fullCode);
+		data.PutBool("social", promo.IsSocial);
+		return Send("redeem_promo_code", data, reply => callback(PromoCodeResponse.CreateFromSFSObject(reply)));
+	}
+
+	public void GetInAppPurchases(List<string> productIds)
+	{
+		GoogleIAB.queryInventory(productIds.ToArray());
+	}
+
+	public void RecordPlayerPurchase(IIapItem item, Action<RecordPlayerPurchaseResponse> callback)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("product_id", item.ProductID);
+		data.PutUtfString("name", item.Name);
+		data.PutFloat("price", item.RealDollarCost);
+		data.PutUtfString("display_price", item.DisplayPrice);
+		data.PutUtfString("country_code", item.CountryCode);
+		Send("record_player_purchase", data, reply => callback(RecordPlayerPurchaseResponse.CreateFromSFSObject(reply)));
+	}
+
+	// Sends the player's wallet, collection and records for the server to keep.
+	public void UpdateUserTrackerData()
+	{
+		User user = DatabaseManager.ActiveUser;
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("uu_id", Utilities.GetUniqueDeviceIdentifer());
+		data.PutInt("user_coins", user.Coins);
+		data.PutInt("user_seltalor", user.SeltaLor);
+		data.PutUtfString("players_owned", Utilities.ToCSV(user.PlayersOwned));
+		data.PutUtfString("bats_owned", Utilities.ToCSV(user.BatsOwned));
+		data.PutUtfString("gloves_owned", Utilities.ToCSV(user.GlovesOwned));
+		data.PutUtfString("cleats_owned", Utilities.ToCSV(user.CleatsOwned));
+		data.PutUtfString("stadiums_owned", Utilities.ToCSV(user.StadiumsOwned));
+		data.PutInt("consumables_unlocked", user.ConsumableSlotsUnlocked);
+		data.PutUtfString("mp_arcade", Utilities.ToCSV(user.StatsMPArcade));
+		data.PutUtfString("sp_arcade", Utilities.ToCSV(user.StatsSPArcade));
+		data.PutUtfString("mp_authentic", Utilities.ToCSV(user.StatsMPAuthentic));
+		data.PutUtfString("sp_authentic", Utilities.ToCSV(user.StatsSPAuthentic));
+		data.PutUtfString("record_mp_arcade", Utilities.ToCSV(user.RecordsArcadeMulti));
+		data.PutUtfString("record_sp_arcade", Utilities.ToCSV(user.RecordsArcadeSingle));
+		data.PutUtfString("record_mp_authentic", Utilities.ToCSV(user.RecordsAuthenticMulti));
+		data.PutUtfString("record_sp_authentic", Utilities.ToCSV(user.RecordsAuthenticSingle));
+		Send("update_user_tracker", data, reply =>
+		{
+			if (UpdateUserTrackerHandler != null)
+			{
+				UpdateUserTrackerHandler(UserTrackerResponse.CreateFromSFSObject(reply));
+			}
+		});
+	}
+
+	public void HandleUpdateUserTracker(UserTrackerResponse response)
+	{
+		UpdateUserTrackerHandler -= HandleUpdateUserTracker;
+		if (response.Status == ResponseStatus.Succeeded && response.UserTrackerData.hackDetected)
+		{
+			ModalPopup popup = PopupFactory.CreateModalErrorPopup(DatabaseManager.ErrorDb.PostError(30004), PopupButtons.OK);
+			popup.GetResult(result => popup.Close());
+		}
+	}
+
+	public ServerRequest GetTournament(Action<TournamentResponse> callback, int tournamentType)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutInt("type", tournamentType);
+		return Send("get_tournament", data, reply => callback(TournamentResponse.CreateFromSFSObject(reply)));
+	}
+
+	public void UpdateTournamentPlayerStatus(Action<TournamentResponse> callback, int tournamentId, TournamentPlayer.TournamentPlayerStatus status)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutInt("tournament_id", tournamentId);
+		data.PutInt("status", (int)status);
+		Send("update_tournament_player_status", data, reply => callback(TournamentResponse.CreateFromSFSObject(reply)));
+	}
+
+	// The players of a tournament in a reward tier (-1: all), at most limit of them (0: no limit).
+	public void GetTournamentPlayers(Action<TournamentPlayerResponse> callback, int tournamentId, int limit, int tier)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutInt("tournament_id", tournamentId);
+		data.PutInt("limit", limit);
+		data.PutInt("tier", tier);
+		Send("get_tournament_players", data, reply => callback(TournamentPlayerResponse.CreateFromSFSObject(reply)));
+	}
+
+	public void GetLeaderboard(LeaderboardMode mode, Action<List<LeaderboardRecord>> callback)
+	{
+		ISFSObject data = new SFSObject();
+		data.PutUtfString("mode", mode.ToString());
+		Send("get_leaderboard", data, reply => callback(reply.GetSFSArray("records").ToList<LeaderboardRecord>(LeaderboardRecord.CreateFromSFSObject)));
+	}
+
+	public void GetPlayerMessages(Action<PlayerMessagesResponse> callback)
+	{
+		Send("get_player_messages", null, reply => callback(PlayerMessagesResponse.CreateFromSFSObject(reply)));
+	}
+
 	public void GetUserTrackerData(Action<UserTrackerResponse> callback)
 	{
 		Send("get_user_tracker", null, reply => callback(UserTrackerResponse.CreateFromSFSObject(reply)));
@@ -456,6 +662,7 @@ public class DerbyNetwork : MonoBehaviour
 			case "abort_game": handler = AbortGameHandler; break;
 			case "game_relink": handler = GameRelinkHandler; break;
 			case "game_expired": handler = GameExpiredHandler; break;
+			case "admin_config": ApplyConfig(data); break;
 			default: Debug.LogWarning("DerbyNetwork: unexpected '" + command + "' from the server"); break;
 		}
 		if (handler != null)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using CYVERA.Analytics;
 using ObjectPersistence;
 using UnityEngine;
@@ -12,6 +13,7 @@ public class Market : ScreenBase
     public const string SCREEN_NAME = "Market";
     public const string PACK_OPEN_POPUP = "PackOpenPopup";
     private const int DAILY_CARD_COUNT = 3;
+    private const string DAILY_CARDS_PREF = "MarketDailyCards";
 
     [SerializeField] private MarketBlock bundleBlock;
     [SerializeField] private MarketBlock dailyCardBlock;
@@ -21,6 +23,7 @@ public class Market : ScreenBase
     [SerializeField] private PackDetailPopup packDetailPopup;
     [SerializeField] private PackSummaryScreen packSummary;
 
+    private List<UserMarketCard> dailyCards;
     private static string pendingPackName;
     private static int pendingBundleId = -1;
 
@@ -126,7 +129,8 @@ public class Market : ScreenBase
         ClearBlock(bundleBlock);
         bundleBlock.ShowBundles(CardPackManager.Instance.MarketBundles.Where(bundle => ShouldShowBundle(bundle.id, true)).ToList());
         ClearBlock(dailyCardBlock);
-        dailyCardBlock.ShowMarketCards(RefreshDailyCards());
+        dailyCards = RefreshDailyCards();
+        dailyCardBlock.ShowMarketCards(dailyCards);
         ClearBlock(packBlock);
         packBlock.ShowMarketPacks(CardPackManager.Instance.MarketPacks.Where(pack => pack.IsActive).ToList(), "Card Packs");
         ClearBlock(coinBlock);
@@ -151,22 +155,29 @@ public class Market : ScreenBase
         block.marketItems.Clear();
     }
 
+    // The day's offers and whether each was bought, kept with the device's settings until they run out.
     private static List<UserMarketCard> RefreshDailyCards()
     {
-        List<UserMarketCard> cards = DatabaseManager.ActiveUser.MarketCards;
+        string saved = PlayerPrefs.GetString(DAILY_CARDS_PREF, string.Empty);
+        List<UserMarketCard> cards = string.IsNullOrEmpty(saved) ? new List<UserMarketCard>() : XElement.Parse(saved).Elements().Select(UserMarketCard.ParseFromXml).ToList();
         if (cards.Count == 0 || cards[0].TimeRemaining <= TimeSpan.Zero)
         {
-            cards.Clear();
             DateTime end = TimeUtil.Now().Date.AddDays(1);
-            IEnumerable<MarketCard> offers = CardPackManager.Instance.MarketCards
+            cards = CardPackManager.Instance.MarketCards
                 .Where(card => card.card.type != ShardData.ShardType.Stadium || !DatabaseManager.ActiveUser.OwnsStadium(card.card.id))
                 .OrderBy(card => UnityEngine.Random.value)
-                .Take(DAILY_CARD_COUNT);
-            foreach (MarketCard offer in offers)
-                cards.Add(new UserMarketCard { marketCard = offer, endTime = end });
-            DatabaseManager.UserDb.SaveList();
+                .Take(DAILY_CARD_COUNT)
+                .Select(offer => new UserMarketCard { marketCard = offer, endTime = end })
+                .ToList();
+            SaveDailyCards(cards);
         }
         return cards;
+    }
+
+    private static void SaveDailyCards(List<UserMarketCard> cards)
+    {
+        PlayerPrefs.SetString(DAILY_CARDS_PREF, new XElement("MarketCards", cards.Select(card => card.ToXml())).ToString(SaveOptions.DisableFormatting));
+        PlayerPrefs.Save();
     }
 
     private void HandleItemClick(MarketItem item)
@@ -275,24 +286,32 @@ public class Market : ScreenBase
 
         foreach (ShardCardData card in bundle.cards)
             Grant(card);
-        Queue<PackData> packs = new Queue<PackData>(bundle.packs.Select(CardPackManager.Instance.GetPackConfigByName).Where(pack => pack != null));
-        Queue<ShardCardPack> cardPacks = new Queue<ShardCardPack>(packs.Select(CardPackManager.Instance.GeneratePack));
-        SaveUser();
-        OpenPacks(packs, cardPacks);
+        OpenPacks(bundle.packs, BuildBlocks, ShowSummary);
     }
 
-    private void OpenPacks(Queue<PackData> packs, Queue<ShardCardPack> cardPacks)
+    /// <summary>Deals the named packs (kept unopened and saved until each opening is saved) and opens them one after another.</summary>
+    public static void OpenPacks(List<string> packNames, Action onComplete, Action<ShardCardPack> onPackOpened = null)
+    {
+        Queue<PackData> packs = new Queue<PackData>(packNames.Select(CardPackManager.Instance.GetPackConfigByName).Where(pack => pack != null));
+        Queue<ShardCardPack> cardPacks = new Queue<ShardCardPack>(packs.Select(CardPackManager.Instance.GeneratePack));
+        SaveUser();
+        OpenNext(packs, cardPacks, onComplete, onPackOpened);
+    }
+
+    private static void OpenNext(Queue<PackData> packs, Queue<ShardCardPack> cardPacks, Action onComplete, Action<ShardCardPack> onPackOpened)
     {
         if (packs.Count == 0)
         {
-            BuildBlocks();
+            if (onComplete != null)
+                onComplete();
             return;
         }
         ShardCardPack cardPack = cardPacks.Dequeue();
         OpenPack(packs.Dequeue(), cardPack, () =>
         {
-            ShowSummary(cardPack);
-            OpenPacks(packs, cardPacks);
+            if (onPackOpened != null)
+                onPackOpened(cardPack);
+            OpenNext(packs, cardPacks, onComplete, onPackOpened);
         });
     }
 
@@ -303,6 +322,7 @@ public class Market : ScreenBase
 
         Grant(card.marketCard.card);
         card.purchased = true;
+        SaveDailyCards(dailyCards);
         SaveUser();
         BuildBlocks();
         ModalPopup popup = PopupFactory.CreateModalPopup(string.Format("{0} purchased!", CardName(card.marketCard.card)), PopupButtons.OK);
