@@ -18,6 +18,7 @@ public static partial class Scenes
 		}
 		else if (scene == "FrontEndScreenGroup")
 		{
+			WirePregameUI(Object.FindObjectOfType<PregameUI>());
 			BuildDerbyResults();
 			BuildResultScreen();
 		}
@@ -91,6 +92,51 @@ public static partial class Scenes
 		Set(tutorials, "m_tutorialTextHeader", Label(mode, "Header", ""));
 		Set(tutorials, "m_tutorialTextLabel", Label(mode, "Text", ""));
 		Set(tutorials, "m_clicky", Button(tutorials, "Mode/ContinueButton", "OnContinueClicked", "CONTINUE").gameObject);
+	}
+
+	// The pregame screen's states as its scene holds them: the stadium list and preview, player select with its year
+	// groups of cards and its bar of gear and boosts, item select and item preview; the templates they clone sit
+	// under the screen's inactive Prefabs object (the parts are filled by the store's Part, as its prefabs are).
+	private static void WirePregameUI(PregameUI pregame)
+	{
+		GameObject prefabs = Prefabs(pregame);
+		StadiumSelectState stadiums = PregameState<StadiumSelectState>(pregame, "StadiumSelectState");
+		Field<UIScrollView>(stadiums, "stadiumEntryScrollParent").gameObject.AddMissingComponent<UIGrid>();
+		StadiumEntry entry = Part<StadiumEntry>(prefabs, "StadiumEntry");
+		Wire(entry, entry, "StadiumEntryClick");
+		Set(stadiums, "stadiumEntryPrefab", entry.gameObject);
+
+		StadiumPreviewState preview = PregameState<StadiumPreviewState>(pregame, "StadiumPreviewState");
+		Set(preview, "objectiveRows", new List<StadiumObjectiveRow> { Part<StadiumObjectiveRow>(preview.gameObject, "Easy"),
+			Part<StadiumObjectiveRow>(preview.gameObject, "Medium"), Part<StadiumObjectiveRow>(preview.gameObject, "Hard") });
+		Wire(Field<UIButton>(preview, "playButton"), preview, "OnPlayButtonClick");
+		Wire(Field<UIButton>(preview, "buyButton"), preview, "HandleActionButtonClick");
+
+		PlayerSelectState players = PregameState<PlayerSelectState>(pregame, "PlayerSelectState");
+		Field<UIScrollView>(players, "yearScroll").gameObject.AddMissingComponent<UICenterOnChild>();
+		PlayerYearGroup yearGroup = Part<PlayerYearGroup>(prefabs, "PlayerYearGroup");
+		Set(yearGroup, "cardPrefab", Part<PlayerSelectCard>(prefabs, "PlayerSelectCard").gameObject);
+		Set(players, "yearGroupPrefab", yearGroup.gameObject);
+		Button(players, "PlayButton", "PlayClick", null);
+
+		ItemSelectState items = PregameState<ItemSelectState>(pregame, "ItemSelectState");
+		Field<UIScrollView>(items, "scrollParent").gameObject.AddMissingComponent<UIGrid>();
+		Set(items, "itemPreviewPrefab", Part<ItemSelectCard>(prefabs, "ItemSelectCard").gameObject);
+		Set(items, "consumablePreviewPrefab", Part<ConsumableSelectCard>(prefabs, "ConsumableSelectCard").gameObject);
+
+		Set(pregame, "stadiumSelectState", stadiums);
+		Set(pregame, "stadiumPreviewState", preview);
+		Set(pregame, "playerSelectState", players);
+		Set(pregame, "itemSelectState", items);
+		Set(pregame, "itemPreviewState", PregameState<ItemPreviewState>(pregame, "ItemPreviewState"));
+		Button(pregame, "BackButton", "OnBackButtonClick", "BACK");
+	}
+
+	private static T PregameState<T>(PregameUI pregame, string name) where T : PregameUIState
+	{
+		T state = Part<T>(pregame.gameObject, name);
+		state.gameObject.AddMissingComponent<PregameUITransition>();
+		return state;
 	}
 
 	private static RoundResults BuildRoundResults()
