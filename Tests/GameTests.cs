@@ -17,8 +17,8 @@ public class GameTests : IDisposable
 		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
 		Scenes.Register();
 		SceneManager.Build("Master", LoadSceneMode.Single);
-		for (int i = 0; i < 300 && !DatabaseManager.IsReady(); i++)
-			PlayerLoop.RunFrame();
+		int frames = 0;
+		do PlayerLoop.RunFrame(); while ((!DatabaseManager.IsReady() || StatsTracker.Instance == null) && ++frames < 300);
 	}
 
 	public void Dispose()
