@@ -61,7 +61,7 @@ public class BallBase : MonoBehaviour
 	public int HRCount { get { return m_hrCount; } }
 	public int BestHRStreak { get { return m_bestHRStreak; } }
 	public int Swings { get { return m_swings; } }
-	public int Outs { get { return m_swings - m_hrCount; } }
+	public int Outs { get { return m_swings - m_hrCount - (m_state == ePitchState.InPlay ? 1 : 0); } }
 	public float LongestHR { get { return m_longestHR; } }
 	public ePitchState PitchState { get { return m_state; } }
 	public eBallType BallType { get { return m_ballType; } }

@@ -12,6 +12,10 @@ public static partial class Scenes
 		if (scene == "Master")
 		{
 			new GameObject("StatsTracker").AddComponent<StatsTracker>();
+			FadeToBlack fade = new GameObject("FadeToBlack").AddComponent<FadeToBlack>();
+			fade.m_panel = Child(fade.gameObject, "Panel").AddComponent<UIPanel>();
+			Set(fade, "m_contentContainer", Child(fade.gameObject, "Panel/Content"));
+			WireLoadingContent(Object.FindObjectOfType<ScreenManager>().LoadingScreenObject.GetComponent<LoadingScreenContent>());
 			WireHud(Object.FindObjectOfType<Hud>());
 			WirePauseMenu(Object.FindObjectOfType<PauseMenu>());
 			WireModalTutorials(Object.FindObjectOfType<ModalTutorials>());
@@ -71,6 +75,21 @@ public static partial class Scenes
 		Set(manager, "m_label", Label(manager.gameObject, "Content/Label", ""));
 		Set(manager, "m_labelIntro", Label(manager.gameObject, "Content/LabelIntro", ""));
 		return manager.gameObject;
+	}
+
+	// The loading screen's content: a panel around it, its hint labels, its wheel and its batter picture.
+	private static void WireLoadingContent(LoadingScreenContent content)
+	{
+		GameObject panel = new GameObject("LoadingPanel");
+		panel.AddComponent<UIPanel>();
+		content.transform.SetParent(panel.transform, false);
+		content.m_hintTitle = Label(content.gameObject, "HintTitle", "");
+		content.m_hintLabel = Label(content.gameObject, "Hint", "");
+		content.m_loadingWheel = Child(content.gameObject, "Wheel").AddComponent<LoadingWheel>();
+		content.m_loadingWheel.m_loadingText = Label(content.m_loadingWheel.gameObject, "Text", "LOADING");
+		content.m_textureNames = new[] { "LoadingBatter" };
+		content.m_squareTexture = new[] { false };
+		content.m_textureXPos = new[] { 0f };
 	}
 
 	private static void WirePauseMenu(PauseMenu pause)

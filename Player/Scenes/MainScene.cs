@@ -41,6 +41,7 @@ public static partial class Scenes
 		batterAnimator.runtimeAnimatorController = new RuntimeAnimatorController();
 		PlayerModel model = batter.AddComponent<PlayerModel>();
 		model.m_animator = batterAnimator;
+		model.m_bodyTypes = new[] { new PlayerModelBodyType { AnimatorController = batterAnimator.runtimeAnimatorController, LODCollection = new PlayerModelLODCollection[0] } };
 		model.m_stadiumCamera = stadiumCamera;
 
 		GameObject pitcherObject = new GameObject("Pitcher");
