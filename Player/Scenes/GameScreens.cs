@@ -12,6 +12,7 @@ public static partial class Scenes
 		if (scene == "Master")
 		{
 			new GameObject("StatsTracker").AddComponent<StatsTracker>();
+			new GameObject("SettingsManager").AddComponent<SettingsManager>();
 			FadeToBlack fade = new GameObject("FadeToBlack").AddComponent<FadeToBlack>();
 			fade.m_panel = Child(fade.gameObject, "Panel").AddComponent<UIPanel>();
 			Set(fade, "m_contentContainer", Child(fade.gameObject, "Panel/Content"));
