@@ -247,6 +247,10 @@ public class DerbyNetwork : MonoBehaviour
 		}
 		outbox.Clear();
 		Send("get_admin_config", null, ApplyConfig);
+		if (OfflineTransactionManager.Instance.HasPendingTransactions)
+		{
+			UpdateUserTrackerData();
+		}
 		LoginDone(true);
 	}
 
@@ -532,7 +536,7 @@ public class DerbyNetwork : MonoBehaviour
 		Send("record_player_purchase", data, reply => callback(RecordPlayerPurchaseResponse.CreateFromSFSObject(reply)));
 	}
 
-	// Sends the player's wallet, collection and records for the server to keep.
+	// Sends the player's wallet, collection and records for the server to keep, with what he did while offline.
 	public void UpdateUserTrackerData()
 	{
 		User user = DatabaseManager.ActiveUser;
@@ -554,6 +558,10 @@ public class DerbyNetwork : MonoBehaviour
 		data.PutUtfString("record_sp_arcade", Utilities.ToCSV(user.RecordsArcadeSingle));
 		data.PutUtfString("record_mp_authentic", Utilities.ToCSV(user.RecordsAuthenticMulti));
 		data.PutUtfString("record_sp_authentic", Utilities.ToCSV(user.RecordsAuthenticSingle));
+		if (IsLoggedIn() && OfflineTransactionManager.Instance.HasPendingTransactions)
+		{
+			data.PutSFSObject("offline_transactions", TransactionTotal.ConvertToSFS(OfflineTransactionManager.Instance.GetAllTransactions()));
+		}
 		Send("update_user_tracker", data, reply =>
 		{
 			if (UpdateUserTrackerHandler != null)

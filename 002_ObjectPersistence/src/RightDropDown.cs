@@ -8,6 +8,7 @@ public class RightDropDown : MonoBehaviour
 	public static bool IsOpen { get { return instance != null && instance.panel.activeSelf; } }
 
 	[SerializeField] private GameObject panel;
+	[SerializeField] private DropDownHelp help;
 
 	private void Awake()
 	{
@@ -18,7 +19,10 @@ public class RightDropDown : MonoBehaviour
 	public static void Show()
 	{
 		if (instance != null)
+		{
 			instance.panel.SetActive(true);
+			instance.help.OnShowHelp();
+		}
 		DropDownLeaderboards.Show();
 	}
 

@@ -20,6 +20,7 @@ public static partial class Scenes
 		DataChild(manager, "ObjectPersistence.BannedWordsDB", "m_bannedWordsXml", "BannedWords");
 		DataChild(manager, "ObjectPersistence.EquipmentDb", "m_equipmentXml", "Equipment");
 		DataChild(manager, "ObjectPersistence.ConsumableDb", "m_consumablesXml", "Consumables");
+		DataChild(manager, "TermsAndConditionsDB", "termsXml", "TermsAndConditions");
 		Component localization = DataChild(manager, "ObjectPersistence.LocalizationDB", null, null);
 		Set(localization, "m_languages", new[] { DataText("English") });
 		return manager;

@@ -1,5 +1,5 @@
-// DeviceCheck: the launch check of the save - DeviceCheck and the user, error, achievements and localization
-// databases it checks, each with its data from Resources/.
+// DeviceCheck: the launch check of the device and the save - the device's render quality, DeviceCheck and the user,
+// error, achievements and localization databases it checks, each with its data from Resources/.
 using UnityEngine;
 
 public static partial class Scenes
@@ -11,6 +11,7 @@ public static partial class Scenes
 		DataObject("AchievementsDB", "ObjectPersistence.AchievementsDB", "achievementsXml", "Achievements");
 		Component localization = AddObject("LocalizationDB", "ObjectPersistence.LocalizationDB");
 		if (localization != null) Set(localization, "m_languages", new[] { DataText("English") });
+		AddObject("SetRenderQuality", "SetRenderQuality");
 		AddObject("DeviceCheck", "DeviceCheck");
 	}
 }

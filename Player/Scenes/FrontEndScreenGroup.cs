@@ -40,8 +40,9 @@ public static partial class Scenes
 			AddScreen(name, name);
 		OptionsScreen(AddScreen("Options", "Options"));
 		BuildStoreScreens("FrontEndScreenGroup");
-		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
+		foreach (string name in new[] { "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
+		CreditsScreen(AddScreen("Credits", "ScreenBaseTemplate"));
 		BuildGameScreens("FrontEndScreenGroup");
 		BuildProgressScreens("FrontEndScreenGroup");
 		BuildSeasonPassScreens("FrontEndScreenGroup");

@@ -90,6 +90,7 @@ public static partial class Scenes
 
 		Box("Field", new Vector3(0f, -0.5f, 60f), new Vector3(150f, 1f, 150f)).AddComponent<FieldCollider>();
 		Box("Crowd", new Vector3(0f, 10f, 140f), new Vector3(250f, 20f, 10f)).AddComponent<CrowdCollider>();
+		Jumbotron(authenticBall);
 	}
 
 	private static T AddBall<T>(GameObject holder) where T : BallBase

@@ -14,6 +14,7 @@ public static partial class Scenes
 		ScreenManager manager = new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		new GameObject("AudioManager").AddComponent<AudioManager>();
 		new GameObject("Background").AddComponent<Background>();
+		AddObject("NotificationsManager", "NotificationsManager");
 		Component splash = AddObject("SplashScreenContent", "SplashScreenContent");
 		if (splash != null)
 		{
@@ -56,6 +57,7 @@ public static partial class Scenes
 		RightDropDown dropDown = new GameObject("RightDropDown").AddComponent<RightDropDown>();
 		Button(dropDown, "Tab", "OnTabClicked", "LEADERBOARDS");
 		GameObject panel = Set(dropDown, "panel", Child(dropDown.gameObject, "Panel"));
+		HelpPanel(panel);
 		DropDownLeaderboards leaderboards = Child(panel, "Leaderboards").AddComponent<DropDownLeaderboards>();
 		MainLeaderboardPanel main = Child(leaderboards.gameObject, "Main").AddComponent<MainLeaderboardPanel>();
 		main.gameObject.AddComponent<TransitionTargets>();
