@@ -46,7 +46,7 @@ public static class PopupFactory
 		return CreateModalPopup(text, "Error", size, buttons, args);
 	}
 
-	public static ModalPopup CreateLocalizedPopup(string textKey, string titleKey, PopupButtons buttons)
+	public static ModalPopup CreateLocalizedPopup(string titleKey, string textKey, PopupButtons buttons)
 	{
 		return CreateModalPopup(Localization.Localize(textKey), Localization.Localize(titleKey), buttons);
 	}
@@ -150,6 +150,21 @@ public static class PopupFactory
 		popup.rateAppButton = AddButton(go, "RateAppButton", "RATE NOW", popup, "OnButtonClicked", PopupResult.OK);
 		popup.notNowButton = AddButton(go, "NotNowButton", "NOT NOW", popup, "OnButtonClicked", PopupResult.Later);
 		popup.neverButton = AddButton(go, "NeverButton", "NEVER", popup, "OnButtonClicked", PopupResult.Cancel);
+		return popup;
+	}
+
+	/// <summary>The data-use agreement: the terms of service's header and scrolling text; OK agrees, Cancel declines.</summary>
+	public static DataUseAgreementPopup CreateDataUseAgreementPopup()
+	{
+		GameObject go = new GameObject("DataUseAgreementPopup");
+		go.AddComponent<UIPanel>();
+		DataUseAgreementPopup popup = go.AddComponent<DataUseAgreementPopup>();
+		SetSerialized(popup, "headerText", AddLabel(go, "Header", string.Empty));
+		UIScrollView scrollView = AddChild(go, "ScrollView").AddComponent<UIScrollView>();
+		SetSerialized(popup, "scrollView", scrollView);
+		SetSerialized(popup, "scrollingText", AddLabel(scrollView.gameObject, "Text", string.Empty));
+		SetSerialized(popup, "okButton", AddButton(go, "OkButton", "I AGREE", popup, "OnOkayClick", PopupResult.OK));
+		SetSerialized(popup, "cancelButton", AddButton(go, "CancelButton", "DECLINE", popup, "OnCancelClick", PopupResult.Cancel));
 		return popup;
 	}
 

@@ -32,6 +32,9 @@ public class SplashScreenContent : MonoBehaviour
 
         onboardButtons.gameObject.SetActive(false);
         StartCoroutine(FadeInLogoRoutine());
+
+        if (!PlayerPrefs.HasKey("DataUseAgreement"))
+            PopupFactory.CreateDataUseAgreementPopup().ShowPopup(result => PlayerPrefs.SetInt("DataUseAgreement", result == PopupResult.OK ? 1 : 0));
     }
 
     IEnumerator FadeInLogoRoutine()

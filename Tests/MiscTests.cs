@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ObjectPersistence;
+using Sfs2X.Entities.Data;
+using Sfs2X.Server;
+using Sfs2X.Server.Game;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MiscTests : IDisposable
+{
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-misc-tests-" + Guid.NewGuid().ToString("N"));
+	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
+
+	public MiscTests()
+	{
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
+		Scenes.Register();
+	}
+
+	public void Dispose()
+	{
+		Clear();
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
+		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+	}
+
+	private static void Clear()
+	{
+		SceneManager.RegisterScene("MiscTestsEmpty", () => { });
+		SceneManager.Build("MiscTestsEmpty", LoadSceneMode.Single);
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
+	}
+
+	// A launch as the player makes it: the splash, the device check, the master scene and the front end.
+	private static void Launch()
+	{
+		Clear();
+		SceneManager.Build("Loader", LoadSceneMode.Single);
+		for (int i = 0; i < 600 && ScreenManager.GetLoadedScreen("MainMenu") == null; i++)
+			PlayerLoop.RunFrame();
+		PlayerLoop.RunFor(1f);
+	}
+
+	private static T Live<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);
+	}
+
+	private static void Press<T>(string method) where T : Component
+	{
+		Assert.True(Buttons.Press(Live<T>(), method), typeof(T).Name + "." + method);
+		PlayerLoop.RunFor(0.5f);
+	}
+
+	[Fact]
+	public void TheDataUseAgreementIsAskedAtTheFirstLaunchItsAnswerSavedAndNotAskedAgain()
+	{
+		Launch();
+		Assert.Equal("TERMS OF SERVICE", Live<DataUseAgreementPopup>().transform.Find("Header").GetComponent<UILabel>().text);
+		Press<DataUseAgreementPopup>("OnCancelClick");
+		Assert.Null(Live<DataUseAgreementPopup>());
+		Assert.Equal(0, PlayerPrefs.GetInt("DataUseAgreement", -1));
+
+		Launch();
+		Assert.Null(Live<DataUseAgreementPopup>());
+	}
+
+	[Fact]
+	public void TheTermsLoadWithTheDatabaseAndTheOptionsCreditsButtonShowsTheCredits()
+	{
+		Launch();
+		TermsAndConditionsData terms = Live<TermsAndConditionsDB>().m_termsData;
+		Assert.StartsWith("By playing Home Run Derby", terms.Text);
+		Assert.Contains("CYVERA", terms.Copyright);
+
+		ScreenManager.ShowScreen("Options", false);
+		PlayerLoop.RunFor(1f);
+		Press<Options>("OnCreditsClicked");
+		PlayerLoop.RunFor(1f);
+		Assert.Equal("Credits", ScreenManager.GetCurrentScreenName());
+		Assert.Contains(Live<ScreenBaseTemplate>().GetComponentsInChildren<UILabel>(), l => l.text == "Engineering");
+	}
+
+	[Fact]
+	public void TheHelpPanelsLinksAskTheDeviceToOpenTheirPages()
+	{
+		Launch();
+		var opened = new List<string>();
+		Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text.Substring(21)); };
+		Application.logMessageReceived += log;
+		try
+		{
+			Press<RightDropDown>("OnTabClicked");
+			foreach (string link in new[] { "OnTermsClicked", "OnPrivacyClicked", "OnDoNotSellClicked" })
+				Press<DropDownHelp>(link);
+		}
+		finally
+		{
+			Application.logMessageReceived -= log;
+		}
+		Assert.Equal(new[] { "http://m.sportsleague.example/help/terms", "http://m.sportsleague.example/help/privacy",
+			DatabaseManager.TunableDB.TunableData.DoNotSellUrl }, opened);
+	}
+
+	[Fact]
+	public void WhatWasBoughtOfflineIsSentOnceTheServerAnswersTheLoginAndThenForgotten()
+	{
+		GameServerStandIn server = GameServerStandIn.Install(SfsServerStandIn.Instance = new SfsServerStandIn());
+		SceneManager.Build("Master", LoadSceneMode.Single);
+		for (int i = 0; i < 600 && !DatabaseManager.IsReady(); i++)
+			PlayerLoop.RunFrame();
+		Application.internetReachability = NetworkReachability.NotReachable;
+		OfflineTransactionManager.Instance.AddEquipmentTransaction(EquipmentStore.eEquipmentType.Bat, 3, Currency.Type.Coins, 400);
+		OfflineTransactionManager.Instance.AddCoinTransaction(250);
+		Assert.True(PlayerPrefs.HasKey("Offline"));
+
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		DerbyNetwork.Instance.Connect(false);
+		PlayerLoop.RunFor(2f);
+		ISFSObject sent = server.Players.Single().Tracker.GetSFSObject("offline_transactions");
+		Assert.Equal(-150, sent.GetInt("coins"));
+		Assert.Equal(new[] { 3 }, sent.GetIntArray("bats"));
+		Assert.False(OfflineTransactionManager.Instance.HasPendingTransactions);
+		Assert.False(PlayerPrefs.HasKey("Offline"));
+	}
+
+	[Fact]
+	public void ThePauseMenusQualityIsKeptForTheNextLaunchAndTheJumbotronShowsOnlyAtTheTop()
+	{
+		SceneManager.Build("DeviceCheck", LoadSceneMode.Single);
+		Assert.Equal(SetRenderQuality.DeviceQuality.Android_HighIQ, SetRenderQuality.currentDeviceQuality);
+		SceneManager.Build("Master", LoadSceneMode.Single);
+		for (int i = 0; i < 600 && !DatabaseManager.IsReady(); i++)
+			PlayerLoop.RunFrame();
+		GameMode.SetGameMode(eGameMode.Authentic);
+		SceneManager.Build("MainScene", LoadSceneMode.Additive);
+		GameObject.Find("/GameModes").GetComponent<GetGameObjectForMode>().GameObjectForMode().SetActive(true);
+		GameObject jumbotron = UnityEngine.Object.FindObjectOfType<JumboTron>().gameObject;
+		PauseMenu pause = ScreenManager.GetLoadedScreen<PauseMenu>("PauseMenu");
+
+		pause.OnPauseMenuQualityLevelIncrease();
+		Assert.Equal("Super High", SetRenderQuality.GetDeviceQualityName());
+		Assert.True(jumbotron.activeSelf);
+		pause.OnPauseMenuQualityLevelDecrease();
+		pause.OnPauseMenuQualityLevelDecrease();
+		Assert.Equal("Medium", SetRenderQuality.GetDeviceQualityName());
+		Assert.False(jumbotron.activeSelf);
+
+		SceneManager.Build("DeviceCheck", LoadSceneMode.Single);
+		Assert.Equal(SetRenderQuality.DeviceQuality.Android_MediumIQ, SetRenderQuality.currentDeviceQuality);
+	}
+
+	[Fact]
+	public void StartingAPacksUnlockSavesItsLocalNotificationForWhenItIsReady()
+	{
+		SceneManager.Build("Master", LoadSceneMode.Single);
+		for (int i = 0; i < 600 && !DatabaseManager.IsReady(); i++)
+			PlayerLoop.RunFrame();
+		PackReward pack = new PackReward { packType = PackData.PackType.Silver, packName = "Silver", unlockLength = TimeSpan.FromHours(8) };
+		pack.StartUnlock();
+
+		DatabaseManager.UserDb.LoadFromFile(true);
+		EventNotification saved = DatabaseManager.UserDb.GetUser(0).EventNotifications.Single();
+		Assert.Equal(pack.TimerEndTime.ToString(), saved.fireDate.ToString());
+		Assert.StartsWith("Your ", saved.alertBody);
+		Assert.EndsWith(" is ready to open!", saved.alertBody);
+	}
+}
