@@ -33,7 +33,7 @@ public static class Buttons
 		return true;
 	}
 
-	/// <summary>The current screen, the persistent screens, the open popups, the player model shown, then the path and text of each active label.</summary>
+	/// <summary>The current screen, the persistent screens, the open popups, the player model shown, the switches' knobs, then the path and text of each active label.</summary>
 	public static IEnumerable<string> Look()
 	{
 		if (ScreenManager.Instance != null)
@@ -46,6 +46,8 @@ public static class Buttons
 		if (popups.Length > 0) yield return "popups: " + string.Join(", ", popups);
 		foreach (MonoBehaviour overlay in Live<MonoBehaviour>().Where(b => b.GetType().Name == "PlayerModelOverlay"))
 			yield return "player model: " + overlay;
+		foreach (Option option in Live<Option>())
+			yield return Path(option.transform) + ": switch " + (option.m_button.transform.localPosition.x < 0f ? "ON" : "OFF");
 		foreach (UILabel label in Live<UILabel>())
 			if (label.isVisible && !string.IsNullOrEmpty(label.text))
 				yield return Path(label.transform) + ": " + label.text.Replace("\n", " / ");

@@ -3,6 +3,7 @@
 //   tap path/to/object           touches that object: it gets OnClick
 //   type Component.field text    types text into that input
 //   swing x y                    a finger touches the screen's middle, drags to (x, y) and lets go there, a frame each
+//   drag path/to/object dx       a finger presses that object, drags it dx pixels across and lets go, a frame each
 //   wait seconds                 lets that much game time run
 //   look                         prints what a person would see
 using System;
@@ -29,6 +30,7 @@ public class Device
 			case "look": Look(); break;
 			case "tap": Tap(target, rest); PlayerLoop.RunFrame(); break;
 			case "type": Type(target, rest ?? ""); PlayerLoop.RunFrame(); break;
+			case "drag": Drag(target, float.Parse(rest ?? "0", System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "swing": Swing(float.Parse(target, System.Globalization.CultureInfo.InvariantCulture), float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
 			default: output.WriteLine("unknown command: " + command); break;
 		}
@@ -77,6 +79,19 @@ public class Device
 		FieldInfo f = instance?.GetType().GetField(target.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		if (f == null || !(f.GetValue(instance) is Component input)) { output.WriteLine("no input " + target); return; }
 		if (!Buttons.Type(input, text)) output.WriteLine(target + " is no input");
+	}
+
+	/// <summary>The messages a finger's drag sends the object it holds: pressed, dragged dx across, released.</summary>
+	private void Drag(string path, float dx)
+	{
+		GameObject go = GameObject.Find(path);
+		if (go == null) { output.WriteLine("nothing at " + path); return; }
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		PlayerLoop.RunFrame();
+		go.SendMessage("OnDrag", new Vector2(dx, 0f), SendMessageOptions.DontRequireReceiver);
+		PlayerLoop.RunFrame();
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		PlayerLoop.RunFrame();
 	}
 
 	/// <summary>A swing as the batter's finger makes it: down at the screen's middle, dragged to (x, y), lifted there.</summary>

@@ -49,7 +49,7 @@ public static partial class Scenes
 		BuildNetScreens("FrontEndScreenGroup");
 	}
 
-	/// <summary>The options screen's switches (a knob the player drags; its release sends OnButtonRelease), version label and buttons.</summary>
+	/// <summary>The options screen's switches (a knob the player drags sideways; its release sends OnButtonRelease), version label and buttons.</summary>
 	private static void OptionsScreen(Component options)
 	{
 		if (options == null) return;
@@ -61,6 +61,10 @@ public static partial class Scenes
 			UIButtonMessage release = option.m_button.AddComponent<UIButtonMessage>();
 			release.target = option.gameObject;
 			release.functionName = "OnButtonRelease";
+			release.trigger = UIButtonMessage.Trigger.OnRelease;
+			UIDragObject drag = option.m_button.AddComponent<UIDragObject>();
+			drag.target = option.m_button.transform;
+			drag.dragMovement = Vector3.right;
 			option.m_buttonDot = Child(option.m_button, "Dot").AddComponent<UISprite>();
 			option.m_buttonOnLabel = Label(option.gameObject, "On", "ON");
 			option.m_buttonOffLabel = Label(option.gameObject, "Off", "OFF");

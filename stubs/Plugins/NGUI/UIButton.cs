@@ -1,4 +1,4 @@
-// Stand-in for NGUI: UIButton (onClick list, enabled state, colours), UIButtonMessage (sends functionName to target) and UIToggle (state, groups), reacting to OnClick/OnPress/OnHover.
+// Stand-in for NGUI: UIButton (onClick list, enabled state, colours), UIButtonMessage (sends functionName to target on click, press or release) and UIToggle (state, groups), reacting to OnClick/OnPress/OnHover.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -62,17 +62,24 @@ public class UIButton : MonoBehaviour
 	{
 		if (current != null || !isEnabled) return;
 		current = this;
-		EventDelegate.Execute(onClick);
-		current = null;
+		try { EventDelegate.Execute(onClick); }
+		finally { current = null; }
 	}
 }
 
 public class UIButtonMessage : MonoBehaviour
 {
+	public enum Trigger { OnClick, OnPress, OnRelease }
+
 	public GameObject target;
 	public string functionName;
+	public Trigger trigger = Trigger.OnClick;
 
-	void OnClick()
+	void OnClick() { if (trigger == Trigger.OnClick) Send(); }
+
+	void OnPress(bool isPressed) { if (trigger == (isPressed ? Trigger.OnPress : Trigger.OnRelease)) Send(); }
+
+	void Send()
 	{
 		if (!enabled || string.IsNullOrEmpty(functionName)) return;
 		if (target == null) target = gameObject;
