@@ -35,10 +35,12 @@ public static partial class Scenes
 		Button(account, "BackButton", "OnBackClicked", "BACK");
 
 		foreach (string name in new[] { "Inventory", "Objectives", "SeasonPassScreen", "Inbox", "NewsFeed",
-			"Ranking", "Login", "EnterNickname", "TutorialMode", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
+			"Ranking", "TutorialMode", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
 			"TournamentScreen" })
 			AddScreen(name, name);
 		OptionsScreen(AddScreen("Options", "Options"));
+		LoginScreen(new GameObject("Login").AddComponent<Login>());
+		NicknameScreen(new GameObject("EnterNickname").AddComponent<EnterNickname>());
 		BuildStoreScreens("FrontEndScreenGroup");
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
@@ -74,5 +76,42 @@ public static partial class Scenes
 		Set(options, "m_restoreButton", Button(options, "RestoreButton", "OnRetrievePurchasesClicked", "RESTORE PURCHASES").gameObject);
 		Set(options, "m_tutorialButton", Button(options, "TutorialButton", "OnTutorialClicked", "TUTORIAL").gameObject);
 		Button(options, "BackButton", "OnBackClicked", "BACK");
+	}
+
+	/// <summary>The sign-in screen: its email and password fields (each lights up when touched) and its buttons.</summary>
+	private static void LoginScreen(Login login)
+	{
+		login.emailInput = InputField(login, "Email");
+		login.passwordInput = InputField(login, "Password");
+		foreach (UIInput input in new[] { login.emailInput, login.passwordInput })
+		{
+			LoginInput field = input.gameObject.AddComponent<LoginInput>();
+			Set(field, "m_inputBacking", input.GetComponentInChildren<UISprite>());
+			Set(field, "m_inputLabel", input.label);
+			Set(field, "m_inputTabLabel", Label(input.gameObject, "Tab", input.name.ToUpper()));
+			Set(field, "m_loginScreen", login);
+		}
+		Button(login, "LoginButton", "OnLoginClicked", "SIGN IN");
+		Button(login, "BackButton", "OnBackClicked", "BACK");
+	}
+
+	/// <summary>The nickname screen: its field (lights up when touched) and the save button.</summary>
+	private static void NicknameScreen(EnterNickname screen)
+	{
+		screen.nicknameInput = InputField(screen, "Nickname");
+		NicknameInput field = screen.nicknameInput.gameObject.AddComponent<NicknameInput>();
+		Set(field, "m_inputBacking", screen.nicknameInput.GetComponentInChildren<UISprite>());
+		Set(field, "m_inputLabel", screen.nicknameInput.label);
+		Set(field, "m_nicknameScreen", screen);
+		Button(screen, "SaveButton", "OnSaveNicknameClicked", "SAVE");
+	}
+
+	private static UIInput InputField(Component screen, string name)
+	{
+		UIInput input = Child(screen.gameObject, name).AddComponent<UIInput>();
+		input.gameObject.AddComponent<BoxCollider>();
+		Child(input.gameObject, "Backing").AddComponent<UISprite>();
+		input.label = Label(input.gameObject, "Label", "");
+		return input;
 	}
 }

@@ -1,5 +1,6 @@
 // Master: the scene that stays through the session - the database, the screen manager, the splash and loading
-// content, the backdrop, the bars and persistent screens, and the screens every group needs (Hud, PauseMenu, LoadingScreen).
+// content, the backdrop, the bars and persistent screens, the screens every group needs (Hud, PauseMenu, LoadingScreen)
+// and the uniform renderer (a jersey on a model before its camera: the player hub's jersey previews).
 using UnityEngine;
 
 public static partial class Scenes
@@ -48,6 +49,11 @@ public static partial class Scenes
 		BuildGameScreens("Master");
 		BuildStoreScreens("Master");
 		BuildPlayerModelOverlay();
+		UniformRenderer uniforms = new GameObject("UniformRenderer").AddComponent<UniformRenderer>();
+		Set(uniforms, "camera", Child(uniforms.gameObject, "Camera").AddComponent<Camera>()).targetTexture = new RenderTexture(256, 256, 24);
+		GameObject model = Set(uniforms, "model", Child(uniforms.gameObject, "Model"));
+		model.AddComponent<UniformComponent>();
+		Skin(model, "AVG_Jersey", "RBI_jersey");
 	}
 
 	/// <summary>The right drop-down: its tab, and the leaderboards panel with a table and a row prefab for each mode.</summary>
@@ -105,6 +111,34 @@ public static partial class Scenes
 		GameObject platform = Child(dropDown.gameObject, "Tabs/platformAchievementsButton");
 		Set(dropDown, "m_platformAchievementsIcon", Child(platform, "Icon").AddComponent<UISprite>());
 		Set(dropDown, "m_platformAchievementslabel", Label(platform, "Label", ""));
+		LeftDropDownPanels((LeftDropDown)dropDown);
+	}
+
+	/// <summary>The left drop-down's panels: the career stats (a block a mode, its stat template under an inactive holder,
+	/// the rating) and the achievements (a grid of rows, the new count on its tab; hidden until its tab is pressed).</summary>
+	private static void LeftDropDownPanels(LeftDropDown dropDown)
+	{
+		Stats stats = dropDown.m_dropDownStats = Child(dropDown.gameObject, "Stats").AddComponent<Stats>();
+		foreach (string field in new[] { "m_arcadeBlock", "m_authenticBlock" })
+		{
+			StatsBlock block = Set(stats, field, Child(stats.gameObject, field.Substring(2)).AddComponent<StatsBlock>());
+			Set(block, "blockTitle", Label(block.gameObject, "Title", ""));
+			Set(block, "statsContainer", Child(block.gameObject, "Stats"));
+			Set(block, "statsContainerBacking", Child(block.gameObject, "Backing"));
+			Set(block, "modeIconPrefab", Child(block.gameObject, "ModeIcon").AddComponent<UISprite>());
+			Set(block, "vsLabel", Label(block.gameObject, "Vs", ""));
+			Set(block, "vsSprite", Child(block.gameObject, "VsIcon").AddComponent<UISprite>());
+			GameObject prefabs = Child(block.gameObject, "Prefabs");
+			prefabs.SetActive(false);
+			StatItem item = Set(block, "statItemPrefab", Child(prefabs, "StatItem").AddComponent<StatItem>());
+			item.statsName = Label(item.gameObject, "Name", "");
+			item.statsValue = Label(item.gameObject, "Value", "");
+		}
+		Set(stats, "m_ratingLabel", Label(stats.gameObject, "Rating", ""));
+		Achievements achievements = dropDown.m_dropDownAchievements = Child(dropDown.gameObject, "Achievements").AddComponent<Achievements>();
+		Set(achievements, "m_grid", Child(achievements.gameObject, "Grid").AddComponent<UIGrid>());
+		Set(achievements, "m_newCountLabel", Label(dropDown.gameObject, "Tabs/achievementsButton/NewCount", ""));
+		achievements.gameObject.SetActive(false);
 	}
 
 	private static BottomNav.NavButton NavButton(BottomNav nav, string screen, string method, string text)
