@@ -67,6 +67,35 @@ public class CurrencyBar : MonoBehaviour
 		CurrencyStore.Show(type == Currency.Type.Coins ? CurrencyStore.Page.Coins : CurrencyStore.Page.SeltaLor);
 	}
 
+	/// <summary>The coins and bucks buttons open the currency store at their page, or close it when it is open.</summary>
+	public void OnCoinsClicked()
+	{
+		ToggleCurrencyStore(Currency.Type.Coins);
+	}
+
+	public void OnBucksClicked()
+	{
+		ToggleCurrencyStore(Currency.Type.SeltaLor);
+	}
+
+	private void ToggleCurrencyStore(Currency.Type type)
+	{
+		ScreenBase store = ScreenManager.GetLoadedScreen("CurrencyStore");
+		if (store != null && store.IsShowing)
+			OnBackingClicked();
+		else
+			PurchaseCurrency(type);
+	}
+
+	/// <summary>A touch on the backing closes what is over the screen (the left drop-down, the currency store).</summary>
+	public void OnBackingClicked()
+	{
+		ScreenManager.HideScreenPersistent("LeftDropDown");
+		CurrencyStore.Hide();
+		HideBacking();
+		EnableAllButtons();
+	}
+
 	public static void Show()
 	{
 		if (instance != null)

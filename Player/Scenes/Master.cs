@@ -33,6 +33,8 @@ public static partial class Scenes
 		bar.coinsLabel = Label(bar.gameObject, "Coins/Label", "");
 		bar.bucksLabel = Label(bar.gameObject, "Bucks/Label", "");
 		bar.ticketsLabel = Label(bar.gameObject, "Tickets/Label", "");
+		bar.currencyButtons = new[] { Button(bar, "Coins", "OnCoinsClicked", null), Button(bar, "Bucks", "OnBucksClicked", null) };
+		bar.backing = Button(bar, "Backing", "OnBackingClicked", null).gameObject;
 		bar.statsButton = Button(bar, "StatsButton", "OnStatsClicked", "STATS");
 		bar.playerStats = Child(bar.gameObject, "StatsButton/PlayerStats").AddComponent<PlayerStats>();
 		Set(bar.playerStats, "m_playerName", Label(bar.playerStats.gameObject, "Name", ""));
