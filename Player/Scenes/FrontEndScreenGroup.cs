@@ -1,4 +1,5 @@
-// FrontEndScreenGroup: the front end's screens, one root object each, named as the code shows them.
+// FrontEndScreenGroup: the front end's screens, one root object each, named as the code shows them, and its bottom
+// bar (it goes with the front end when a game loads).
 using UnityEngine;
 
 public static partial class Scenes
@@ -27,6 +28,11 @@ public static partial class Scenes
 		Button(menu, "TutorialButton", "OnTutorialClicked", "TUTORIAL");
 		Button(menu, "AccountButton", "OnAccountClicked", "ACCOUNT");
 		Button(menu, "FreePackButton", "OnFreePackClicked", "FREE PACK");
+
+		BottomNav nav = new GameObject("BottomNav").AddComponent<BottomNav>();
+		nav.buttons = new[] { NavButton(nav, "MainMenu", "OnHomeClicked", "HOME"), NavButton(nav, "PlayerHub", "OnPlayerHubClicked", "PLAYERS"),
+			NavButton(nav, "Store", "OnStoreClicked", "STORE"), NavButton(nav, "Objectives", "OnObjectivesClicked", "OBJECTIVES"),
+			NavButton(nav, "Inbox", "OnInboxClicked", "INBOX") };
 
 		Account account = new GameObject("Account").AddComponent<Account>();
 		Button(account, "LoginButton", "OnLoginClicked", "SIGN IN");

@@ -40,10 +40,6 @@ public static partial class Scenes
 		Set(bar.playerStats, "m_playerName", Label(bar.playerStats.gameObject, "Name", ""));
 
 		BuildNavBar();
-		BottomNav nav = new GameObject("BottomNav").AddComponent<BottomNav>();
-		nav.buttons = new[] { NavButton(nav, "MainMenu", "OnHomeClicked", "HOME"), NavButton(nav, "PlayerHub", "OnPlayerHubClicked", "PLAYERS"),
-			NavButton(nav, "Store", "OnStoreClicked", "STORE"), NavButton(nav, "Objectives", "OnObjectivesClicked", "OBJECTIVES"),
-			NavButton(nav, "Inbox", "OnInboxClicked", "INBOX") };
 		LeftDropDownScreen(AddScreen("LeftDropDown", "LeftDropDown"));
 		BuildRightDropDown();
 		foreach (string name in new[] { "CurrencyStore", "PopupDraggableContent", "ModalTutorials", "LoadingScreen", "Hud", "PauseMenu" })
