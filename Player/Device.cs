@@ -4,6 +4,7 @@
 //   type Component.field text    types text into that input
 //   swing x y                    a finger touches the screen's middle, drags to (x, y) and lets go there, a frame each
 //   drag path/to/object dx       a finger presses that object, drags it dx pixels across and lets go, a frame each
+//   back                         presses the device's back key for a frame
 //   wait seconds                 lets that much game time run
 //   look                         prints what a person would see
 using System;
@@ -28,6 +29,7 @@ public class Device
 		{
 			case "wait": PlayerLoop.RunFor(float.Parse(target, System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "look": Look(); break;
+			case "back": Input.Key(KeyCode.Escape); PlayerLoop.RunFrame(); break;
 			case "tap": Tap(target, rest); PlayerLoop.RunFrame(); break;
 			case "type": Type(target, rest ?? ""); PlayerLoop.RunFrame(); break;
 			case "drag": Drag(target, float.Parse(rest ?? "0", System.Globalization.CultureInfo.InvariantCulture)); break;

@@ -3,7 +3,8 @@ using UnityEngine;
 
 // A screen of the UI, found by ScreenManager under its GameObject's name. Its steps run in this order:
 // OnAwake, OnStart (then it hides itself unless shown), TransitionIn (OnShow), TransitionInComplete,
-// TransitionOut, TransitionOutComplete (OnHide). A transition takes one frame.
+// TransitionOut, TransitionOutComplete (OnHide). A transition takes one frame. The device's back key goes to the
+// current screen's OnBack, once a press.
 public class ScreenBase : MonoBehaviour
 {
 	protected static bool consumedOnBackEvent;
@@ -27,6 +28,12 @@ public class ScreenBase : MonoBehaviour
 
 	private void Update()
 	{
+		if (Input.GetKeyDown(KeyCode.Escape) && !consumedOnBackEvent && ScreenManager.GetCurrentScreenName() == gameObject.name)
+		{
+			consumedOnBackEvent = true;
+			ScreenManager.Instance.StartCoroutine(ResetConsumedBackEvent());
+			OnBack();
+		}
 		OnUpdate();
 	}
 
