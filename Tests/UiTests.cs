@@ -1,11 +1,48 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class UiTests
+public class UiTests : IDisposable
 {
 	private static readonly List<string> log = new List<string>();
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-ui-tests-" + Guid.NewGuid().ToString("N"));
+	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
+
+	public UiTests()
+	{
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
+	}
+
+	public void Dispose()
+	{
+		Time.timeScale = 1f;
+		SceneManager.RegisterScene("UiTestsEmpty", () => { });
+		SceneManager.Build("UiTestsEmpty", LoadSceneMode.Single);
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
+		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+	}
+
+	/// <summary>A launch as the player makes it: Master and the front end, past the splash to the main menu.</summary>
+	private static void Launch()
+	{
+		Scenes.Register();
+		SceneManager.Build("Master", LoadSceneMode.Single);
+		RunUntil(() => ScreenManager.GetLoadedScreen("Options") != null && DatabaseManager.IsReady(), 10f);
+		PlayerLoop.RunFor(1f);
+		Assert.True(Buttons.Press(UnityEngine.Object.FindObjectOfType<SplashScreenContent>(), "OnAdvanceClicked"));
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "MainMenu", 5f);
+	}
+
+	private static void RunUntil(Func<bool> done, float seconds)
+	{
+		for (float t = 0f; t < seconds && !done(); t += PlayerLoop.FrameStep)
+			PlayerLoop.RunFrame();
+	}
 
 	private class RecordingScreen : ScreenBase
 	{
@@ -80,5 +117,60 @@ public class UiTests
 		quit.Close();
 		PlayerLoop.RunFrame();
 		Assert.False(PopupFactory.IsModalPopupActive);
+	}
+
+	[Fact]
+	public void OptionsSavesASwitchDraggedOffToTheUserFile()
+	{
+		Launch();
+		Assert.True(Buttons.Press(MainMenu.Instance, "OnOptionsClicked"));
+		PlayerLoop.RunFor(0.2f);
+		Assert.Contains(Buttons.Look(), l => l == "Options/Music: switch ON");
+		new Device(TextWriter.Null).Run("drag Options/Music/Knob 70");
+		Assert.Contains(Buttons.Look(), l => l == "Options/Music: switch OFF");
+		Assert.Equal(0f, AudioController.GetCategoryVolume("USER_MUSIC"));
+
+		Assert.True(Buttons.Press(ScreenManager.GetLoadedScreen("Options"), "OnBackClicked"));
+		PlayerLoop.RunFor(0.2f);
+		Assert.Equal("MainMenu", ScreenManager.GetCurrentScreenName());
+		Assert.True(DatabaseManager.UserDb.LoadFromFile(true));
+		List<int> saved = DatabaseManager.UserDb.GetUser(0).Settings;
+		Assert.Equal(0, saved[(int)Options.eSettings.Music]);
+		Assert.Equal(1, saved[(int)Options.eSettings.SFX]);
+	}
+
+	[Fact]
+	public void ThePauseButtonStopsTheGameUnderThePauseMenuAndResumeOrTheBackKeyReturnsToTheHud()
+	{
+		Launch();
+		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
+		GameMode.SetGameMode(eGameMode.Tutorial);
+		ScreenManager.ShowScreen("LoadingScreen", false);
+		ScreenManager.GetLoadedScreen<LoadingScreen>("LoadingScreen").PreviousTransOutComplete();
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "Hud", 20f);
+		Hud hud = ScreenManager.GetLoadedScreen<Hud>("Hud");
+		PauseMenu pause = ScreenManager.GetLoadedScreen<PauseMenu>("PauseMenu");
+		PlayerLoop.RunFor(2f);
+
+		Assert.True(Buttons.Press(hud, "OnPauseClicked"));
+		PlayerLoop.RunFor(0.5f);
+		Assert.Equal("PauseMenu", ScreenManager.GetCurrentScreenName());
+		Assert.Equal(0f, Time.timeScale);
+		int clock = Timer.Instance.TotalTime;
+		PlayerLoop.RunFor(3f);
+		Assert.Equal(clock, Timer.Instance.TotalTime);
+
+		Assert.True(Buttons.Press(pause, "OnResumeClicked"));
+		PlayerLoop.RunFor(3f);
+		Assert.Equal("Hud", ScreenManager.GetCurrentScreenName());
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(Timer.Instance.TotalTime > clock);
+
+		Assert.True(Buttons.Press(hud, "OnPauseClicked"));
+		PlayerLoop.RunFor(0.5f);
+		new Device(TextWriter.Null).Run("back");
+		PlayerLoop.RunFor(1f);
+		Assert.Equal("Hud", ScreenManager.GetCurrentScreenName());
+		Assert.Equal(1f, Time.timeScale);
 	}
 }
