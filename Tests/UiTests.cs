@@ -173,4 +173,25 @@ public class UiTests : IDisposable
 		Assert.Equal("Hud", ScreenManager.GetCurrentScreenName());
 		Assert.Equal(1f, Time.timeScale);
 	}
+
+	[Fact]
+	public void TheNavBarsExitOnTheDerbyResultsLeadsBackToTheMainMenu()
+	{
+		Launch();
+		GameMode.SetGameMode(eGameMode.Authentic);
+		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
+		StatsTracker.Instance.Reset();
+		StatsTracker.Instance.SetStat(StatsTracker.eStatType.Placed, 2);
+		ScreenManager.ShowScreen("DerbyResults", false);
+		PlayerLoop.RunFor(1f);
+		Assert.Contains(Buttons.Look(), l => l == "NavBar/Back/BackButton/Label: EXIT");
+		// EXIT hurries the results' animations until they are done, then leaves.
+		for (int i = 0; i < 20 && ScreenManager.GetCurrentScreenName() != "MainMenu"; i++)
+		{
+			Assert.True(Buttons.Press(NavBar.Instance, "OnBackClicked"));
+			PlayerLoop.RunFor(1f);
+		}
+		Assert.Equal("MainMenu", ScreenManager.GetCurrentScreenName());
+		Assert.False(NavBar.Instance.IsShowing);
+	}
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // The front end's home screen: play, the season pass, news, rankings, options and the account, with the currency
-// bar and the bottom nav beside it, and the onboarding arrows that point at the pack and arcade buttons.
+// bar and the bottom nav beside it (no nav bar), and the onboarding arrows that point at the pack and arcade buttons.
 public class MainMenu : ScreenBase
 {
 	private static MainMenu instance;
@@ -21,6 +21,7 @@ public class MainMenu : ScreenBase
 	public override void TransitionIn()
 	{
 		CurrencyBar.Show();
+		NavBar.Hide();
 		ScreenManager.ShowScreenPersistent("BottomNav");
 		base.TransitionIn();
 	}
