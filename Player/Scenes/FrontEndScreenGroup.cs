@@ -41,10 +41,12 @@ public static partial class Scenes
 		Button(account, "BackButton", "OnBackClicked", "BACK");
 
 		foreach (string name in new[] { "Inventory", "Objectives", "SeasonPassScreen", "Inbox", "NewsFeed",
-			"Ranking", "TutorialMode", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
+			"Ranking", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
 			"TournamentScreen" })
 			AddScreen(name, name);
 		OptionsScreen(AddScreen("Options", "Options"));
+		TutorialMode tutorial = new GameObject("TutorialMode").AddComponent<TutorialMode>();
+		Set(tutorial, "m_bodyLabel", Label(tutorial.gameObject, "Body", ""));
 		LoginScreen(new GameObject("Login").AddComponent<Login>());
 		NicknameScreen(new GameObject("EnterNickname").AddComponent<EnterNickname>());
 		BuildStoreScreens("FrontEndScreenGroup");
