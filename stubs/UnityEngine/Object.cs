@@ -133,7 +133,7 @@ namespace UnityEngine
 			GameObject root = source.CloneTree(map, null);
 			root.name = source.name + "(Clone)";
 			foreach (var pair in map.ToArray())
-				if (pair.Key is Component from) Serializer.CopyFields(from, (Component)pair.Value, map);
+				if (pair.Key is Component from && !(from is Transform)) Serializer.CopyFields(from, (Component)pair.Value, map);
 			if (parent != null) root.transform.SetParent(parent, worldPositionStays);
 			place?.Invoke(root.transform);
 			PlayerLoop.Activate(root);
