@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The front end's home screen: play, the season pass, news, rankings, options and the account, with the currency
+// The front end's home screen: play (the derby or arcade), the season pass, news, rankings, options and the account, with the currency
 // bar and the bottom nav beside it, and the onboarding arrows that point at the pack and arcade buttons.
 public class MainMenu : ScreenBase
 {
@@ -48,7 +48,16 @@ public class MainMenu : ScreenBase
 
 	public void OnFreePackClicked() { RewardManager.Instance.OpenDripReward(); }
 
-	public void OnPlayClicked() { ScreenManager.ShowScreen("PregameUI", false); }
+	public void OnPlayClicked() { Play(eGameMode.Authentic); }
+
+	public void OnArcadeClicked() { Play(eGameMode.Arcade); }
+
+	private void Play(eGameMode mode)
+	{
+		GameMode.SetGameMode(mode);
+		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
+		ScreenManager.ShowScreen("PregameUI", false);
+	}
 
 	public void OnSeasonPassClicked() { ScreenManager.ShowScreen("SeasonPassScreen", false); }
 

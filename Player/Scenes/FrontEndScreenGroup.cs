@@ -20,6 +20,7 @@ public static partial class Scenes
 	{
 		MainMenu menu = new GameObject("MainMenu").AddComponent<MainMenu>();
 		Button(menu, "PlayButton", "OnPlayClicked", "PLAY");
+		Button(menu, "ArcadeButton", "OnArcadeClicked", "ARCADE");
 		Button(menu, "SeasonPassButton", "OnSeasonPassClicked", "SEASON PASS");
 		Button(menu, "NewsButton", "OnNewsClicked", "NEWS");
 		Button(menu, "RankingButton", "OnRankingClicked", "RANKING");
