@@ -17,9 +17,9 @@ public static partial class Scenes
 		camera.targetTexture = letters;
 		Set(generator, "renderCamera", camera);
 		Set(generator, "renderTexture", letters);
-		Set(generator, "playerNamePrint", Child(go, "PlayerName").AddComponent<LetterPrintArch>());
-		Set(generator, "playerNumberPrint", Child(go, "PlayerNumber").AddComponent<LetterPrintFlat>());
-		Set(generator, "playerFrontNumberPrint", Child(go, "PlayerFrontNumber").AddComponent<LetterPrintFlat>());
+		Set(generator, "playerNamePrint", Child(go, "PlayerName").AddComponent<LetterPrintArch>()).font = UniformFont();
+		Set(generator, "playerNumberPrint", Child(go, "PlayerNumber").AddComponent<LetterPrintFlat>()).font = UniformFont();
+		Set(generator, "playerFrontNumberPrint", Child(go, "PlayerFrontNumber").AddComponent<LetterPrintFlat>()).font = UniformFont();
 	}
 
 	private static void RegisterUniformAssets()
