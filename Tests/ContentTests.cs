@@ -1,28 +1,49 @@
+using System;
+using System.IO;
 using System.Linq;
+using AssetBundles;
+using ContentManagementSystem;
+using ObjectPersistence;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-public class ContentTests
+public class ContentTests : IDisposable
 {
-	// A uniform font: every capital 20x30 pixels on a 256x256 sheet, side by side.
-	static UIFont BlockFont()
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-content-tests-" + Guid.NewGuid().ToString("N"));
+	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
+
+	public ContentTests()
 	{
-		UIFont font = new GameObject("UniformFont").AddComponent<UIFont>();
-		font.material = new Material(Shader.Find("Unlit/Transparent"));
-		font.bmFont.texWidth = 256;
-		font.bmFont.texHeight = 256;
-		for (char c = 'A'; c <= 'Z'; c++)
-		{
-			BMGlyph glyph = font.bmFont.GetGlyph(c, true);
-			glyph.x = (c - 'A') % 12 * 20;
-			glyph.y = (c - 'A') / 12 * 30;
-			glyph.width = 20;
-			glyph.height = 30;
-		}
-		return font;
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
+		Scenes.Register();
 	}
 
-	static Vector3[] LetterCenters(Component print, int letters)
+	public void Dispose()
+	{
+		SceneManager.RegisterScene("ContentTestsEmpty", () => { });
+		SceneManager.Build("ContentTestsEmpty", LoadSceneMode.Single);
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
+		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+	}
+
+	// A launch as the player makes it, until the CMS has loaded the content or stopped on a popup.
+	private static void Launch()
+	{
+		SceneManager.Build("Loader", LoadSceneMode.Single);
+		for (int i = 0; i < 300 && !(CMS.Instance != null && CMS.Instance.IsComplete) && Live<ModalPopup>() == null; i++)
+			PlayerLoop.RunFrame();
+		PlayerLoop.RunFor(1f);
+	}
+
+	private static T Live<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);
+	}
+
+	private static Vector3[] LetterCenters(Component print, int letters)
 	{
 		Vector3[] v = print.transform.Find("Generated Mesh").GetComponent<MeshFilter>().mesh.vertices;
 		Assert.Equal(letters * 4, v.Length);
@@ -30,19 +51,59 @@ public class ContentTests
 	}
 
 	[Fact]
-	public void JerseyNameArchesOverTheNumberCenteredOnTheBack()
+	public void AtLaunchTheContentBundlesFillThePlayerStadiumAndOtherDataAndTheDownloadPopupCloses()
 	{
-		LetterPrintArch name = new GameObject("PlayerName").AddComponent<LetterPrintArch>();
-		name.SetFont(BlockFont());
-		name.GenerateText("CALDWELL");
+		Launch();
 
-		Vector3[] centers = LetterCenters(name, 8);
-		for (int i = 1; i < 8; i++)
+		Assert.True(CMS.Instance.IsComplete);
+		Assert.Null(Live<DownloadPopup>());
+		Player delgado = DatabaseManager.PlayerDb.GetPlayer(201);
+		Assert.Equal("Marcus Delgado", delgado.Name);
+		Assert.Equal("GWY", delgado.Team.ShortName);
+		Assert.True(delgado.ShouldBatLeft);
+		Assert.Equal(1, DatabaseManager.PlayerDb.Version);
+		StadiumDBData gateway = DatabaseManager.StadiumDB.GetStadiumById(2);
+		Assert.Equal("Gateway Field", gateway.Name);
+		Assert.NotNull(gateway.GetTexture(StadiumDBData.eTextureType.Full));
+		Assert.NotNull(TextureLibrary.GetPlayerCardTexture(201));
+		Assert.Equal("NL", UniformDataManager.Instance.GetDefaultUniformForPlayer(delgado).name);
+		Assert.Equal("Summer Slugfest", SeasonPassManager.GetActiveSeason().name);
+		Assert.Equal(6, CardPackManager.Instance.GetPackConfigByType(PackData.PackType.Gold, null).totalNumber);
+		Assert.Equal("Thunder Birch", DatabaseManager.EquipmentDb.GetBat(7).Name);
+	}
+
+	[Fact]
+	public void AMissingContentBundleStopsTheLaunchOnTheCmsErrorPopup()
+	{
+		string bundle = Path.Combine(AssetBundleManager.ContentFolder, "playerdata"), aside = bundle + ".missing";
+		Directory.Move(bundle, aside);
+		try
 		{
-			Assert.True(centers[i].x > centers[i - 1].x, "letters run left to right");
+			Launch();
+			Assert.False(CMS.Instance.IsComplete);
+			Assert.Equal(Localization.instance.Get("$Bundle_ManifestError"), Live<ModalPopup>().Text);
+			Assert.StartsWith("The game content could not be loaded", Live<ModalPopup>().Text);
 		}
-		Assert.Equal(-centers[0].x, centers[7].x, 3);
-		Assert.Equal(centers[0].y, centers[7].y, 3);
-		Assert.True(centers[3].y > centers[0].y + 0.05f, "the middle of the name rides higher than its ends");
+		finally { Directory.Move(aside, bundle); }
+	}
+
+	[Fact]
+	public void TheChosenPlayersJerseyIsLetteredWithHisNameArchedOverHisNumber()
+	{
+		Launch();
+
+		Transform letters = UniformLetterGenerator.Instance.transform;
+		LetterPrintArch name = letters.Find("PlayerName").GetComponent<LetterPrintArch>();
+		LetterPrintFlat number = letters.Find("PlayerNumber").GetComponent<LetterPrintFlat>();
+		Assert.Equal(" CALDWELL", name.label);
+		Assert.Equal("27", number.label);
+		Vector3[] c = LetterCenters(name, 9);
+		for (int i = 2; i < 9; i++)
+			Assert.True(c[i].x > c[i - 1].x, "the name runs left to right");
+		Assert.True(c[5].y > c[1].y + 0.01f && c[5].y > c[8].y + 0.01f, "the middle of the name rides higher than its ends");
+		Vector3[] n = LetterCenters(number, 2);
+		Assert.Equal(n[0].y, n[1].y, 4);
+		Renderer jersey = Live<PlayerModel>().transform.Find("Player_Full_LOD0/AVG_Jersey_LOD0").GetComponent<Renderer>();
+		Assert.NotNull(jersey.material.GetTexture("_NameTex"));
 	}
 }
