@@ -13,6 +13,8 @@ public static partial class Scenes
 	static partial void BuildSeasonPassScreens(string scene);
 	/// <summary>The news area's objects (Player/Scenes/NewsScreens.cs): the inbox, the news feed, the interstitial manager.</summary>
 	static partial void BuildNewsScreens(string scene);
+	/// <summary>The network area's screens (Player/Scenes/NetScreens.cs): promo code, ranking, tournament, head to head.</summary>
+	static partial void BuildNetScreens(string scene);
 
 	private static void FrontEndScreenGroup()
 	{
@@ -44,6 +46,7 @@ public static partial class Scenes
 		BuildProgressScreens("FrontEndScreenGroup");
 		BuildSeasonPassScreens("FrontEndScreenGroup");
 		BuildNewsScreens("FrontEndScreenGroup");
+		BuildNetScreens("FrontEndScreenGroup");
 	}
 
 	/// <summary>The options screen's switches (a knob the player drags; its release sends OnButtonRelease), version label and buttons.</summary>

@@ -12,12 +12,18 @@ public static partial class Scenes
 		if (scene == "Master")
 		{
 			new GameObject("StatsTracker").AddComponent<StatsTracker>();
+			new GameObject("SettingsManager").AddComponent<SettingsManager>();
+			FadeToBlack fade = new GameObject("FadeToBlack").AddComponent<FadeToBlack>();
+			fade.m_panel = Child(fade.gameObject, "Panel").AddComponent<UIPanel>();
+			Set(fade, "m_contentContainer", Child(fade.gameObject, "Panel/Content"));
+			WireLoadingContent(Object.FindObjectOfType<ScreenManager>().LoadingScreenObject.GetComponent<LoadingScreenContent>());
 			WireHud(Object.FindObjectOfType<Hud>());
 			WirePauseMenu(Object.FindObjectOfType<PauseMenu>());
 			WireModalTutorials(Object.FindObjectOfType<ModalTutorials>());
 		}
 		else if (scene == "FrontEndScreenGroup")
 		{
+			WirePregameUI(Object.FindObjectOfType<PregameUI>());
 			BuildDerbyResults();
 			BuildResultScreen();
 		}
@@ -72,6 +78,21 @@ public static partial class Scenes
 		return manager.gameObject;
 	}
 
+	// The loading screen's content: a panel around it, its hint labels, its wheel and its batter picture.
+	private static void WireLoadingContent(LoadingScreenContent content)
+	{
+		GameObject panel = new GameObject("LoadingPanel");
+		panel.AddComponent<UIPanel>();
+		content.transform.SetParent(panel.transform, false);
+		content.m_hintTitle = Label(content.gameObject, "HintTitle", "");
+		content.m_hintLabel = Label(content.gameObject, "Hint", "");
+		content.m_loadingWheel = Child(content.gameObject, "Wheel").AddComponent<LoadingWheel>();
+		content.m_loadingWheel.m_loadingText = Label(content.m_loadingWheel.gameObject, "Text", "LOADING");
+		content.m_textureNames = new[] { "LoadingBatter" };
+		content.m_squareTexture = new[] { false };
+		content.m_textureXPos = new[] { 0f };
+	}
+
 	private static void WirePauseMenu(PauseMenu pause)
 	{
 		pause.m_Panel = Child(pause.gameObject, "Panel");
@@ -91,6 +112,51 @@ public static partial class Scenes
 		Set(tutorials, "m_tutorialTextHeader", Label(mode, "Header", ""));
 		Set(tutorials, "m_tutorialTextLabel", Label(mode, "Text", ""));
 		Set(tutorials, "m_clicky", Button(tutorials, "Mode/ContinueButton", "OnContinueClicked", "CONTINUE").gameObject);
+	}
+
+	// The pregame screen's states as its scene holds them: the stadium list and preview, player select with its year
+	// groups of cards and its bar of gear and boosts, item select and item preview; the templates they clone sit
+	// under the screen's inactive Prefabs object (the parts are filled by the store's Part, as its prefabs are).
+	private static void WirePregameUI(PregameUI pregame)
+	{
+		GameObject prefabs = Prefabs(pregame);
+		StadiumSelectState stadiums = PregameState<StadiumSelectState>(pregame, "StadiumSelectState");
+		Field<UIScrollView>(stadiums, "stadiumEntryScrollParent").gameObject.AddMissingComponent<UIGrid>();
+		StadiumEntry entry = Part<StadiumEntry>(prefabs, "StadiumEntry");
+		Wire(entry, entry, "StadiumEntryClick");
+		Set(stadiums, "stadiumEntryPrefab", entry.gameObject);
+
+		StadiumPreviewState preview = PregameState<StadiumPreviewState>(pregame, "StadiumPreviewState");
+		Set(preview, "objectiveRows", new List<StadiumObjectiveRow> { Part<StadiumObjectiveRow>(preview.gameObject, "Easy"),
+			Part<StadiumObjectiveRow>(preview.gameObject, "Medium"), Part<StadiumObjectiveRow>(preview.gameObject, "Hard") });
+		Wire(Field<UIButton>(preview, "playButton"), preview, "OnPlayButtonClick");
+		Wire(Field<UIButton>(preview, "buyButton"), preview, "HandleActionButtonClick");
+
+		PlayerSelectState players = PregameState<PlayerSelectState>(pregame, "PlayerSelectState");
+		Field<UIScrollView>(players, "yearScroll").gameObject.AddMissingComponent<UICenterOnChild>();
+		PlayerYearGroup yearGroup = Part<PlayerYearGroup>(prefabs, "PlayerYearGroup");
+		Set(yearGroup, "cardPrefab", Part<PlayerSelectCard>(prefabs, "PlayerSelectCard").gameObject);
+		Set(players, "yearGroupPrefab", yearGroup.gameObject);
+		Button(players, "PlayButton", "PlayClick", null);
+
+		ItemSelectState items = PregameState<ItemSelectState>(pregame, "ItemSelectState");
+		Field<UIScrollView>(items, "scrollParent").gameObject.AddMissingComponent<UIGrid>();
+		Set(items, "itemPreviewPrefab", Part<ItemSelectCard>(prefabs, "ItemSelectCard").gameObject);
+		Set(items, "consumablePreviewPrefab", Part<ConsumableSelectCard>(prefabs, "ConsumableSelectCard").gameObject);
+
+		Set(pregame, "stadiumSelectState", stadiums);
+		Set(pregame, "stadiumPreviewState", preview);
+		Set(pregame, "playerSelectState", players);
+		Set(pregame, "itemSelectState", items);
+		Set(pregame, "itemPreviewState", PregameState<ItemPreviewState>(pregame, "ItemPreviewState"));
+		Button(pregame, "BackButton", "OnBackButtonClick", "BACK");
+	}
+
+	private static T PregameState<T>(PregameUI pregame, string name) where T : PregameUIState
+	{
+		T state = Part<T>(pregame.gameObject, name);
+		state.gameObject.AddMissingComponent<PregameUITransition>();
+		return state;
 	}
 
 	private static RoundResults BuildRoundResults()
