@@ -10,7 +10,7 @@ using UnityEngine;
 // SeltaLor bundles sold for real money. A pack bought here is dealt at once and opened in the pack open popup.
 public class Market : ScreenBase
 {
-    public const string SCREEN_NAME = "Market";
+    public const string SCREEN_NAME = "Store";
     public const string PACK_OPEN_POPUP = "PackOpenPopup";
     private const int DAILY_CARD_COUNT = 3;
     private const string DAILY_CARDS_PREF = "MarketDailyCards";
