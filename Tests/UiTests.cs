@@ -178,10 +178,14 @@ public class UiTests : IDisposable
 	public void TheNavBarsExitOnTheDerbyResultsLeadsBackToTheMainMenu()
 	{
 		Launch();
+		// The nav bar is static: one an earlier test left up is put down first.
 		GameMode.SetGameMode(eGameMode.Authentic);
 		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
 		StatsTracker.Instance.Reset();
 		StatsTracker.Instance.SetStat(StatsTracker.eStatType.Placed, 2);
+		ScreenManager.ShowScreenPersistent("NavBar");
+		NavBar.Hide();
+		PlayerLoop.RunFrame();
 		ScreenManager.ShowScreen("DerbyResults", false);
 		PlayerLoop.RunFor(1f);
 		Assert.Contains(Buttons.Look(), l => l == "NavBar/Back/BackButton/Label: EXIT");
