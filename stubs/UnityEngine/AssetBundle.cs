@@ -18,6 +18,8 @@ namespace UnityEngine
 			AssetBundle b = new AssetBundle { name = Path.GetFileName(path.TrimEnd('/', '\\')).ToLowerInvariant() };
 			b.files = Directory.GetFiles(path, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal)
 				.ToDictionary(f => ("assets/" + b.name + "/" + Path.GetRelativePath(path, f).Replace('\\', '/')).ToLowerInvariant(), f => f);
+			try { foreach (string f in b.files.Values) File.OpenRead(f).Dispose(); }
+			catch (IOException) { Debug.LogError("Failed to read data for the AssetBundle '" + b.name + "'."); return null; }
 			return b;
 		}
 

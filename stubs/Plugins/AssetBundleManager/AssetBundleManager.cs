@@ -122,7 +122,7 @@ namespace AssetBundles
 				{
 					foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
 					{
-						byte[] n = System.Text.Encoding.UTF8.GetBytes(Path.GetRelativePath(dir, f)), c = File.ReadAllBytes(f);
+						byte[] n = System.Text.Encoding.UTF8.GetBytes(Path.GetRelativePath(dir, f)), c = Read(f);
 						md5.TransformBlock(n, 0, n.Length, null, 0);
 						md5.TransformBlock(c, 0, c.Length, null, 0);
 					}
@@ -136,6 +136,13 @@ namespace AssetBundles
 			return new AssetBundleLoadManifestOperation(null);
 		}
 
+		// A file that can't be read (a damaged bundle) hashes as empty; loading that bundle fails.
+		static byte[] Read(string file)
+		{
+			try { return File.ReadAllBytes(file); }
+			catch (IOException) { return new byte[0]; }
+		}
+
 		static void LoadAssetBundle(string assetBundleName)
 		{
 			LoadedAssetBundle b;
@@ -144,7 +151,7 @@ namespace AssetBundles
 			AssetBundle bundle = Directory.Exists(dir) ? AssetBundle.LoadFromFile(dir) : null;
 			if (bundle == null)
 			{
-				m_DownloadingErrors[assetBundleName] = string.Format("Failed downloading bundle {0} from {1}: no such bundle folder", assetBundleName, dir);
+				m_DownloadingErrors[assetBundleName] = string.Format("Failed downloading bundle {0} from {1}: no such bundle or it is damaged", assetBundleName, dir);
 				return;
 			}
 			m_DownloadingErrors.Remove(assetBundleName);
