@@ -157,18 +157,23 @@ public class MiscTests : IDisposable
 	}
 
 	[Fact]
-	public void StartingAPacksUnlockSavesItsLocalNotificationForWhenItIsReady()
+	public void AWonPacksUnlockStartedFromItsHomeSlotSavesItsLocalNotificationForWhenItIsReady()
 	{
-		SceneManager.Build("Master", LoadSceneMode.Single);
-		for (int i = 0; i < 600 && !DatabaseManager.IsReady(); i++)
-			PlayerLoop.RunFrame();
-		PackReward pack = new PackReward { packType = PackData.PackType.Silver, packName = "Silver", unlockLength = TimeSpan.FromHours(8) };
-		pack.StartUnlock();
+		Launch();
+		DatabaseManager.ActiveUser.OnboardingState = OnboardingManager.eStage.Complete;
+		DatabaseManager.UserDb.SaveList();
+		Launch();
+		PackData won = RewardManager.Instance.AddMultiplayerVictoryPack();
+		PackSlot slot = GameObject.Find("MainMenu/PackSlots/Slot0").GetComponent<PackSlot>();
+		Assert.True(Buttons.Press(slot, "OnPackClick"));
+		PlayerLoop.RunFor(0.5f);
+		Assert.Equal(won.PackName, Live<PackUnlockPopup>().transform.Find("packTitleLabel").GetComponent<UILabel>().text);
+		Press<PackUnlockPopup>("ClickStartUnlock");
 
+		PackReward unlocking = RewardManager.Instance.ActiveTimer();
 		DatabaseManager.UserDb.LoadFromFile(true);
 		EventNotification saved = DatabaseManager.UserDb.GetUser(0).EventNotifications.Single();
-		Assert.Equal(pack.TimerEndTime.ToString(), saved.fireDate.ToString());
-		Assert.StartsWith("Your ", saved.alertBody);
-		Assert.EndsWith(" is ready to open!", saved.alertBody);
+		Assert.Equal(unlocking.TimerEndTime.ToString(), saved.fireDate.ToString());
+		Assert.Equal("Your " + won.PackName + " is ready to open!", saved.alertBody);
 	}
 }

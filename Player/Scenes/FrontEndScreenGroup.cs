@@ -29,6 +29,7 @@ public static partial class Scenes
 		Button(menu, "TutorialButton", "OnTutorialClicked", "TUTORIAL");
 		Button(menu, "AccountButton", "OnAccountClicked", "ACCOUNT");
 		Button(menu, "FreePackButton", "OnFreePackClicked", "FREE PACK");
+		PackSlots(menu);
 
 		BottomNav nav = new GameObject("BottomNav").AddComponent<BottomNav>();
 		nav.buttons = new[] { NavButton(nav, "MainMenu", "OnHomeClicked", "HOME"), NavButton(nav, "PlayerHub", "OnPlayerHubClicked", "PLAYERS"),

@@ -1,5 +1,5 @@
 // The other jobs' objects in the scenes that hold them: the credits screen's text (Resources/Credits.json, read as
-// the game's CreditsData), the right drop-down's help panel, the stadium's jumbotron.
+// the game's CreditsData), the right drop-down's help panel, the home screen's pack slots, the stadium's jumbotron.
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -34,6 +34,22 @@ public static partial class Scenes
 		Button(help, "PrivacyButton", "OnPrivacyClicked", "PRIVACY POLICY");
 		Button(help, "DoNotSellButton", "OnDoNotSellClicked", "DO NOT SELL MY INFO");
 		Button(help, "DataRemovalButton", "OnDataRemovalRequestClicked", "FORGET ME");
+	}
+
+	/// <summary>The home screen's four pack slots (a multiplayer win's pack unlocks there on a timer) and the pack's unlock popup.</summary>
+	private static void PackSlots(MainMenu menu)
+	{
+		PackSlotViews views = Part<PackSlotViews>(menu.gameObject, "PackSlots");
+		PackSlot[] slots = new PackSlot[4];
+		for (int i = 0; i < slots.Length; i++)
+			Wire(slots[i] = Part<PackSlot>(views.gameObject, "Slot" + i), slots[i], "OnPackClick");
+		Set(views, "slots", slots);
+		PackUnlockPopup popup = Field<PackUnlockPopup>(views, "packUnlockPopup");
+		Button(popup, "startUnlockButton", "ClickStartUnlock", "START UNLOCK");
+		Button(popup, "unlockNowButton", "ClickUnlockNow", "OPEN NOW");
+		Wire(Field<UIButton>(popup, "inProgressButton"), popup, "OnVideoAdClick");
+		Button(popup, "CloseButton", "Hide", "CLOSE");
+		popup.gameObject.SetActive(false);
 	}
 
 	/// <summary>The jumbotron in the outfield: its screen and two cameras (the hit camera follows the ball); the authentic ball turns it on and off.</summary>
