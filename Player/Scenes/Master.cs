@@ -26,6 +26,7 @@ public static partial class Scenes
 			Set(splash, "onboardButtons", Child(splash.gameObject, "OnboardButtons").AddComponent<UIWidget>());
 			Set(splash, "tutorialButtonText", Button(splash, "OnboardButtons/TutorialButton", "OnAdvanceClicked", "START TUTORIAL").GetComponentInChildren<UILabel>());
 			Button(splash, "OnboardButtons/SignInButton", "SignInClicked", "SIGN IN");
+			Set(splash, "m_clearDataBtn", Button(splash, "ClearDataButton", "ClearData", "CLEAR DATA").gameObject).SetActive(false);
 		}
 		Component loading = AddObject("LoadingScreenContent", "LoadingScreenContent");
 		if (loading != null) { manager.LoadingScreenObject = loading.gameObject; loading.gameObject.SetActive(false); }
