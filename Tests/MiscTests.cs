@@ -58,6 +58,17 @@ public class MiscTests : IDisposable
 		PlayerLoop.RunFor(0.5f);
 	}
 
+	// The URLs the device was asked to open while the action ran.
+	private static List<string> Opened(Action action)
+	{
+		var opened = new List<string>();
+		Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text.Substring(21)); };
+		Application.logMessageReceived += log;
+		try { action(); }
+		finally { Application.logMessageReceived -= log; }
+		return opened;
+	}
+
 	[Fact]
 	public void TheDataUseAgreementIsAskedAtTheFirstLaunchItsAnswerSavedAndNotAskedAgain()
 	{
@@ -91,19 +102,12 @@ public class MiscTests : IDisposable
 	public void TheHelpPanelsLinksAskTheDeviceToOpenTheirPages()
 	{
 		Launch();
-		var opened = new List<string>();
-		Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text.Substring(21)); };
-		Application.logMessageReceived += log;
-		try
+		List<string> opened = Opened(() =>
 		{
 			Press<RightDropDown>("OnTabClicked");
 			foreach (string link in new[] { "OnTermsClicked", "OnPrivacyClicked", "OnDoNotSellClicked" })
 				Press<DropDownHelp>(link);
-		}
-		finally
-		{
-			Application.logMessageReceived -= log;
-		}
+		});
 		Assert.Equal(new[] { "http://m.sportsleague.example/help/terms", "http://m.sportsleague.example/help/privacy",
 			DatabaseManager.TunableDB.TunableData.DoNotSellUrl }, opened);
 	}
@@ -175,5 +179,36 @@ public class MiscTests : IDisposable
 		EventNotification saved = DatabaseManager.UserDb.GetUser(0).EventNotifications.Single();
 		Assert.Equal(unlocking.TimerEndTime.ToString(), saved.fireDate.ToString());
 		Assert.Equal("Your " + won.PackName + " is ready to open!", saved.alertBody);
+	}
+
+	[Fact]
+	public void TheRateAppAnswerIsSavedNotNowWaitsTheTunedLaunchesRateNowOpensTheStorePage()
+	{
+		Launch();
+		DatabaseManager.ActiveUser.CountUntilAskRate = 0;
+		DatabaseManager.ActiveUser.LastRateMessageTime = DateTime.MinValue;
+		Assert.Empty(Opened(() =>
+		{
+			AppReviewManager.TryShowAppReviewPopup(() => { });
+			Live<RateAppPopup>().notNowButton.SendMessage("OnClick");
+			PlayerLoop.RunFor(0.5f);
+		}));
+		Assert.Null(Live<RateAppPopup>());
+		DatabaseManager.UserDb.LoadFromFile(true);
+		Assert.Equal(DatabaseManager.TunableDB.TunableData.AppRating.Launches, DatabaseManager.UserDb.GetUser(0).CountUntilAskRate);
+		Assert.False(DatabaseManager.UserDb.GetUser(0).HasRatedApp);
+
+		Launch();
+		DatabaseManager.ActiveUser.CountUntilAskRate = 0;
+		DatabaseManager.ActiveUser.LastRateMessageTime = DateTime.MinValue;
+		List<string> opened = Opened(() =>
+		{
+			AppReviewManager.TryShowAppReviewPopup(() => { });
+			Live<RateAppPopup>().rateAppButton.SendMessage("OnClick");
+			PlayerLoop.RunFor(0.5f);
+		});
+		Assert.Equal(new[] { "market://details?id=" + Application.identifier }, opened);
+		DatabaseManager.UserDb.LoadFromFile(true);
+		Assert.True(DatabaseManager.UserDb.GetUser(0).HasRatedApp);
 	}
 }
