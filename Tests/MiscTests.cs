@@ -137,6 +137,7 @@ public class MiscTests : IDisposable
 	[Fact]
 	public void ThePauseMenusQualityIsKeptForTheNextLaunchAndTheJumbotronShowsOnlyAtTheTop()
 	{
+		SetRenderQuality.currentDeviceQuality = SetRenderQuality.DeviceQuality.Low;
 		SceneManager.Build("DeviceCheck", LoadSceneMode.Single);
 		Assert.Equal(SetRenderQuality.DeviceQuality.Android_HighIQ, SetRenderQuality.currentDeviceQuality);
 		SceneManager.Build("Master", LoadSceneMode.Single);
@@ -156,6 +157,7 @@ public class MiscTests : IDisposable
 		Assert.Equal("Medium", SetRenderQuality.GetDeviceQualityName());
 		Assert.False(jumbotron.activeSelf);
 
+		SetRenderQuality.currentDeviceQuality = SetRenderQuality.DeviceQuality.Low;
 		SceneManager.Build("DeviceCheck", LoadSceneMode.Single);
 		Assert.Equal(SetRenderQuality.DeviceQuality.Android_MediumIQ, SetRenderQuality.currentDeviceQuality);
 	}
