@@ -10,6 +10,7 @@ public class MainMenu : ScreenBase
 
 	public GameObject packArrow;
 	public GameObject arcadeArrow;
+	public SeasonPassHomeButton seasonPassButton;
 
 	public override void OnAwake()
 	{
@@ -23,6 +24,7 @@ public class MainMenu : ScreenBase
 		CurrencyBar.Show();
 		NavBar.Hide();
 		ScreenManager.ShowScreenPersistent("BottomNav");
+		seasonPassButton.SetupButton();
 		base.TransitionIn();
 	}
 

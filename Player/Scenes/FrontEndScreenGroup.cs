@@ -22,7 +22,7 @@ public static partial class Scenes
 		MainMenu menu = new GameObject("MainMenu").AddComponent<MainMenu>();
 		Button(menu, "PlayButton", "OnPlayClicked", "PLAY");
 		Button(menu, "ArcadeButton", "OnArcadeClicked", "ARCADE");
-		Button(menu, "SeasonPassButton", "OnSeasonPassClicked", "SEASON PASS");
+		SeasonPassHomeButton(menu, Button(menu, "SeasonPassButton", "OnSeasonPassClicked", "SEASON PASS"));
 		Button(menu, "NewsButton", "OnNewsClicked", "NEWS");
 		Button(menu, "RankingButton", "OnRankingClicked", "RANKING");
 		Button(menu, "OptionsButton", "OnOptionsClicked", "OPTIONS");

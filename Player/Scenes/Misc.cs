@@ -1,5 +1,6 @@
 // The other jobs' objects in the scenes that hold them: the credits screen's text (Resources/Credits.json, read as
-// the game's CreditsData), the right drop-down's help panel, the home screen's pack slots, the stadium's jumbotron.
+// the game's CreditsData), the right drop-down's help panel, the home screen's season pass button and pack slots,
+// the stadium's jumbotron.
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -34,6 +35,16 @@ public static partial class Scenes
 		Button(help, "PrivacyButton", "OnPrivacyClicked", "PRIVACY POLICY");
 		Button(help, "DoNotSellButton", "OnDoNotSellClicked", "DO NOT SELL MY INFO");
 		Button(help, "DataRemovalButton", "OnDataRemovalRequestClicked", "FORGET ME");
+	}
+
+	/// <summary>The home screen's season pass button: the active season's name, the next level, its progress, a badge for rewards to collect.</summary>
+	private static void SeasonPassHomeButton(MainMenu menu, UIButton button)
+	{
+		SeasonPassHomeButton home = menu.seasonPassButton = button.gameObject.AddComponent<SeasonPassHomeButton>();
+		Set(home, "seasonName", Label(button.gameObject, "Season", ""));
+		Set(home, "nextLevelLabel", Label(button.gameObject, "NextLevel", ""));
+		Set(home, "notification", Label(button.gameObject, "Notification", "!").gameObject);
+		Set(home, "progressBar", Child(button.gameObject, "Progress").AddComponent<UIProgressBar>());
 	}
 
 	/// <summary>The home screen's four pack slots (a multiplayer win's pack unlocks there on a timer) and the pack's unlock popup.</summary>
