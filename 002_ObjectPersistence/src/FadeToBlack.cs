@@ -24,7 +24,7 @@ public class FadeToBlack : MonoBehaviour
 		FadeToBlack.Instance.AddFade(true, time, delay, easeType, completeFunc);
 	}
 
-	public static void FadeOut(float time, float delay, iTween.EaseType easeType, Action completeFunc, GameObject content)
+	public static void FadeOut(float time, float delay, iTween.EaseType easeType = iTween.EaseType.easeInExpo, Action completeFunc = null, GameObject content = null)
 	{
 		FadeToBlack.Instance.AttachContent(content);
 		FadeToBlack.Instance.AddFade(false, time, delay, easeType, completeFunc);

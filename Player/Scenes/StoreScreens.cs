@@ -221,17 +221,18 @@ public static partial class Scenes
 		Button(store, "FreeStuffButton", "OnGetFreeStuffClicked", "FREE");
 	}
 
-	/// <summary>The pack open popup, made once as an inactive template; the game clones it for each pack.</summary>
+	private static GameObject packOpenPopupTemplate;
+
+	/// <summary>The pack open popup, made once as an inactive template that lasts the session; the game clones it for each pack.</summary>
 	private static UnityEngine.Object PackOpenPopupPrefab()
 	{
-		GameObject holder = GameObject.Find("StorePrefabs");
-		if (holder != null)
-			return holder.transform.Find(Market.PACK_OPEN_POPUP).gameObject;
-		holder = new GameObject("StorePrefabs");
+		if (packOpenPopupTemplate != null)
+			return packOpenPopupTemplate;
+		GameObject holder = packOpenPopupTemplate = new GameObject(Market.PACK_OPEN_POPUP);
 		UnityEngine.Object.DontDestroyOnLoad(holder);
 		holder.SetActive(false);
 
-		PackOpenPopup popup = Child(holder, Market.PACK_OPEN_POPUP).AddComponent<PackOpenPopup>();
+		PackOpenPopup popup = holder.AddComponent<PackOpenPopup>();
 		popup.gameObject.AddComponent<UIPanel>();
 		UIButton next = Button(popup, "NextCardButton", "HandleNextClick", "OPEN PACK!");
 		Set(popup, "nextCardButton", next.gameObject);
