@@ -131,4 +131,66 @@ public class StoreTests
 		Assert.Equal(3, user.ActiveBat);
 		Assert.Contains(3, user.BatsOwned);
 	}
+
+	[Fact]
+	public void ARealMoneyItemOfTheCurrencyStoreFailsUnpaidWithItsPopupAndGrantsNothing()
+	{
+		StartAtTheStore();
+		User user = DatabaseManager.ActiveUser;
+		int tickets = user.TicketsMax;
+		CurrencyStore.Show(CurrencyStore.Page.Tickets);
+		PlayerLoop.RunFor(1f);
+		device.Run("tap CurrencyStore/TicketPage/TicketItem0");
+		PlayerLoop.RunFor(1f);
+
+		ModalPopup failed = Live<ModalPopup>();
+		Assert.Equal("Error", failed.titleLabel.text);
+		Assert.Null(Live<LabelPopup>());
+		Assert.Equal(tickets, Reloaded().TicketsMax);
+		Assert.False(user.TicketDoubler);
+	}
+
+	private static Sfs2X.Entities.Data.SFSObject Sfs(params object[] pairs)
+	{
+		var sfs = new Sfs2X.Entities.Data.SFSObject();
+		for (int i = 0; i < pairs.Length; i += 2)
+		{
+			if (pairs[i + 1] is int n) sfs.PutInt((string)pairs[i], n);
+			else if (pairs[i + 1] is string text) sfs.PutUtfString((string)pairs[i], text);
+			else if (pairs[i + 1] is string[] texts) sfs.PutUtfStringArray((string)pairs[i], texts);
+			else if (pairs[i + 1] is Sfs2X.Entities.Data.ISFSObject obj) sfs.PutSFSObject((string)pairs[i], obj);
+			else
+			{
+				var array = new Sfs2X.Entities.Data.SFSArray();
+				foreach (var item in (Sfs2X.Entities.Data.ISFSObject[])pairs[i + 1]) array.AddSFSObject(item);
+				sfs.PutSFSArray((string)pairs[i], array);
+			}
+		}
+		return sfs;
+	}
+
+	[Fact]
+	public void ASaleAndABundleShowTheirPricesAndAStadiumCardBoughtWithSeltaLorIsOwnedOnceSaved()
+	{
+		StartAtTheStore();
+		var sale = Sfs("StartDate", "2000-01-01", "EndDate", "2099-01-01", "SalePrice", 1200);
+		ConfigurationManager.ApplyConfigOverrides(Sfs(
+			"marketCards", new[] { Sfs("shardType", "Stadium", "rarity", "Rare", "id", 2, "shards", 1, "currencyType", "SeltaLor", "cost", 8) },
+			"marketBundles", new[] { Sfs("id", 1, "name", "Slugger Bundle", "currencyType", "Coins", "cost", 900, "packs", new[] { "Bronze" },
+				"cards", new[] { Sfs("shardType", "SeltaLor", "shards", 5) }, "saleData", Sfs("StartDate", "2000-01-01", "EndDate", "2099-01-01", "SalePrice", 700)) },
+			"packSales", new[] { Sfs("packName", "Bronze", "saleData", sale) }), false);
+		ScreenManager.ShowScreen("PlayerHub", false);
+		Market.ShowMarket();
+		PlayerLoop.RunFor(0.5f);
+		Assert.Equal("1,200", GameObject.Find("Store/packBlock/marketItemParent/Bronze/priceLabel").GetComponent<UILabel>().text);
+		Assert.Equal("1,500", GameObject.Find("Store/packBlock/marketItemParent/Bronze/originalPriceLabel").GetComponent<UILabel>().text);
+		Assert.Equal("700", GameObject.Find("Store/bundleBlock/marketItemParent/SluggerBundle/priceLabel").GetComponent<UILabel>().text);
+
+		User user = DatabaseManager.ActiveUser;
+		user.SeltaLor = 10;
+		device.Run("tap Store/dailyCardBlock/marketItemParent/GatewayField");
+		device.Run("tap ModalPopup.OnOKClicked");
+		Assert.Equal(2, user.SeltaLor);
+		Assert.True(Reloaded().OwnsStadium(2));
+	}
 }

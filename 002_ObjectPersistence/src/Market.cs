@@ -6,11 +6,11 @@ using CYVERA.Analytics;
 using ObjectPersistence;
 using UnityEngine;
 
-// The market, the store screen: special bundles, daily cards and card packs sold for coins or SeltaLor, and the coin and
+// The market, the store screen ("Store", where the store deep links and the bottom bar lead): special bundles, daily cards and card packs sold for coins or SeltaLor, and the coin and
 // SeltaLor bundles sold for real money. A pack bought here is dealt at once and opened in the pack open popup.
 public class Market : ScreenBase
 {
-    public const string SCREEN_NAME = "Market";
+    public const string SCREEN_NAME = "Store";
     public const string PACK_OPEN_POPUP = "PackOpenPopup";
     private const int DAILY_CARD_COUNT = 3;
     private const string DAILY_CARDS_PREF = "MarketDailyCards";

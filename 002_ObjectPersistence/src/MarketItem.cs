@@ -82,12 +82,14 @@ public class MarketItem : MonoBehaviour
     private void SetIapItem(IIapItem item, string name)
     {
         IapItem = item;
-        Show(name, item.Description, !string.IsNullOrEmpty(item.DisplayPrice) ? item.DisplayPrice : string.Format(CultureInfo.GetCultureInfo("en-US"), "{0:C}", item.RealDollarCost), null);
+        string price = !string.IsNullOrEmpty(item.DisplayPrice) ? item.DisplayPrice
+            : item.RealDollarCost > 0 ? string.Format(CultureInfo.GetCultureInfo("en-US"), "{0:C}", item.RealDollarCost) : "BUY";
+        Show(name, item.Description, price, null);
     }
 
     private void Show(string title, string description, string price, Currency.Type? currencyType)
     {
-        gameObject.name = title;
+        gameObject.name = title.Replace(" ", string.Empty);
         nameLabel.text = title.ToUpper();
         descriptionLabel.text = description ?? string.Empty;
         priceLabel.text = price;

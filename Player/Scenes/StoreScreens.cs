@@ -20,6 +20,7 @@ public static partial class Scenes
 		PlayerHubScreen(ScreenObject<PlayerHub>("PlayerHub"));
 		ItemSelectScreen(ScreenObject<ItemSelect>("ItemSelect"));
 		PlayerSelectScreen(ScreenObject<PlayerSelect>("PlayerSelect"));
+		PregameStates(ScreenObject<PregameUI>("PregameUI"));
 	}
 
 	private static T ScreenObject<T>(string name) where T : Component
@@ -37,6 +38,12 @@ public static partial class Scenes
 	private static Component Part(Type type, GameObject parent, string path, int depth)
 	{
 		return On(type, Child(parent, path), depth);
+	}
+
+	/// <summary>A part whose references the builder sets first; Fill gives it the rest.</summary>
+	private static T Bare<T>(GameObject parent, string path) where T : Component
+	{
+		return (T)On(typeof(T), Child(parent, path), int.MaxValue);
 	}
 
 	/// <summary>The component on the object itself, with the parts and sibling components the prefab gives it.</summary>
@@ -100,7 +107,11 @@ public static partial class Scenes
 		MarketItem item = Part<MarketItem>(prefabs, "MarketItem");
 		Wire(item, item, "ClickItem");
 		foreach (string block in new[] { "bundleBlock", "dailyCardBlock", "packBlock", "coinBlock", "buckBlock" })
-			Set(Set(market, block, Part<MarketBlock>(market.gameObject, block)), "marketItemPrefab", item.gameObject);
+		{
+			MarketBlock marketBlock = Set(market, block, Bare<MarketBlock>(market.gameObject, block));
+			Set(marketBlock, "marketItemPrefab", item.gameObject);
+			Fill(marketBlock, 0);
+		}
 
 		PackDetailPopup detail = Set(market, "packDetailPopup", Part<PackDetailPopup>(market.gameObject, "PackDetailPopup"));
 		Button(detail, "PurchaseButton", "ClickPurchaseButton", "BUY");
@@ -143,7 +154,7 @@ public static partial class Scenes
 	private static void ItemSelectScreen(ItemSelect select)
 	{
 		GameObject prefabs = Prefabs(select);
-		ItemGrid grid = Part<ItemGrid>(select.gameObject, "ItemGrid");
+		ItemGrid grid = Bare<ItemGrid>(select.gameObject, "ItemGrid");
 		select.m_itemGrid = grid;
 		grid.scroller = Part<UIScrollView>(grid.gameObject, "Scroller");
 		grid.scroller.gameObject.AddMissingComponent<UIPanel>();
@@ -222,6 +233,47 @@ public static partial class Scenes
 	}
 
 	private static GameObject packOpenPopupTemplate;
+
+	/// <summary>The pregame screen's player, item and preview states (each with its transition) and the cards they clone.</summary>
+	private static void PregameStates(PregameUI pregame)
+	{
+		GameObject prefabs = Prefabs(pregame);
+		PlayerSelectState players = Set(pregame, "playerSelectState", State<PlayerSelectState>(pregame, "PlayerSelectState"));
+		UIScrollView years = Set(players, "yearScroll", Part<UIScrollView>(players.gameObject, "YearScroll"));
+		years.gameObject.AddMissingComponent<UIPanel>();
+		years.gameObject.AddMissingComponent<UICenterOnChild>();
+		PlayerSelectCard card = Part<PlayerSelectCard>(prefabs, "PlayerSelectCard");
+		Wire(Field<PlayerButtonCard>(card, "playerCard"), Field<PlayerButtonCard>(card, "playerCard"), "FireButtonClick");
+		PlayerYearGroup group = Part<PlayerYearGroup>(prefabs, "PlayerYearGroup");
+		Set(group, "cardPrefab", card.gameObject);
+		Set(players, "yearGroupPrefab", group.gameObject);
+		PlayerSelectBottomBar bar = Set(players, "bottomBar", Part<PlayerSelectBottomBar>(players.gameObject, "BottomBar"));
+		Set(bar.gameObject.AddComponent<ColorSettings>(), "colors", new System.Collections.Generic.List<ColorSettings.NamedColor>(
+			Array.ConvertAll(new[] { "ConsumableLocked", "ConsumableLabelLocked", "ConsumableUnlocked", "ConsumableLabelUnlocked" }, n => new ColorSettings.NamedColor { name = n })));
+		Fill(players, 0);
+		Button(players, "PlayButton", "PlayClick", "PLAY");
+
+		ItemSelectState items = Set(pregame, "itemSelectState", State<ItemSelectState>(pregame, "ItemSelectState"));
+		UIScrollView scroll = Set(items, "scrollParent", Part<UIScrollView>(items.gameObject, "Scroll"));
+		scroll.gameObject.AddMissingComponent<UIPanel>();
+		scroll.gameObject.AddMissingComponent<UIGrid>();
+		ItemSelectCard item = Part<ItemSelectCard>(prefabs, "ItemSelectCard");
+		Set(items, "itemPreviewPrefab", item.gameObject);
+		ConsumableSelectCard boost = Part<ConsumableSelectCard>(prefabs, "ConsumableSelectCard");
+		Wire(Set(boost, "cardButton", boost.gameObject.AddComponent<UIButton>()), boost, "ClickCard");
+		Set(items, "consumablePreviewPrefab", boost.gameObject);
+		Fill(items, 0);
+
+		Fill(Set(pregame, "itemPreviewState", State<ItemPreviewState>(pregame, "ItemPreviewState")), 0);
+		SetRarityFrames(pregame.gameObject);
+	}
+
+	private static T State<T>(PregameUI pregame, string name) where T : PregameUIState
+	{
+		T state = Bare<T>(pregame.gameObject, name);
+		state.gameObject.AddMissingComponent<PregameUITransition>();
+		return state;
+	}
 
 	/// <summary>The pack open popup, made once as an inactive template that lasts the session; the game clones it for each pack.</summary>
 	private static UnityEngine.Object PackOpenPopupPrefab()
