@@ -146,6 +146,16 @@ public static partial class Scenes
 		SetRarityFrames(hub.gameObject);
 	}
 
+	/// <summary>An info popup's buttons (field, handler), each with the label of its own the popup writes in (field).</summary>
+	private static void PopupButtons(MonoBehaviour popup, params (string button, string method, string label)[] buttons)
+	{
+		foreach (var b in buttons)
+		{
+			UIButton button = Set(popup, b.button, Button(popup, b.button, b.method, b.label == null ? b.method.Replace("Player", "").Replace("Item", "").ToUpper() : null));
+			if (b.label != null) Set(popup, b.label, Label(button.gameObject, "Label", string.Empty));
+		}
+	}
+
 	private static T Field<T>(object owner, string name)
 	{
 		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
@@ -188,9 +198,10 @@ public static partial class Scenes
 		});
 		Fill(grid, 0);
 
-		ItemInfoPopup info = Set(select, "itemInfoPopup", Part<ItemInfoPopup>(select.gameObject, "ItemInfoPopup"));
-		foreach (var button in new[] { ("buyButton", "PurchaseItem"), ("equipButton", "EquipItem"), ("upgradeButton", "UpgradeItem"), ("unlockButton", "UnlockItem") })
-			Wire(Field<Component>(info, button.Item1), info, button.Item2);
+		ItemInfoPopup info = Set(select, "itemInfoPopup", Bare<ItemInfoPopup>(select.gameObject, "ItemInfoPopup"));
+		PopupButtons(info, ("buyButton", "PurchaseItem", "buyAmountLabel"), ("equipButton", "EquipItem", "equippedLabel"),
+			("upgradeButton", "UpgradeItem", "upgradeAmountLabel"), ("unlockButton", "UnlockItem", null));
+		Fill(info, 0);
 		Button(info, "CloseButton", "Close", "CLOSE");
 		Fill(select, 0);
 		Button(select, "BackButton", "OnBackButtonClick", "BACK");
@@ -205,9 +216,10 @@ public static partial class Scenes
 		PlayerSelectListItem item = list.listItemTemplate.AddComponent<PlayerSelectListItem>();
 		item.label = Label(item.gameObject, "Label", string.Empty);
 		EventDelegate.Add(toggle.onChange, new EventDelegate(item, "HandleSelect"));
-		PlayerInfoPopup info = Set(select, "infoPopup", Part<PlayerInfoPopup>(select.gameObject, "PlayerInfoPopup"));
-		foreach (var button in new[] { ("buyButton", "PurchasePlayer"), ("equipButton", "EquipPlayer"), ("upgradeButton", "UpgradePlayer"), ("unlockButton", "UnlockPlayer"), ("infoButton", "OnInfoClick"), ("closeButton", "Hide") })
-			Wire(Field<Component>(info, button.Item1), info, button.Item2);
+		PlayerInfoPopup info = Set(select, "infoPopup", Bare<PlayerInfoPopup>(select.gameObject, "PlayerInfoPopup"));
+		PopupButtons(info, ("buyButton", "PurchasePlayer", "buckBuyAmountLabel"), ("equipButton", "EquipPlayer", "equippedLabel"),
+			("upgradeButton", "UpgradePlayer", "coinUpgradeAmountLabel"), ("unlockButton", "UnlockPlayer", null), ("infoButton", "OnInfoClick", null), ("closeButton", "Hide", null));
+		Fill(info, 0);
 		Fill(select, 0);
 		Button(select, "BackButton", "OnBackClicked", "BACK");
 	}
@@ -286,9 +298,9 @@ public static partial class Scenes
 
 		PackOpenPopup popup = holder.AddComponent<PackOpenPopup>();
 		popup.gameObject.AddComponent<UIPanel>();
-		UIButton next = Button(popup, "NextCardButton", "HandleNextClick", "OPEN PACK!");
+		UIButton next = Button(popup, "NextCardButton", "HandleNextClick", null);
 		Set(popup, "nextCardButton", next.gameObject);
-		Set(popup, "buttonText", next.GetComponentInChildren<UILabel>());
+		Set(popup, "buttonText", Label(next.gameObject, "Label", string.Empty));
 		Set(popup, "upgradePackButton", Button(popup, "UpgradePackButton", "OnPackUpgradeClick", "UPGRADE").gameObject);
 		foreach (var reveal in new[] { ("playerReveal", typeof(PlayerCardReveal), "playerCardAnimator"), ("equipmentReveal", typeof(EquipmentCardReveal), "equipmentCardAnimator"),
 			("boostReveal", typeof(BoostCardReveal), "boostCardAnimator"), ("currencyReveal", typeof(CurrencyCardReveal), "currencyCardAnimator"), ("jerseyReveal", typeof(JerseyCardReveal), "jerseyCardAnimator") })
