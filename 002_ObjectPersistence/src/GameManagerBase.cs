@@ -76,13 +76,9 @@ public class GameManagerBase : MonoBehaviour
 		}
 	}
 
-	// The Hud is up: the batter steps in, unless already at the plate (back from a pause or a tutorial).
+	// The Hud is up for a new turn at the plate: the batter steps in.
 	public void StartAtBat()
 	{
-		if (m_atBat)
-		{
-			return;
-		}
 		m_atBat = true;
 		StatsTracker.Instance.SetStat(StatsTracker.eStatType.RoundHRTotal, 0);
 		StatsTracker.Instance.SetStat(StatsTracker.eStatType.RoundSwings, 0);
@@ -155,6 +151,7 @@ public class GameManagerBase : MonoBehaviour
 				yield return null;
 			}
 			Pitcher.Instance.PitchComplete();
+			yield return new WaitForSeconds(1.0f);
 			while (hud.isHomeRunPlaying)
 			{
 				yield return null;
@@ -162,7 +159,6 @@ public class GameManagerBase : MonoBehaviour
 
 			if (UsesAuthenticAI && ball.Outs >= m_outsPerRound)
 			{
-				yield return new WaitForSeconds(1.0f);
 				EndRound();
 				yield break;
 			}

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The front end's home screen: play, the season pass, news, rankings, options and the account, with the currency
+// The front end's home screen: play (the derby or arcade), the season pass, news, rankings, options and the account, with the currency
 // bar and the bottom nav beside it, and the onboarding arrows that point at the pack and arcade buttons.
 public class MainMenu : ScreenBase
 {
@@ -25,19 +25,45 @@ public class MainMenu : ScreenBase
 		base.TransitionIn();
 	}
 
+	/// <summary>A returning player gets the day's reward, then the interstitials; a new one goes on with the onboarding.</summary>
+	public override void TransitionInComplete()
+	{
+		base.TransitionInComplete();
+		OnboardingFlowManager onboarding = OnboardingFlowManager.Instance;
+		if (!onboarding.IsInTutorialMode)
+			RewardManager.Instance.CheckDailyRewards(() => InterstitialManager.Instance.DisplayInterstitials(null));
+		else if (onboarding.TutorialState == Inventory.TutorialState.Start || onboarding.TutorialState == Inventory.TutorialState.StartReturningUser)
+			onboarding.InitMainMenuOnboard();
+		else if (onboarding.TutorialState == Inventory.TutorialState.Pack)
+			ShowPackArrow();
+		else if (onboarding.TutorialState == Inventory.TutorialState.Account)
+			onboarding.ShowAccount();
+	}
+
 	public void ShowPackArrow() { packArrow.SetActive(true); }
 
 	public void HidePackArrow() { packArrow.SetActive(false); }
 
 	public void ShowArcadeArrow() { arcadeArrow.SetActive(true); }
 
-	public void OnPlayClicked() { ScreenManager.ShowScreen("PregameUI", false); }
+	public void OnFreePackClicked() { RewardManager.Instance.OpenDripReward(); }
+
+	public void OnPlayClicked() { Play(eGameMode.Authentic); }
+
+	public void OnArcadeClicked() { Play(eGameMode.Arcade); }
+
+	private void Play(eGameMode mode)
+	{
+		GameMode.SetGameMode(mode);
+		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
+		ScreenManager.ShowScreen("PregameUI", false);
+	}
 
 	public void OnSeasonPassClicked() { ScreenManager.ShowScreen("SeasonPassScreen", false); }
 
 	public void OnNewsClicked() { ScreenManager.ShowScreen("NewsFeed", false); }
 
-	public void OnRankingClicked() { ScreenManager.ShowScreen("Ranking", false); }
+	public void OnRankingClicked() { ScreenManager.ShowScreen("TournamentScreen", false); }
 
 	public void OnOptionsClicked() { ScreenManager.ShowScreen("Options", false); }
 

@@ -4,14 +4,27 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	/// <summary>The player model overlay (Player/Scenes/ModelOverlay.cs): the front end's player model and its preview panel.</summary>
+	static partial void BuildPlayerModelOverlay();
+
 	private static void Master()
 	{
 		Database();
+		ContentSystem();
 		ScreenManager manager = new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		new GameObject("AudioManager").AddComponent<AudioManager>();
 		new GameObject("Background").AddComponent<Background>();
 		Component splash = AddObject("SplashScreenContent", "SplashScreenContent");
-		if (splash != null) manager.SplashScreen = splash.gameObject;
+		if (splash != null)
+		{
+			manager.SplashScreen = splash.gameObject;
+			UITexture players = Set(splash, "m_players", Child(splash.gameObject, "Players").AddComponent<UITexture>());
+			players.gameObject.AddComponent<UIStretch>();
+			players.gameObject.AddComponent<UIAnchor>();
+			Set(splash, "onboardButtons", Child(splash.gameObject, "OnboardButtons").AddComponent<UIWidget>());
+			Set(splash, "tutorialButtonText", Button(splash, "OnboardButtons/TutorialButton", "OnAdvanceClicked", "START TUTORIAL").GetComponentInChildren<UILabel>());
+			Button(splash, "OnboardButtons/SignInButton", "SignInClicked", "SIGN IN");
+		}
 		Component loading = AddObject("LoadingScreenContent", "LoadingScreenContent");
 		if (loading != null) { manager.LoadingScreenObject = loading.gameObject; loading.gameObject.SetActive(false); }
 
@@ -20,23 +33,85 @@ public static partial class Scenes
 		bar.bucksLabel = Label(bar.gameObject, "Bucks/Label", "");
 		bar.ticketsLabel = Label(bar.gameObject, "Tickets/Label", "");
 		bar.statsButton = Button(bar, "StatsButton", "OnStatsClicked", "STATS");
+		bar.playerStats = Child(bar.gameObject, "StatsButton/PlayerStats").AddComponent<PlayerStats>();
+		Set(bar.playerStats, "m_playerName", Label(bar.playerStats.gameObject, "Name", ""));
 
 		BuildNavBar();
 		BottomNav nav = new GameObject("BottomNav").AddComponent<BottomNav>();
 		nav.buttons = new[] { NavButton(nav, "MainMenu", "OnHomeClicked", "HOME"), NavButton(nav, "PlayerHub", "OnPlayerHubClicked", "PLAYERS"),
 			NavButton(nav, "Store", "OnStoreClicked", "STORE"), NavButton(nav, "Objectives", "OnObjectivesClicked", "OBJECTIVES"),
 			NavButton(nav, "Inbox", "OnInboxClicked", "INBOX") };
-		foreach (string name in new[] { "LeftDropDown", "CurrencyStore", "PopupDraggableContent", "ModalTutorials", "LoadingScreen", "Hud", "PauseMenu" })
+		LeftDropDownScreen(AddScreen("LeftDropDown", "LeftDropDown"));
+		BuildRightDropDown();
+		foreach (string name in new[] { "CurrencyStore", "PopupDraggableContent", "ModalTutorials", "LoadingScreen", "Hud", "PauseMenu" })
 			AddScreen(name, name);
 		BuildGameScreens("Master");
 		BuildStoreScreens("Master");
+		BuildPlayerModelOverlay();
+	}
+
+	/// <summary>The right drop-down: its tab, and the leaderboards panel with a table and a row prefab for each mode.</summary>
+	private static void BuildRightDropDown()
+	{
+		RightDropDown dropDown = new GameObject("RightDropDown").AddComponent<RightDropDown>();
+		Button(dropDown, "Tab", "OnTabClicked", "LEADERBOARDS");
+		GameObject panel = Set(dropDown, "panel", Child(dropDown.gameObject, "Panel"));
+		DropDownLeaderboards leaderboards = Child(panel, "Leaderboards").AddComponent<DropDownLeaderboards>();
+		MainLeaderboardPanel main = Child(leaderboards.gameObject, "Main").AddComponent<MainLeaderboardPanel>();
+		main.gameObject.AddComponent<TransitionTargets>();
+		Set(main, "authenticButton", ModeButton(leaderboards.gameObject, main, "AuthenticButton", "ShowAuthenticLeaderboards", "AUTHENTIC"));
+		Set(main, "arcadeButton", ModeButton(leaderboards.gameObject, main, "ArcadeButton", "ShowArcadeLeadboards", "ARCADE"));
+		Set(leaderboards, "m_authenticGrid", Child(main.gameObject, "AuthenticMultiplayerPanel").AddComponent<UIGrid>());
+		Set(leaderboards, "m_arcadeGrid", Child(main.gameObject, "ArcadeMultiplayerPanel").AddComponent<UIGrid>());
+		Set(leaderboards, "m_authenticRowPrefab", LeaderboardRow<LeaderboardResultRow>(leaderboards.gameObject));
+		Set(leaderboards, "m_arcadeRowPrefab", LeaderboardRow<LeaderboardResultRowArcade>(leaderboards.gameObject));
+	}
+
+	/// <summary>A mode tab beside the panels that the main panel switches (its TransitionTargets are its children).</summary>
+	private static MenuButtonType ModeButton(GameObject parent, MonoBehaviour handler, string path, string method, string text)
+	{
+		UIButton button = Child(parent, path).AddComponent<UIButton>();
+		EventDelegate.Add(button.onClick, new EventDelegate(handler, method));
+		Label(button.gameObject, "Label", text);
+		button.gameObject.AddComponent<BoxCollider>();
+		MenuButtonType type = button.gameObject.AddComponent<MenuButtonType>();
+		type.label = button.GetComponentInChildren<UILabel>();
+		return type;
+	}
+
+	private static T LeaderboardRow<T>(GameObject parent) where T : ILeaderboardResultRow
+	{
+		GameObject row = Child(parent, typeof(T).Name + "Prefab");
+		row.SetActive(false);
+		T component = row.AddComponent<T>();
+		foreach (string field in new[] { "rankLabel", "usernameLabel", "winsLabel", "mostHrsLabel", "hrStreakLabel", "longestHrLabel" })
+			Set(component, field, Label(row, field, ""));
+		return component;
+	}
+
+	/// <summary>The left drop-down's tabs (stats, achievements, the platform's achievements) and its platform badge.</summary>
+	private static void LeftDropDownScreen(Component dropDown)
+	{
+		if (dropDown == null) return;
+		var tabs = new[] { ("m_statsButton", "OnStatsClicked", "STATS"), ("m_achievementsButton", "OnAchievementsClicked", "ACHIEVEMENTS"),
+			("m_platformAchievementsButton", "OnPlatformAchievementsClicked", null) };
+		var tabButtons = new TabButton[tabs.Length];
+		for (int i = 0; i < tabs.Length; i++)
+		{
+			UIButton button = Set(dropDown, tabs[i].Item1, Button(dropDown, "Tabs/" + tabs[i].Item1.Substring(2), tabs[i].Item2, tabs[i].Item3));
+			tabButtons[i] = button.gameObject.AddComponent<TabButton>();
+		}
+		Set(dropDown, "tabButtons", tabButtons);
+		GameObject platform = Child(dropDown.gameObject, "Tabs/platformAchievementsButton");
+		Set(dropDown, "m_platformAchievementsIcon", Child(platform, "Icon").AddComponent<UISprite>());
+		Set(dropDown, "m_platformAchievementslabel", Label(platform, "Label", ""));
 	}
 
 	private static BottomNav.NavButton NavButton(BottomNav nav, string screen, string method, string text)
 	{
 		UIButton button = Button(nav, screen + "Button", method, text);
 		return new BottomNav.NavButton { screenName = screen, highlight = Child(button.gameObject, "Highlight"),
-			notification = Child(button.gameObject, "Notification"), arrow = Child(button.gameObject, "Arrow") };
+			notification = Label(button.gameObject, "Notification", "NEW").gameObject, arrow = Child(button.gameObject, "Arrow") };
 	}
 
 	private static NavBar BuildNavBar()

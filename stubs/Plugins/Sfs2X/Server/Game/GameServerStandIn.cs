@@ -60,7 +60,7 @@ namespace Sfs2X.Server.Game
 			InstallTournaments();
 		}
 
-		// The device's login name keeps its player for the run.
+		// The device's login name keeps its player for the run; a nickname the device kept comes back with it when free.
 		ISFSObject Login(SfsServerStandIn.Session session, ISFSObject parameters)
 		{
 			Player player;
@@ -69,6 +69,9 @@ namespace Sfs2X.Server.Game
 				player = NewPlayer(false);
 				playersByLogin[session.User.Name] = player;
 			}
+			string nickname = parameters.GetUtfString("cyvera_nickname");
+			if (player.Nickname.Length == 0 && !string.IsNullOrEmpty(nickname) && !players.Any(o => string.Equals(o.Nickname, nickname, StringComparison.OrdinalIgnoreCase)))
+				player.Nickname = nickname;
 			session.Properties["player"] = player;
 			return PlayerInfo(player);
 		}
@@ -189,7 +192,10 @@ namespace Sfs2X.Server.Game
 			return reply;
 		}
 
-		// The admin config the client applies: here, the player's messages as inbox messages.
+		// The pack each reward tier of a tournament earns, top tier first.
+		static readonly string[] TierPacks = { "Gold", "Gold", "Silver", "Silver", "Bronze", "Bronze", "Drip", "Drip" };
+
+		// The admin config the client applies: the player's messages as inbox messages, and the tournaments' reward packs.
 		static ISFSObject AdminConfig(Player player)
 		{
 			ISFSArray inbox = new SFSArray();
@@ -203,8 +209,25 @@ namespace Sfs2X.Server.Game
 				i.PutInt("interstitialId", -1);
 				inbox.AddSFSObject(i);
 			}
+			ISFSArray rewards = new SFSArray();
+			for (int tier = 1; tier <= TierPacks.Length; tier++)
+			{
+				ISFSObject r = new SFSObject();
+				r.PutInt("tier", tier);
+				r.PutUtfString("packType", TierPacks[tier - 1]);
+				r.PutInt("count", 1);
+				rewards.AddSFSObject(r);
+			}
+			ISFSArray always = new SFSArray();
+			always.AddSFSObject(new SFSObject());
+			ISFSObject tournamentRewards = new SFSObject();
+			tournamentRewards.PutSFSArray("dates", always);
+			tournamentRewards.PutSFSArray("rewards", rewards);
+			ISFSArray rewardLists = new SFSArray();
+			rewardLists.AddSFSObject(tournamentRewards);
 			ISFSObject reply = Result("ok");
 			reply.PutSFSArray("inboxMessages", inbox);
+			reply.PutSFSArray("tournamentRewards", rewardLists);
 			return reply;
 		}
 	}
