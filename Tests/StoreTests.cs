@@ -1,44 +1,43 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using ObjectPersistence;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class StoreTests
+public class StoreTests : IDisposable
 {
 	private static readonly Device device = new Device(TextWriter.Null);
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-store-tests-" + Guid.NewGuid().ToString("N"));
+	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
 
-	// The Master scene's database, store parts and uniform renderer, and a screen manager that loads the front end and
-	// shows the store; the card packs and uniforms as the CMS reads them; the save in a folder of its own.
-	private static void StartAtTheStore(string cardPacksXml = null)
+	public void Dispose()
 	{
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
-			UnityEngine.Object.DestroyImmediate(root.gameObject);
+		SceneManager.RegisterScene("StoreTestsEmpty", () => { });
+		SceneManager.Build("StoreTestsEmpty", LoadSceneMode.Single);
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
 		CardPackManager.Instance.ClearAllUnopenedPacks();
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", Path.Combine(Path.GetTempPath(), "hrd-store-" + Guid.NewGuid().ToString("N")));
-		Application.logMessageReceived += (text, stack, type) => File.AppendAllText("/tmp/storetest.log", type + ": " + text + "\n" + (type == LogType.Exception ? stack + "\n" : ""));
-		UnityEngine.Random.InitState(7);
-		Scenes.Register();
-		SceneManager.RegisterScene("StoreTest", () =>
-		{
-			Host("Database");
-			Host("BuildStoreScreens", "Master");
-			new GameObject("UniformRenderer").AddComponent<UniformRenderer>();
-			new GameObject("ScreenManager").AddComponent<ScreenManager>().defaultScreen = "Store";
-		});
-		CardPackManager.Instance.Init(cardPacksXml ?? File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Content", "playerdata", "CardPacks.xml")));
-		SceneManager.Build("StoreTest", LoadSceneMode.Single);
-		PlayerLoop.RunFor(1f);
-		UniformDataManager.Instance.Init(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Content", "playerdata", "Uniforms.xml")));
-		CardPackManager.Instance.GenerateAllAvailableCards();
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
+		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 	}
 
-	private static object Host(string method, params object[] args)
+	// The Master scene until the database and the front end are in (the CMS has read the card packs and uniforms), then
+	// the store; other card packs replace the content's when given.
+	private void StartAtTheStore(string cardPacksXml = null)
 	{
-		return typeof(Scenes).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
+		UnityEngine.Random.InitState(7);
+		CardPackManager.Instance.Init("<CardPacks />");
+		Scenes.Register();
+		SceneManager.Build("Master", LoadSceneMode.Single);
+		for (int i = 0; i < 600 && (!DatabaseManager.IsReady() || ScreenManager.GetLoadedScreen("Store") == null || CardPackManager.Instance.MarketPacks.Count == 0); i++)
+			PlayerLoop.RunFrame();
+		if (cardPacksXml != null)
+			CardPackManager.Instance.Init(cardPacksXml);
+		Market.ShowMarket();
+		PlayerLoop.RunFor(0.5f);
 	}
 
 	private static T Live<T>() where T : Component
@@ -180,6 +179,7 @@ public class StoreTests
 				"cards", new[] { Sfs("shardType", "SeltaLor", "shards", 5) }, "saleData", Sfs("StartDate", "2000-01-01", "EndDate", "2099-01-01", "SalePrice", 700)) },
 			"packSales", new[] { Sfs("packName", "Bronze", "saleData", sale) }), false);
 		ScreenManager.ShowScreen("PlayerHub", false);
+		PlayerLoop.RunFor(0.5f);
 		Market.ShowMarket();
 		PlayerLoop.RunFor(0.5f);
 		Assert.Equal("1,200", GameObject.Find("Store/packBlock/marketItemParent/Bronze/priceLabel").GetComponent<UILabel>().text);
