@@ -172,25 +172,25 @@ public class StoreTests : IDisposable
 	public void ASaleAndABundleShowTheirPricesAndAStadiumCardBoughtWithSeltaLorIsOwnedOnceSaved()
 	{
 		StartAtTheStore();
-		var sale = Sfs("StartDate", "2000-01-01", "EndDate", "2099-01-01", "SalePrice", 1200);
 		ConfigurationManager.ApplyConfigOverrides(Sfs(
-			"marketCards", new[] { Sfs("shardType", "Stadium", "rarity", "Rare", "id", 2, "shards", 1, "currencyType", "SeltaLor", "cost", 8) },
-			"marketBundles", new[] { Sfs("id", 1, "name", "Slugger Bundle", "currencyType", "Coins", "cost", 900, "packs", new[] { "Bronze" },
+			"marketBundles", new[] { Sfs("id", 2, "name", "Power Bundle", "currencyType", "Coins", "cost", 900, "packs", new[] { "Bronze" },
 				"cards", new[] { Sfs("shardType", "SeltaLor", "shards", 5) }, "saleData", Sfs("StartDate", "2000-01-01", "EndDate", "2099-01-01", "SalePrice", 700)) },
-			"packSales", new[] { Sfs("packName", "Bronze", "saleData", sale) }), false);
+			"packSales", new[] { Sfs("packName", "Bronze", "saleData", Sfs("StartDate", "2000-01-01", "EndDate", "2099-01-01", "SalePrice", 1200)) }), false);
 		ScreenManager.ShowScreen("PlayerHub", false);
 		PlayerLoop.RunFor(0.5f);
 		Market.ShowMarket();
 		PlayerLoop.RunFor(0.5f);
 		Assert.Equal("1,200", GameObject.Find("Store/packBlock/marketItemParent/Bronze/priceLabel").GetComponent<UILabel>().text);
 		Assert.Equal("1,500", GameObject.Find("Store/packBlock/marketItemParent/Bronze/originalPriceLabel").GetComponent<UILabel>().text);
-		Assert.Equal("700", GameObject.Find("Store/bundleBlock/marketItemParent/SluggerBundle/priceLabel").GetComponent<UILabel>().text);
+		Assert.Equal("700", GameObject.Find("Store/bundleBlock/marketItemParent/PowerBundle/priceLabel").GetComponent<UILabel>().text);
 
+		MarketItem stadium = UnityEngine.Object.FindObjectsOfType<MarketItem>().First(item => item.Card != null && item.Card.marketCard.card.type == ShardData.ShardType.Stadium);
 		User user = DatabaseManager.ActiveUser;
-		user.SeltaLor = 10;
-		device.Run("tap Store/dailyCardBlock/marketItemParent/GatewayField");
+		user.SeltaLor = stadium.Card.marketCard.cost + 2;
+		Assert.False(user.OwnsStadium(stadium.Card.marketCard.card.id));
+		device.Run("tap Store/dailyCardBlock/marketItemParent/" + stadium.name);
 		device.Run("tap ModalPopup.OnOKClicked");
 		Assert.Equal(2, user.SeltaLor);
-		Assert.True(Reloaded().OwnsStadium(2));
+		Assert.True(Reloaded().OwnsStadium(stadium.Card.marketCard.card.id));
 	}
 }

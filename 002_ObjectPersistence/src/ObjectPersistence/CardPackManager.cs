@@ -11,7 +11,7 @@ namespace ObjectPersistence
 	/// The card packs: their configurations (the card packs XML), the market's packs, cards and bundles, the
 	/// victory and tournament rewards, the cards packs draw from, and the packs the user has not finished opening.
 	/// Card packs XML: &lt;CardPacks dripPackType="Drip" dripHours="4" maxVideoReductions="3" videoReductionMinutes="30"
-	/// videoReductionWaitMinutes="60"&gt; &lt;Pack .../&gt; (PackData) &lt;MarketPack .../&gt; &lt;Upgrade packType="Gold" modifier="0.5"/&gt; &lt;/CardPacks&gt;
+	/// videoReductionWaitMinutes="60"&gt; &lt;Pack .../&gt; (PackData) &lt;MarketPack .../&gt; &lt;MarketCard .../&gt; &lt;MarketBundle ...&gt; &lt;Upgrade packType="Gold" modifier="0.5"/&gt; &lt;/CardPacks&gt;
 	/// </summary>
 	public class CardPackManager
 	{
@@ -71,6 +71,8 @@ namespace ObjectPersistence
 			VideoReductionWaitTime = TimeSpan.FromMinutes(Number(root, "videoReductionWaitMinutes", 60));
 			m_packConfigs = root.Elements("Pack").Select(PackData.ParseFromXml).ToList();
 			m_marketPacks = root.Elements("MarketPack").Select(MarketPack.ParseFromXml).ToList();
+			m_marketCards = root.Elements("MarketCard").Select(MarketCard.ParseFromXml).ToList();
+			m_marketBundles = root.Elements("MarketBundle").Select(MarketBundle.ParseFromXml).ToList();
 			m_upgradeModifiers = root.Elements("Upgrade").ToDictionary(e => PackData.ParsePackLevel(e.Attribute("packType").Value), e => Number(e, "modifier", DEFAULT_UPGRADE_MODIFIER));
 		}
 
