@@ -106,6 +106,7 @@ public static partial class Scenes
 		GameObject prefabs = Prefabs(market);
 		MarketItem item = Part<MarketItem>(prefabs, "MarketItem");
 		Wire(item, item, "ClickItem");
+		Label(Field<GameObject>(item, "soldOverlay"), "Label", "SOLD");
 		foreach (string block in new[] { "bundleBlock", "dailyCardBlock", "packBlock", "coinBlock", "buckBlock" })
 		{
 			MarketBlock marketBlock = Set(market, block, Bare<MarketBlock>(market.gameObject, block));
