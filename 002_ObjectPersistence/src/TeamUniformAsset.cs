@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using eUniform = ObjectPersistence.UniformData.Uniform;
 
 [Serializable]
 public class TeamUniformAsset : ScriptableObject
