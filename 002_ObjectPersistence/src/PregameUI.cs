@@ -308,7 +308,7 @@ public class PregameUI : ScreenBase
     {
         Debug.Log("PregameUI: TransitionIn");
 
-        NGUITools.SetActive(gameObject, true);
+        base.TransitionIn();
         HideAllStates();
 
         // If onboarding, show onboarding state

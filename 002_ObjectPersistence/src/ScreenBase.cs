@@ -72,9 +72,10 @@ public class ScreenBase : MonoBehaviour
 		ScreenManager.ScreenHidden(this);
 	}
 
-	/// <summary>Hides the screen at once, without a transition.</summary>
+	/// <summary>Hides the screen at once: its TransitionOut's work, without the transition.</summary>
 	public void Hide()
 	{
+		TransitionOut();
 		StopTransition();
 		TransitionOutComplete();
 	}

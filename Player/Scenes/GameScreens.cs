@@ -124,6 +124,10 @@ public static partial class Scenes
 		Field<UIScrollView>(stadiums, "stadiumEntryScrollParent").gameObject.AddMissingComponent<UIGrid>();
 		StadiumEntry entry = Part<StadiumEntry>(prefabs, "StadiumEntry");
 		Wire(entry, entry, "StadiumEntryClick");
+		Colors(entry, ("Green", new Color(0.2f, 0.8f, 0.2f)));
+		UISprite logo = Field<UISprite>(entry, "asgLogo");
+		logo.atlas = logo.gameObject.AddComponent<UIAtlas>();
+		Field<ButtonFlash>(entry, "whiteFlash").gameObject.AddComponent<UISprite>();
 		Set(stadiums, "stadiumEntryPrefab", entry.gameObject);
 
 		StadiumPreviewState preview = PregameState<StadiumPreviewState>(pregame, "StadiumPreviewState");
@@ -137,6 +141,8 @@ public static partial class Scenes
 		PlayerYearGroup yearGroup = Part<PlayerYearGroup>(prefabs, "PlayerYearGroup");
 		Set(yearGroup, "cardPrefab", Part<PlayerSelectCard>(prefabs, "PlayerSelectCard").gameObject);
 		Set(players, "yearGroupPrefab", yearGroup.gameObject);
+		Colors(Field<PlayerSelectBottomBar>(players, "bottomBar"), ("ConsumableLocked", Color.grey), ("ConsumableLabelLocked", Color.grey),
+			("ConsumableUnlocked", Color.white), ("ConsumableLabelUnlocked", Color.white));
 		Button(players, "PlayButton", "PlayClick", null);
 
 		ItemSelectState items = PregameState<ItemSelectState>(pregame, "ItemSelectState");
@@ -150,6 +156,13 @@ public static partial class Scenes
 		Set(pregame, "itemSelectState", items);
 		Set(pregame, "itemPreviewState", PregameState<ItemPreviewState>(pregame, "ItemPreviewState"));
 		Button(pregame, "BackButton", "OnBackButtonClick", "BACK");
+	}
+
+	/// <summary>The named colours an element's ColorSettings holds.</summary>
+	private static void Colors(Component owner, params (string, Color)[] colors)
+	{
+		Set(owner.gameObject.AddMissingComponent<ColorSettings>(), "colors", new List<ColorSettings.NamedColor>(
+			System.Array.ConvertAll(colors, c => new ColorSettings.NamedColor { name = c.Item1, color = c.Item2 })));
 	}
 
 	private static T PregameState<T>(PregameUI pregame, string name) where T : PregameUIState

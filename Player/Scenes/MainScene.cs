@@ -36,12 +36,8 @@ public static partial class Scenes
 		};
 
 		GameObject batter = new GameObject("Batter");
-		Animator batterAnimator = batter.AddComponent<Animator>();
-		batterAnimator.avatar = new Avatar();
-		batterAnimator.runtimeAnimatorController = new RuntimeAnimatorController();
-		PlayerModel model = batter.AddComponent<PlayerModel>();
-		model.m_animator = batterAnimator;
-		model.m_bodyTypes = new[] { new PlayerModelBodyType { AnimatorController = batterAnimator.runtimeAnimatorController, LODCollection = new PlayerModelLODCollection[0] } };
+		PlayerModel model = (PlayerModel)PlayerModelRig(batter);
+		model.m_animator.avatar = new Avatar();
 		model.m_stadiumCamera = stadiumCamera;
 
 		GameObject pitcherObject = new GameObject("Pitcher");

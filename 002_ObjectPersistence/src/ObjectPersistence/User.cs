@@ -780,14 +780,24 @@ namespace ObjectPersistence
         }
 
         /// <summary>Adds a finished game's stats to the career of its mode, and notes the coin boosts it was played with.</summary>
+        private object m_statsGame;
+        private float[] m_statsCounted;
+
+        /// <summary>A game's running totals, given at each round's end and at its end: the career gets what this game has not given yet.</summary>
         public void UpdateStats(float[] stats, bool isAuthentic, bool isSinglePlayer)
         {
+            if (m_statsCounted == null || m_statsGame != (object)GameManagerBase.Instance)
+            {
+                m_statsGame = GameManagerBase.Instance;
+                m_statsCounted = new float[stats.Length];
+            }
             StatsTracker.eStatType[] types = UserStore.ModeCareerStatsType[isAuthentic ? 1 : 0][isSinglePlayer ? 1 : 0];
             List<float> career = CareerStats(isAuthentic, isSinglePlayer);
             for (int i = 0; i < types.Length; i++)
             {
-                career[i] += stats[(int)types[i]];
+                career[i] += stats[(int)types[i]] - m_statsCounted[(int)types[i]];
             }
+            m_statsCounted = (float[])stats.Clone();
             foreach (IConsumable used in new[] { PassiveConsumableUsed, ActiveConsumableUsed })
             {
                 if (used != null && used.Effect == ConsumableStore.eEffect.X2Coins) WasUsing2TimesCoins = true;
