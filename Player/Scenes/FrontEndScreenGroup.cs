@@ -1,4 +1,5 @@
-// FrontEndScreenGroup: the front end's screens, one root object each, named as the code shows them.
+// FrontEndScreenGroup: the front end's screens, one root object each, named as the code shows them, and its bottom
+// bar (it goes with the front end when a game loads).
 using UnityEngine;
 
 public static partial class Scenes
@@ -29,6 +30,11 @@ public static partial class Scenes
 		Button(menu, "AccountButton", "OnAccountClicked", "ACCOUNT");
 		Button(menu, "FreePackButton", "OnFreePackClicked", "FREE PACK");
 
+		BottomNav nav = new GameObject("BottomNav").AddComponent<BottomNav>();
+		nav.buttons = new[] { NavButton(nav, "MainMenu", "OnHomeClicked", "HOME"), NavButton(nav, "PlayerHub", "OnPlayerHubClicked", "PLAYERS"),
+			NavButton(nav, "Store", "OnStoreClicked", "STORE"), NavButton(nav, "Objectives", "OnObjectivesClicked", "OBJECTIVES"),
+			NavButton(nav, "Inbox", "OnInboxClicked", "INBOX") };
+
 		Account account = new GameObject("Account").AddComponent<Account>();
 		Button(account, "LoginButton", "OnLoginClicked", "SIGN IN");
 		Button(account, "NicknameButton", "OnNicknameClicked", "NICKNAME");
@@ -36,10 +42,14 @@ public static partial class Scenes
 		Button(account, "BackButton", "OnBackClicked", "BACK");
 
 		foreach (string name in new[] { "Inventory", "Objectives", "SeasonPassScreen", "Inbox", "NewsFeed",
-			"Ranking", "Login", "EnterNickname", "TutorialMode", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
+			"Ranking", "PregameUI", "JoinGameScreen", "LookingForOpponentScreen",
 			"TournamentScreen" })
 			AddScreen(name, name);
 		OptionsScreen(AddScreen("Options", "Options"));
+		TutorialMode tutorial = new GameObject("TutorialMode").AddComponent<TutorialMode>();
+		Set(tutorial, "m_bodyLabel", Label(tutorial.gameObject, "Body", ""));
+		LoginScreen(new GameObject("Login").AddComponent<Login>());
+		NicknameScreen(new GameObject("EnterNickname").AddComponent<EnterNickname>());
 		BuildStoreScreens("FrontEndScreenGroup");
 		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
@@ -50,7 +60,7 @@ public static partial class Scenes
 		BuildNetScreens("FrontEndScreenGroup");
 	}
 
-	/// <summary>The options screen's switches (a knob the player drags; its release sends OnButtonRelease), version label and buttons.</summary>
+	/// <summary>The options screen's switches (a knob the player drags sideways; its release sends OnButtonRelease), version label and buttons.</summary>
 	private static void OptionsScreen(Component options)
 	{
 		if (options == null) return;
@@ -62,6 +72,10 @@ public static partial class Scenes
 			UIButtonMessage release = option.m_button.AddComponent<UIButtonMessage>();
 			release.target = option.gameObject;
 			release.functionName = "OnButtonRelease";
+			release.trigger = UIButtonMessage.Trigger.OnRelease;
+			UIDragObject drag = option.m_button.AddComponent<UIDragObject>();
+			drag.target = option.m_button.transform;
+			drag.dragMovement = Vector3.right;
 			option.m_buttonDot = Child(option.m_button, "Dot").AddComponent<UISprite>();
 			option.m_buttonOnLabel = Label(option.gameObject, "On", "ON");
 			option.m_buttonOffLabel = Label(option.gameObject, "Off", "OFF");
@@ -71,5 +85,42 @@ public static partial class Scenes
 		Set(options, "m_restoreButton", Button(options, "RestoreButton", "OnRetrievePurchasesClicked", "RESTORE PURCHASES").gameObject);
 		Set(options, "m_tutorialButton", Button(options, "TutorialButton", "OnTutorialClicked", "TUTORIAL").gameObject);
 		Button(options, "BackButton", "OnBackClicked", "BACK");
+	}
+
+	/// <summary>The sign-in screen: its email and password fields (each lights up when touched) and its buttons.</summary>
+	private static void LoginScreen(Login login)
+	{
+		login.emailInput = InputField(login, "Email");
+		login.passwordInput = InputField(login, "Password");
+		foreach (UIInput input in new[] { login.emailInput, login.passwordInput })
+		{
+			LoginInput field = input.gameObject.AddComponent<LoginInput>();
+			Set(field, "m_inputBacking", input.GetComponentInChildren<UISprite>());
+			Set(field, "m_inputLabel", input.label);
+			Set(field, "m_inputTabLabel", Label(input.gameObject, "Tab", input.name.ToUpper()));
+			Set(field, "m_loginScreen", login);
+		}
+		Button(login, "LoginButton", "OnLoginClicked", "SIGN IN");
+		Button(login, "BackButton", "OnBackClicked", "BACK");
+	}
+
+	/// <summary>The nickname screen: its field (lights up when touched) and the save button.</summary>
+	private static void NicknameScreen(EnterNickname screen)
+	{
+		screen.nicknameInput = InputField(screen, "Nickname");
+		NicknameInput field = screen.nicknameInput.gameObject.AddComponent<NicknameInput>();
+		Set(field, "m_inputBacking", screen.nicknameInput.GetComponentInChildren<UISprite>());
+		Set(field, "m_inputLabel", screen.nicknameInput.label);
+		Set(field, "m_nicknameScreen", screen);
+		Button(screen, "SaveButton", "OnSaveNicknameClicked", "SAVE");
+	}
+
+	private static UIInput InputField(Component screen, string name)
+	{
+		UIInput input = Child(screen.gameObject, name).AddComponent<UIInput>();
+		input.gameObject.AddComponent<BoxCollider>();
+		Child(input.gameObject, "Backing").AddComponent<UISprite>();
+		input.label = Label(input.gameObject, "Label", "");
+		return input;
 	}
 }
