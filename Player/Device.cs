@@ -1,6 +1,6 @@
 // The host's device and screen: one command a line.
 //   tap Component.Method [arg]   presses the button the scene wires to that handler (else calls it, as the button would)
-//   tap path/to/object           touches that object: it gets OnClick
+//   tap path/to/object           touches that object: it gets OnClick (the path may hold spaces)
 //   type Component.field text    types text into that input
 //   swing x y                    a finger touches the screen's middle, drags to (x, y) and lets go there, a frame each
 //   drag path/to/object dx       a finger presses that object, drags it dx pixels across and lets go, a frame each
@@ -30,7 +30,7 @@ public class Device
 			case "wait": PlayerLoop.RunFor(float.Parse(target, System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "look": Look(); break;
 			case "back": Input.Key(KeyCode.Escape); PlayerLoop.RunFrame(); break;
-			case "tap": Tap(target, rest); PlayerLoop.RunFrame(); break;
+			case "tap": if (target.Contains("/") && rest != null) { target += " " + rest; rest = null; } Tap(target, rest); PlayerLoop.RunFrame(); break;
 			case "type": Type(target, rest ?? ""); PlayerLoop.RunFrame(); break;
 			case "drag": Drag(target, float.Parse(rest ?? "0", System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "swing": Swing(float.Parse(target, System.Globalization.CultureInfo.InvariantCulture), float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;

@@ -289,6 +289,7 @@ public class PregameUI : ScreenBase
         }
         else
         {
+            proceedingToGame = false;
             ItemSelect.ShowPregamePassiveSelect();
         }
     }

@@ -139,10 +139,11 @@ public static partial class Scenes
 		PlayerSelectState players = PregameState<PlayerSelectState>(pregame, "PlayerSelectState");
 		Field<UIScrollView>(players, "yearScroll").gameObject.AddMissingComponent<UICenterOnChild>();
 		PlayerYearGroup yearGroup = Part<PlayerYearGroup>(prefabs, "PlayerYearGroup");
-		Set(yearGroup, "cardPrefab", Part<PlayerSelectCard>(prefabs, "PlayerSelectCard").gameObject);
+		PlayerSelectCard card = Part<PlayerSelectCard>(prefabs, "PlayerSelectCard");
+		Wire(Field<PlayerButtonCard>(card, "playerCard"), Field<PlayerButtonCard>(card, "playerCard"), "FireButtonClick");
+		Set(yearGroup, "cardPrefab", card.gameObject);
 		Set(players, "yearGroupPrefab", yearGroup.gameObject);
-		Colors(Field<PlayerSelectBottomBar>(players, "bottomBar"), ("ConsumableLocked", Color.grey), ("ConsumableLabelLocked", Color.grey),
-			("ConsumableUnlocked", Color.white), ("ConsumableLabelUnlocked", Color.white));
+		WireBottomBar(players, Field<PlayerSelectBottomBar>(players, "bottomBar"));
 		Button(players, "PlayButton", "PlayClick", null);
 
 		ItemSelectState items = PregameState<ItemSelectState>(pregame, "ItemSelectState");
@@ -156,6 +157,28 @@ public static partial class Scenes
 		Set(pregame, "itemSelectState", items);
 		Set(pregame, "itemPreviewState", PregameState<ItemPreviewState>(pregame, "ItemPreviewState"));
 		Button(pregame, "BackButton", "OnBackButtonClick", "BACK");
+	}
+
+	/// <summary>Player select's bar: its gear cards (each opens item select at its type) and boost buttons, behind their disablers.</summary>
+	private static void WireBottomBar(PlayerSelectState players, PlayerSelectBottomBar bar)
+	{
+		Colors(bar, ("ConsumableLocked", Color.grey), ("ConsumableLabelLocked", Color.grey), ("ConsumableUnlocked", Color.white), ("ConsumableLabelUnlocked", Color.white));
+		foreach (var gear in new[] { ("Bat", ObjectPersistence.EquipmentStore.eEquipmentType.Bat), ("Glove", ObjectPersistence.EquipmentStore.eEquipmentType.Glove), ("Cleat", ObjectPersistence.EquipmentStore.eEquipmentType.Cleat) })
+		{
+			PlayerSelectEquipmentCard card = Field<PlayerSelectEquipmentCard>(bar, "current" + gear.Item1 + "Card");
+			Set(card, "defaultEquipmentType", gear.Item2);
+			Set(card, "positiveColor", Color.green);
+			Set(card, "negativeColor", Color.red);
+			Field<ButtonFlash>(card, "whiteFlash").gameObject.AddMissingComponent<UISprite>();
+			Wire(card, card, "ClickEquipment");
+			Set(Field<PlayerSelectButtonDisabler>(bar, gear.Item1.ToLower() + "Disabler"), "button", card.GetComponent<UIButton>());
+		}
+		UISprite active = Field<UISprite>(bar, "activeCardSprite");
+		Wire(active, players, "ShowActiveConsumables");
+		Set(Field<PlayerSelectButtonDisabler>(bar, "activeDisabler"), "button", active.GetComponent<UIButton>());
+		GameObject passive = Child(bar.gameObject, "PassiveButton");
+		Wire(passive.transform, players, "ShowPassiveConsumables");
+		Set(Field<PlayerSelectButtonDisabler>(bar, "passiveDisabler"), "button", passive.GetComponent<UIButton>());
 	}
 
 	/// <summary>The named colours an element's ColorSettings holds.</summary>
