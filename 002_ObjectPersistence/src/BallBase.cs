@@ -316,6 +316,8 @@ public class BallBase : MonoBehaviour
 			GameMode = GameMode.GetGameMode(),
 		};
 		AwardBonusBall(stats);
+		List<ObjectPersistence.UserObjectiveProgress> completedObjectives;
+		ObjectPersistence.ObjectivesManager.Instance.MarkHomeRunHit(m_lastHomeRun, out completedObjectives);
 		OnHomeRun(m_lastHomeRun, isRecord);
 		GameEventManager.OnHomeRunHit(m_hrCount);
 	}

@@ -33,6 +33,11 @@ public class GameManagerBase : MonoBehaviour
 		get { return GameMode.GetGameMode() == eGameMode.Authentic && GameMode.GetPlayMode() == ePlayMode.SinglePlayer; }
 	}
 
+	private static bool IsHeadToHead
+	{
+		get { return GameMode.GetGameMode() == eGameMode.HeadToHead; }
+	}
+
 	private static bool UsesArcadePaths
 	{
 		get { return GameMode.GetGameMode() == eGameMode.Arcade || GameMode.GetGameMode() == eGameMode.Onboarding; }
@@ -94,6 +99,10 @@ public class GameManagerBase : MonoBehaviour
 		{
 			Timer.Instance.TimeTicking = true;
 		}
+		if (IsHeadToHead)
+		{
+			MultiplayerManager.Instance.MarkPlayerReady();
+		}
 		if (GameMode.GetGameMode() == eGameMode.Onboarding)
 		{
 			OnboardingManager.Instance.WalkUpDone();
@@ -131,11 +140,11 @@ public class GameManagerBase : MonoBehaviour
 			}
 
 			yield return new WaitForSeconds(m_timeBetweenPitches);
-			while (hud.isHomeRunPlaying || (OnboardingManager.Instance != null && !OnboardingManager.Instance.ReadyForPitch))
+			while (hud.isHomeRunPlaying || (OnboardingManager.Instance != null && !OnboardingManager.Instance.ReadyForPitch) || (IsHeadToHead && !MultiplayerManager.Instance.IsGameStarted))
 			{
 				yield return null;
 			}
-			if (!ball.IsGameActive || !Pitcher.Instance.PitcherStartedPitching || (GameMode.GetGameMode() == eGameMode.Arcade && Timer.Instance.TimeLeft <= 0f))
+			if (!ball.IsGameActive || !Pitcher.Instance.PitcherStartedPitching || (GameMode.GetGameMode() == eGameMode.Arcade && Timer.Instance.TimeLeft <= 0f) || (IsHeadToHead && MultiplayerManager.Instance.IsGameTimedOut))
 			{
 				break;
 			}
@@ -151,6 +160,10 @@ public class GameManagerBase : MonoBehaviour
 				yield return null;
 			}
 			Pitcher.Instance.PitchComplete();
+			if (IsHeadToHead && MultiplayerManager.Instance.ActiveGame != null)
+			{
+				MultiplayerManager.Instance.UpdateLocalPlayerScore(ball.HRCount, Mathf.RoundToInt(StatsTracker.Instance.GetStat(StatsTracker.eStatType.TotalDistance)), Mathf.RoundToInt(ball.LongestHR));
+			}
 			yield return new WaitForSeconds(1.0f);
 			while (hud.isHomeRunPlaying)
 			{

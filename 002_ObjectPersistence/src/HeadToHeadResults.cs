@@ -43,7 +43,7 @@ public class HeadToHeadResults : ScreenBase
 
     public void OnContinueClick()
     {
-        ScreenManager.ShowScreen("MainMenu", false);
+        ScreenManager.LoadToFrontEnd();
     }
 	
 	

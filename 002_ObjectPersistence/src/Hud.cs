@@ -49,9 +49,16 @@ public class Hud : ScreenBase
 		NGUITools.SetActive(m_pointsLabel.gameObject, arcade);
 		NGUITools.SetActive(m_totalPoints.gameObject, arcade);
 		NGUITools.SetActive(battingTutorialHud.gameObject, GameMode.GetGameMode() == eGameMode.Onboarding);
+		if (GameMode.GetGameMode() == eGameMode.HeadToHead)
+		{
+			NGUITools.SetActive(m_versusPanel, true);
+			MultiplayerManager.Instance.GameEndEvent -= OnHeadToHeadEnded;
+			MultiplayerManager.Instance.GameEndEvent += OnHeadToHeadEnded;
+		}
 		if (!GameManagerBase.Instance.IsAtBat)
 		{
 			m_canPause = true;
+			m_gameEnded = false;
 			GameManagerBase.Instance.StartAtBat();
 		}
 	}
@@ -80,6 +87,33 @@ public class Hud : ScreenBase
 			m_clockLabel.text = ClockText(Timer.Instance.TotalTime);
 			m_outsLabel.text = GameManagerBase.Instance.UsesAuthenticAI ? "OUTS " + ball.Outs + "/" + GameManagerBase.Instance.OutsPerRound : "OUTS " + ball.Outs;
 		}
+		if (GameMode.GetGameMode() == eGameMode.HeadToHead)
+		{
+			HeadToHeadUpdate();
+		}
+	}
+
+	// Head to head: the match's clock and the opponent's home runs; when the clock runs out the match is complete here.
+	private void HeadToHeadUpdate()
+	{
+		HeadToHeadGame game = MultiplayerManager.Instance.ActiveGame;
+		if (game == null)
+		{
+			return;
+		}
+		SetTimeLeft(game.is_started ? game.SecondsRemaining : game.round_duration_seconds);
+		HeadToHeadGamePlayer opponent = game.GetOpponentPlayer();
+		if (opponent != null)
+		{
+			m_versusLabel.text = opponent.nickname + " HR " + opponent.hr_total;
+		}
+		MultiplayerManager.Instance.CheckForMatchComplete();
+	}
+
+	private void OnHeadToHeadEnded(HeadToHeadGame game)
+	{
+		MultiplayerManager.Instance.GameEndEvent -= OnHeadToHeadEnded;
+		GameEnded();
 	}
 
 	private static string ClockText(int seconds)
@@ -176,12 +210,20 @@ public class Hud : ScreenBase
 			stats.SetStat(StatsTracker.eStatType.PositionTotal, place);
 			stats.SetStat(place == 1 ? StatsTracker.eStatType.GamesWon : StatsTracker.eStatType.GamesLost, 1);
 		}
+		else if (GameMode.GetGameMode() == eGameMode.HeadToHead)
+		{
+			stats.SetStat(MultiplayerManager.Instance.CompletedGame.LocalPlayerVictory() ? StatsTracker.eStatType.GamesWon : StatsTracker.eStatType.GamesLost, 1);
+		}
 		stats.EndOfMatch(GameMode.GetGameMode() == eGameMode.Authentic, GameMode.GetPlayMode() == ePlayMode.SinglePlayer);
 
 		if (arcade)
 		{
 			ArcadeObjectivesManager.Instance.SaveObjectivesProgress();
 			ScreenManager.ShowScreen("PostGameArcade", false);
+		}
+		else if (GameMode.GetGameMode() == eGameMode.HeadToHead)
+		{
+			ScreenManager.ShowScreen("HeadToHeadResults", false);
 		}
 		else
 		{

@@ -52,6 +52,7 @@ public static partial class Scenes
 		GameObject arcade = Child(modes, "Arcade");
 		BallBase arcadeBall = AddBall<BallArcade>(arcade);
 		GameObject headToHead = Child(modes, "HeadToHead");
+		AddBall<Ball>(headToHead);
 		foreach (GameObject holder in new[] { authentic, arcade, headToHead })
 			holder.SetActive(false);
 		Set(forMode, "m_authentic", authentic);
