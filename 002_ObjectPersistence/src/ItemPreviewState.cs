@@ -34,6 +34,30 @@ public class ItemPreviewState : PregameUIState
         descriptionLabel.text = equipment.Description;
     }
 
+    // The previewed player or gear, when owned, is the one the user plays with; player select shows it.
+    public void EquipClick()
+    {
+        if (shownPlayer != null && DatabaseManager.ActiveUser.OwnsPlayer(shownPlayer.Id))
+        {
+            DatabaseManager.ActiveUser.PlayerUsed = shownPlayer.Id;
+        }
+        else if (shownEquipment != null && DatabaseManager.ActiveUser.OwnsEquipment(shownEquipment))
+        {
+            if (shownEquipment.Type == EquipmentStore.eEquipmentType.Bat)
+                DatabaseManager.ActiveUser.SetBat(shownEquipment.Id);
+            else if (shownEquipment.Type == EquipmentStore.eEquipmentType.Glove)
+                DatabaseManager.ActiveUser.SetGlove(shownEquipment.Id);
+            else
+                DatabaseManager.ActiveUser.SetCleat(shownEquipment.Id);
+        }
+        else
+        {
+            return;
+        }
+        DatabaseManager.UserDb.SaveList();
+        PregameUI.Instance.ShowPlayerSelectState();
+    }
+
     public override void Rebuild()
     {
         if (shownPlayer != null)

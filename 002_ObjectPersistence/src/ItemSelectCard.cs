@@ -81,6 +81,10 @@ public class ItemSelectCard : MonoBehaviour
 		{
 			OnItemClick(m_equipment);
 		}
+		else if (PregameUI.Instance != null)
+		{
+			PregameUI.Instance.ShowItemPreviewState(m_equipment);
+		}
 	}
 
 	private ShardData CurrentShard()

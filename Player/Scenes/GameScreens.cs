@@ -148,14 +148,19 @@ public static partial class Scenes
 
 		ItemSelectState items = PregameState<ItemSelectState>(pregame, "ItemSelectState");
 		Field<UIScrollView>(items, "scrollParent").gameObject.AddMissingComponent<UIGrid>();
-		Set(items, "itemPreviewPrefab", Part<ItemSelectCard>(prefabs, "ItemSelectCard").gameObject);
-		Set(items, "consumablePreviewPrefab", Part<ConsumableSelectCard>(prefabs, "ConsumableSelectCard").gameObject);
+		ItemSelectCard itemCard = Part<ItemSelectCard>(prefabs, "ItemSelectCard");
+		Wire(itemCard, itemCard, "ClickItem");
+		Set(items, "itemPreviewPrefab", itemCard.gameObject);
+		ConsumableSelectCard boostCard = Part<ConsumableSelectCard>(prefabs, "ConsumableSelectCard");
+		Wire(Set(boostCard, "cardButton", boostCard.gameObject.AddMissingComponent<UIButton>()), boostCard, "ClickCard");
+		Set(items, "consumablePreviewPrefab", boostCard.gameObject);
 
 		Set(pregame, "stadiumSelectState", stadiums);
 		Set(pregame, "stadiumPreviewState", preview);
 		Set(pregame, "playerSelectState", players);
 		Set(pregame, "itemSelectState", items);
-		Set(pregame, "itemPreviewState", PregameState<ItemPreviewState>(pregame, "ItemPreviewState"));
+		ItemPreviewState itemPreview = Set(pregame, "itemPreviewState", PregameState<ItemPreviewState>(pregame, "ItemPreviewState"));
+		Button(itemPreview, "EquipButton", "EquipClick", "EQUIP");
 		Button(pregame, "BackButton", "OnBackButtonClick", "BACK");
 	}
 
