@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ObjectPersistence;
+using Sfs2X.Server;
+using Sfs2X.Server.Game;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -55,7 +58,7 @@ public class GameTests : IDisposable
 
 	// Waits for the next pitch, lets the finger go the given seconds before the ball reaches the plate less the
 	// swing's half second, and plays on until the swing has met the ball or missed it.
-	private static BallBase SwingAt(float x, float y, float early)
+	internal static BallBase SwingAt(float x, float y, float early)
 	{
 		BallBase ball = BallBase.Instance;
 		RunUntil(() => ball.PitchState == BallBase.ePitchState.Windup && !ball.Swung, 20f);
@@ -102,6 +105,29 @@ public class GameTests : IDisposable
 		DerbyRound.PlayerInRound user = derby.GetCurrentRound().m_players.Find(p => p.m_player.Id == DatabaseManager.ActiveUser.PlayerUsed);
 		Assert.Equal(ball.HRCount, user.m_homeRuns);
 		Assert.Equal(GameManagerBase.Instance.OutsPerRound, (int)StatsTracker.Instance.GetStat(StatsTracker.eStatType.RoundOuts));
+	}
+
+	[Fact]
+	public void CareerStatsTakeEachGamesRunningTotalsOnceThoughEveryRoundAndTheEndReportThem()
+	{
+		User user = DatabaseManager.ActiveUser;
+		float homeRuns = user.GetCareerStat(StatsTracker.eStatType.HRTotal, true);
+		StartGame(eGameMode.Authentic);
+		StatsTracker stats = StatsTracker.Instance;
+		stats.IncrementStat(StatsTracker.eStatType.HRTotal, 3);
+		stats.EndOfRound(true, true);
+		stats.IncrementStat(StatsTracker.eStatType.HRTotal, 2);
+		stats.EndOfRound(true, true);
+		stats.SetStat(StatsTracker.eStatType.GamesPlayed, 1);
+		stats.EndOfMatch(true, true);
+		Assert.Equal(homeRuns + 5, user.GetCareerStat(StatsTracker.eStatType.HRTotal, true));
+		Assert.Equal(1f, user.GetCareerStat(StatsTracker.eStatType.GamesPlayed, true));
+
+		stats.Reset();
+		SceneManager.Build("MainScene", LoadSceneMode.Additive);
+		stats.IncrementStat(StatsTracker.eStatType.HRTotal, 4);
+		stats.EndOfRound(true, true);
+		Assert.Equal(homeRuns + 9, user.GetCareerStat(StatsTracker.eStatType.HRTotal, true));
 	}
 
 	[Fact]
@@ -156,5 +182,107 @@ public class GameTests : IDisposable
 		Assert.Equal(bucks + panel.EarningsSeltaLor, user.SeltaLor);
 		DatabaseManager.UserDb.Init(false);
 		Assert.Equal(coins + panel.EarningsCoins, DatabaseManager.ActiveUser.Coins);
+	}
+}
+
+// Games entered from the front end as the player enters them: a user past the onboarding, the game server stand-in.
+public class GameFlowTests : IDisposable
+{
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-game-flow-tests-" + Guid.NewGuid().ToString("N"));
+	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
+	private readonly GameServerStandIn server;
+
+	public GameFlowTests()
+	{
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
+		SfsServerStandIn.Instance = new SfsServerStandIn();
+		server = GameServerStandIn.Install(SfsServerStandIn.Instance);
+		typeof(MultiplayerManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		UnityEngine.Random.InitState(5);
+		Scenes.Register();
+		SceneManager.Build("Master", LoadSceneMode.Single);
+		UnityEngine.Object.FindObjectOfType<UserDB>().SkipOnboarding = true;
+		RunUntil(() => ScreenManager.GetLoadedScreen("MainMenu") != null && ScreenManager.GetLoadedScreen("MainMenu").IsShowing, 15f);
+	}
+
+	public void Dispose()
+	{
+		Time.timeScale = 1f;
+		SceneManager.RegisterScene("GameFlowTestsEmpty", () => { });
+		SceneManager.Build("GameFlowTestsEmpty", LoadSceneMode.Single);
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
+		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
+		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+	}
+
+	private static void RunUntil(Func<bool> done, float seconds)
+	{
+		for (float t = 0f; t < seconds && !done(); t += PlayerLoop.FrameStep)
+			PlayerLoop.RunFrame();
+	}
+
+	private static void Press<T>(string method) where T : Component
+	{
+		Assert.True(Buttons.Press(UnityEngine.Object.FindObjectOfType<T>(), method), typeof(T).Name + "." + method);
+		PlayerLoop.RunFrame();
+	}
+
+	private static int LoadedScenes(string name)
+	{
+		return Enumerable.Range(0, SceneManager.sceneCount).Count(i => SceneManager.GetSceneAt(i).name == name);
+	}
+
+	[Fact]
+	public void TheDerbyIsEnteredThroughThePregameStatesLoadingTheGameOnceForOneTicket()
+	{
+		User user = DatabaseManager.ActiveUser;
+		int tickets = user.Tickets;
+		Press<MainMenu>("OnPlayClicked");
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<StadiumEntry>() != null, 2f);
+		StadiumEntry owned = UnityEngine.Object.FindObjectsOfType<StadiumEntry>().Single(e => e.transform.Find("infoLabel").GetComponent<UILabel>().text == "OWNED");
+		Assert.True(Buttons.Press(owned, "StadiumEntryClick"));
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<StadiumPreviewState>() != null, 2f);
+		Press<StadiumPreviewState>("OnPlayButtonClick");
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "ItemSelect", 3f);
+		Press<ItemSelect>("OnSkipButtonClick");
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<ModalTutorials>() != null && LoadedScenes("MainScene") > 0, 20f);
+		Press<ModalTutorials>("OnContinueClicked");
+		PlayerLoop.RunFor(5f);
+
+		Assert.Equal("RoundResults", ScreenManager.GetCurrentScreenName());
+		Assert.Equal(1, LoadedScenes("MainScene"));
+		Assert.Equal(tickets - 1, user.Tickets);
+		Assert.False(ScreenManager.Instance.LoadingScreenObject.activeInHierarchy);
+		Assert.Equal(eGameMode.Authentic, GameMode.GetGameMode());
+		Assert.Equal(8, AuthenticAI.Instance.GetCurrentRound().m_players.Count);
+	}
+
+	[Fact]
+	public void AHeadToHeadGameSendsItsScoreAndEndsOnTheResultsTheServerDecided()
+	{
+		PlayerPrefs.SetInt("PlayerLevelDistance", 5000);
+		Press<MainMenu>("OnRankingClicked");
+		PlayerLoop.RunFor(3f);
+		Press<TournamentButton>("OnButtonClick");
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<PlayerSelectState>() != null, 2f);
+		Press<PlayerSelectState>("PlayClick");
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "Hud", 30f);
+		Assert.Equal(eGameMode.HeadToHead, GameMode.GetGameMode());
+		UnityEngine.Object.FindObjectOfType<Paths>().testPath = 0;
+
+		BallBase ball = GameTests.SwingAt(667f, 375f, 0f);
+		Assert.True(ball.HitHRCollider);
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "HeadToHeadResults", 120f);
+		PlayerLoop.RunFor(1f);
+
+		GameServerStandIn.HeadToHeadGame played = server.Games.Single();
+		HeadToHeadGame completed = MultiplayerManager.Instance.CompletedGame;
+		Assert.Equal("HeadToHeadResults", ScreenManager.GetCurrentScreenName());
+		Assert.Equal(ball.HRCount, played.Sides[0].HrTotal);
+		Assert.True(played.Sides[0].Complete);
+		Assert.Equal(played.Sides[0].Winner, completed.LocalPlayerVictory());
+		Assert.Equal(ball.HRCount.ToString(), GameObject.Find("HeadToHeadResults/Player1/hrTotalAmtLabel").GetComponent<UILabel>().text);
+		Assert.Equal(1f, DatabaseManager.ActiveUser.GetCareerStat(StatsTracker.eStatType.GamesPlayed, false));
 	}
 }

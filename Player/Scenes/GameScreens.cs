@@ -24,6 +24,8 @@ public static partial class Scenes
 		else if (scene == "FrontEndScreenGroup")
 		{
 			WirePregameUI(Object.FindObjectOfType<PregameUI>());
+			ItemSelect boosts = Object.FindObjectOfType<ItemSelect>();
+			Wire(Field<UIButton>(boosts, "skipContinueButton"), boosts, "OnSkipButtonClick");
 			BuildDerbyResults();
 			BuildResultScreen();
 		}
