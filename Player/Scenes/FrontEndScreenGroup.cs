@@ -22,13 +22,14 @@ public static partial class Scenes
 		MainMenu menu = new GameObject("MainMenu").AddComponent<MainMenu>();
 		Button(menu, "PlayButton", "OnPlayClicked", "PLAY");
 		Button(menu, "ArcadeButton", "OnArcadeClicked", "ARCADE");
-		Button(menu, "SeasonPassButton", "OnSeasonPassClicked", "SEASON PASS");
+		SeasonPassHomeButton(menu, Button(menu, "SeasonPassButton", "OnSeasonPassClicked", "SEASON PASS"));
 		Button(menu, "NewsButton", "OnNewsClicked", "NEWS");
 		Button(menu, "RankingButton", "OnRankingClicked", "RANKING");
 		Button(menu, "OptionsButton", "OnOptionsClicked", "OPTIONS");
 		Button(menu, "TutorialButton", "OnTutorialClicked", "TUTORIAL");
 		Button(menu, "AccountButton", "OnAccountClicked", "ACCOUNT");
 		Button(menu, "FreePackButton", "OnFreePackClicked", "FREE PACK");
+		PackSlots(menu);
 
 		BottomNav nav = new GameObject("BottomNav").AddComponent<BottomNav>();
 		nav.buttons = new[] { NavButton(nav, "MainMenu", "OnHomeClicked", "HOME"), NavButton(nav, "PlayerHub", "OnPlayerHubClicked", "PLAYERS"),
@@ -51,8 +52,9 @@ public static partial class Scenes
 		LoginScreen(new GameObject("Login").AddComponent<Login>());
 		NicknameScreen(new GameObject("EnterNickname").AddComponent<EnterNickname>());
 		BuildStoreScreens("FrontEndScreenGroup");
-		foreach (string name in new[] { "Credits", "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
+		foreach (string name in new[] { "SelectGameMode", "YearSelect", "MPGameList", "ModeScreen", "MPScorecard2015" })
 			AddScreen(name, "ScreenBaseTemplate");
+		CreditsScreen(AddScreen("Credits", "ScreenBaseTemplate"));
 		BuildGameScreens("FrontEndScreenGroup");
 		BuildProgressScreens("FrontEndScreenGroup");
 		BuildSeasonPassScreens("FrontEndScreenGroup");

@@ -15,6 +15,7 @@ public static partial class Scenes
 		ScreenManager manager = new GameObject("ScreenManager").AddComponent<ScreenManager>();
 		new GameObject("AudioManager").AddComponent<AudioManager>();
 		new GameObject("Background").AddComponent<Background>();
+		AddObject("NotificationsManager", "NotificationsManager");
 		Component splash = AddObject("SplashScreenContent", "SplashScreenContent");
 		if (splash != null)
 		{
@@ -25,6 +26,7 @@ public static partial class Scenes
 			Set(splash, "onboardButtons", Child(splash.gameObject, "OnboardButtons").AddComponent<UIWidget>());
 			Set(splash, "tutorialButtonText", Button(splash, "OnboardButtons/TutorialButton", "OnAdvanceClicked", "START TUTORIAL").GetComponentInChildren<UILabel>());
 			Button(splash, "OnboardButtons/SignInButton", "SignInClicked", "SIGN IN");
+			Set(splash, "m_clearDataBtn", Button(splash, "ClearDataButton", "ClearData", "CLEAR DATA").gameObject).SetActive(false);
 		}
 		Component loading = AddObject("LoadingScreenContent", "LoadingScreenContent");
 		if (loading != null) { manager.LoadingScreenObject = loading.gameObject; loading.gameObject.SetActive(false); }
@@ -60,6 +62,7 @@ public static partial class Scenes
 		RightDropDown dropDown = new GameObject("RightDropDown").AddComponent<RightDropDown>();
 		Button(dropDown, "Tab", "OnTabClicked", "LEADERBOARDS");
 		GameObject panel = Set(dropDown, "panel", Child(dropDown.gameObject, "Panel"));
+		HelpPanel(panel);
 		DropDownLeaderboards leaderboards = Child(panel, "Leaderboards").AddComponent<DropDownLeaderboards>();
 		MainLeaderboardPanel main = Child(leaderboards.gameObject, "Main").AddComponent<MainLeaderboardPanel>();
 		main.gameObject.AddComponent<TransitionTargets>();

@@ -20,6 +20,7 @@ public static partial class Scenes
 		PlayerHubScreen(ScreenObject<PlayerHub>("PlayerHub"));
 		ItemSelectScreen(ScreenObject<ItemSelect>("ItemSelect"));
 		PlayerSelectScreen(ScreenObject<PlayerSelect>("PlayerSelect"));
+		PregameStates(ScreenObject<PregameUI>("PregameUI"));
 	}
 
 	private static T ScreenObject<T>(string name) where T : Component
@@ -37,6 +38,12 @@ public static partial class Scenes
 	private static Component Part(Type type, GameObject parent, string path, int depth)
 	{
 		return On(type, Child(parent, path), depth);
+	}
+
+	/// <summary>A part whose references the builder sets first; Fill gives it the rest.</summary>
+	private static T Bare<T>(GameObject parent, string path) where T : Component
+	{
+		return (T)On(typeof(T), Child(parent, path), int.MaxValue);
 	}
 
 	/// <summary>The component on the object itself, with the parts and sibling components the prefab gives it.</summary>
@@ -99,8 +106,13 @@ public static partial class Scenes
 		GameObject prefabs = Prefabs(market);
 		MarketItem item = Part<MarketItem>(prefabs, "MarketItem");
 		Wire(item, item, "ClickItem");
+		Label(Field<GameObject>(item, "soldOverlay"), "Label", "SOLD");
 		foreach (string block in new[] { "bundleBlock", "dailyCardBlock", "packBlock", "coinBlock", "buckBlock" })
-			Set(Set(market, block, Part<MarketBlock>(market.gameObject, block)), "marketItemPrefab", item.gameObject);
+		{
+			MarketBlock marketBlock = Set(market, block, Bare<MarketBlock>(market.gameObject, block));
+			Set(marketBlock, "marketItemPrefab", item.gameObject);
+			Fill(marketBlock, 0);
+		}
 
 		PackDetailPopup detail = Set(market, "packDetailPopup", Part<PackDetailPopup>(market.gameObject, "PackDetailPopup"));
 		Button(detail, "PurchaseButton", "ClickPurchaseButton", "BUY");
@@ -135,6 +147,16 @@ public static partial class Scenes
 		SetRarityFrames(hub.gameObject);
 	}
 
+	/// <summary>An info popup's buttons (field, handler), each with the label of its own the popup writes in (field).</summary>
+	private static void PopupButtons(MonoBehaviour popup, params (string button, string method, string label)[] buttons)
+	{
+		foreach (var b in buttons)
+		{
+			UIButton button = Set(popup, b.button, Button(popup, b.button, b.method, b.label == null ? b.method.Replace("Player", "").Replace("Item", "").ToUpper() : null));
+			if (b.label != null) Set(popup, b.label, Label(button.gameObject, "Label", string.Empty));
+		}
+	}
+
 	private static T Field<T>(object owner, string name)
 	{
 		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
@@ -143,7 +165,7 @@ public static partial class Scenes
 	private static void ItemSelectScreen(ItemSelect select)
 	{
 		GameObject prefabs = Prefabs(select);
-		ItemGrid grid = Part<ItemGrid>(select.gameObject, "ItemGrid");
+		ItemGrid grid = Bare<ItemGrid>(select.gameObject, "ItemGrid");
 		select.m_itemGrid = grid;
 		grid.scroller = Part<UIScrollView>(grid.gameObject, "Scroller");
 		grid.scroller.gameObject.AddMissingComponent<UIPanel>();
@@ -177,9 +199,10 @@ public static partial class Scenes
 		});
 		Fill(grid, 0);
 
-		ItemInfoPopup info = Set(select, "itemInfoPopup", Part<ItemInfoPopup>(select.gameObject, "ItemInfoPopup"));
-		foreach (var button in new[] { ("buyButton", "PurchaseItem"), ("equipButton", "EquipItem"), ("upgradeButton", "UpgradeItem"), ("unlockButton", "UnlockItem") })
-			Wire(Field<Component>(info, button.Item1), info, button.Item2);
+		ItemInfoPopup info = Set(select, "itemInfoPopup", Bare<ItemInfoPopup>(select.gameObject, "ItemInfoPopup"));
+		PopupButtons(info, ("buyButton", "PurchaseItem", "buyAmountLabel"), ("equipButton", "EquipItem", "equippedLabel"),
+			("upgradeButton", "UpgradeItem", "upgradeAmountLabel"), ("unlockButton", "UnlockItem", null));
+		Fill(info, 0);
 		Button(info, "CloseButton", "Close", "CLOSE");
 		Fill(select, 0);
 		Button(select, "BackButton", "OnBackButtonClick", "BACK");
@@ -194,9 +217,10 @@ public static partial class Scenes
 		PlayerSelectListItem item = list.listItemTemplate.AddComponent<PlayerSelectListItem>();
 		item.label = Label(item.gameObject, "Label", string.Empty);
 		EventDelegate.Add(toggle.onChange, new EventDelegate(item, "HandleSelect"));
-		PlayerInfoPopup info = Set(select, "infoPopup", Part<PlayerInfoPopup>(select.gameObject, "PlayerInfoPopup"));
-		foreach (var button in new[] { ("buyButton", "PurchasePlayer"), ("equipButton", "EquipPlayer"), ("upgradeButton", "UpgradePlayer"), ("unlockButton", "UnlockPlayer"), ("infoButton", "OnInfoClick"), ("closeButton", "Hide") })
-			Wire(Field<Component>(info, button.Item1), info, button.Item2);
+		PlayerInfoPopup info = Set(select, "infoPopup", Bare<PlayerInfoPopup>(select.gameObject, "PlayerInfoPopup"));
+		PopupButtons(info, ("buyButton", "PurchasePlayer", "buckBuyAmountLabel"), ("equipButton", "EquipPlayer", "equippedLabel"),
+			("upgradeButton", "UpgradePlayer", "coinUpgradeAmountLabel"), ("unlockButton", "UnlockPlayer", null), ("infoButton", "OnInfoClick", null), ("closeButton", "Hide", null));
+		Fill(info, 0);
 		Fill(select, 0);
 		Button(select, "BackButton", "OnBackClicked", "BACK");
 	}
@@ -221,21 +245,63 @@ public static partial class Scenes
 		Button(store, "FreeStuffButton", "OnGetFreeStuffClicked", "FREE");
 	}
 
-	/// <summary>The pack open popup, made once as an inactive template; the game clones it for each pack.</summary>
+	private static GameObject packOpenPopupTemplate;
+
+	/// <summary>The pregame screen's player, item and preview states (each with its transition) and the cards they clone.</summary>
+	private static void PregameStates(PregameUI pregame)
+	{
+		GameObject prefabs = Prefabs(pregame);
+		PlayerSelectState players = Set(pregame, "playerSelectState", State<PlayerSelectState>(pregame, "PlayerSelectState"));
+		UIScrollView years = Set(players, "yearScroll", Part<UIScrollView>(players.gameObject, "YearScroll"));
+		years.gameObject.AddMissingComponent<UIPanel>();
+		years.gameObject.AddMissingComponent<UICenterOnChild>();
+		PlayerSelectCard card = Part<PlayerSelectCard>(prefabs, "PlayerSelectCard");
+		Wire(Field<PlayerButtonCard>(card, "playerCard"), Field<PlayerButtonCard>(card, "playerCard"), "FireButtonClick");
+		PlayerYearGroup group = Part<PlayerYearGroup>(prefabs, "PlayerYearGroup");
+		Set(group, "cardPrefab", card.gameObject);
+		Set(players, "yearGroupPrefab", group.gameObject);
+		PlayerSelectBottomBar bar = Set(players, "bottomBar", Part<PlayerSelectBottomBar>(players.gameObject, "BottomBar"));
+		Set(bar.gameObject.AddComponent<ColorSettings>(), "colors", new System.Collections.Generic.List<ColorSettings.NamedColor>(
+			Array.ConvertAll(new[] { "ConsumableLocked", "ConsumableLabelLocked", "ConsumableUnlocked", "ConsumableLabelUnlocked" }, n => new ColorSettings.NamedColor { name = n })));
+		Fill(players, 0);
+		Button(players, "PlayButton", "PlayClick", "PLAY");
+
+		ItemSelectState items = Set(pregame, "itemSelectState", State<ItemSelectState>(pregame, "ItemSelectState"));
+		UIScrollView scroll = Set(items, "scrollParent", Part<UIScrollView>(items.gameObject, "Scroll"));
+		scroll.gameObject.AddMissingComponent<UIPanel>();
+		scroll.gameObject.AddMissingComponent<UIGrid>();
+		ItemSelectCard item = Part<ItemSelectCard>(prefabs, "ItemSelectCard");
+		Set(items, "itemPreviewPrefab", item.gameObject);
+		ConsumableSelectCard boost = Part<ConsumableSelectCard>(prefabs, "ConsumableSelectCard");
+		Wire(Set(boost, "cardButton", boost.gameObject.AddComponent<UIButton>()), boost, "ClickCard");
+		Set(items, "consumablePreviewPrefab", boost.gameObject);
+		Fill(items, 0);
+
+		Fill(Set(pregame, "itemPreviewState", State<ItemPreviewState>(pregame, "ItemPreviewState")), 0);
+		SetRarityFrames(pregame.gameObject);
+	}
+
+	private static T State<T>(PregameUI pregame, string name) where T : PregameUIState
+	{
+		T state = Bare<T>(pregame.gameObject, name);
+		state.gameObject.AddMissingComponent<PregameUITransition>();
+		return state;
+	}
+
+	/// <summary>The pack open popup, made once as an inactive template that lasts the session; the game clones it for each pack.</summary>
 	private static UnityEngine.Object PackOpenPopupPrefab()
 	{
-		GameObject holder = GameObject.Find("StorePrefabs");
-		if (holder != null)
-			return holder.transform.Find(Market.PACK_OPEN_POPUP).gameObject;
-		holder = new GameObject("StorePrefabs");
+		if (packOpenPopupTemplate != null)
+			return packOpenPopupTemplate;
+		GameObject holder = packOpenPopupTemplate = new GameObject(Market.PACK_OPEN_POPUP);
 		UnityEngine.Object.DontDestroyOnLoad(holder);
 		holder.SetActive(false);
 
-		PackOpenPopup popup = Child(holder, Market.PACK_OPEN_POPUP).AddComponent<PackOpenPopup>();
+		PackOpenPopup popup = holder.AddComponent<PackOpenPopup>();
 		popup.gameObject.AddComponent<UIPanel>();
-		UIButton next = Button(popup, "NextCardButton", "HandleNextClick", "OPEN PACK!");
+		UIButton next = Button(popup, "NextCardButton", "HandleNextClick", null);
 		Set(popup, "nextCardButton", next.gameObject);
-		Set(popup, "buttonText", next.GetComponentInChildren<UILabel>());
+		Set(popup, "buttonText", Label(next.gameObject, "Label", string.Empty));
 		Set(popup, "upgradePackButton", Button(popup, "UpgradePackButton", "OnPackUpgradeClick", "UPGRADE").gameObject);
 		foreach (var reveal in new[] { ("playerReveal", typeof(PlayerCardReveal), "playerCardAnimator"), ("equipmentReveal", typeof(EquipmentCardReveal), "equipmentCardAnimator"),
 			("boostReveal", typeof(BoostCardReveal), "boostCardAnimator"), ("currencyReveal", typeof(CurrencyCardReveal), "currencyCardAnimator"), ("jerseyReveal", typeof(JerseyCardReveal), "jerseyCardAnimator") })
