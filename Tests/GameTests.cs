@@ -197,7 +197,7 @@ public class GameFlowTests : IDisposable
 		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
 		SfsServerStandIn.Instance = new SfsServerStandIn();
 		server = GameServerStandIn.Install(SfsServerStandIn.Instance);
-		typeof(MultiplayerManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		ResetSingletons();
 		UnityEngine.Random.InitState(5);
 		Scenes.Register();
 		SceneManager.Build("Master", LoadSceneMode.Single);
@@ -214,6 +214,15 @@ public class GameFlowTests : IDisposable
 			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
 		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
 		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+		ResetSingletons();
+	}
+
+	// The game's plain singletons outlive the scenes: the head to head's (bound to the run's network object) and the
+	// achievements' (a game unlocks one) start and end each test empty.
+	private static void ResetSingletons()
+	{
+		foreach (Type single in new[] { typeof(MultiplayerManager), typeof(AchievementsManager) })
+			single.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	private static void RunUntil(Func<bool> done, float seconds)

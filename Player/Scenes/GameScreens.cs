@@ -116,15 +116,13 @@ public static partial class Scenes
 		Set(tutorials, "m_clicky", Button(tutorials, "Mode/ContinueButton", "OnContinueClicked", "CONTINUE").gameObject);
 	}
 
-	// The pregame screen's states as its scene holds them: the stadium list and preview, player select with its year
-	// groups of cards and its bar of gear and boosts, item select and item preview; the templates they clone sit
-	// under the screen's inactive Prefabs object (the parts are filled by the store's Part, as its prefabs are).
+	// The pregame screen's stadium list and preview as its scene holds them (the entry they clone under the screen's
+	// inactive Prefabs), and on the store's player, item and preview states the buttons the pregame's steps press.
 	private static void WirePregameUI(PregameUI pregame)
 	{
-		GameObject prefabs = Prefabs(pregame);
-		StadiumSelectState stadiums = PregameState<StadiumSelectState>(pregame, "StadiumSelectState");
+		StadiumSelectState stadiums = Set(pregame, "stadiumSelectState", PregameState<StadiumSelectState>(pregame, "StadiumSelectState"));
 		Field<UIScrollView>(stadiums, "stadiumEntryScrollParent").gameObject.AddMissingComponent<UIGrid>();
-		StadiumEntry entry = Part<StadiumEntry>(prefabs, "StadiumEntry");
+		StadiumEntry entry = Part<StadiumEntry>(Prefabs(pregame), "StadiumEntry");
 		Wire(entry, entry, "StadiumEntryClick");
 		Colors(entry, ("Green", new Color(0.2f, 0.8f, 0.2f)));
 		UISprite logo = Field<UISprite>(entry, "asgLogo");
@@ -132,44 +130,23 @@ public static partial class Scenes
 		Field<ButtonFlash>(entry, "whiteFlash").gameObject.AddComponent<UISprite>();
 		Set(stadiums, "stadiumEntryPrefab", entry.gameObject);
 
-		StadiumPreviewState preview = PregameState<StadiumPreviewState>(pregame, "StadiumPreviewState");
+		StadiumPreviewState preview = Set(pregame, "stadiumPreviewState", PregameState<StadiumPreviewState>(pregame, "StadiumPreviewState"));
 		Set(preview, "objectiveRows", new List<StadiumObjectiveRow> { Part<StadiumObjectiveRow>(preview.gameObject, "Easy"),
 			Part<StadiumObjectiveRow>(preview.gameObject, "Medium"), Part<StadiumObjectiveRow>(preview.gameObject, "Hard") });
 		Wire(Field<UIButton>(preview, "playButton"), preview, "OnPlayButtonClick");
 		Wire(Field<UIButton>(preview, "buyButton"), preview, "HandleActionButtonClick");
 
-		PlayerSelectState players = PregameState<PlayerSelectState>(pregame, "PlayerSelectState");
-		Field<UIScrollView>(players, "yearScroll").gameObject.AddMissingComponent<UICenterOnChild>();
-		PlayerYearGroup yearGroup = Part<PlayerYearGroup>(prefabs, "PlayerYearGroup");
-		PlayerSelectCard card = Part<PlayerSelectCard>(prefabs, "PlayerSelectCard");
-		Wire(Field<PlayerButtonCard>(card, "playerCard"), Field<PlayerButtonCard>(card, "playerCard"), "FireButtonClick");
-		Set(yearGroup, "cardPrefab", card.gameObject);
-		Set(players, "yearGroupPrefab", yearGroup.gameObject);
+		PlayerSelectState players = Field<PlayerSelectState>(pregame, "playerSelectState");
 		WireBottomBar(players, Field<PlayerSelectBottomBar>(players, "bottomBar"));
-		Button(players, "PlayButton", "PlayClick", null);
-
-		ItemSelectState items = PregameState<ItemSelectState>(pregame, "ItemSelectState");
-		Field<UIScrollView>(items, "scrollParent").gameObject.AddMissingComponent<UIGrid>();
-		ItemSelectCard itemCard = Part<ItemSelectCard>(prefabs, "ItemSelectCard");
+		ItemSelectCard itemCard = Field<GameObject>(Field<ItemSelectState>(pregame, "itemSelectState"), "itemPreviewPrefab").GetComponent<ItemSelectCard>();
 		Wire(itemCard, itemCard, "ClickItem");
-		Set(items, "itemPreviewPrefab", itemCard.gameObject);
-		ConsumableSelectCard boostCard = Part<ConsumableSelectCard>(prefabs, "ConsumableSelectCard");
-		Wire(Set(boostCard, "cardButton", boostCard.gameObject.AddMissingComponent<UIButton>()), boostCard, "ClickCard");
-		Set(items, "consumablePreviewPrefab", boostCard.gameObject);
-
-		Set(pregame, "stadiumSelectState", stadiums);
-		Set(pregame, "stadiumPreviewState", preview);
-		Set(pregame, "playerSelectState", players);
-		Set(pregame, "itemSelectState", items);
-		ItemPreviewState itemPreview = Set(pregame, "itemPreviewState", PregameState<ItemPreviewState>(pregame, "ItemPreviewState"));
-		Button(itemPreview, "EquipButton", "EquipClick", "EQUIP");
+		Button(Field<ItemPreviewState>(pregame, "itemPreviewState"), "EquipButton", "EquipClick", "EQUIP");
 		Button(pregame, "BackButton", "OnBackButtonClick", "BACK");
 	}
 
 	/// <summary>Player select's bar: its gear cards (each opens item select at its type) and boost buttons, behind their disablers.</summary>
 	private static void WireBottomBar(PlayerSelectState players, PlayerSelectBottomBar bar)
 	{
-		Colors(bar, ("ConsumableLocked", Color.grey), ("ConsumableLabelLocked", Color.grey), ("ConsumableUnlocked", Color.white), ("ConsumableLabelUnlocked", Color.white));
 		foreach (var gear in new[] { ("Bat", ObjectPersistence.EquipmentStore.eEquipmentType.Bat), ("Glove", ObjectPersistence.EquipmentStore.eEquipmentType.Glove), ("Cleat", ObjectPersistence.EquipmentStore.eEquipmentType.Cleat) })
 		{
 			PlayerSelectEquipmentCard card = Field<PlayerSelectEquipmentCard>(bar, "current" + gear.Item1 + "Card");
