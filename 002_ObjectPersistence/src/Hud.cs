@@ -196,6 +196,7 @@ public class Hud : ScreenBase
 		}
 		m_gameEnded = true;
 		m_canPause = false;
+		HideVersusPanel();
 		GameManagerBase.Instance.StopAtBat();
 		BallBase.Instance.IsGameActive = false;
 
