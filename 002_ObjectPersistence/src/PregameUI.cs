@@ -289,6 +289,7 @@ public class PregameUI : ScreenBase
         }
         else
         {
+            proceedingToGame = false;
             ItemSelect.ShowPregamePassiveSelect();
         }
     }
@@ -308,7 +309,7 @@ public class PregameUI : ScreenBase
     {
         Debug.Log("PregameUI: TransitionIn");
 
-        NGUITools.SetActive(gameObject, true);
+        base.TransitionIn();
         HideAllStates();
 
         // If onboarding, show onboarding state

@@ -24,6 +24,8 @@ public static partial class Scenes
 		else if (scene == "FrontEndScreenGroup")
 		{
 			WirePregameUI(Object.FindObjectOfType<PregameUI>());
+			ItemSelect boosts = Object.FindObjectOfType<ItemSelect>();
+			Wire(Field<UIButton>(boosts, "skipContinueButton"), boosts, "OnSkipButtonClick");
 			BuildDerbyResults();
 			BuildResultScreen();
 		}
@@ -114,42 +116,60 @@ public static partial class Scenes
 		Set(tutorials, "m_clicky", Button(tutorials, "Mode/ContinueButton", "OnContinueClicked", "CONTINUE").gameObject);
 	}
 
-	// The pregame screen's states as its scene holds them: the stadium list and preview, player select with its year
-	// groups of cards and its bar of gear and boosts, item select and item preview; the templates they clone sit
-	// under the screen's inactive Prefabs object (the parts are filled by the store's Part, as its prefabs are).
+	// The pregame screen's stadium list and preview as its scene holds them (the entry they clone under the screen's
+	// inactive Prefabs), and on the store's player, item and preview states the buttons the pregame's steps press.
 	private static void WirePregameUI(PregameUI pregame)
 	{
-		GameObject prefabs = Prefabs(pregame);
-		StadiumSelectState stadiums = PregameState<StadiumSelectState>(pregame, "StadiumSelectState");
+		StadiumSelectState stadiums = Set(pregame, "stadiumSelectState", PregameState<StadiumSelectState>(pregame, "StadiumSelectState"));
 		Field<UIScrollView>(stadiums, "stadiumEntryScrollParent").gameObject.AddMissingComponent<UIGrid>();
-		StadiumEntry entry = Part<StadiumEntry>(prefabs, "StadiumEntry");
+		StadiumEntry entry = Part<StadiumEntry>(Prefabs(pregame), "StadiumEntry");
 		Wire(entry, entry, "StadiumEntryClick");
+		Colors(entry, ("Green", new Color(0.2f, 0.8f, 0.2f)));
+		UISprite logo = Field<UISprite>(entry, "asgLogo");
+		logo.atlas = logo.gameObject.AddComponent<UIAtlas>();
+		Field<ButtonFlash>(entry, "whiteFlash").gameObject.AddComponent<UISprite>();
 		Set(stadiums, "stadiumEntryPrefab", entry.gameObject);
 
-		StadiumPreviewState preview = PregameState<StadiumPreviewState>(pregame, "StadiumPreviewState");
+		StadiumPreviewState preview = Set(pregame, "stadiumPreviewState", PregameState<StadiumPreviewState>(pregame, "StadiumPreviewState"));
 		Set(preview, "objectiveRows", new List<StadiumObjectiveRow> { Part<StadiumObjectiveRow>(preview.gameObject, "Easy"),
 			Part<StadiumObjectiveRow>(preview.gameObject, "Medium"), Part<StadiumObjectiveRow>(preview.gameObject, "Hard") });
 		Wire(Field<UIButton>(preview, "playButton"), preview, "OnPlayButtonClick");
 		Wire(Field<UIButton>(preview, "buyButton"), preview, "HandleActionButtonClick");
 
-		PlayerSelectState players = PregameState<PlayerSelectState>(pregame, "PlayerSelectState");
-		Field<UIScrollView>(players, "yearScroll").gameObject.AddMissingComponent<UICenterOnChild>();
-		PlayerYearGroup yearGroup = Part<PlayerYearGroup>(prefabs, "PlayerYearGroup");
-		Set(yearGroup, "cardPrefab", Part<PlayerSelectCard>(prefabs, "PlayerSelectCard").gameObject);
-		Set(players, "yearGroupPrefab", yearGroup.gameObject);
-		Button(players, "PlayButton", "PlayClick", null);
-
-		ItemSelectState items = PregameState<ItemSelectState>(pregame, "ItemSelectState");
-		Field<UIScrollView>(items, "scrollParent").gameObject.AddMissingComponent<UIGrid>();
-		Set(items, "itemPreviewPrefab", Part<ItemSelectCard>(prefabs, "ItemSelectCard").gameObject);
-		Set(items, "consumablePreviewPrefab", Part<ConsumableSelectCard>(prefabs, "ConsumableSelectCard").gameObject);
-
-		Set(pregame, "stadiumSelectState", stadiums);
-		Set(pregame, "stadiumPreviewState", preview);
-		Set(pregame, "playerSelectState", players);
-		Set(pregame, "itemSelectState", items);
-		Set(pregame, "itemPreviewState", PregameState<ItemPreviewState>(pregame, "ItemPreviewState"));
+		PlayerSelectState players = Field<PlayerSelectState>(pregame, "playerSelectState");
+		WireBottomBar(players, Field<PlayerSelectBottomBar>(players, "bottomBar"));
+		ItemSelectCard itemCard = Field<GameObject>(Field<ItemSelectState>(pregame, "itemSelectState"), "itemPreviewPrefab").GetComponent<ItemSelectCard>();
+		Wire(itemCard, itemCard, "ClickItem");
+		Button(Field<ItemPreviewState>(pregame, "itemPreviewState"), "EquipButton", "EquipClick", "EQUIP");
 		Button(pregame, "BackButton", "OnBackButtonClick", "BACK");
+	}
+
+	/// <summary>Player select's bar: its gear cards (each opens item select at its type) and boost buttons, behind their disablers.</summary>
+	private static void WireBottomBar(PlayerSelectState players, PlayerSelectBottomBar bar)
+	{
+		foreach (var gear in new[] { ("Bat", ObjectPersistence.EquipmentStore.eEquipmentType.Bat), ("Glove", ObjectPersistence.EquipmentStore.eEquipmentType.Glove), ("Cleat", ObjectPersistence.EquipmentStore.eEquipmentType.Cleat) })
+		{
+			PlayerSelectEquipmentCard card = Field<PlayerSelectEquipmentCard>(bar, "current" + gear.Item1 + "Card");
+			Set(card, "defaultEquipmentType", gear.Item2);
+			Set(card, "positiveColor", Color.green);
+			Set(card, "negativeColor", Color.red);
+			Field<ButtonFlash>(card, "whiteFlash").gameObject.AddMissingComponent<UISprite>();
+			Wire(card, card, "ClickEquipment");
+			Set(Field<PlayerSelectButtonDisabler>(bar, gear.Item1.ToLower() + "Disabler"), "button", card.GetComponent<UIButton>());
+		}
+		UISprite active = Field<UISprite>(bar, "activeCardSprite");
+		Wire(active, players, "ShowActiveConsumables");
+		Set(Field<PlayerSelectButtonDisabler>(bar, "activeDisabler"), "button", active.GetComponent<UIButton>());
+		GameObject passive = Child(bar.gameObject, "PassiveButton");
+		Wire(passive.transform, players, "ShowPassiveConsumables");
+		Set(Field<PlayerSelectButtonDisabler>(bar, "passiveDisabler"), "button", passive.GetComponent<UIButton>());
+	}
+
+	/// <summary>The named colours an element's ColorSettings holds.</summary>
+	private static void Colors(Component owner, params (string, Color)[] colors)
+	{
+		Set(owner.gameObject.AddMissingComponent<ColorSettings>(), "colors", new List<ColorSettings.NamedColor>(
+			System.Array.ConvertAll(colors, c => new ColorSettings.NamedColor { name = c.Item1, color = c.Item2 })));
 	}
 
 	private static T PregameState<T>(PregameUI pregame, string name) where T : PregameUIState
