@@ -89,6 +89,7 @@ public class GameTests : IDisposable
 		RunUntil(() => ball.PitchState == BallBase.ePitchState.Idle, 15f);
 		Assert.Equal(1, ball.HRCount);
 		Assert.Equal(Hud.RoundDistance(onTime).ToString(), GameObject.Find("Hud/HomeRunHud/distanceFt").GetComponent<UILabel>().text.Trim());
+		Assert.Equal(SprayChartMesh.LineColor.HomeRun, UnityEngine.Object.FindObjectOfType<SprayChart>().sprayChartLines.Single().GetLineColor());
 
 		ball = SwingAt(667f, 375f, 0.12f);
 		Assert.True(ball.Distance > 0f && ball.Distance < onTime);

@@ -200,6 +200,12 @@ public class BallBase : MonoBehaviour
 			BallHitField = true;
 			m_state = ePitchState.Done;
 			OnBallLanded();
+			SprayChart sprayChart = FindObjectOfType<SprayChart>();
+			if (sprayChart != null)
+			{
+				sprayChart.CompleteSprayChartLine(transform.position);
+				sprayChart.UpdateSprayChartLineColors(!HitHRCollider ? SprayChartMesh.LineColor.Hit : m_ballType == eBallType.Golden ? SprayChartMesh.LineColor.Golden : SprayChartMesh.LineColor.HomeRun);
+			}
 		}
 	}
 
@@ -250,6 +256,14 @@ public class BallBase : MonoBehaviour
 		GetComponent<Rigidbody>().velocity = Quaternion.Euler(-launchAngle, yaw, 0f) * new Vector3(0f, 0f, speed);
 		m_landTime = Time.time + HangTime(exitVelocity, launchAngle);
 		m_state = ePitchState.InPlay;
+
+		SprayChart sprayChart = FindObjectOfType<SprayChart>();
+		if (sprayChart != null)
+		{
+			sprayChart.FadeOutPreviousLines();
+			sprayChart.AddSprayChartLine(transform.position);
+			sprayChart.InitializeLineSprayChartLine();
+		}
 	}
 
 	private Vector3 LandingPoint()

@@ -88,6 +88,18 @@ public static partial class Scenes
 		Box("Field", new Vector3(0f, -0.5f, 60f), new Vector3(150f, 1f, 150f)).AddComponent<FieldCollider>();
 		Box("Crowd", new Vector3(0f, 10f, 140f), new Vector3(250f, 20f, 10f)).AddComponent<CrowdCollider>();
 		Jumbotron(authenticBall);
+		SprayChart();
+	}
+
+	/// <summary>The spray chart of the balls in play, and the line prefab it loads for each.</summary>
+	private static void SprayChart()
+	{
+		new GameObject("SprayChart").AddComponent<SprayChart>();
+		GameObject prefabs = new GameObject("SprayChartPrefabs");
+		prefabs.SetActive(false);
+		SprayChartLine line = Child(prefabs, "SprayChartLine").AddComponent<SprayChartLine>();
+		line.lineRenderer = line.gameObject.AddComponent<LineRenderer>();
+		Resources.Register("SprayChartLine", () => line.gameObject);
 	}
 
 	private static T AddBall<T>(GameObject holder) where T : BallBase
