@@ -1,46 +1,18 @@
-using System;
 using System.IO;
 using System.Linq;
 using AssetBundles;
 using ContentManagementSystem;
 using ObjectPersistence;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
-public class ContentTests : IDisposable
+public class ContentTests : GameTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-content-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
-
-	public ContentTests()
-	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
-		Scenes.Register();
-	}
-
-	public void Dispose()
-	{
-		SceneManager.RegisterScene("ContentTestsEmpty", () => { });
-		SceneManager.Build("ContentTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
-	}
-
 	// A launch as the player makes it, until the CMS has loaded the content or stopped on a popup.
-	private static void Launch()
+	private static new void Launch()
 	{
-		SceneManager.Build("Loader", LoadSceneMode.Single);
-		for (int i = 0; i < 300 && !(CMS.Instance != null && CMS.Instance.IsComplete) && Live<ModalPopup>() == null; i++)
-			PlayerLoop.RunFrame();
+		Load("Loader", () => CMS.Instance != null && CMS.Instance.IsComplete || Live<ModalPopup>() != null, 300);
 		PlayerLoop.RunFor(1f);
-	}
-
-	private static T Live<T>() where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);
 	}
 
 	private static Vector3[] LetterCenters(Component print, int letters)

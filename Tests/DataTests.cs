@@ -7,35 +7,19 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class DataTests : IDisposable
+public class DataTests : GameTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-data-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
 	private readonly List<string> logs = new List<string>();
 
 	public DataTests()
 	{
-		DestroyAll();
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
 		Application.logMessageReceived += Listen;
-		Scenes.Register();
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		Application.logMessageReceived -= Listen;
-		DestroyAll();
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		Directory.Delete(dataPath, true);
-	}
-
-	/// <summary>Each test starts from an empty world: what earlier tests left, kept through scene loads too, goes.</summary>
-	private static void DestroyAll()
-	{
-		SceneManager.RegisterScene("DataTestsEmpty", () => { });
-		SceneManager.Build("DataTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
+		base.Dispose();
 	}
 
 	private void Listen(string text, string stack, LogType type) { logs.Add(text); }
@@ -45,7 +29,7 @@ public class DataTests : IDisposable
 	private string BackupPath { get { return Path.Combine(dataPath, "Backup"); } }
 
 	/// <summary>A launch: the splash's next scene, the device check, through its first frame.</summary>
-	private UserDB Launch()
+	private new UserDB Launch()
 	{
 		SceneManager.Build("DeviceCheck", LoadSceneMode.Single);
 		PlayerLoop.RunFrame();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using ObjectPersistence;
@@ -10,29 +9,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class GameTests : IDisposable
+public class GameTests : GameTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-game-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
-
 	public GameTests()
 	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
-		Scenes.Register();
 		SceneManager.Build("Master", LoadSceneMode.Single);
 		int frames = 0;
 		do PlayerLoop.RunFrame(); while ((!DatabaseManager.IsReady() || StatsTracker.Instance == null) && ++frames < 300);
-	}
-
-	public void Dispose()
-	{
-		Time.timeScale = 1f;
-		SceneManager.RegisterScene("GameTestsEmpty", () => { });
-		SceneManager.Build("GameTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 	}
 
 	// A game as the loading screen starts it: MainScene, the mode's holder awake, the cameras set.
@@ -48,12 +31,6 @@ public class GameTests : IDisposable
 		Camera.main.GetComponent<MoveCamera>().InitCameras();
 		UnityEngine.Object.FindObjectOfType<Paths>().testPath = 0;
 		PlayerLoop.RunFrame();
-	}
-
-	private static void RunUntil(Func<bool> done, float seconds)
-	{
-		for (float t = 0f; t < seconds && !done(); t += PlayerLoop.FrameStep)
-			PlayerLoop.RunFrame();
 	}
 
 	// Waits for the next pitch, lets the finger go the given seconds before the ball reaches the plate less the
@@ -187,34 +164,24 @@ public class GameTests : IDisposable
 }
 
 // Games entered from the front end as the player enters them: a user past the onboarding, the game server stand-in.
-public class GameFlowTests : IDisposable
+public class GameFlowTests : GameTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-game-flow-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
 	private readonly GameServerStandIn server;
 
 	public GameFlowTests()
 	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
 		SfsServerStandIn.Instance = new SfsServerStandIn();
 		server = GameServerStandIn.Install(SfsServerStandIn.Instance);
 		ResetSingletons();
 		UnityEngine.Random.InitState(5);
-		Scenes.Register();
 		SceneManager.Build("Master", LoadSceneMode.Single);
 		UnityEngine.Object.FindObjectOfType<UserDB>().SkipOnboarding = true;
 		RunUntil(() => ScreenManager.GetLoadedScreen("MainMenu") != null && ScreenManager.GetLoadedScreen("MainMenu").IsShowing, 15f);
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		Time.timeScale = 1f;
-		SceneManager.RegisterScene("GameFlowTestsEmpty", () => { });
-		SceneManager.Build("GameFlowTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+		base.Dispose();
 		ResetSingletons();
 	}
 
@@ -226,13 +193,7 @@ public class GameFlowTests : IDisposable
 			single.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
-	private static void RunUntil(Func<bool> done, float seconds)
-	{
-		for (float t = 0f; t < seconds && !done(); t += PlayerLoop.FrameStep)
-			PlayerLoop.RunFrame();
-	}
-
-	private static void Press<T>(string method) where T : Component
+	private static new void Press<T>(string method) where T : Component
 	{
 		Assert.True(Buttons.Press(UnityEngine.Object.FindObjectOfType<T>(), method), typeof(T).Name + "." + method);
 		PlayerLoop.RunFrame();

@@ -1,33 +1,19 @@
-using System;
-using System.IO;
 using ContentManagementSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class JoinTests : IDisposable
+public class JoinTests : GameTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-join-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
-
 	public JoinTests()
 	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
-		Scenes.Register();
-		SceneManager.Build("Loader", LoadSceneMode.Single);
-		for (int i = 0; i < 300 && !(CMS.Instance != null && CMS.Instance.IsComplete); i++)
-			PlayerLoop.RunFrame();
+		Load("Loader", () => CMS.Instance != null && CMS.Instance.IsComplete, 300);
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		GameMode.Reset();
-		SceneManager.RegisterScene("JoinTestsEmpty", () => { });
-		SceneManager.Build("JoinTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+		base.Dispose();
 	}
 
 	[Theory]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using ObjectPersistence;
 using Sfs2X.Entities.Data;
@@ -10,52 +9,12 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class MiscTests : IDisposable
+public class MiscTests : GameTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-misc-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
-
-	public MiscTests()
+	public override void Dispose()
 	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
-		Scenes.Register();
-	}
-
-	public void Dispose()
-	{
-		Clear();
+		base.Dispose();
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
-	}
-
-	private static void Clear()
-	{
-		SceneManager.RegisterScene("MiscTestsEmpty", () => { });
-		SceneManager.Build("MiscTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
-	}
-
-	// A launch as the player makes it: the splash, the device check, the master scene and the front end.
-	private static void Launch()
-	{
-		Clear();
-		SceneManager.Build("Loader", LoadSceneMode.Single);
-		for (int i = 0; i < 600 && ScreenManager.GetLoadedScreen("MainMenu") == null; i++)
-			PlayerLoop.RunFrame();
-		PlayerLoop.RunFor(1f);
-	}
-
-	private static T Live<T>() where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);
-	}
-
-	private static void Press<T>(string method) where T : Component
-	{
-		Assert.True(Buttons.Press(Live<T>(), method), typeof(T).Name + "." + method);
-		PlayerLoop.RunFor(0.5f);
 	}
 
 	// The URLs the device was asked to open while the action ran.
@@ -116,9 +75,7 @@ public class MiscTests : IDisposable
 	public void WhatWasBoughtOfflineIsSentOnceTheServerAnswersTheLoginAndThenForgotten()
 	{
 		GameServerStandIn server = GameServerStandIn.Install(SfsServerStandIn.Instance = new SfsServerStandIn());
-		SceneManager.Build("Master", LoadSceneMode.Single);
-		for (int i = 0; i < 600 && !DatabaseManager.IsReady(); i++)
-			PlayerLoop.RunFrame();
+		Load("Master", DatabaseManager.IsReady);
 		Application.internetReachability = NetworkReachability.NotReachable;
 		OfflineTransactionManager.Instance.AddEquipmentTransaction(EquipmentStore.eEquipmentType.Bat, 3, Currency.Type.Coins, 400);
 		OfflineTransactionManager.Instance.AddCoinTransaction(250);
@@ -140,9 +97,7 @@ public class MiscTests : IDisposable
 		SetRenderQuality.currentDeviceQuality = SetRenderQuality.DeviceQuality.Low;
 		SceneManager.Build("DeviceCheck", LoadSceneMode.Single);
 		Assert.Equal(SetRenderQuality.DeviceQuality.Android_HighIQ, SetRenderQuality.currentDeviceQuality);
-		SceneManager.Build("Master", LoadSceneMode.Single);
-		for (int i = 0; i < 600 && !DatabaseManager.IsReady(); i++)
-			PlayerLoop.RunFrame();
+		Load("Master", DatabaseManager.IsReady);
 		GameMode.SetGameMode(eGameMode.Authentic);
 		SceneManager.Build("MainScene", LoadSceneMode.Additive);
 		GameObject.Find("/GameModes").GetComponent<GetGameObjectForMode>().GameObjectForMode().SetActive(true);

@@ -1,11 +1,7 @@
-using System;
-using System.IO;
-using System.Linq;
 using Sfs2X.Entities.Data;
 using Sfs2X.Server;
 using Sfs2X.Server.Game;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class NetTests
@@ -91,30 +87,13 @@ public class NetTests
 	}
 }
 
-public class NetFlowTests : IDisposable
+public class NetFlowTests : GameTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-net-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
-
 	public NetFlowTests()
 	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
 		SfsServerStandIn.Instance = new SfsServerStandIn();
 		GameServerStandIn.Install(SfsServerStandIn.Instance);
-		Scenes.Register();
-		SceneManager.Build("Master", LoadSceneMode.Single);
-		for (int i = 0; i < 600 && (!DatabaseManager.IsReady() || ScreenManager.GetLoadedScreen("PromoCode") == null); i++)
-			PlayerLoop.RunFrame();
-	}
-
-	public void Dispose()
-	{
-		SceneManager.RegisterScene("NetTestsEmpty", () => { });
-		SceneManager.Build("NetTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+		Load("Master", () => DatabaseManager.IsReady() && ScreenManager.GetLoadedScreen("PromoCode") != null);
 	}
 
 	// Types the code on the promo code panel, submits it and returns the popup's text once the server has answered.

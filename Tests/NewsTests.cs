@@ -1,58 +1,10 @@
-using System;
-using System.IO;
 using System.Linq;
 using ObjectPersistence;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
-public class NewsTests : IDisposable
+public class NewsTests : GameTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-news-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
-
-	public NewsTests()
-	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
-		Scenes.Register();
-	}
-
-	public void Dispose()
-	{
-		Clear();
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
-	}
-
-	private static void Clear()
-	{
-		SceneManager.RegisterScene("NewsTestsEmpty", () => { });
-		SceneManager.Build("NewsTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
-	}
-
-	// A launch as the player makes it: the splash, the device check, the master scene and the front end, until the splash's buttons.
-	private static void Launch()
-	{
-		Clear();
-		SceneManager.Build("Loader", LoadSceneMode.Single);
-		for (int i = 0; i < 600 && ScreenManager.GetLoadedScreen("MainMenu") == null; i++)
-			PlayerLoop.RunFrame();
-		PlayerLoop.RunFor(1f);
-	}
-
-	private static T Live<T>() where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);
-	}
-
-	private static void Press<T>(string method) where T : Component
-	{
-		Assert.True(Buttons.Press(Live<T>(), method), typeof(T).Name + "." + method);
-		PlayerLoop.RunFor(0.5f);
-	}
-
 	[Fact]
 	public void AnInboxGiftIsOpenedFromTheListAndCollectedIntoTheUsersUnopenedPacksOnce()
 	{

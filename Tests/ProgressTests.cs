@@ -8,38 +8,15 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class ProgressTests : IDisposable
+public class ProgressTests : GameTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-progress-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
-
-	public ProgressTests()
-	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
-	}
-
-	public void Dispose()
-	{
-		Clear();
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		Directory.Delete(dataPath, true);
-	}
-
 	private static string Content(string name)
 	{
 		return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Content", "playerdata", name + ".xml"));
 	}
 
-	private static void Clear()
-	{
-		SceneManager.RegisterScene("ProgressTestsEmpty", () => { });
-		SceneManager.Build("ProgressTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
-	}
-
 	/// <summary>A launch of the databases as the Master scene holds them, the user read back from the data folder.</summary>
-	private static User Launch()
+	private static new User Launch()
 	{
 		Clear();
 		SceneManager.RegisterScene("ProgressTestsDatabase", () => typeof(Scenes).GetMethod("Database", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));

@@ -1,48 +1,30 @@
-using System;
 using System.IO;
 using System.Linq;
 using ObjectPersistence;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
-public class StoreTests : IDisposable
+public class StoreTests : GameTestBase
 {
 	private static readonly Device device = new Device(TextWriter.Null);
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-store-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		SceneManager.RegisterScene("StoreTestsEmpty", () => { });
-		SceneManager.Build("StoreTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
+		base.Dispose();
 		CardPackManager.Instance.ClearAllUnopenedPacks();
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 	}
 
 	// The Master scene until the database and the front end are in (the CMS has read the card packs and uniforms), then
 	// the store; other card packs replace the content's when given.
-	private void StartAtTheStore(string cardPacksXml = null)
+	private static void StartAtTheStore(string cardPacksXml = null)
 	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
 		UnityEngine.Random.InitState(7);
 		CardPackManager.Instance.Init("<CardPacks />");
-		Scenes.Register();
-		SceneManager.Build("Master", LoadSceneMode.Single);
-		for (int i = 0; i < 600 && (!DatabaseManager.IsReady() || ScreenManager.GetLoadedScreen("Store") == null || CardPackManager.Instance.MarketPacks.Count == 0); i++)
-			PlayerLoop.RunFrame();
+		Load("Master", () => DatabaseManager.IsReady() && ScreenManager.GetLoadedScreen("Store") != null && CardPackManager.Instance.MarketPacks.Count != 0);
 		if (cardPacksXml != null)
 			CardPackManager.Instance.Init(cardPacksXml);
 		Market.ShowMarket();
 		PlayerLoop.RunFor(0.5f);
-	}
-
-	private static T Live<T>() where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);
 	}
 
 	/// <summary>Taps through the pack open popup (open, then each card in and out) until it closes.</summary>

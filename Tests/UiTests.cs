@@ -1,47 +1,21 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class UiTests : IDisposable
+public class UiTests : GameTestBase
 {
 	private static readonly List<string> log = new List<string>();
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hrd-ui-tests-" + Guid.NewGuid().ToString("N"));
-	private readonly string previousPath = Environment.GetEnvironmentVariable("HRD_DATA_PATH");
-
-	public UiTests()
-	{
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", dataPath);
-	}
-
-	public void Dispose()
-	{
-		Time.timeScale = 1f;
-		SceneManager.RegisterScene("UiTestsEmpty", () => { });
-		SceneManager.Build("UiTestsEmpty", LoadSceneMode.Single);
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (root != null && root.parent == null) UnityEngine.Object.DestroyImmediate(root.gameObject);
-		Environment.SetEnvironmentVariable("HRD_DATA_PATH", previousPath);
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
-	}
 
 	/// <summary>A launch as the player makes it: Master and the front end, past the splash to the main menu.</summary>
-	private static void Launch()
+	private static new void Launch()
 	{
-		Scenes.Register();
 		SceneManager.Build("Master", LoadSceneMode.Single);
 		RunUntil(() => ScreenManager.GetLoadedScreen("Options") != null && DatabaseManager.IsReady(), 10f);
 		PlayerLoop.RunFor(1f);
 		Assert.True(Buttons.Press(UnityEngine.Object.FindObjectOfType<SplashScreenContent>(), "OnAdvanceClicked"));
 		RunUntil(() => ScreenManager.GetCurrentScreenName() == "MainMenu", 5f);
-	}
-
-	private static void RunUntil(Func<bool> done, float seconds)
-	{
-		for (float t = 0f; t < seconds && !done(); t += PlayerLoop.FrameStep)
-			PlayerLoop.RunFrame();
 	}
 
 	private class RecordingScreen : ScreenBase
