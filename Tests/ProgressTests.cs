@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using ObjectPersistence;
+using Sfs2X.Entities.Data;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -154,5 +155,37 @@ public class ProgressTests : GameTestBase
 		Assert.False(user.TryCollectFreeReward(first));
 		Assert.Equal(coins + first.freeReward.coins, user.Coins);
 		Assert.Equal(SeasonEarnedMilestone.RewardStatus.Collected, user.GetProgressForSeason(season).GetMileStoneByIndex(0).freeRewardStatus);
+	}
+
+	[Fact]
+	public void ASeasonTheServerConfigPushesIsAddedWithItsMilestonesInPointOrder()
+	{
+		Launch();
+		SFSArray path = SFSArray.NewInstance();
+		foreach (int points in new[] { 300, 100 })
+		{
+			SFSObject reward = SFSObject.NewInstance();
+			reward.PutUtfString("rewardType", "Coin");
+			reward.PutInt("coins", points * 2);
+			SFSObject milestone = SFSObject.NewInstance();
+			milestone.PutInt("pointsNeeded", points);
+			milestone.PutSFSObject("freeReward", reward);
+			milestone.PutSFSObject("premiumReward", reward);
+			path.AddSFSObject(milestone);
+		}
+		SFSObject season = SFSObject.NewInstance();
+		season.PutInt("id", 9);
+		season.PutUtfString("name", "Fall Classic");
+		season.PutSFSArray("rewardPath", path);
+		SFSObject config = SFSObject.NewInstance();
+		config.PutSFSArray("seasons", SFSArray.NewInstance());
+		config.GetSFSArray("seasons").AddSFSObject(season);
+
+		ConfigurationManager.ApplyConfigOverrides(SFSObject.NewFromBinaryData(config.ToBinary()), false);
+
+		Season pushed = SeasonPassManager.GetSeason(9);
+		Assert.Equal("Fall Classic", pushed.name);
+		Assert.Equal(new[] { 100, 300 }, pushed.rewardPath.Select(m => m.pointsNeeded));
+		Assert.Equal(600, pushed.GetLastMilestone().freeReward.coins);
 	}
 }
