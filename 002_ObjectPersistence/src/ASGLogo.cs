@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The All-Star Game logo of the year shown on the player select screen; fades between years.
 public class ASGLogo : MonoBehaviour
 {
 	[SerializeField]

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// The account screen: sign in with a CYVERA account, pick a nickname or redeem a promo code, then back to the
-// screen the player came from (lastScreen).
 public class Account : ScreenBase
 {
 	public static string lastScreen = "MainMenu";

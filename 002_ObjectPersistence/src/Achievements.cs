@@ -1,10 +1,6 @@
 using ObjectPersistence;
 using UnityEngine;
 
-/// <summary>
-/// The left drop-down's achievements panel: a row for each achievement with its progress, and the count of
-/// achievements unlocked since the player last looked.
-/// </summary>
 public class Achievements : MonoBehaviour
 {
 	[SerializeField]

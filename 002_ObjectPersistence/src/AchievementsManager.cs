@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using ObjectPersistence;
 using UnityEngine;
 
-// Evaluates the game's events against the achievements of the AchievementsDB.
-// An achievement's kind is the part of its id before '_' (e.g. "GamesPlayed_10").
 public class AchievementsManager
 {
     public const string GAMES_PLAYED = "GamesPlayed";

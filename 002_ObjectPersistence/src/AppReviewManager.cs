@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using ObjectPersistence;
 using UnityEngine;
 
-// Asks the user to rate the app after a good result: rate now opens the store page, not now asks again after the
-// tunable number of launches and days, never stops asking; the answer is kept in the save.
 public static class AppReviewManager
 {
 	public static void TryShowAppReviewPopup(Action onClosed)

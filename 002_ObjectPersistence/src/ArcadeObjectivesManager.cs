@@ -4,9 +4,6 @@ using System.Xml.Linq;
 using UnityEngine;
 using ObjectPersistence;
 
-// Arcade objectives: each stadium has an easy, a medium and a hard one at a time. An objective's goal rises
-// through its requirement values; met (or skipped), the next value or the next objective of that difficulty
-// takes its place. Home runs in arcade games count toward them; progress is kept between games.
 public class ArcadeObjectivesManager
 {
 	public enum BallHitObject { NONE }

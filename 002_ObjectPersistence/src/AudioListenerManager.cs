@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Lets one listener (a gameplay camera's) stand in for the others for a while, then gives the others back.
 public static class AudioListenerManager
 {
 	private static AudioListener overrideListener;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The game's voice-over and ducking: lowers music and crowd under speech and menus, and plays the announcer's lines.
 public class AudioManager : MonoBehaviour
 {
 	public const string MusicCategory = "MUSIC";

@@ -3,9 +3,6 @@ using System.Linq;
 using UnityEngine;
 using ObjectPersistence;
 
-// The single player derby: the user's batter and the computer's, half from each league, in rounds. The computer's
-// batters swing the same swing as the user's, with their own power and contact, their timing and aim a little off; in each round but the final the
-// best of each league advance, and the final's best is the champion.
 public class AuthenticAI : MonoBehaviour
 {
 	[SerializeField] private int[] m_playersPerRound = { 8, 4, 2 };

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The backdrop behind the screens: shown or hidden, and the picture for the current kind of screen.
 public class Background : MonoBehaviour
 {
 	public enum eBackgroundType

@@ -1,4 +1,3 @@
-// The ball of the authentic derby: a swing that is not a home run is an out; a home run shows its distance.
 public class Ball : BallBase
 {
 	protected override void OnHomeRun(HomeRunData homeRun, bool isRecord)

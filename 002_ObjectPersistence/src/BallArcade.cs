@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The ball of arcade mode: each home run scores its distance, times the streak of home runs in a row.
 public class BallArcade : BallBase
 {
 	[SerializeField] private int m_maxStreakMultiplier = 5;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The ball of a pitch: it leaves the pitcher's hand, crosses the plate, and when the swing's contact point comes
-// the swing's timing and aim against the ball and the batter's power and contact decide the hit and its flight.
 public class BallBase : MonoBehaviour
 {
 	public enum eBallType { Any, Default, Golden, MLBuck }

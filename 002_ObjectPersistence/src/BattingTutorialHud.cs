@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The onboarding's batting lesson on the Hud: a message and the touch, drag and release icons.
 public class BattingTutorialHud : MonoBehaviour
 {
 	[SerializeField] private UILabel m_message;

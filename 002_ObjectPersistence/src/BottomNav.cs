@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The persistent bar at the bottom of the front end: a button per main screen (home, player hub, store, objectives,
-// inbox), the current one highlighted, and a notification badge (the inbox's while it holds unread messages) or an
-// onboarding arrow on a button.
 public class BottomNav : ScreenBase
 {
 	[System.Serializable]

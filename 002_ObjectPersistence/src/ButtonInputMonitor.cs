@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Knows which button is being pressed, for handlers shared by several buttons.
 public class ButtonInputMonitor : MonoBehaviour
 {
 	private static ButtonInputMonitor instance;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// A round countdown: a label with the time left and the share of the period left, counting down each frame.
 public class CircleClock : MonoBehaviour
 {
 	[SerializeField] private UILabel timeLabel;

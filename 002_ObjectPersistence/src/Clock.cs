@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A game clock label showing minutes and seconds.
 public class Clock : MonoBehaviour
 {
 	[SerializeField] private UILabel timeLabel;

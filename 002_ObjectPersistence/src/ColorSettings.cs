@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The named colours a screen element switches between.
 public class ColorSettings : MonoBehaviour
 {
 	[System.Serializable]

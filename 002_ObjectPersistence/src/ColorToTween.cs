@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Tweens the colour of an object's widget to Color over Time, once, looping or ping-ponging.
 public class ColorToTween
 {
 	public Color Color = Color.white;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The corner pixels framing the pregame screens, all in the colour of the current action.
 public class CornerPixelAnimation : MonoBehaviour
 {
 	static readonly List<CornerPixelAnimation> s_active = new List<CornerPixelAnimation>();

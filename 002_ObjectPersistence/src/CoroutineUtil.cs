@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// Runs coroutines and per-frame handlers for code that is not a MonoBehaviour, on a host object that lives through scene loads.
-/// </summary>
 public class CoroutineUtil : MonoBehaviour
 {
 	private static CoroutineUtil instance;

@@ -1,6 +1,3 @@
-/// <summary>
-/// The game's two currencies and how an amount of each reads on a label (the font draws [coin] and [buck] as icons).
-/// </summary>
 public static class Currency
 {
     public enum Type

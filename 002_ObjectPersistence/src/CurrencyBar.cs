@@ -2,8 +2,6 @@ using System.Collections;
 using ObjectPersistence;
 using UnityEngine;
 
-// The bar at the top of the front end: the player's stats button (name and level; opens the left drop-down) and the
-// user's coins, bucks and tickets; its buttons are disabled while a drop-down, the currency store or the results are over it.
 public class CurrencyBar : MonoBehaviour
 {
 	private static CurrencyBar instance;

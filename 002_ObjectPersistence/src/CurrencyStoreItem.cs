@@ -2,7 +2,6 @@ using System.Globalization;
 using ObjectPersistence;
 using UnityEngine;
 
-// One real-money offer of the currency store (a coin, SeltaLor or ticket item); a tap starts its store purchase.
 public class CurrencyStoreItem : MonoBehaviour
 {
     [SerializeField] private UILabel nameLabel;

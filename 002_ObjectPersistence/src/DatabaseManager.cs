@@ -3,10 +3,6 @@ using System.IO;
 using ObjectPersistence;
 using UnityEngine;
 
-/// <summary>
-/// The game's data hub: its object holds the databases (as components of its children), loads them once the
-/// scene has woken, and gives static access to them and to the active user.
-/// </summary>
 public class DatabaseManager : MonoBehaviour
 {
 	public static bool TestInterstitials = false;

@@ -12,10 +12,6 @@ using Sfs2X.Requests;
 using Sfs2X.Util;
 using UnityEngine;
 
-/// <summary>
-/// The game's client of its SmartFox server: connects to the server of the settings, logs the device in,
-/// sends extension requests and turns their replies into responses and game events.
-/// </summary>
 public class DerbyNetwork : MonoBehaviour
 {
 	public const float TIMEOUT_SEC = 15f;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-// The derby's results: the place and its reward, a row for each stat with its reward, the distance toward the next
-// level and the bonus balls; what the rows earn adds up here and goes to the user.
 public class DerbyResultsPanel : MonoBehaviour, IResultsPanel
 {
 	[SerializeField] private ResultsRow m_placeRow;

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// The results' distance row: the game's distance, added to the player's level, and the level-up reward.
 public class DistanceRow : MonoBehaviour
 {
 	[SerializeField] private UILabel m_distanceLabel;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A popup with a download's text and progress bar, and a warning shown when the download is slow.
 public class DownloadPopup : MonoBehaviour
 {
 	public UILabel textLabel;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using CYVERA.Network;
 using UnityEngine;
 
-// The leaderboards panel of the right drop-down: for each mode of its main panel (authentic, arcade), a row for each
-// record of the server's multiplayer leaderboard, the player's own row marked.
 public class DropDownLeaderboards : MonoBehaviour
 {
 	private static DropDownLeaderboards instance;

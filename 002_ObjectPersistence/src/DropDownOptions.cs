@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The pause menu's options panel: a row for each setting that can change in game (controls, music, sound effects)
-/// and the render quality.
-/// </summary>
 public class DropDownOptions : MonoBehaviour
 {
 	[SerializeField]

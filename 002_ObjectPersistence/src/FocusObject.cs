@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// An object a controller can focus; the navigation moves focus to its neighbour in a direction, or leaves by exitDirection.
 public class FocusObject : MonoBehaviour
 {
 	public NavigationManager.eDirection exitDirection = NavigationManager.eDirection.None;

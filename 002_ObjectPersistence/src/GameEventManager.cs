@@ -1,6 +1,5 @@
 using System;
 
-// What happens in play, for whoever listens (the onboarding's batting lesson).
 public static class GameEventManager
 {
 	public static event Action HitBall;

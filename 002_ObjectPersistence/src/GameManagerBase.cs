@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// Runs the batter's turn at the plate: pitch after pitch until the round's outs are made (authentic derby),
-// the clock runs out (arcade), or the lesson ends (tutorial, onboarding); then the round's results.
 public class GameManagerBase : MonoBehaviour
 {
 	[SerializeField] private float m_startCameraTweenTime = 9.0f;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
 
-/// <summary>
-/// One side of a head to head game: who plays, with which player and equipment, and the score the server holds for him.
-/// </summary>
 public class HeadToHeadGamePlayer
 {
     public int player_id;

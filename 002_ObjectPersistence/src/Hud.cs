@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The screen over play: clock, home runs, outs or points, each pitch's result, the home run banner and the pause button.
 public class Hud : ScreenBase
 {
 	[SerializeField] private UILabel m_clockLabel;

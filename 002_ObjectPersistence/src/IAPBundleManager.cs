@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ObjectPersistence;
 
-// Joins a bundle's contents (tunable data) to its store item and to what the user already owns.
 public static class IAPBundleManager
 {
     public static TunableIAPBundle GetBundleDataById(int bundleId)

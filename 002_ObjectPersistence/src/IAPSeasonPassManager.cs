@@ -1,6 +1,5 @@
 using ObjectPersistence;
 
-// Finds a season's pass in the store items and gives back a pass bought earlier (a restored purchase).
 public static class IAPSeasonPassManager
 {
     public static SeasonPassItem GetPassItemByIdAndType(int seasonId, SeasonPassItem.SeasonIAPType type)

@@ -1,9 +1,6 @@
 using CYVERA.Network;
 using UnityEngine;
 
-/// <summary>
-/// A row of a leaderboard table, showing one player's record.
-/// </summary>
 public abstract class ILeaderboardResultRow : MonoBehaviour
 {
     [SerializeField]

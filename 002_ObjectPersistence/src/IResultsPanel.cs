@@ -1,4 +1,3 @@
-// A results panel whose rows add what they earn to its totals.
 public interface IResultsPanel
 {
 	void IncreaseEarnings(int earnings);

@@ -1,4 +1,3 @@
-// The batting controls in use: A (one touch: drag the bat, release to swing) or B (two touch: aim and tap).
 public class InputMechanicManager
 {
 	public enum ControlStyle { A, B, One_Touch = A, Two_Touch = B }

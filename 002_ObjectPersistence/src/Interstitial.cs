@@ -4,9 +4,6 @@ using CYVERA.Analytics;
 using ObjectPersistence;
 using UnityEngine;
 
-///<summary>
-///Full screen offer shown over the menus: its button follows the offer's link, its close button dismisses it
-///</summary>
 public class Interstitial : MonoBehaviour
 {
 	[SerializeField]

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-// A popup with a text and no buttons (a "please wait"); when its time runs out it closes, shows the timeout
-// message, if any, and calls the timeout callback with that message.
 public class LabelPopup : MonoBehaviour
 {
 	public UILabel textLabel;

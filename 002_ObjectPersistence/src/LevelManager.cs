@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using ObjectPersistence;
 
-// The player's level: the distance batted in all games, against the bounds of the tunables' levels.
 public class LevelManager
 {
 	private const string DISTANCE_KEY = "PlayerLevelDistance";

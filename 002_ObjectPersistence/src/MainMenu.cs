@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// The front end's home screen: play (the derby or arcade), the season pass, news, rankings, options and the account, with the currency
-// bar and the bottom nav beside it (no nav bar), and the onboarding arrows that point at the pack and arcade buttons.
 public class MainMenu : ScreenBase
 {
 	private static MainMenu instance;

@@ -6,8 +6,6 @@ using CYVERA.Analytics;
 using ObjectPersistence;
 using UnityEngine;
 
-// The market, the store screen ("Store", where the store deep links and the bottom bar lead): special bundles, daily cards and card packs sold for coins or SeltaLor, and the coin and
-// SeltaLor bundles sold for real money. A pack bought here is dealt at once and opened in the pack open popup.
 public class Market : ScreenBase
 {
     public const string SCREEN_NAME = "Store";

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using ObjectPersistence;
 
-// One offer in a market block: a real-money coin or SeltaLor bundle, the offer wall, or a pack, bundle or daily card sold for coins or SeltaLor.
 public class MarketItem : MonoBehaviour
 {
     [SerializeField] private UILabel nameLabel;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// A popup with a title, a text and its buttons (OK, Cancel, Yes, No, Later); the GetResult callback gets the button pressed.
 public class ModalPopup : MonoBehaviour
 {
 	public UILabel titleLabel;

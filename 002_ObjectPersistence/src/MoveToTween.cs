@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// Moves an object to Position (local) over Time with iTween, calling UpdateFunction each step and CompleteFunction at the end.
 public class MoveToTween
 {
 	public Vector3 Position;

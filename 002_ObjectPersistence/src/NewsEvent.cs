@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
-/// <summary>
-/// A line of the news feed the user keeps: its text, when it happened, what it is about, and where it sorts.
-/// </summary>
 public class NewsEvent
 {
 	public enum eEventType

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The pitcher: winds up and throws each pitch; from the start of the delivery the batter may swing.
 public class Pitcher : MonoBehaviour
 {
 	public Animator m_animator;

@@ -2,9 +2,6 @@ using System;
 using ObjectPersistence;
 using UnityEngine;
 
-// The selected player's 3D model over the front-end screens: the model (a copy of the batter prefab, made when first
-// needed and destroyed before a game), the camera position it is seen from, and the panel (PlayerModelPreview) its
-// render texture is drawn in. The model itself keeps the player, equipment and uniform it is dressed in.
 public class PlayerModelOverlay : MonoBehaviour
 {
 	public enum Position

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using ObjectPersistence;
 using UnityEngine;
 
-// The player collection: the list of players (of one year when deep-linked to it) and the chosen player's info,
-// where a player is bought, unlocked, upgraded with shards or put at bat.
 public class PlayerSelect : ScreenBase
 {
     private const string SCREEN_NAME = "PlayerSelect";

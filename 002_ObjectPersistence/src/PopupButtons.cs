@@ -1,4 +1,3 @@
-// The buttons a modal popup offers.
 public enum PopupButtons
 {
 	OK,

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using ObjectPersistence;
 using UnityEngine;
 
-// Creates the game's popups in code: the popup object with its backing, labels and buttons, each button's
-// UIButton wired to the popup's handler for it.
 public static class PopupFactory
 {
 	private static readonly Vector2 DefaultSize = new Vector2(300f, 200f);

@@ -1,4 +1,3 @@
-// The button a popup was closed with; None while it waits.
 public enum PopupResult
 {
 	None,

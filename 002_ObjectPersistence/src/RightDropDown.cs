@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The drop-down panel on the right of the front end (help and leaderboards), opened and closed from its tab.
 public class RightDropDown : MonoBehaviour
 {
 	private static RightDropDown instance;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Scales an object to ScaleTo over Time with iTween, calling UpdateFunction each step and CompleteFunction at the end.
 public class ScaleToTween
 {
 	public Vector3 ScaleTo;

@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// A screen of the UI, found by ScreenManager under its GameObject's name. Its steps run in this order:
-// OnAwake, OnStart (then it hides itself unless shown), TransitionIn (OnShow), TransitionInComplete,
-// TransitionOut, TransitionOutComplete (OnHide). A transition takes one frame. The device's back key goes to the
-// current screen's OnBack, once a press.
 public class ScreenBase : MonoBehaviour
 {
 	protected static bool consumedOnBackEvent;

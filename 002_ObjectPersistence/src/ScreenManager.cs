@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// Knows the screens of the loaded scenes by their GameObject's name; shows one screen at a time (the current one
-// transitions out, the named one in) and the persistent screens beside it; loads the screen groups (scenes of screens).
 public class ScreenManager : MonoBehaviour
 {
 	public enum LoadMode

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Turns its object towards the target a little each frame.
 public class SmoothLookAt : MonoBehaviour
 {
 	public Transform target;

@@ -1,4 +1,3 @@
-// Entry points into stadium selection (the pregame screen's stadium list or one stadium's preview).
 public static class StadiumSelect
 {
     public static void Show()

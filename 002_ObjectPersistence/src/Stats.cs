@@ -2,7 +2,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
-// The left drop-down's stats: the user's career in each game mode, and the multiplayer rating.
 public class Stats : MonoBehaviour
 {
 	[SerializeField] private StatsBlock m_arcadeBlock;

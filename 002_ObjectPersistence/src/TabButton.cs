@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// A tab of a tab row: reports its click, shows whether it is the active tab and whether it can be pressed.
 public class TabButton : MonoBehaviour
 {
 	public event Action<TabButton> OnTabClicked;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A row of tabs; pressing one makes it the group's only active tab.
 public class TabGroup : MonoBehaviour
 {
 	private void Start()

@@ -1,8 +1,5 @@
 using System;
 
-/// <summary>
-/// The game's clock: one place to read the time from, and the spans its timers show.
-/// </summary>
 public static class TimeUtil
 {
     public static DateTime Now()

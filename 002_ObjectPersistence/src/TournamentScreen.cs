@@ -3,8 +3,6 @@ using CYVERA.Network;
 using ObjectPersistence;
 using UnityEngine;
 
-// The head to head tournament: its button shows the player's rank, tier and the time left, then enters a game, or
-// collects the reward of a finished tournament.
 public class TournamentScreen : ScreenBase
 {
 	private static TournamentScreen instance;

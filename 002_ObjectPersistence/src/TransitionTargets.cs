@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Panels of which one is shown at a time, picked by the child's name.
 public class TransitionTargets : MonoBehaviour
 {
 	public string Current { get; private set; }

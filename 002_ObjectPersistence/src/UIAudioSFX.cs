@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Plays a sound when its button is clicked, while enabled.
 public class UIAudioSFX : MonoBehaviour
 {
 	public string audioID = "UI_Click";

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// A drag panel that reports a sideways swipe: a drag wider than swipeDistance, to the left or right.
 public class UIDraggablePanelWithSwipes : MonoBehaviour
 {
 	public enum SwipeDirection

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// Counts a label's number up (or down) from one value to another over a time, reporting each value and the end.
 public class UIRollUpLabel : MonoBehaviour
 {
 	public Action<object> onUpdate;

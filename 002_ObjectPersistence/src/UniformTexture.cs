@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A uniform's base art and the digit art its number is printed with, at the base's number positions.
 public class UniformTexture : UniformBaseTexture
 {
 	public Texture2D[] Digits;

@@ -4,9 +4,6 @@ using System.Linq;
 using ObjectPersistence;
 using UnityEngine;
 
-/// <summary>
-/// Small helpers the screens share: list and text formatting, rating grades, currency sprites, fades.
-/// </summary>
 public static class Utilities
 {
 	public static readonly Color blueOutline = new Color(0.05f, 0.24f, 0.47f, 1f);

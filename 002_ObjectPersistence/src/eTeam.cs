@@ -1,4 +1,3 @@
-// The teams (and the all-star leagues) a uniform asset is made for.
 public enum eTeam
 {
 	BAY,

@@ -1,6 +1,5 @@
 namespace ContentManagementSystem
 {
-	// What the CMS knows of one bundle of the manifest: its name, hash, kind and load state.
 	public class AssetBundleData
 	{
 		// In the order the CMS processes them: the XML first.

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 
 namespace ContentManagementSystem
 {
-	// The bundles of the manifest by name, which of them launch needs, and their state kept on disk between runs.
 	public static class AssetBundleDataManager
 	{
 		public static readonly string FILE_NAME = "AssetBundleData.xml";

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace ContentManagementSystem
 {
-	// A handler of one kind of CMS bundle.
 	public interface CMS_HandlerInterface
 	{
 		IEnumerator DoWork(MetaDataAssetBundle metaDataAssetBundle, AssetBundle assetBundle);

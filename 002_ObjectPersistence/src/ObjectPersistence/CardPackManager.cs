@@ -7,12 +7,6 @@ using UnityEngine;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// The card packs: their configurations (the card packs XML), the market's packs, cards and bundles, the
-	/// victory and tournament rewards, the cards packs draw from, and the packs the user has not finished opening.
-	/// Card packs XML: &lt;CardPacks dripPackType="Drip" dripHours="4" maxVideoReductions="3" videoReductionMinutes="30"
-	/// videoReductionWaitMinutes="60"&gt; &lt;Pack .../&gt; (PackData) &lt;MarketPack .../&gt; &lt;MarketCard .../&gt; &lt;MarketBundle ...&gt; &lt;Upgrade packType="Gold" modifier="0.5"/&gt; &lt;/CardPacks&gt;
-	/// </summary>
 	public class CardPackManager
 	{
 		public const string UNOPENED_PACKS_ELEMENT = "UnopenedPacks";

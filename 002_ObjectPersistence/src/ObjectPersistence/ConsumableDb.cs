@@ -4,9 +4,6 @@ using UnityEngine;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// The boosts database: the built-in consumables XML, replaced by the CMS's newer version once it is saved.
-	/// </summary>
 	public class ConsumableDb : MonoBehaviour
 	{
 		[SerializeField]

@@ -6,10 +6,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-    /// <summary>
-    /// AES-256-CBC with an HMAC-SHA256 over IV and cipher text; keys are derived per mode, so a file
-    /// saved in one mode, a tampered file or a plain file fails to decrypt.
-    /// </summary>
     public static class Encryption
     {
         public enum eEncryptionMode

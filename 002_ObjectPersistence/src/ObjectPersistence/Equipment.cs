@@ -6,9 +6,6 @@ using System.Xml.Linq;
 using UnityEngine;
 
 namespace ObjectPersistence {
-	/// <summary>
-	/// A bat, cleat or glove as the equipment XML describes it.
-	/// </summary>
 	public class Equipment : IEquipment {
 		private readonly int m_id;
 		private readonly EquipmentStore.eEquipmentType m_type;

@@ -4,9 +4,6 @@ using UnityEngine;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// The equipment database: the built-in equipment XML, replaced by the CMS's newer version once it is saved.
-	/// </summary>
 	public class EquipmentDb : MonoBehaviour
 	{
 		[SerializeField]

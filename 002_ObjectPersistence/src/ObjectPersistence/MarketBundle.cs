@@ -6,9 +6,6 @@ using Sfs2X.Entities.Data;
 
 namespace ObjectPersistence
 {
-    /// <summary>
-    /// A bundle the market sells for coins or SeltaLor: cards (currency, boosts, shards, stadiums) and packs, with its sales.
-    /// </summary>
     public class MarketBundle
     {
         public int id { get; set; }

@@ -4,9 +4,6 @@ using Sfs2X.Entities.Data;
 
 namespace ObjectPersistence
 {
-    /// <summary>
-    /// A card the market sells for coins or SeltaLor: shards of a player or equipment, boosts, currency or a stadium.
-    /// </summary>
     public class MarketCard
     {
         public ShardCardData card { get; set; }

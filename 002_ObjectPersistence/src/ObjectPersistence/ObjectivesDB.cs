@@ -1,8 +1,5 @@
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// The arcade objectives of each stadium, as the arcade objectives manager keeps them.
-	/// </summary>
 	public class ObjectivesDB
 	{
 		public ObjectiveDataGroup GetActiveObjective(ArcadeObjectivesManager.Difficulty difficulty, int stadiumId)

@@ -4,10 +4,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// The cards the user collects: shards per player, equipment, uniform or stadium; level 0 is collected but
-	/// locked, level 1 unlocked; each next level takes the shards and coins the tunable card levels ask.
-	/// </summary>
 	public class ShardManager
 	{
 		public const string SHARDS_ELEMENT = "Shards";

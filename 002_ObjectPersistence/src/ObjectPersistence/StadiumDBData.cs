@@ -7,13 +7,6 @@ using UnityEngine;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// A stadium as the stadiums XML describes it:
-	/// &lt;Stadium id="1" name="..." teamId="..." asgYear="2018" order="1" coinReward="500" mlbuckReward="5" nighttime="0"&gt;
-	///   &lt;Desc/&gt; &lt;Lighting ambient="RRGGBB" backdrop="RRGGBB" shadowStrength="0.6" rotation="x,y,z"/&gt;
-	///   &lt;Fog color="RRGGBB" mode="Linear" density="0.01"/&gt; &lt;Sales&gt;&lt;SaleData .../&gt;&lt;/Sales&gt; (limited time offers)
-	/// &lt;/Stadium&gt;
-	/// </summary>
 	public class StadiumDBData
 	{
 		public enum eTextureType

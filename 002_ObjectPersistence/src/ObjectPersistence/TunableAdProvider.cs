@@ -3,9 +3,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// An ad network and its share of the requests. &lt;Provider name="..." weight="50"/&gt;
-	/// </summary>
 	public class TunableAdProvider
 	{
 		public readonly string Name;

@@ -3,9 +3,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// What watching an ad pays in a currency. &lt;Reward currency="Coins" amount="100"/&gt;
-	/// </summary>
 	public class TunableAdReward
 	{
 		public readonly Currency.Type CurrencyType;

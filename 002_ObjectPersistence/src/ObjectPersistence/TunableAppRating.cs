@@ -3,9 +3,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// When to ask for a rating: after a number of launches, and again after some days. &lt;AppRating launches="5" daysBetween="7"/&gt;
-	/// </summary>
 	public class TunableAppRating
 	{
 		public readonly int Launches;

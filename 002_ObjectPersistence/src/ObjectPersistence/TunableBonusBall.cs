@@ -4,9 +4,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// What a home run on a special ball pays. &lt;Ball type="Golden" reward="25"/&gt;
-	/// </summary>
 	public class TunableBonusBall
 	{
 		public readonly BallBase.eBallType BallType;

@@ -3,9 +3,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// The price of the second boost slot. &lt;ConsumableSlotCost amount="50" costType="SeltaLor"/&gt;
-	/// </summary>
 	public class TunableConsumableSlotCost
 	{
 		public readonly int Amount;

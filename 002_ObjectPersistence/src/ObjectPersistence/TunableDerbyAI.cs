@@ -5,9 +5,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// How many home runs the derby's computer players hit per round. &lt;DerbyAI&gt;&lt;Round min="3" max="8"/&gt;&lt;/DerbyAI&gt;
-	/// </summary>
 	public class TunableDerbyAI
 	{
 		public readonly List<int[]> RoundHomeRuns;

@@ -4,9 +4,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// Multiplayer derby: the rewards by place and the price of replaying each round.
-	/// </summary>
 	public class TunableDerbyMP
 	{
 		public readonly List<TunableReward> Rewards;

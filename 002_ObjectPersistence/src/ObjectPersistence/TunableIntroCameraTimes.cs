@@ -5,9 +5,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// Seconds each shot of the stadium intro lasts. &lt;IntroCameraTimes&gt;&lt;Shot seconds="2.5"/&gt;&lt;/IntroCameraTimes&gt;
-	/// </summary>
 	public class TunableIntroCameraTimes
 	{
 		public readonly List<float> Shots;

@@ -4,9 +4,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// Coins a stat earns: Multiplier coins per Per of the stat. &lt;Multiplier stat="Score" per="100" multiplier="1"/&gt;
-	/// </summary>
 	public class TunableMultipler
 	{
 		public readonly StatsTracker.eStatType StatType;

@@ -3,9 +3,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// Whether the offer wall shows. &lt;OfferWall enabled="0"/&gt;
-	/// </summary>
 	public class TunableOfferWallSettings
 	{
 		public readonly bool Enabled;

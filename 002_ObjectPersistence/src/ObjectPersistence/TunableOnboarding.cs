@@ -5,10 +5,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// The onboarding's boosts and rewards:
-	/// &lt;Onboarding consumableActive="-1" consumablePassive="1" firstTimeReward="50" formerPlayerReward="100"&gt;&lt;EndReward id="1" count="2"/&gt;&lt;/Onboarding&gt;
-	/// </summary>
 	public class TunableOnboarding
 	{
 		public readonly int ConsumableActive;

@@ -4,9 +4,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// The pitch speed range of a game mode. &lt;GameMode mode="Arcade" minSpeed="70" maxSpeed="95"/&gt;
-	/// </summary>
 	public class TunablePitchMechanic
 	{
 		public readonly eGameMode Mode;

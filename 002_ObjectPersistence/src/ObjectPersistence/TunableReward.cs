@@ -3,9 +3,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-	/// <summary>
-	/// A reward the tunables give for a place, a day or a round: &lt;Reward value="1" type="Coins" amount="500" boost="12" packType="Gold" packName=""/&gt;.
-	/// </summary>
 	public class TunableReward
 	{
 		public readonly int Value;

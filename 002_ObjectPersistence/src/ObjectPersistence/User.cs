@@ -6,9 +6,6 @@ using UnityEngine;
 
 namespace ObjectPersistence
 {
-    /// <summary>
-    /// The player's save: what UserStore writes and reads back, with the rules of spending, owning and progress.
-    /// </summary>
     public class User
     {
         public const string CURRENT_VERSION = "3.2.0";

@@ -3,9 +3,6 @@ using System.Xml.Linq;
 
 namespace ObjectPersistence
 {
-    /// <summary>
-    /// A market card as offered to the user for a day: until when, and whether the user bought it.
-    /// </summary>
     public class UserMarketCard
     {
         public MarketCard marketCard { get; set; }

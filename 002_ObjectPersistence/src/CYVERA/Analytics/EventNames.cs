@@ -1,8 +1,5 @@
 namespace CYVERA.Analytics
 {
-    /// <summary>
-    /// The analytics event and parameter names: FlurryEvents' names and the ones added since.
-    /// </summary>
     public class EventNames : FlurryEvents
     {
         public const string PURCHASE = "PURCHASE";

@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace CYVERA.Analytics
 {
-    // Checks a store receipt before the purchase is reported: it must be an order of this app for a known product.
     public class PurchaseValidator
     {
         public void ValidateReceipt(GooglePurchase purchase, string type, string price, string currency, Action<bool> callback)

@@ -1,8 +1,5 @@
 namespace CYVERA.Network
 {
-	/// <summary>
-	/// A turn-based multiplayer game between the user and an opponent, as the challenge notification lists it.
-	/// </summary>
 	public class GameInfo
 	{
 		public int GameID { get; set; }

@@ -2,9 +2,6 @@ using Sfs2X.Entities.Data;
 
 namespace CYVERA.Network
 {
-	/// <summary>
-	/// A player's line of a multiplayer leaderboard.
-	/// </summary>
 	public class LeaderboardRecord
 	{
 		public int Rank { get; set; }

@@ -1,8 +1,5 @@
 namespace CYVERA.Network
 {
-	/// <summary>
-	/// What the screens of a multiplayer game share while it runs.
-	/// </summary>
 	public static class MultiplayerBlackboard
 	{
 		public static Game ActiveGame { get; set; }

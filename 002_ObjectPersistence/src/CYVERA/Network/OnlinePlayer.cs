@@ -2,9 +2,6 @@ using Sfs2X.Entities.Data;
 
 namespace CYVERA.Network
 {
-	/// <summary>
-	/// A player as the game server knows him: the local user once logged in, or an opponent.
-	/// </summary>
 	public class OnlinePlayer
 	{
 		public OnlinePlayer()

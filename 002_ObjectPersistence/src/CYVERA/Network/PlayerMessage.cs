@@ -4,10 +4,6 @@ using Sfs2X.Entities.Data;
 
 namespace CYVERA.Network
 {
-	/// <summary>
-	/// A message the game server left for a player (a multiplayer game's result, ...). Its string form, kept in the
-	/// news feed's metadata, holds no commas.
-	/// </summary>
 	public class PlayerMessage
 	{
 		public int MessageId { get; set; }

@@ -3,9 +3,6 @@ using Sfs2X.Entities.Data;
 
 namespace CYVERA.Network
 {
-	/// <summary>
-	/// Provides a response for when the application fetches the player's messages.
-	/// </summary>
 	public class PlayerMessagesResponse
 	{
 		public NetworkLib.ResultStatus Status { get; set; }

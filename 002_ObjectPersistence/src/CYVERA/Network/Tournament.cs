@@ -4,9 +4,6 @@ using Sfs2X.Entities.Data;
 
 namespace CYVERA.Network
 {
-	/// <summary>
-	/// A timed head to head tournament: its dates, how many players entered, the user's rank and the rank range of each reward tier.
-	/// </summary>
 	public class Tournament
 	{
 		public enum TournamentStatus

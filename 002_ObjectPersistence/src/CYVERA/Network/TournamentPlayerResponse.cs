@@ -3,9 +3,6 @@ using Sfs2X.Entities.Data;
 
 namespace CYVERA.Network
 {
-	/// <summary>
-	/// Provides a response for when the application requests the players of a tournament.
-	/// </summary>
 	public class TournamentPlayerResponse : IServerResponse
 	{
 		public ResponseStatus Status { get; set; }
