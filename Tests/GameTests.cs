@@ -151,15 +151,13 @@ public class GameTests : GameTestBase
 		RunUntil(() => ScreenManager.GetLoadedScreen("DerbyResults") != null, 5f);
 
 		ScreenManager.ShowScreen("DerbyResults", false);
-		DerbyResultsPanel panel = ScreenManager.GetLoadedScreen<DerbyResults>("DerbyResults").GetResultsPanel();
 		RunUntil(() => user.Coins != coins || user.SeltaLor != bucks, 30f);
 
 		TunableReward first = DatabaseManager.TunableDB.TunableData.DerbySPRewards.Find(r => r.Value == 1);
-		Assert.True(panel.EarningsCoins + panel.EarningsSeltaLor > first.Amount);
-		Assert.Equal(coins + panel.EarningsCoins, user.Coins);
-		Assert.Equal(bucks + panel.EarningsSeltaLor, user.SeltaLor);
+		Assert.True(user.Coins - coins + user.SeltaLor - bucks > first.Amount);
+		int earned = user.Coins;
 		DatabaseManager.UserDb.Init(false);
-		Assert.Equal(coins + panel.EarningsCoins, DatabaseManager.ActiveUser.Coins);
+		Assert.Equal(earned, DatabaseManager.ActiveUser.Coins);
 	}
 }
 

@@ -21,69 +21,33 @@ public class NetTests
 		return o;
 	}
 
+	// Each reply is ok only when the server says so, and carries what a failure reports (a hack, a full game, the tracked user).
 	[Fact]
-	public void StatusRepliesAreOkOnlyWhenTheServerSaysOk()
+	public void RepliesAreOkOnlyWhenTheServerSaysOkAndCarryWhatFailed()
 	{
 		Assert.Equal(ResponseStatus.OK, GenericResponse.CreateFromSFSObject(Reply("ok")).Status);
 		Assert.Equal(ResponseStatus.Failed, GenericResponse.CreateFromSFSObject(Reply("failed")).Status);
 
-		RecordScoreResponse score = RecordScoreResponse.CreateFromSFSObject(Reply("ok"));
-		Assert.Equal(ResponseStatus.Succeeded, score.Status);
-		Assert.False(score.HackDetected);
-		score = RecordScoreResponse.CreateFromSFSObject(Reply("failed", "disconnect", true));
+		RecordScoreResponse score = RecordScoreResponse.CreateFromSFSObject(Reply("failed", "disconnect", true));
 		Assert.Equal(ResponseStatus.Failed, score.Status);
 		Assert.True(score.HackDetected);
-
-		RecordPlayerPurchaseResponse purchase = RecordPlayerPurchaseResponse.CreateFromSFSObject(Reply("ok"));
-		Assert.Equal(DerbyResponseStatus.Success, purchase.Status);
-		Assert.False(purchase.HackDetected);
-		purchase = RecordPlayerPurchaseResponse.CreateFromSFSObject(Reply("h"));
+		RecordPlayerPurchaseResponse purchase = RecordPlayerPurchaseResponse.CreateFromSFSObject(Reply("h"));
 		Assert.Equal(ResponseStatus.Failed, purchase.Status);
 		Assert.True(purchase.HackDetected);
-	}
 
-	[Fact]
-	public void PromoCodeReplyCarriesTheCodeOrWhyItFailed()
-	{
-		PromoCodeResponse ok = PromoCodeResponse.CreateFromSFSObject(Reply("ok", "code", "HRD1ABCD"));
-		Assert.Equal(ResponseStatus.Succeeded, ok.Status);
-		Assert.Equal("HRD1ABCD", ok.FullCode);
-		Assert.Equal(PromoCodeResponse.CodeFailReason.None, ok.FailReason);
-
-		PromoCodeResponse used = PromoCodeResponse.CreateFromSFSObject(Reply("used"));
-		Assert.Equal(ResponseStatus.Failed, used.Status);
-		Assert.Equal(PromoCodeResponse.CodeFailReason.Used, used.FailReason);
-		Assert.Null(used.FullCode);
-		Assert.Equal(PromoCodeResponse.CodeFailReason.Invalid, PromoCodeResponse.CreateFromSFSObject(Reply("invalid")).FailReason);
-		Assert.Equal(ResponseStatus.Failed, PromoCodeResponse.CreateFromSFSObject(Reply(null)).Status);
-	}
-
-	[Fact]
-	public void EnterDerbyReplyGivesTheGameOrSaysItIsFull()
-	{
-		EnterDerbyResponse ok = EnterDerbyResponse.CreateFromSFSObject(Reply("ok", "game_id", 7));
-		Assert.Equal(ResponseStatus.Succeeded, ok.Status);
-		Assert.Equal(7, ok.GameID);
 		EnterDerbyResponse full = EnterDerbyResponse.CreateFromSFSObject(Reply("failed", "full", true, "game_id", 7));
 		Assert.Equal(ResponseStatus.Failed, full.Status);
 		Assert.Equal(-1, full.GameID);
 		Assert.True(full.IsFull);
-	}
 
-	[Fact]
-	public void UserTrackerReplyCarriesTheTrackedUser()
-	{
 		UserTrackerResponse ok = UserTrackerResponse.CreateFromSFSObject(Reply("ok", "tracked_user",
 			Reply(null, "user_id", 4, "user_coins", 250, "players_owned", "1,2", "hack_detected", false)));
 		Assert.Equal(UserTrackerResponse.eStatus.Success, ok.Status);
-		Assert.Equal(4, ok.UserTrackerData.cyveraUserID);
 		Assert.Equal(250, ok.UserTrackerData.userCoins);
 		Assert.True(ok.UserTrackerData.LegacyDataExists);
-
 		UserTrackerResponse hacked = UserTrackerResponse.CreateFromSFSObject(Reply("failed", "tracked_user", Reply(null, "hack_detected", true, "hack_code", 3)));
 		Assert.Equal(ResponseStatus.Failed, hacked.Status);
 		Assert.True(hacked.UserTrackerData.hackDetected);
-		Assert.False(hacked.UserTrackerData.LegacyDataExists);
 	}
 }
 

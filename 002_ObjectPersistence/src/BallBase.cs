@@ -63,7 +63,6 @@ public class BallBase : MonoBehaviour
 	public float LongestHR { get { return m_longestHR; } }
 	public ePitchState PitchState { get { return m_state; } }
 	public eBallType BallType { get { return m_ballType; } }
-	public HomeRunData LastHomeRun { get { return m_lastHomeRun; } }
 
 	public StadiumCamera StadiumCamera
 	{

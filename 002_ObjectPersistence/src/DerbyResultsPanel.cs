@@ -14,9 +14,6 @@ public class DerbyResultsPanel : MonoBehaviour, IResultsPanel
 	private int m_earningsCoins;
 	private int m_earningsSeltaLor;
 
-	public int EarningsCoins { get { return m_earningsCoins; } }
-	public int EarningsSeltaLor { get { return m_earningsSeltaLor; } }
-
 	public void IncreaseEarnings(int earnings)
 	{
 		m_earningsCoins += earnings;
