@@ -131,6 +131,28 @@ public class StoreTests : GameTestBase
 		Assert.False(user.TicketDoubler);
 	}
 
+	[Fact]
+	public void ACoinItemPaidThroughBillingGrantsItsCoinsOnceAndSavesThem()
+	{
+		Prime31.GoogleIAB.ListProductForTest(new Prime31.GoogleSkuInfo { productId = "hb_derby_coins_small", title = "Coins", description = "5,000 coins", price = "0.99", priceCurrencyCode = "USD" });
+		Launch();
+		Press<DataUseAgreementPopup>("OnOkayClick");
+		Press<SplashScreenContent>("OnAdvanceClicked");
+		int coins = DatabaseManager.ActiveUser.Coins;
+		Press<CurrencyBar>("OnCoinsClicked");
+		PlayerLoop.RunFor(1f);
+		CoinItem item = DatabaseManager.CoinIAPs.CoinItems.Find(i => i.IsAvailable);
+		Prime31.GoogleIAB.ApprovePurchaseForTest(item.ProductID);
+		device.Run("tap CurrencyStore/CoinPage/CoinItem0");
+		PlayerLoop.RunFor(2f);
+
+		int granted = Mathf.CeilToInt(item.CoinAmount * item.Multiplier);
+		Assert.Equal(coins + granted, Reloaded().Coins);
+		device.Run("tap CurrencyStore/CoinPage/CoinItem0");
+		PlayerLoop.RunFor(2f);
+		Assert.Equal(coins + granted, Reloaded().Coins);
+	}
+
 	private static Sfs2X.Entities.Data.SFSObject Sfs(params object[] pairs)
 	{
 		var sfs = new Sfs2X.Entities.Data.SFSObject();

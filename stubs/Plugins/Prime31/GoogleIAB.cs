@@ -21,10 +21,14 @@ namespace Prime31
 		const int BILLING_UNAVAILABLE = 3, ITEM_NOT_OWNED = 8;
 		static readonly List<GooglePurchase> owned = new List<GooglePurchase>();
 		static readonly HashSet<string> approved = new HashSet<string>();
+		static readonly List<GoogleSkuInfo> listed = new List<GoogleSkuInfo>();
 		static bool initialized;
 
 		// For tests only: the next purchase of this product succeeds (no store is reached).
 		public static void ApprovePurchaseForTest(string productId) { approved.Add(productId); }
+
+		// For tests only: the store lists this product (with its price) when the game asks for its products.
+		public static void ListProductForTest(GoogleSkuInfo product) { listed.Add(product); }
 
 		public static void init(string publicKey)
 		{
@@ -38,7 +42,7 @@ namespace Prime31
 			Debug.Log("GoogleIAB.queryInventory: " + string.Join(", ", skus));
 			if (!initialized) { GoogleIABManager.Queue(() => GoogleIABManager.queryInventoryFailedEvent?.Invoke("Billing is not initialized")); return; }
 			List<GooglePurchase> purchases = owned.FindAll(p => Array.IndexOf(skus, p.productId) >= 0);
-			GoogleIABManager.Queue(() => GoogleIABManager.queryInventorySucceededEvent?.Invoke(purchases, new List<GoogleSkuInfo>()));
+			GoogleIABManager.Queue(() => GoogleIABManager.queryInventorySucceededEvent?.Invoke(purchases, listed.FindAll(p => Array.IndexOf(skus, p.productId) >= 0)));
 		}
 
 		public static void purchaseProduct(string sku) { purchaseProduct(sku, string.Empty); }
