@@ -132,7 +132,7 @@ public class DataTests : GameTestBase
 		Assert.Equal(new List<int> { 195, 202 }, merged.PlayersOwned);
 		Assert.True(merged.OwnsStadium(2));
 		Assert.Empty(Directory.GetFiles(BackupPath, "User*"));
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ModalPopup>());
+		Assert.StartsWith("Welcome back!", UnityEngine.Object.FindObjectOfType<ModalPopup>().Text);
 		Assert.Equal(1250, Launch().GetUser(0).Coins);
 	}
 }

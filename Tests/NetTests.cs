@@ -1,4 +1,6 @@
+using Sfs2X;
 using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
 using Sfs2X.Server;
 using Sfs2X.Server.Game;
 using UnityEngine;
@@ -124,5 +126,37 @@ public class NetFlowTests : GameTestBase
 		Assert.Equal(coins + 500, DatabaseManager.ActiveUser.Coins);
 		Assert.StartsWith(Localization.Localize("$PromoCode_Success"), Redeem("HRD1-9K2M"));
 		Assert.Equal(coins + 1000, DatabaseManager.ActiveUser.Coins);
+	}
+
+	// Types a nickname on the nickname screen and saves it; returns the popup's text, or null when none shows.
+	private static string SaveNickname(string nickname)
+	{
+		ScreenManager.ShowScreen("EnterNickname", false);
+		PlayerLoop.RunFor(0.5f);
+		Buttons.Type(UnityEngine.Object.FindObjectOfType<EnterNickname>().nicknameInput, nickname);
+		Assert.True(Buttons.Press(UnityEngine.Object.FindObjectOfType<EnterNickname>(), "OnSaveNicknameClicked"));
+		PlayerLoop.RunFor(1f);
+		ModalPopup popup = Live<ModalPopup>();
+		string text = popup == null ? null : popup.Text;
+		if (popup != null) popup.OnOKClicked();
+		PlayerLoop.RunFor(0.5f);
+		return text;
+	}
+
+	[Fact]
+	public void ANicknameIsRefusedWithTheCodeOfItsFaultAndAGoodOneIsSaved()
+	{
+		SmartFox other = new SmartFox();
+		other.Connect("localhost");
+		ISFSObject taken = new SFSObject();
+		taken.PutUtfString("cyvera_nickname", "Slugger");
+		other.Send(new LoginRequest("another-device", string.Empty, "HomeRunDerby", taken));
+
+		Assert.StartsWith("Your nickname must be at least 4 characters", SaveNickname(""));
+		Assert.EndsWith("Error Code: 10012", SaveNickname(new string('a', 21)));
+		Assert.EndsWith("Error Code: 10014", SaveNickname("BigHacker"));
+		Assert.EndsWith("Error Code: 10013", SaveNickname("slugger"));
+		Assert.Null(SaveNickname("BigSwinger"));
+		Assert.Equal("BigSwinger", DatabaseManager.ActiveUser.Username);
 	}
 }

@@ -126,6 +126,7 @@ public class StoreTests : GameTestBase
 
 		ModalPopup failed = Live<ModalPopup>();
 		Assert.Equal("Error", failed.titleLabel.text);
+		Assert.EndsWith("Error Code: 20005", failed.Text);
 		Assert.Null(Live<LabelPopup>());
 		Assert.Equal(tickets, Reloaded().TicketsMax);
 		Assert.False(user.TicketDoubler);

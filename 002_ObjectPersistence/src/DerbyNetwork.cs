@@ -375,7 +375,7 @@ public class DerbyNetwork : MonoBehaviour
 	{
 		if (DatabaseManager.BannedWords.wordData.ScrubWord(nickname) != nickname)
 		{
-			RefuseNickname(10012);
+			RefuseNickname(10014);
 			return;
 		}
 		ISFSObject data = new SFSObject();
@@ -384,7 +384,7 @@ public class DerbyNetwork : MonoBehaviour
 		{
 			if (GenericResponse.CreateFromSFSObject(reply).Status == ResponseStatus.Failed)
 			{
-				RefuseNickname(reply.GetUtfString("reason") == "taken" ? 10011 : 10012);
+				RefuseNickname(reply.GetUtfString("reason") == "taken" ? 10013 : 10014);
 				return;
 			}
 			User.CyveraNickname = reply.GetUtfString("cyvera_nickname");

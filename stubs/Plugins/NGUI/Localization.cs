@@ -1,4 +1,5 @@
-// Stand-in for NGUI: Localization, the key -> text dictionary of the current language, fed by Set (the game's LocalizationStore hands over each language's dictionary).
+// Stand-in for NGUI: Localization, the key -> text dictionary of the current language, fed by Set (the game's LocalizationStore hands over each language's dictionary);
+// asked before any Set, it loads its starting language from the game's resources, as NGUI does.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -47,6 +48,8 @@ public class Localization : MonoBehaviour
 
 	public string Get(string key)
 	{
+		TextAsset txt = mLanguage == null ? Resources.Load<TextAsset>(startingLanguage) : null;
+		if (txt != null) Set(txt.name, new ByteReader(txt).ReadDictionary());
 		string val;
 		return key != null && mDictionary.TryGetValue(key, out val) ? val : key;
 	}
