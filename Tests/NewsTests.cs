@@ -75,4 +75,21 @@ public class NewsTests : GameTestBase
 		Assert.False(OnboardingFlowManager.Instance.IsInTutorialMode);
 		Assert.Equal("MainMenu", ScreenManager.GetCurrentScreenName());
 	}
+
+	[Fact]
+	public void TheNewsFeedListsTheUsersRecordsNewestFirst()
+	{
+		Launch();
+		User user = DatabaseManager.ActiveUser;
+		user.OnboardingState = OnboardingManager.eStage.Complete;
+		user.VerifyNewRecord(StatsTracker.eStatType.HRTotal, true, true, 9, System.DateTime.Now.AddDays(-2));
+		user.VerifyNewRecord(StatsTracker.eStatType.LongestHR, false, true, 452, System.DateTime.Now.AddHours(-3));
+		DatabaseManager.UserDb.SaveList();
+		Launch();
+		Press<MainMenu>("OnNewsClicked");
+
+		string[] news = Live<NewsFeed>().GetComponentsInChildren<NewsFeedText>().Select(n => n.transform.Find("Count").GetComponent<UILabel>().text + " " +
+			n.transform.Find("When").GetComponent<UILabel>().text + ": " + n.transform.Find("Body").GetComponent<UILabel>().text).ToArray();
+		Assert.Equal(new[] { "3 HOURS AGO: Arcade Single Player Record for Longest Home Run : 452 ft", "2 DAYS AGO: Derby Single Player Record for Home Run Total : 9" }, news);
+	}
 }

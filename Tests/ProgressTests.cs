@@ -158,6 +158,22 @@ public class ProgressTests : GameTestBase
 	}
 
 	[Fact]
+	public void TheSeasonPassBoughtUnpaidIsRefusedAndThePremiumStaysLocked()
+	{
+		GameTestBase.Launch();
+		Press<DataUseAgreementPopup>("OnOkayClick");
+		Press<SplashScreenContent>("OnAdvanceClicked");
+		Press<MainMenu>("OnSeasonPassClicked");
+		Press<SeasonPassScreen>("ShowPremiumPassPopup");
+		Press<SeasonPassPopup>("ClickPurchasePass");
+		PlayerLoop.RunFor(1f);
+
+		Assert.NotNull(Live<ModalPopup>());
+		DatabaseManager.UserDb.LoadFromFile(false);
+		Assert.False(DatabaseManager.ActiveUser.GetProgressForSeason(SeasonPassManager.GetActiveSeason()).premiumPurchased);
+	}
+
+	[Fact]
 	public void ASeasonTheServerConfigPushesIsAddedWithItsMilestonesInPointOrder()
 	{
 		Launch();

@@ -133,7 +133,7 @@ public class StoreTests : GameTestBase
 	}
 
 	[Fact]
-	public void ACoinItemPaidThroughBillingGrantsItsCoinsOnceAndSavesThem()
+	public void ACoinItemPaidThroughBillingGrantsItsCoinsOnceSavesThemAndReportsThePurchase()
 	{
 		Prime31.GoogleIAB.ListProductForTest(new Prime31.GoogleSkuInfo { productId = "hb_derby_coins_small", title = "Coins", description = "5,000 coins", price = "0.99", priceCurrencyCode = "USD" });
 		Launch();
@@ -144,8 +144,13 @@ public class StoreTests : GameTestBase
 		PlayerLoop.RunFor(1f);
 		CoinItem item = DatabaseManager.CoinIAPs.CoinItems.Find(i => i.IsAvailable);
 		Prime31.GoogleIAB.ApprovePurchaseForTest(item.ProductID);
+		var logged = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (text, trace, type) => logged.Add(text);
+		Application.logMessageReceived += log;
 		device.Run("tap CurrencyStore/CoinPage/CoinItem0");
 		PlayerLoop.RunFor(2f);
+		Application.logMessageReceived -= log;
+		Assert.Contains(logged, l => l.StartsWith("Flurry.LogEvent: IAP_Confirmed {IAP_Id=hb_derby_coins_small, IAP_Price=0.99"));
 
 		int granted = Mathf.CeilToInt(item.CoinAmount * item.Multiplier);
 		Assert.Equal(coins + granted, Reloaded().Coins);
