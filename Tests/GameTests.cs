@@ -230,9 +230,9 @@ public class GameFlowTests : GameTestBase
 	}
 
 	[Fact]
-	public void AHeadToHeadGameSendsItsScoreAndEndsOnTheResultsTheServerDecided()
+	public void AHeadToHeadGameShowsBothScoresOnTheHudAndEndsOnTheResultScreenWhichAddsItsSeasonPointsOnce()
 	{
-		PlayerPrefs.SetInt("PlayerLevelDistance", 5000);
+		PlayerPrefs.SetInt("PlayerLevelDistance", 1600);
 		Press<MainMenu>("OnRankingClicked");
 		PlayerLoop.RunFor(3f);
 		Press<TournamentButton>("OnButtonClick");
@@ -244,16 +244,38 @@ public class GameFlowTests : GameTestBase
 
 		BallBase ball = GameTests.SwingAt(667f, 375f, 0f);
 		Assert.True(ball.HitHRCollider);
-		RunUntil(() => ScreenManager.GetCurrentScreenName() == "HeadToHeadResults", 120f);
+		RunUntil(() => server.Games.Single().Sides[0].HrTotal == 1, 15f);
+		Assert.Equal("1", GameObject.Find("Hud/ScoreBar/Player/hrTotalLabel").GetComponent<UILabel>().text);
+		RunUntil(() => server.Games.Single().Sides[1].HrTotal > 0, 60f);
 		PlayerLoop.RunFor(1f);
+		Assert.Equal(server.Games.Single().Sides[1].HrTotal.ToString(), GameObject.Find("Hud/ScoreBar/Opponent/hrTotalLabel").GetComponent<UILabel>().text);
+		int seconds = MultiplayerManager.Instance.ActiveGame.SecondsRemaining;
+		Assert.Equal(seconds / 60 + ":" + (seconds % 60).ToString("00"), GameObject.Find("Hud/ScoreBar/gameClock/timeLabel").GetComponent<UILabel>().text);
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "ResultScreen", 120f);
+		PlayerLoop.RunFor(2f);
 
 		GameServerStandIn.HeadToHeadGame played = server.Games.Single();
 		HeadToHeadGame completed = MultiplayerManager.Instance.CompletedGame;
-		Assert.Equal("HeadToHeadResults", ScreenManager.GetCurrentScreenName());
 		Assert.Equal(ball.HRCount, played.Sides[0].HrTotal);
 		Assert.True(played.Sides[0].Complete);
 		Assert.Equal(played.Sides[0].Winner, completed.LocalPlayerVictory());
-		Assert.Equal(ball.HRCount.ToString(), GameObject.Find("HeadToHeadResults/Player1/hrTotalAmtLabel").GetComponent<UILabel>().text);
+		Transform results = GameObject.Find("ResultScreen/Results").transform;
+		Assert.Equal(ball.HRCount.ToString(), results.Find("localPlayerResults/hrTotalAmtLabel").GetComponent<UILabel>().text);
+		Assert.Equal(played.Sides[1].HrTotal.ToString(), results.Find("opponentPlayerResults/hrTotalAmtLabel").GetComponent<UILabel>().text);
+		Assert.Equal(played.Sides[1].Winner, results.Find("opponentPlayerResults/Winner").gameObject.activeSelf);
 		Assert.Equal(1f, DatabaseManager.ActiveUser.GetCareerStat(StatsTracker.eStatType.GamesPlayed, false));
+		SeasonProgress season = DatabaseManager.ActiveUser.GetActiveSeasonProgress();
+		Assert.Equal(ball.HRCount, season.totalProgress);
+
+		GameObject next = GameObject.Find("ResultScreen/ContinueButton");
+		Assert.True(next.activeSelf);
+		Press<ResultScreen>("OnContinueButtonClick");
+		RunUntil(() => next.activeSelf, 20f);
+		Press<ResultScreen>("OnContinueButtonClick");
+		PlayerLoop.RunFor(1f);
+		Assert.Equal("MainMenu", ScreenManager.GetCurrentScreenName());
+		ScreenManager.ShowScreen("ResultScreen", false);
+		PlayerLoop.RunFor(2f);
+		Assert.Equal(ball.HRCount, season.totalProgress);
 	}
 }

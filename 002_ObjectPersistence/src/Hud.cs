@@ -9,6 +9,8 @@ public class Hud : ScreenBase
 	[SerializeField] private UILabel m_pointsLabel;
 	[SerializeField] private GameObject m_versusPanel;
 	[SerializeField] private UILabel m_versusLabel;
+	[SerializeField] private MPPlayerScoreBar m_scoreBar;
+	[SerializeField] private MPVersusPanel m_mpVersusPanel;
 	[SerializeField] private UIButton m_pauseButton;
 	[SerializeField] private UIPanel m_panel;
 	[SerializeField] private HomeRunHud m_homeRunHud;
@@ -48,11 +50,15 @@ public class Hud : ScreenBase
 		NGUITools.SetActive(m_pointsLabel.gameObject, arcade);
 		NGUITools.SetActive(m_totalPoints.gameObject, arcade);
 		NGUITools.SetActive(battingTutorialHud.gameObject, GameMode.GetGameMode() == eGameMode.Onboarding);
-		if (GameMode.GetGameMode() == eGameMode.HeadToHead)
+		bool headToHead = GameMode.GetGameMode() == eGameMode.HeadToHead;
+		NGUITools.SetActive(m_clockLabel.gameObject, !headToHead);
+		NGUITools.SetActive(m_scoreBar.gameObject, headToHead);
+		if (headToHead && !GameManagerBase.Instance.IsAtBat)
 		{
-			NGUITools.SetActive(m_versusPanel, true);
-			MultiplayerManager.Instance.GameEndEvent -= OnHeadToHeadEnded;
-			MultiplayerManager.Instance.GameEndEvent += OnHeadToHeadEnded;
+			HeadToHeadGame game = MultiplayerManager.Instance.ActiveGame;
+			m_scoreBar.InitScorePanel(game);
+			m_mpVersusPanel.SetGameInfo(game);
+			ListenToHeadToHead(true);
 		}
 		if (!GameManagerBase.Instance.IsAtBat)
 		{
@@ -86,32 +92,53 @@ public class Hud : ScreenBase
 			m_clockLabel.text = ClockText(Timer.Instance.TotalTime);
 			m_outsLabel.text = GameManagerBase.Instance.UsesAuthenticAI ? "OUTS " + ball.Outs + "/" + GameManagerBase.Instance.OutsPerRound : "OUTS " + ball.Outs;
 		}
+		// Head to head: when the match's clock runs out the match is complete here.
 		if (GameMode.GetGameMode() == eGameMode.HeadToHead)
 		{
-			HeadToHeadUpdate();
+			MultiplayerManager.Instance.CheckForMatchComplete();
 		}
 	}
 
-	// Head to head: the match's clock and the opponent's home runs; when the clock runs out the match is complete here.
-	private void HeadToHeadUpdate()
+	// Head to head: the score bar and versus panel follow the match's events until it ends (the Hud outlives games).
+	private void ListenToHeadToHead(bool listen)
 	{
-		HeadToHeadGame game = MultiplayerManager.Instance.ActiveGame;
-		if (game == null)
+		MultiplayerManager mp = MultiplayerManager.Instance;
+		mp.GameDataUpdateEvent -= m_scoreBar.GameDataUpdateHandler;
+		mp.GameDataServerUpdateEvent -= m_scoreBar.GameDataUpdateHandler;
+		mp.GameTimeUpdateEvent -= m_scoreBar.GameTimeUpdateHandler;
+		mp.LocalPlayerReadyEvent -= m_mpVersusPanel.ShowWaitingLabel;
+		mp.GameReadyEvent -= OnHeadToHeadReady;
+		mp.GameStartEvent -= OnHeadToHeadStarted;
+		mp.LocalPlayerCompleteEvent -= m_mpVersusPanel.ShowRoundEndMessage;
+		mp.GameEndEvent -= OnHeadToHeadEnded;
+		if (!listen)
 		{
 			return;
 		}
-		SetTimeLeft(game.is_started ? game.SecondsRemaining : game.round_duration_seconds);
-		HeadToHeadGamePlayer opponent = game.GetOpponentPlayer();
-		if (opponent != null)
-		{
-			m_versusLabel.text = opponent.nickname + " HR " + opponent.hr_total;
-		}
-		MultiplayerManager.Instance.CheckForMatchComplete();
+		mp.GameDataUpdateEvent += m_scoreBar.GameDataUpdateHandler;
+		mp.GameDataServerUpdateEvent += m_scoreBar.GameDataUpdateHandler;
+		mp.GameTimeUpdateEvent += m_scoreBar.GameTimeUpdateHandler;
+		mp.LocalPlayerReadyEvent += m_mpVersusPanel.ShowWaitingLabel;
+		mp.GameReadyEvent += OnHeadToHeadReady;
+		mp.GameStartEvent += OnHeadToHeadStarted;
+		mp.LocalPlayerCompleteEvent += m_mpVersusPanel.ShowRoundEndMessage;
+		mp.GameEndEvent += OnHeadToHeadEnded;
+	}
+
+	private void OnHeadToHeadReady(HeadToHeadGame game)
+	{
+		m_mpVersusPanel.ShowGameReady();
+	}
+
+	private void OnHeadToHeadStarted(HeadToHeadGame game)
+	{
+		m_mpVersusPanel.StartGame();
 	}
 
 	private void OnHeadToHeadEnded(HeadToHeadGame game)
 	{
-		MultiplayerManager.Instance.GameEndEvent -= OnHeadToHeadEnded;
+		ListenToHeadToHead(false);
+		NGUITools.SetActive(m_mpVersusPanel.gameObject, false);
 		GameEnded();
 	}
 
@@ -221,13 +248,9 @@ public class Hud : ScreenBase
 			ArcadeObjectivesManager.Instance.SaveObjectivesProgress();
 			ScreenManager.ShowScreen("PostGameArcade", false);
 		}
-		else if (GameMode.GetGameMode() == eGameMode.HeadToHead)
-		{
-			ScreenManager.ShowScreen("HeadToHeadResults", false);
-		}
 		else
 		{
-			PlayerPrefs.SetString("OverrideDefaultScreen", GameManagerBase.Instance.UsesAuthenticAI ? "DerbyResults" : "MainMenu");
+			PlayerPrefs.SetString("OverrideDefaultScreen", GameManagerBase.Instance.UsesAuthenticAI ? "DerbyResults" : GameMode.GetGameMode() == eGameMode.HeadToHead ? "ResultScreen" : "MainMenu");
 			ScreenManager.LoadToFrontEnd();
 		}
 	}

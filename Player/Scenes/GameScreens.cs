@@ -49,6 +49,11 @@ public static partial class Scenes
 		Set(hud, "m_versusLabel", Label(hud.gameObject, "Versus/Label", ""));
 		Set(hud, "m_pauseButton", Button(hud, "PauseButton", "OnPauseClicked", "PAUSE"));
 		Child(hud.gameObject, "Versus").SetActive(false);
+		MPPlayerScoreBar scoreBar = Set(hud, "m_scoreBar", Part<MPPlayerScoreBar>(hud.gameObject, "ScoreBar"));
+		Set(scoreBar, "playerScores", new[] { Part<MPPlayerScoreOutput>(scoreBar.gameObject, "Player"), Part<MPPlayerScoreOutput>(scoreBar.gameObject, "Opponent") });
+		MPVersusPanel versus = Set(hud, "m_mpVersusPanel", Part<MPVersusPanel>(hud.gameObject, "VersusPanel"));
+		versus.gameObject.AddComponent<UISprite>();
+		versus.gameObject.SetActive(false);
 
 		HomeRunHud homeRun = Child(hud.gameObject, "HomeRunHud").AddComponent<HomeRunHud>();
 		foreach (string widget in new[] { "HomeRunHudBacking", "m_superNova", "NewRecord" })

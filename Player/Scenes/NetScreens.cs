@@ -7,11 +7,6 @@ public static partial class Scenes
 {
 	static partial void BuildNetScreens(string scene)
 	{
-		if (scene == "GameplayScreenGroup")
-		{
-			WireHeadToHeadResults(Object.FindObjectsOfType<HeadToHeadResults>().Last());
-			return;
-		}
 		if (scene != "FrontEndScreenGroup")
 			return;
 		PromoCode code = AddScreen("PromoCode", "ScreenBaseTemplate").gameObject.AddComponent<PromoCode>();
@@ -25,6 +20,7 @@ public static partial class Scenes
 		foreach (string panel in new[] { "localPlayerPanel", "opponentPanel" })
 			Labels(Set(join, panel, Child(join.gameObject, panel).AddComponent<MPGamePlayerInfoPanel>()), "playerNumberLabel", "playerNameLabel", "userNameLabel", "userGradeLabel", "userRankLabel", "lookingText");
 		Button(join, "CancelButton", "BackToMainMenu", "CANCEL");
+		WireHeadToHeadResults(Object.FindObjectsOfType<ResultScreenResultPanel>().Last());
 	}
 
 	/// <summary>Each of those label fields gets its own label, named after the field.</summary>
@@ -62,16 +58,18 @@ public static partial class Scenes
 		Button(button, "TierButton", "OnTierClick", "TIERS");
 	}
 
-	private static void WireHeadToHeadResults(HeadToHeadResults results)
+	// The result screen's head to head panel: its animation (each winner's clip ends in AnimComplete), and each side's
+	// player info and results.
+	private static void WireHeadToHeadResults(ResultScreenResultPanel results)
 	{
-		Labels(results, "earnedPackLabel");
-		Set(results, "playerPanels", new[] { "Player1", "Player2" }.Select(name =>
+		Clips(Set(results, "animTrigger", Child(results.gameObject, "Animation").AddComponent<MessageAnimationTrigger>()).gameObject)
+			.Add("IsLocalPlayerWinner", "AnimComplete", 1f).Add("IsOpponentWinner", "AnimComplete", 1f);
+		foreach (string side in new[] { "localPlayer", "opponentPlayer" })
 		{
-			HeadToHeadPlayerResultPanel panel = Labels(Child(results.gameObject, name).AddComponent<HeadToHeadPlayerResultPanel>(), "hrTotalAmtLabel", "distTotalAmtLabel", "longestHrAmtLabel");
+			Labels(Set(results, side + "Panel", Child(results.gameObject, side + "Panel").AddComponent<MPGamePlayerInfoPanel>()), "playerNumberLabel", "playerNameLabel", "userNameLabel", "userGradeLabel", "userRankLabel");
+			HeadToHeadPlayerResultPanel panel = Labels(Set(results, side + "Results", Child(results.gameObject, side + "Results").AddComponent<HeadToHeadPlayerResultPanel>()), "hrTotalAmtLabel", "distTotalAmtLabel", "longestHrAmtLabel");
 			Set(panel, "winnerLabel", Label(panel.gameObject, "Winner", "WINNER").gameObject);
 			Set(panel, "forfeitLabel", Label(panel.gameObject, "Forfeit", "FORFEIT").gameObject);
-			return panel;
-		}).ToArray());
-		Button(results, "ContinueButton", "OnContinueClick", "CONTINUE");
+		}
 	}
 }
