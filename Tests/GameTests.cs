@@ -185,11 +185,11 @@ public class GameFlowTests : GameTestBase
 		ResetSingletons();
 	}
 
-	// The game's plain singletons outlive the scenes: the head to head's (bound to the run's network object) and the
-	// achievements' (a game unlocks one) start and end each test empty.
+	// The game's plain singletons outlive the scenes: the head to head's (bound to the run's network object), the
+	// achievements' (a game unlocks one) and the stadium objectives' (read from the saved prefs) start and end each test empty.
 	private static void ResetSingletons()
 	{
-		foreach (Type single in new[] { typeof(MultiplayerManager), typeof(AchievementsManager) })
+		foreach (Type single in new[] { typeof(MultiplayerManager), typeof(AchievementsManager), typeof(ArcadeObjectivesManager) })
 			single.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
@@ -202,6 +202,39 @@ public class GameFlowTests : GameTestBase
 	private static int LoadedScenes(string name)
 	{
 		return Enumerable.Range(0, SceneManager.sceneCount).Count(i => SceneManager.GetSceneAt(i).name == name);
+	}
+
+	// The arcade's preview of the owned stadium, from the main menu: its easy objective's title.
+	private static string ArcadeStadiumPreview()
+	{
+		Press<MainMenu>("OnArcadeClicked");
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<StadiumEntry>() != null, 2f);
+		StadiumEntry owned = UnityEngine.Object.FindObjectsOfType<StadiumEntry>().Single(e => e.transform.Find("infoLabel").GetComponent<UILabel>().text == "OWNED");
+		Assert.True(Buttons.Press(owned, "StadiumEntryClick"));
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<StadiumPreviewState>() != null, 2f);
+		return GameObject.Find("StadiumPreviewState/Easy/objectiveTitle").GetComponent<UILabel>().text;
+	}
+
+	// An arcade game played from that preview: the given home runs, the clock runs out, and the summary's NEXT brings the results.
+	private static void PlayArcade(int homeRuns)
+	{
+		Press<StadiumPreviewState>("OnPlayButtonClick");
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "ItemSelect", 3f);
+		Press<ItemSelect>("OnSkipButtonClick");
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<ModalTutorials>() != null && LoadedScenes("MainScene") > 0, 20f);
+		Press<ModalTutorials>("OnContinueClicked");
+		UnityEngine.Object.FindObjectOfType<Paths>().testPath = 0;
+		while (BallBase.Instance.HRCount < homeRuns && Timer.Instance.TimeLeft > 0f)
+			GameTests.SwingAt(667f, 375f, 0f);
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "PostGameArcade", 150f);
+		Press<PostGameArcade>("OnNextClicked");
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "ResultScreen", 10f);
+	}
+
+	private static void ContinueWhenShown()
+	{
+		RunUntil(() => GameObject.Find("ResultScreen/ContinueButton") != null, 30f);
+		Press<ResultScreen>("OnContinueButtonClick");
 	}
 
 	[Fact]
@@ -227,6 +260,50 @@ public class GameFlowTests : GameTestBase
 		Assert.False(ScreenManager.Instance.LoadingScreenObject.activeInHierarchy);
 		Assert.Equal(eGameMode.Authentic, GameMode.GetGameMode());
 		Assert.Equal(8, AuthenticAI.Instance.GetCurrentRound().m_players.Count);
+	}
+
+	[Fact]
+	public void FiveHomeRunsInAStadiumCompleteItsObjectiveWhichPaysOnTheResultsAndTheNextOneShows()
+	{
+		User user = DatabaseManager.ActiveUser;
+		int coins = user.Coins;
+		Assert.Equal("HIT 5 HOME RUNS", ArcadeStadiumPreview());
+		PlayArcade(5);
+		ObjectiveResultsRow easy = GameObject.Find("ResultScreen/Objectives/Easy").GetComponent<ObjectiveResultsRow>();
+		Assert.Equal("Hit 5 home runs", easy.m_objective.DisplayDescription);
+		RunUntil(() => easy.m_isProcessed, 10f);
+		Assert.Equal(coins + 50, user.Coins);
+		Assert.Equal("Hit 10 home runs", GameObject.Find("ResultScreen/Objectives/NextEasy/m_objectiveDescription").GetComponent<UILabel>().text);
+
+		ContinueWhenShown();
+		ContinueWhenShown();
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "MainMenu", 5f);
+		Assert.Equal("HIT 10 HOME RUNS", ArcadeStadiumPreview());
+	}
+
+	[Fact]
+	public void TheFirstGameEndsWithItsAchievementWhoseRewardIsPaidOnceAndSaved()
+	{
+		User user = DatabaseManager.ActiveUser;
+		int coins = user.Coins;
+		ArcadeStadiumPreview();
+		PlayArcade(0);
+		ContinueWhenShown();
+		Func<ModalPopup> unlocked = () => UnityEngine.Object.FindObjectsOfType<ModalPopup>().FirstOrDefault(p => p.Title.StartsWith("Achievement"));
+		RunUntil(() => unlocked() != null, 30f);
+		Assert.Equal("Achievement Unlocked: Batter Up", unlocked().Title);
+		Assert.Equal(coins + 100, user.Coins);
+		Assert.True(Buttons.Press(unlocked(), "OnOKClicked"));
+		PlayerLoop.RunFrame();
+		AchievementsManager.Instance.CheckNewAchievements(null);
+		Assert.Null(unlocked());
+		Assert.Equal(coins + 100, user.Coins);
+
+		DatabaseManager.UserDb.Init(false);
+		Assert.Equal(coins + 100, DatabaseManager.ActiveUser.Coins);
+		AchievementsDB achievements = UnityEngine.Object.FindObjectOfType<AchievementsDB>();
+		achievements.Init(false);
+		Assert.True(achievements.GetAchievement("GamesPlayed_1").Collected);
 	}
 
 	[Fact]

@@ -122,12 +122,34 @@ public class AchievementsManager
         }
 
         AchievementDataGroup achievement = m_newAchievements.Dequeue();
+        Collect(achievement);
         ModalPopup popup = PopupFactory.CreateModalPopup(achievement.Description, "Achievement Unlocked: " + achievement.Title, PopupButtons.OK);
         popup.GetResult((PopupResult result) =>
         {
             popup.Close();
             CheckNewAchievements(callback);
         });
+    }
+
+    // An unlocked achievement pays its reward once, by its type, and is saved collected.
+    private void Collect(AchievementDataGroup achievement)
+    {
+        if (achievement.Collected)
+        {
+            return;
+        }
+
+        if (achievement.RewardType == DerbyReward.eType.Coins)
+        {
+            DatabaseManager.ActiveUser.Coins += achievement.Reward;
+        }
+        else if (achievement.RewardType == DerbyReward.eType.SeltaLor)
+        {
+            DatabaseManager.ActiveUser.SeltaLor += achievement.Reward;
+        }
+        achievement.Collected = true;
+        DB.Save();
+        DatabaseManager.UserDb.SaveList();
     }
 
     private void AddProgress(string kind, float amount)

@@ -93,12 +93,10 @@ public class ArcadeObjectivesManager
 		return GetActiveObjective((int)difficulty, stadium);
 	}
 
+	// The objective that takes a met one's place: ProcessCompletedObjective has already moved the slot on to it.
 	public static ObjectiveDataGroup GetNextObjective(int difficulty, int stadium)
 	{
-		Slot slot = Instance.SlotFor(difficulty, stadium);
-		ObjectiveDataGroup active = GetActiveObjective(difficulty, stadium);
-		bool lastValue = slot.value + 1 >= active.RequirementValues.Count;
-		return Instance.Build(difficulty, stadium, lastValue ? slot.objective + 1 : slot.objective, lastValue ? 0 : slot.value + 1, 0f);
+		return GetActiveObjective(difficulty, stadium);
 	}
 
 	// The objective is passed over (its skip is paid for by the caller): the next one takes its place.
@@ -112,9 +110,9 @@ public class ArcadeObjectivesManager
 	private void Advance(int difficulty, int stadium)
 	{
 		Slot slot = SlotFor(difficulty, stadium);
-		ObjectiveDataGroup next = GetNextObjective(difficulty, stadium);
-		slot.objective = Definitions(difficulty).FindIndex(d => (string)d.Attribute("id") == next.ID);
-		slot.value = next.Sequence;
+		bool lastValue = slot.value + 1 >= GetActiveObjective(difficulty, stadium).RequirementValues.Count;
+		slot.objective = lastValue ? (slot.objective + 1) % Definitions(difficulty).Count : slot.objective;
+		slot.value = lastValue ? 0 : slot.value + 1;
 		slot.step = slot.prematchStep = 0f;
 	}
 

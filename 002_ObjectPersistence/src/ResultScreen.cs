@@ -122,8 +122,11 @@ public class ResultScreen : ScreenBase
 
     private void ShowObjectives()
     {
-        resultsComplete = true;
-        ShowRewards();
+        NGUITools.SetActive(continueButton, false);
+        NGUITools.SetActive(resultsPanel.gameObject, false);
+        NGUITools.SetActive(rewardsPanel.gameObject, false);
+        NGUITools.SetActive(objectivesPanel.gameObject, true);
+        objectivesPanel.ShowObjectives();
     }
 
     private void ShowResults()
@@ -166,6 +169,8 @@ public class ResultScreen : ScreenBase
             ShowSeasonPassPlusBonus();
             NGUITools.SetActive(continueButton, true);
         }
+
+        AchievementsManager.Instance.CheckNewAchievements(null);
     }
 
     private void OnObjectivesComplete()

@@ -11,6 +11,20 @@ public class UIRollUpLabel : MonoBehaviour
 	private float duration;
 	private float elapsed;
 	private iTween.EaseType easeType;
+	private bool integral;
+
+	public static UIRollUpLabel Begin(GameObject go, int from, int to, float duration)
+	{
+		return Begin(go, from, to, duration, iTween.EaseType.linear);
+	}
+
+	// A roll over whole numbers hands its listeners ints; one over floats hands them floats.
+	public static UIRollUpLabel Begin(GameObject go, int from, int to, float duration, iTween.EaseType easeType)
+	{
+		UIRollUpLabel roll = Begin(go, (float)from, (float)to, duration, easeType);
+		roll.integral = true;
+		return roll;
+	}
 
 	public static UIRollUpLabel Begin(GameObject go, float from, float to, float duration)
 	{
@@ -27,6 +41,7 @@ public class UIRollUpLabel : MonoBehaviour
 		roll.duration = duration;
 		roll.easeType = easeType;
 		roll.elapsed = 0f;
+		roll.integral = false;
 		roll.onUpdate = null;
 		roll.onComplete = null;
 		roll.enabled = true;
@@ -41,12 +56,13 @@ public class UIRollUpLabel : MonoBehaviour
 			t = 1f - (1f - t) * (1f - t) * (1f - t);
 		else if (easeType == iTween.EaseType.easeOutQuad)
 			t = 1f - (1f - t) * (1f - t);
-		int value = Mathf.RoundToInt(from + (to - from) * t);
+		float current = from + (to - from) * t;
+		int value = Mathf.RoundToInt(current);
 		UILabel label = GetComponent<UILabel>();
 		if (label != null)
 			label.text = value.ToString();
 		if (onUpdate != null)
-			onUpdate(value);
+			onUpdate(integral ? (object)value : current);
 		if (elapsed < duration)
 			return;
 		enabled = false;

@@ -302,7 +302,18 @@ public static partial class Scenes
 		Set(rewards, "objectiveNotification", Child(rewards.gameObject, "Objective").AddComponent<HudObjectiveNotification>());
 		Set(results, "rewardsPanel", rewards);
 		Set(results, "resultsPanel", Child(results.gameObject, "Results").AddComponent<ResultScreenResultPanel>());
-		Set(results, "objectivesPanel", Child(results.gameObject, "Objectives").AddComponent<ObjectiveResultsPanel>());
+		ObjectiveResultsPanel objectives = Set(results, "objectivesPanel", Child(results.gameObject, "Objectives").AddComponent<ObjectiveResultsPanel>());
+		foreach (string row in new[] { "Easy", "Medium", "Hard" })
+		{
+			// A stadium objective's row and, off to its side, the row that slides in when it is met (each the other's next).
+			ObjectiveResultsRow current = Set(objectives, "m_" + row.ToLower() + "Row", Bare<ObjectiveResultsRow>(objectives.gameObject, row));
+			ObjectiveResultsRow next = Set(objectives, "m_next" + row + "Row", Bare<ObjectiveResultsRow>(objectives.gameObject, "Next" + row));
+			Set(current, "m_nextRow", next);
+			Set(next, "m_nextRow", current);
+			Fill(current, 0);
+			Fill(next, 0);
+			next.gameObject.SetActive(false);
+		}
 		Set(results, "continueButton", Button(results, "ContinueButton", "OnContinueButtonClick", "CONTINUE").gameObject);
 		foreach (string button in new[] { "doubleRewardsButton", "doubleCoinsButton" })
 			Set(results, button, Child(results.gameObject, button)).AddComponent<UIWidget>();
