@@ -135,6 +135,10 @@ public class StoreTests : GameTestBase
 	[Fact]
 	public void ACoinItemPaidThroughBillingGrantsItsCoinsOnceSavesThemAndReportsThePurchase()
 	{
+		// A new run's analytics and billing listeners (earlier tests' launches left theirs).
+		typeof(CYVERA.Analytics.AnalyticsManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		foreach (var listeners in typeof(Prime31.GoogleIABManager).GetFields().Where(f => typeof(System.Delegate).IsAssignableFrom(f.FieldType)))
+			listeners.SetValue(null, null);
 		Prime31.GoogleIAB.ListProductForTest(new Prime31.GoogleSkuInfo { productId = "hb_derby_coins_small", title = "Coins", description = "5,000 coins", price = "0.99", priceCurrencyCode = "USD" });
 		Launch();
 		Press<DataUseAgreementPopup>("OnOkayClick");
