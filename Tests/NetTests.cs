@@ -112,15 +112,20 @@ public class NetFlowTests : GameTestBase
 	}
 
 	[Fact]
-	public void APromoCodeIsRedeemedOnceThenUsedAndAnEmptyOneIsRefused()
+	public void AnIssuedPromoCodeIsRedeemedOnceEvenByTheNextLaunchsServerAndOtherCodesAreRefused()
 	{
 		int coins = DatabaseManager.ActiveUser.Coins;
 		Assert.StartsWith(Localization.Localize("$PromoCode_Success"), Redeem("hrd1-2x7q"));
 		Assert.Equal(coins + 500, DatabaseManager.ActiveUser.Coins);
 		Assert.True(DerbyNetwork.Instance.IsLoggedIn());
 
+		Clear();
+		GameServerStandIn.Install(SfsServerStandIn.Instance = new SfsServerStandIn());
+		Load("Master", () => DatabaseManager.IsReady() && ScreenManager.GetLoadedScreen("PromoCode") != null);
+		PlayerLoop.RunFor(1f);
 		Assert.Equal(Localization.Localize("$PromoCode_Used"), Redeem("HRD1 2X7Q"));
-		Assert.Equal(Localization.Localize("$PromoCode_Invalid"), Redeem(""));
+		foreach (string code in new[] { "", "HRD1", "HRD1-2X7R" })
+			Assert.Equal(Localization.Localize("$PromoCode_Invalid"), Redeem(code));
 		Assert.Equal(coins + 500, DatabaseManager.ActiveUser.Coins);
 		Assert.StartsWith(Localization.Localize("$PromoCode_Success"), Redeem("HRD1-9K2M"));
 		Assert.Equal(coins + 1000, DatabaseManager.ActiveUser.Coins);

@@ -1,10 +1,13 @@
 // Stand-in for the game's own SmartFox server extension: answers the client's requests from what they carry and what
-// earlier requests of the run stored (players, nicknames, promo codes, user trackers, purchases, messages, games, tournaments).
-// Sign-in services (Facebook, CYVERA account) refuse.
+// earlier requests stored (players, nicknames, promo codes, user trackers, purchases, messages, games, tournaments).
+// What it keeps lasts between launches in GameServer.json in the data folder. Sign-in services (Facebook, CYVERA account) refuse.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Sfs2X.Entities.Data;
 
 namespace Sfs2X.Server.Game
@@ -14,13 +17,14 @@ namespace Sfs2X.Server.Game
 		public class Player
 		{
 			public int Id;
+			public string Login;
 			public string Nickname = string.Empty;
 			public int Rating = 1500;
 			public bool IsBot;
-			public readonly SFSObject Tracker = new SFSObject();
-			public readonly List<ISFSObject> Purchases = new List<ISFSObject>();
-			public readonly List<ISFSObject> Messages = new List<ISFSObject>();
-			public readonly Dictionary<string, Record> Records = new Dictionary<string, Record>();
+			public SFSObject Tracker = new SFSObject();
+			public List<ISFSObject> Purchases = new List<ISFSObject>();
+			public List<ISFSObject> Messages = new List<ISFSObject>();
+			public Dictionary<string, Record> Records = new Dictionary<string, Record>();
 		}
 
 		public class Record
@@ -29,18 +33,58 @@ namespace Sfs2X.Server.Game
 			public float BestHrDistance;
 		}
 
+		// What the server keeps: its players, the promo codes each campaign issued and those redeemed, the tournaments.
+		public class State
+		{
+			public List<Player> Players = new List<Player>();
+			public Dictionary<string, List<string>> PromoCodes = new Dictionary<string, List<string>> { { "HRD1", new List<string> { "HRD12X7Q", "HRD19K2M", "HRD14TPW", "HRD17HXC", "HRD13MZR" } } };
+			public HashSet<string> RedeemedCodes = new HashSet<string>();
+			public List<Tournament> Tournaments = new List<Tournament>();
+			public int LastMessageId;
+		}
+
+		// SFS objects are kept as their JSON.
+		class SfsJson : JsonConverter
+		{
+			public override bool CanConvert(Type type) { return typeof(ISFSObject).IsAssignableFrom(type); }
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { writer.WriteRawValue(((ISFSObject)value).ToJson()); }
+			public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer) { return SFSObject.NewFromJsonData(JToken.Load(reader).ToString()); }
+		}
+
+		static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace,
+			DateParseHandling = DateParseHandling.None, Formatting = Formatting.Indented, Converters = { new SfsJson() } };
+
 		readonly SfsServerStandIn server;
-		readonly Dictionary<string, Player> playersByLogin = new Dictionary<string, Player>();
-		readonly List<Player> players = new List<Player>();
-		readonly HashSet<string> redeemedCodes = new HashSet<string>();
-		int lastMessageId;
+		State state;
+		string loadedFrom;
+
+		static string FilePath { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "GameServer.json"); } }
+
+		// The data folder's server file, read when first needed (and again when the data folder changes).
+		State Data
+		{
+			get
+			{
+				string path = FilePath;
+				if (state == null || loadedFrom != path)
+				{
+					loadedFrom = path;
+					state = File.Exists(path) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(path), JsonSettings) : new State();
+				}
+				return state;
+			}
+		}
+
+		void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data, JsonSettings)); }
+
+		List<Player> players { get { return Data.Players; } }
 
 		public IList<Player> Players { get { return players.AsReadOnly(); } }
 
 		[ModuleInitializer]
 		internal static void InstallOnDefaultServer() { Install(SfsServerStandIn.Instance); }
 
-		// Registers the game's handlers on that server; each server keeps its own run's data.
+		// Registers the game's handlers on that server; each server reads the data folder's server file.
 		public static GameServerStandIn Install(SfsServerStandIn server) { return new GameServerStandIn(server); }
 
 		GameServerStandIn(SfsServerStandIn server)
@@ -60,19 +104,20 @@ namespace Sfs2X.Server.Game
 			InstallTournaments();
 		}
 
-		// The device's login name keeps its player for the run; a nickname the device kept comes back with it when free.
+		// The device's login name keeps its player; a nickname the device kept comes back with it when free.
 		ISFSObject Login(SfsServerStandIn.Session session, ISFSObject parameters)
 		{
-			Player player;
-			if (!playersByLogin.TryGetValue(session.User.Name, out player))
+			Player player = players.FirstOrDefault(o => o.Login == session.User.Name);
+			if (player == null)
 			{
 				player = NewPlayer(false);
-				playersByLogin[session.User.Name] = player;
+				player.Login = session.User.Name;
 			}
 			string nickname = parameters.GetUtfString("cyvera_nickname");
 			if (player.Nickname.Length == 0 && !string.IsNullOrEmpty(nickname) && !players.Any(o => string.Equals(o.Nickname, nickname, StringComparison.OrdinalIgnoreCase)))
 				player.Nickname = nickname;
 			session.Properties["player"] = player;
+			Save();
 			return PlayerInfo(player);
 		}
 
@@ -118,22 +163,25 @@ namespace Sfs2X.Server.Game
 			if (players.Any(o => o != player && string.Equals(o.Nickname, nickname, StringComparison.OrdinalIgnoreCase)))
 				return Refuse("taken");
 			player.Nickname = nickname;
+			Save();
 			ISFSObject reply = Result("ok");
 			reply.PutUtfString("cyvera_nickname", nickname);
 			return reply;
 		}
 
-		// A campaign's codes start with its id; a unique code is good once, a social code once per player.
+		// Only the codes a campaign issued are good: a unique code once, a social code once per player.
 		ISFSObject RedeemPromoCode(SfsServerStandIn.Session session, ISFSObject p)
 		{
 			string campaign = (p.GetUtfString("campaign_id") ?? string.Empty).ToUpperInvariant();
 			string code = (p.GetUtfString("code") ?? string.Empty).ToUpperInvariant();
 			bool social = p.GetBool("social");
-			if (code.Length == 0 || (!social && (campaign.Length == 0 || !code.StartsWith(campaign))))
+			List<string> issued;
+			if (!Data.PromoCodes.TryGetValue(campaign, out issued) || !issued.Contains(code))
 				return Result("invalid");
 			string key = social ? Of(session).Id + ":" + code : code;
-			if (!redeemedCodes.Add(key))
+			if (!Data.RedeemedCodes.Add(key))
 				return Result("used");
+			Save();
 			ISFSObject reply = Result("ok");
 			reply.PutUtfString("code", code);
 			return reply;
@@ -144,6 +192,7 @@ namespace Sfs2X.Server.Game
 			Player player = Of(session);
 			foreach (string key in p.GetKeys())
 				player.Tracker.Put(key, p.Get(key));
+			Save();
 			return TrackerReply(player);
 		}
 
@@ -163,6 +212,7 @@ namespace Sfs2X.Server.Game
 		ISFSObject RecordPurchase(SfsServerStandIn.Session session, ISFSObject p)
 		{
 			Of(session).Purchases.Add(p);
+			Save();
 			return Result("ok");
 		}
 
@@ -170,7 +220,7 @@ namespace Sfs2X.Server.Game
 		void PostMessage(Player to, int gameId, string type, string title, string text)
 		{
 			ISFSObject m = new SFSObject();
-			m.PutInt("message_id", ++lastMessageId);
+			m.PutInt("message_id", ++Data.LastMessageId);
 			m.PutInt("player_id", to.Id);
 			m.PutInt("game_id", gameId);
 			m.PutUtfString("type", type);

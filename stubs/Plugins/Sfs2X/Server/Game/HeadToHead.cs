@@ -189,6 +189,7 @@ namespace Sfs2X.Server.Game
 			}
 			PostMessage(a.Player, game.Id, "MPGameComplete", "HEAD TO HEAD",
 				string.Format(a == winner ? "You beat {0}: {1} home runs to {2}." : "{0} beat you: {2} home runs to {1}.", b.Player.Nickname, a.HrTotal, b.HrTotal));
+			Save();
 		}
 
 		HeadToHeadGame GameOf(SfsServerStandIn.Session session, ISFSObject p)

@@ -1,5 +1,5 @@
 // Stand-in for the game's own SmartFox server extension: weekly head to head tournaments (Monday to Monday, UTC) and the
-// multiplayer leaderboards, both made of the games finished in this run.
+// multiplayer leaderboards, both made of the games the server kept. A tournament is finished once its end date has passed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,14 +10,20 @@ namespace Sfs2X.Server.Game
 {
 	public partial class GameServerStandIn
 	{
+		public class Tournament
+		{
+			public int Id;
+			public DateTime Start, End;
+			public List<Entry> Entries = new List<Entry>();
+		}
+
 		public class Entry
 		{
-			public Player Player;
+			public int PlayerId;
 			public int TotalDistance, TotalHomeRuns, TotalGames, PlayerUsed, Status = 1;
 		}
 
 		static readonly int[] TierPercent = { 5, 10, 20, 30, 40, 60, 80, 100 };
-		readonly Dictionary<int, List<Entry>> tournaments = new Dictionary<int, List<Entry>>();
 
 		void InstallTournaments()
 		{
@@ -27,29 +33,32 @@ namespace Sfs2X.Server.Game
 			server.AddRequestHandler("get_leaderboard", Leaderboard);
 		}
 
-		static int CurrentTournament() { return (int)((DateTime.UtcNow - DateTime.UnixEpoch).TotalDays + 3) / 7; }
-
-		static DateTime TournamentStart(int id) { return DateTime.UnixEpoch.AddDays(id * 7 - 3); }
-
-		List<Entry> Entries(int id)
+		// The running tournament; when there is none, one for this week.
+		Tournament CurrentTournament()
 		{
-			List<Entry> entries;
-			if (!tournaments.TryGetValue(id, out entries))
-				tournaments[id] = entries = new List<Entry>();
-			return entries;
+			DateTime now = DateTime.UtcNow;
+			Tournament current = Data.Tournaments.FirstOrDefault(t => t.Start <= now && now < t.End);
+			if (current == null)
+			{
+				DateTime monday = now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7));
+				Data.Tournaments.Add(current = new Tournament { Id = Data.Tournaments.Count + 1, Start = monday, End = monday.AddDays(7) });
+				Save();
+			}
+			return current;
 		}
 
 		List<Entry> Standings(int id)
 		{
-			return Entries(id).OrderByDescending(e => e.TotalHomeRuns).ThenByDescending(e => e.TotalDistance).ThenBy(e => e.Player.Id).ToList();
+			Tournament tournament = Data.Tournaments.FirstOrDefault(t => t.Id == id);
+			return tournament == null ? new List<Entry>() : tournament.Entries.OrderByDescending(e => e.TotalHomeRuns).ThenByDescending(e => e.TotalDistance).ThenBy(e => e.PlayerId).ToList();
 		}
 
 		void RecordGame(string mode, Player player, bool won, int hrTotal, int distanceTotal, int maxDistance, string[] equipment)
 		{
-			List<Entry> entries = Entries(CurrentTournament());
-			Entry entry = entries.FirstOrDefault(e => e.Player == player);
+			List<Entry> entries = CurrentTournament().Entries;
+			Entry entry = entries.FirstOrDefault(e => e.PlayerId == player.Id);
 			if (entry == null)
-				entries.Add(entry = new Entry { Player = player });
+				entries.Add(entry = new Entry { PlayerId = player.Id });
 			entry.TotalGames++;
 			entry.TotalHomeRuns += hrTotal;
 			entry.TotalDistance += distanceTotal;
@@ -67,15 +76,15 @@ namespace Sfs2X.Server.Game
 		// The oldest finished tournament the player has not collected, else this week's.
 		ISFSObject TournamentReply(Player player)
 		{
-			int current = CurrentTournament();
-			int id = tournaments.Keys.Where(t => t < current && tournaments[t].Any(e => e.Player == player && e.Status == 1)).DefaultIfEmpty(current).Min();
-			List<Entry> standings = Standings(id);
+			DateTime now = DateTime.UtcNow;
+			Tournament tournament = Data.Tournaments.Where(o => o.End <= now && o.Entries.Any(e => e.PlayerId == player.Id && e.Status == 1)).OrderBy(o => o.End).FirstOrDefault() ?? CurrentTournament();
+			List<Entry> standings = Standings(tournament.Id);
 			ISFSObject t = new SFSObject();
-			t.PutInt("tournament_id", id);
-			t.PutInt("status", id < current ? 1 : 0);
-			t.PutUtfString("date_start", TournamentStart(id).ToString("o"));
-			t.PutUtfString("date_end", TournamentStart(id + 1).ToString("o"));
-			t.PutInt("user_rank", standings.FindIndex(e => e.Player == player) + 1);
+			t.PutInt("tournament_id", tournament.Id);
+			t.PutInt("status", tournament.End <= now ? 1 : 0);
+			t.PutUtfString("date_start", tournament.Start.ToString("o"));
+			t.PutUtfString("date_end", tournament.End.ToString("o"));
+			t.PutInt("user_rank", standings.FindIndex(e => e.PlayerId == player.Id) + 1);
 			t.PutInt("total_players", standings.Count);
 			ISFSObject reply = Result("ok");
 			reply.PutSFSObject("tournament", t);
@@ -94,17 +103,18 @@ namespace Sfs2X.Server.Game
 			for (int place = first; place <= last && (limit <= 0 || list.Size() < limit); place++)
 			{
 				Entry e = standings[place - 1];
+				Player player = players.First(x => x.Id == e.PlayerId);
 				ISFSObject o = new SFSObject();
 				o.PutInt("tournament_id", id);
-				o.PutInt("player_id", e.Player.Id);
+				o.PutInt("player_id", e.PlayerId);
 				o.PutInt("status", e.Status);
 				o.PutInt("total_distance", e.TotalDistance);
 				o.PutInt("total_homeruns", e.TotalHomeRuns);
 				o.PutInt("total_games", e.TotalGames);
 				o.PutInt("cyvera_player_used", e.PlayerUsed);
 				o.PutInt("current_place", place);
-				o.PutUtfString("cyvera_nickname", e.Player.Nickname);
-				o.PutInt("multiplayer_rating", e.Player.Rating);
+				o.PutUtfString("cyvera_nickname", player.Nickname);
+				o.PutInt("multiplayer_rating", player.Rating);
 				list.AddSFSObject(o);
 			}
 			ISFSObject reply = Result("ok");
@@ -112,13 +122,16 @@ namespace Sfs2X.Server.Game
 			return reply;
 		}
 
+		// A finished tournament's reward is collected once.
 		ISFSObject UpdateTournamentStatus(SfsServerStandIn.Session session, ISFSObject p)
 		{
 			Player player = Of(session);
-			Entry entry = Entries(p.GetInt("tournament_id")).FirstOrDefault(e => e.Player == player);
-			if (entry == null)
+			Tournament tournament = Data.Tournaments.FirstOrDefault(t => t.Id == p.GetInt("tournament_id"));
+			Entry entry = tournament == null ? null : tournament.Entries.FirstOrDefault(e => e.PlayerId == player.Id);
+			if (entry == null || entry.Status != 1 || tournament.End > DateTime.UtcNow)
 				return Result("failed");
 			entry.Status = p.GetInt("status");
+			Save();
 			return TournamentReply(player);
 		}
 
