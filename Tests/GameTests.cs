@@ -229,6 +229,37 @@ public class GameFlowTests : GameTestBase
 		Assert.Equal(8, AuthenticAI.Instance.GetCurrentRound().m_players.Count);
 	}
 
+	// The next launch on the same save and server data.
+	private static void Relaunch()
+	{
+		Clear();
+		GameServerStandIn.Install(SfsServerStandIn.Instance = new SfsServerStandIn());
+		SceneManager.Build("Master", LoadSceneMode.Single);
+		RunUntil(() => ScreenManager.GetLoadedScreen("MainMenu") != null && ScreenManager.GetLoadedScreen("MainMenu").IsShowing, 15f);
+		DerbyNetwork.Instance.Connect(false);
+		PlayerLoop.RunFor(1f);
+		Press<MainMenu>("OnRankingClicked");
+		PlayerLoop.RunFor(3f);
+	}
+
+	[Fact]
+	public void ATournamentPastItsEndDateInTheServersDataPaysItsTierOnceAndNotAgainAtTheNextLaunch()
+	{
+		PlayerPrefs.SetInt("PlayerLevelDistance", 5000);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(dataPath, "GameServer.json"), "{ \"Players\": [ { \"Id\": 1, \"Login\": \"" + SystemInfo.deviceUniqueIdentifier
+			+ "\" } ], \"Tournaments\": [ { \"Id\": 1, \"Start\": \"" + DateTime.UtcNow.AddDays(-8).ToString("o") + "\", \"End\": \"" + DateTime.UtcNow.AddDays(-1).ToString("o")
+			+ "\", \"Entries\": [ { \"PlayerId\": 1, \"TotalHomeRuns\": 3 } ] } ] }");
+		Relaunch();
+		UILabel label = GameObject.Find("TournamentScreen/TournamentButton/buttonLabel").GetComponent<UILabel>();
+		Assert.Equal(Localization.Localize("$Tournament_Button_Collect"), label.text);
+		Press<TournamentButton>("OnButtonClick");
+		PlayerLoop.RunFor(1f);
+		Assert.NotNull(Live<PackOpenPopup>());
+
+		Relaunch();
+		Assert.Equal(Localization.Localize("$Tournament_Button_Text"), GameObject.Find("TournamentScreen/TournamentButton/buttonLabel").GetComponent<UILabel>().text);
+	}
+
 	[Fact]
 	public void AHeadToHeadGameSendsItsScoreAndEndsOnTheResultsTheServerDecided()
 	{
