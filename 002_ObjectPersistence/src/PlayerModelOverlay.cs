@@ -21,7 +21,6 @@ public class PlayerModelOverlay : MonoBehaviour
 	private string cameraPosition = Position.LeftCloseup.ToString();
 	private bool previewShowing = true;
 	private float animationSpeed = 1f;
-	private UniformData.PantStyle pantStyle = UniformData.PantStyle.Full;
 
 	public static PlayerModel PlayerModel { get { return instance.model; } }
 
@@ -143,7 +142,8 @@ public class PlayerModelOverlay : MonoBehaviour
 
 	public static void SetPantStyle(UniformData.PantStyle style)
 	{
-		instance.pantStyle = style;
+		DatabaseManager.ActiveUser.SetActivePantStyle(style);
+		DatabaseManager.UserDb.SaveList();
 		ResetUniform();
 	}
 
@@ -182,6 +182,6 @@ public class PlayerModelOverlay : MonoBehaviour
 		return string.Format("{0} {1} ({2}{3}), {4}, {5}, {6}, uniform {7}, {8} pants, camera {9}, speed {10}, preview {11}",
 			model.Player.Id, model.Player.Name, showing ? "shown" : "hidden", model.IsLoadingPlayer ? ", loading" : string.Empty,
 			model.UsedBatName, model.UsedGlovesName, model.UsedCleatsName, model.currentUniform != null ? model.currentUniform.name : "none",
-			pantStyle, cameraPosition, animationSpeed, previewShowing ? "shown" : "hidden");
+			Array.Exists(model.GetComponentsInChildren<Renderer>(true), r => r.gameObject.activeSelf && r.name.ToUpper().Contains("PANTS_HALF")) ? "Half" : "Full", cameraPosition, animationSpeed, previewShowing ? "shown" : "hidden");
 	}
 }

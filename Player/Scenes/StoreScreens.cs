@@ -142,6 +142,7 @@ public static partial class Scenes
 		foreach (var card in new[] { ("batCard", "OnBatButtonClick"), ("gloveCard", "OnGloveButtonClick"), ("cleatCard", "OnCleatButtonClick"),
 			("passiveBoostCard", "OnPassivesButtonClick"), ("activeBoostCard", "OnActivesButtonClick"), ("jerseyCard", "OnJerseyButtonClick") })
 			Wire(Field<Component>(hub, card.Item1), hub, card.Item2);
+		Wire(Field<Component>(hub, "pantsButton"), hub, "OnPantsButtonClick");
 		PlayerButtonCard player = Field<PlayerButtonCard>(hub, "playerButton");
 		Wire(player, player, "FireButtonClick");
 		SetRarityFrames(hub.gameObject);

@@ -880,6 +880,19 @@ namespace ObjectPersistence
             }
         }
 
+        public void SetActivePantStyle(UniformData.PantStyle pantStyle)
+        {
+            UniformChoice choice = ChoiceForPlayerUsed();
+            if (choice == null)
+            {
+                m_uniformChoices.Add(new UniformChoice { PlayerId = PlayerUsed, PantStyle = pantStyle });
+            }
+            else
+            {
+                choice.PantStyle = pantStyle;
+            }
+        }
+
         public UniformData.PantStyle GetActivePantStyle()
         {
             UniformChoice choice = ChoiceForPlayerUsed();
