@@ -114,6 +114,27 @@ public class StoreTests : GameTestBase
 	}
 
 	[Fact]
+	public void ANewUsersStarterPlayerIsAtBatAndItsStarterBatUpgradesWithItsShards()
+	{
+		StartAtTheStore();
+		ScreenManager.ShowScreen("PlayerHub", false);
+		PlayerLoop.RunFor(0.5f);
+		device.Run("tap PlayerButtonCard.FireButtonClick");
+		PlayerLoop.RunFor(1f);
+		Assert.Equal("AT BAT", GameObject.Find("PlayerSelect/PlayerInfoPopup/equipButton/Label").GetComponent<UILabel>().text);
+
+		ShardManager.Instance.AddShardsSilent(new ShardCardData { type = ShardData.ShardType.Bat, id = 0, shards = 15 });
+		ScreenManager.ShowScreen("PlayerHub", false);
+		PlayerLoop.RunFor(0.5f);
+		device.Run("tap PlayerHub.OnBatButtonClick");
+		PlayerLoop.RunFor(3f);
+		UnityEngine.Object.FindObjectsOfType<ItemSelectCard>().First(c => c.gameObject.activeInHierarchy && c.Equipment.Id == 0).ClickItem();
+		device.Run("tap ItemSelect/ItemInfoPopup/upgradeButton");
+		Assert.Equal(600, DatabaseManager.ActiveUser.Coins);
+		Assert.Equal(2, ShardManager.Instance.GetShardByTypeAndId(ShardData.ShardType.Bat, 0).Level);
+	}
+
+	[Fact]
 	public void ARealMoneyItemOfTheCurrencyStoreFailsUnpaidWithItsPopupAndGrantsNothing()
 	{
 		StartAtTheStore();
