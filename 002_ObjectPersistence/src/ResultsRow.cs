@@ -116,9 +116,10 @@ public class ResultsRow : MonoBehaviour {
 
 		bool isAuthentic = GameMode.GetGameMode() == eGameMode.Authentic;
 		bool isSinglePlayer = GameMode.GetPlayMode() == ePlayMode.SinglePlayer;
+		int resultReward = CalculateReward(m_statType);
 		int bestResult = (int)DatabaseManager.ActiveUser.GetRecord(m_statType, isAuthentic, isSinglePlayer);
 
-		SetInfo((int)StatsTracker.Instance.GetStat(m_statType), CalculateReward(m_statType), bestResult);
+		SetInfo((int)StatsTracker.Instance.GetStat(m_statType), resultReward, bestResult);
 
 		RollUpResult();
 
