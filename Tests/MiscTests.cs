@@ -29,13 +29,17 @@ public class MiscTests : GameTestBase
 	}
 
 	[Fact]
-	public void TheDataUseAgreementIsAskedAtTheFirstLaunchItsAnswerSavedAndNotAskedAgain()
+	public void TheDataUseAgreementIsAskedAtEachLaunchUntilAgreedItsAnswerSaved()
 	{
 		Launch();
 		Assert.Equal("TERMS OF SERVICE", Live<DataUseAgreementPopup>().transform.Find("Header").GetComponent<UILabel>().text);
 		Press<DataUseAgreementPopup>("OnCancelClick");
 		Assert.Null(Live<DataUseAgreementPopup>());
 		Assert.Equal(0, PlayerPrefs.GetInt("DataUseAgreement", -1));
+
+		Launch();
+		Press<DataUseAgreementPopup>("OnOkayClick");
+		Assert.Equal(1, PlayerPrefs.GetInt("DataUseAgreement", -1));
 
 		Launch();
 		Assert.Null(Live<DataUseAgreementPopup>());

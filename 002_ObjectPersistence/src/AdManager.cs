@@ -1,7 +1,8 @@
 using System;
 using UnityEngine;
 
-// The ads stand-in: no ad network is reached, so no video, offer wall or news feed ad is ever available.
+// The ads stand-in: no ad network is reached. A rewarded video is always available, plays nothing and reports at once
+// that it was watched to its end; the news feed's ad is a blank placeholder image with a name and a link; no offer wall.
 public class AdManager
 {
     public static class Placements
@@ -29,7 +30,7 @@ public class AdManager
 
     public static bool IsRewardedVideoAvailable(string placement = "")
     {
-        return false;
+        return true;
     }
 
     public static bool OfferWallAvailable()
@@ -39,9 +40,9 @@ public class AdManager
 
     public static void ShowRewardVideo(Action<bool> callback, string placement = "")
     {
-        Debug.Log("AdManager: no rewarded video available for " + placement);
+        Debug.Log("AdManager: rewarded video for " + placement + " watched to its end");
         if (callback != null)
-            callback(false);
+            callback(true);
     }
 
     public static void DisplayNoAdsAvailablePopup()
@@ -52,6 +53,6 @@ public class AdManager
 
     public ClickableAd GetNewsFeedAd()
     {
-        return new ClickableAd();
+        return new ClickableAd { m_texture = new Texture2D(2, 2) { name = "news_feed_ad" }, m_link = "http://localhost/ads/news_feed_ad" };
     }
 }

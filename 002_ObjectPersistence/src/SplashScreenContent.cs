@@ -33,7 +33,7 @@ public class SplashScreenContent : MonoBehaviour
         onboardButtons.gameObject.SetActive(false);
         StartCoroutine(FadeInLogoRoutine());
 
-        if (!PlayerPrefs.HasKey("DataUseAgreement"))
+        if (PlayerPrefs.GetInt("DataUseAgreement", 0) != 1)
             PopupFactory.CreateDataUseAgreementPopup().ShowPopup(result => PlayerPrefs.SetInt("DataUseAgreement", result == PopupResult.OK ? 1 : 0));
     }
 

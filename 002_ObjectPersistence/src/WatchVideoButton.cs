@@ -54,6 +54,8 @@ public class WatchVideoButton : MonoBehaviour
     {
         Debug.Log("OnVideoComplete: " + success);
         OnVideoComplete?.Invoke(success, rewardCurrencyType, rewardAmount);
+        if (success)
+            StartCoroutine(GiveRewardAfterDelay());
     }
 
     IEnumerator GiveRewardAfterDelay(float delay = 1.5f)

@@ -306,6 +306,9 @@ public static partial class Scenes
 		Set(results, "continueButton", Button(results, "ContinueButton", "OnContinueButtonClick", "CONTINUE").gameObject);
 		foreach (string button in new[] { "doubleRewardsButton", "doubleCoinsButton" })
 			Set(results, button, Child(results.gameObject, button)).AddComponent<UIWidget>();
+		Wire(Field<GameObject>(results, "doubleRewardsButton").transform, results, "OnDoubleRewardsClick");
+		foreach (string view in new[] { "premiumPlusIsActiveIcon", "premiumPlusIncentive" })
+			Set(results, view, Child(results.gameObject, view).AddComponent<SeasonPassTicketView>()).gameObject.AddComponent<UIWidget>();
 		return results;
 	}
 }

@@ -265,6 +265,7 @@ public static partial class Scenes
 			Array.ConvertAll(new[] { "ConsumableLocked", "ConsumableLabelLocked", "ConsumableUnlocked", "ConsumableLabelUnlocked" }, n => new ColorSettings.NamedColor { name = n })));
 		Fill(players, 0);
 		Button(players, "PlayButton", "PlayClick", "PLAY");
+		Wire(Field<WatchVideoButton>(players, "watchVideoButton"), Field<WatchVideoButton>(players, "watchVideoButton"), "OnButtonClick");
 
 		ItemSelectState items = Set(pregame, "itemSelectState", State<ItemSelectState>(pregame, "ItemSelectState"));
 		UIScrollView scroll = Set(items, "scrollParent", Part<UIScrollView>(items.gameObject, "Scroll"));
@@ -276,6 +277,7 @@ public static partial class Scenes
 		Wire(Set(boost, "cardButton", boost.gameObject.AddComponent<UIButton>()), boost, "ClickCard");
 		Set(items, "consumablePreviewPrefab", boost.gameObject);
 		Fill(items, 0);
+		Wire(Field<WatchVideoButton>(items, "watchVideoButton"), Field<WatchVideoButton>(items, "watchVideoButton"), "OnButtonClick");
 
 		Fill(Set(pregame, "itemPreviewState", State<ItemPreviewState>(pregame, "ItemPreviewState")), 0);
 		SetRarityFrames(pregame.gameObject);

@@ -321,6 +321,7 @@ namespace ObjectPersistence
             if (CountUntilAskRate > 0)
             {
                 CountUntilAskRate--;
+                DatabaseManager.UserDb.SaveList();
             }
         }
 
