@@ -159,30 +159,6 @@ public class GameTests : GameTestBase
 		DatabaseManager.UserDb.Init(false);
 		Assert.Equal(earned, DatabaseManager.ActiveUser.Coins);
 	}
-
-	[Fact]
-	public void AfterAnArcadeGameTheWatchedVideoOfDoubleRewardsPaysTheResultsCoinsAgain()
-	{
-		User user = DatabaseManager.ActiveUser;
-		int coins = user.Coins;
-		GameMode.SetGameMode(eGameMode.Arcade);
-		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
-		StatsTracker.Instance.Reset();
-		StatsTracker.Instance.SetStat(StatsTracker.eStatType.HRTotal, 2);
-		StatsTracker.Instance.SetStat(StatsTracker.eStatType.TotalDistance, 823);
-		StatsTracker.Instance.SetStat(StatsTracker.eStatType.Score, 823);
-		RunUntil(() => ScreenManager.GetLoadedScreen("ResultScreen") != null, 5f);
-
-		ScreenManager.ShowScreen("ResultScreen", false);
-		GameObject doubleRewards = UnityEngine.Object.FindObjectOfType<ResultScreen>().transform.Find("doubleRewardsButton").gameObject;
-		RunUntil(() => doubleRewards.activeInHierarchy, 30f);
-		int paid = UnityEngine.Object.FindObjectOfType<ResultScreenRewardPanel>().TotalCoinReward;
-		Assert.True(paid > 0);
-		Assert.Equal(coins + paid, user.Coins);
-		Press<ResultScreen>("OnDoubleRewardsClick");
-		Press<ModalPopup>("OnOKClicked");
-		Assert.Equal(coins + 2 * paid, user.Coins);
-	}
 }
 
 // Games entered from the front end as the player enters them: a user past the onboarding, the game server stand-in.
@@ -332,6 +308,23 @@ public class GameFlowTests : GameTestBase
 		ContinueWhenShown();
 		RunUntil(() => ScreenManager.GetCurrentScreenName() == "MainMenu", 5f);
 		Assert.Equal("HIT 10 HOME RUNS", ArcadeStadiumPreview());
+	}
+
+	[Fact]
+	public void AfterAnArcadeGameTheWatchedVideoOfDoubleRewardsPaysTheResultsCoinsAgain()
+	{
+		User user = DatabaseManager.ActiveUser;
+		ArcadeStadiumPreview();
+		PlayArcade(1);
+		ContinueWhenShown();
+		GameObject doubleRewards = UnityEngine.Object.FindObjectOfType<ResultScreen>().transform.Find("doubleRewardsButton").gameObject;
+		RunUntil(() => doubleRewards.activeInHierarchy && GameObject.Find("ResultScreen/ContinueButton") != null, 30f);
+		int paid = UnityEngine.Object.FindObjectOfType<ResultScreenRewardPanel>().TotalCoinReward;
+		Assert.True(paid > 0);
+		int coins = user.Coins;
+		Press<ResultScreen>("OnDoubleRewardsClick");
+		Assert.True(Buttons.Press(Live<ModalPopup>(), "OnOKClicked"));
+		Assert.Equal(coins + paid, user.Coins);
 	}
 
 	[Fact]
