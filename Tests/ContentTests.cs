@@ -53,6 +53,7 @@ public class ContentTests : GameTestBase
 		{
 			Launch();
 			Assert.False(CMS.Instance.IsComplete);
+			Assert.True(DatabaseManager.IsReady());
 			Assert.Equal(Localization.instance.Get("$Bundle_ManifestError"), Live<ModalPopup>().Text);
 			Assert.StartsWith("The game content could not be loaded", Live<ModalPopup>().Text);
 		}

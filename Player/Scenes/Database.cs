@@ -1,6 +1,5 @@
 // The database the Master scene holds: DatabaseManager, and under it each database with its built-in data
-// (Resources/, else the playerdata bundle of Content/). Not a scene: the Master builder calls it.
-using System.IO;
+// (Resources/). Not a scene: the Master builder calls it.
 using UnityEngine;
 
 public static partial class Scenes
@@ -40,12 +39,9 @@ public static partial class Scenes
 		return db;
 	}
 
-	/// <summary>A database's built-in text: Resources/ first, else the CMS's playerdata bundle in Content/.</summary>
+	/// <summary>A database's built-in text, from Resources/.</summary>
 	private static TextAsset DataText(string name)
 	{
-		TextAsset asset = Resources.Load<TextAsset>(name);
-		string bundled = Path.Combine(System.AppContext.BaseDirectory, "Content", "playerdata", name + ".xml");
-		if (asset == null && File.Exists(bundled)) asset = new TextAsset(File.ReadAllText(bundled)) { name = name };
-		return asset;
+		return Resources.Load<TextAsset>(name);
 	}
 }
