@@ -8,11 +8,22 @@ public static class Buttons
 	/// <summary>Presses the button wired to that handler; false when the scene wires none.</summary>
 	public static bool Press(Component handlerOwner, string method)
 	{
-		foreach (UIButton button in Live<UIButton>())
-			if (button.onClick.Exists(d => d != null && d.target == handlerOwner && d.methodName == method))
+		return Press(method, c => c == handlerOwner);
+	}
+
+	/// <summary>Presses the newest active button wired to that handler of a component of that class; false when there is none.</summary>
+	public static bool Press(string className, string method)
+	{
+		return Press(method, c => c.GetType().Name == className, true);
+	}
+
+	private static bool Press(string method, System.Func<Component, bool> owner, bool newest = false)
+	{
+		foreach (UIButton button in newest ? Live<UIButton>().Reverse() : Live<UIButton>())
+			if (button.onClick.Exists(d => d != null && d.target != null && owner(d.target) && d.methodName == method))
 				return Click(button.gameObject);
-		foreach (UIButtonMessage message in Live<UIButtonMessage>())
-			if ((message.target != null ? message.target : message.gameObject) == handlerOwner.gameObject && message.functionName == method)
+		foreach (UIButtonMessage message in newest ? Live<UIButtonMessage>().Reverse() : Live<UIButtonMessage>())
+			if (message.functionName == method && (message.target != null ? message.target : message.gameObject).GetComponents<Component>().Any(owner))
 				return Click(message.gameObject);
 		return false;
 	}

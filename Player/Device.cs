@@ -1,5 +1,5 @@
 // The host's device and screen: one command a line.
-//   tap Component.Method [arg]   presses the button the scene wires to that handler (else calls it, as the button would)
+//   tap Component.Method         presses an active button the scene wires to that handler (else says there is none)
 //   tap path/to/object           touches that object: it gets OnClick (the path may hold spaces)
 //   type Component.field text    types text into that input
 //   swing x y                    a finger touches the screen's middle, drags to (x, y) and lets go there, a frame each
@@ -30,7 +30,7 @@ public class Device
 			case "wait": PlayerLoop.RunFor(float.Parse(target, System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "look": Look(); break;
 			case "back": Input.Key(KeyCode.Escape); PlayerLoop.RunFrame(); break;
-			case "tap": if (target.Contains("/") && rest != null) { target += " " + rest; rest = null; } Tap(target, rest); PlayerLoop.RunFrame(); break;
+			case "tap": if (target.Contains("/") && rest != null) target += " " + rest; Tap(target); PlayerLoop.RunFrame(); break;
 			case "type": Type(target, rest ?? ""); PlayerLoop.RunFrame(); break;
 			case "drag": Drag(target, float.Parse(rest ?? "0", System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "swing": Swing(float.Parse(target, System.Globalization.CultureInfo.InvariantCulture), float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
@@ -44,7 +44,7 @@ public class Device
 		return UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().Where(c => c.GetType().Name == typeName).ToList();
 	}
 
-	private void Tap(string target, string arg)
+	private void Tap(string target)
 	{
 		int dot = target.LastIndexOf('.');
 		if (target.Contains("/") || dot < 0)
@@ -54,24 +54,7 @@ public class Device
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			return;
 		}
-		string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
-		Component instance = Find(typeName).LastOrDefault();
-		if (instance == null) { output.WriteLine("no active " + typeName); return; }
-		if (Buttons.Press(instance, method)) return;
-		MethodInfo m = instance.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-			.Where(x => x.Name == method).OrderBy(x => Math.Abs(x.GetParameters().Length - (arg == null ? 0 : 1))).FirstOrDefault();
-		if (m == null) { output.WriteLine(typeName + " has no " + method); return; }
-		object[] args = m.GetParameters().Select(p => Convert(arg, p.ParameterType)).ToArray();
-		try { m.Invoke(instance, args); }
-		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-	}
-
-	private static object Convert(string text, Type type)
-	{
-		if (text == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
-		if (type.IsEnum) return Enum.Parse(type, text, true);
-		if (type == typeof(GameObject)) return GameObject.Find(text);
-		return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+		if (!Buttons.Press(target.Substring(0, dot), target.Substring(dot + 1))) output.WriteLine("no active button for " + target);
 	}
 
 	private void Type(string target, string text)

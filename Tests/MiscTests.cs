@@ -102,13 +102,20 @@ public class MiscTests : GameTestBase
 		SceneManager.Build("MainScene", LoadSceneMode.Additive);
 		GameObject.Find("/GameModes").GetComponent<GetGameObjectForMode>().GameObjectForMode().SetActive(true);
 		GameObject jumbotron = UnityEngine.Object.FindObjectOfType<JumboTron>().gameObject;
-		PauseMenu pause = ScreenManager.GetLoadedScreen<PauseMenu>("PauseMenu");
+		var shown = new System.IO.StringWriter();
+		var device = new Device(shown);
 
-		pause.OnPauseMenuQualityLevelIncrease();
+		// A tap reaches only a button on screen: the hidden pause menu's + is none, and the quality stays.
+		device.Run("tap PauseMenu.OnPauseMenuQualityLevelIncrease");
+		Assert.Equal("no active button for PauseMenu.OnPauseMenuQualityLevelIncrease", shown.ToString().Trim());
+		Assert.Equal("High", SetRenderQuality.GetDeviceQualityName());
+		ScreenManager.ShowScreen("PauseMenu", false);
+		PlayerLoop.RunFrame();
+		device.Run("tap PauseMenu.OnPauseMenuQualityLevelIncrease");
 		Assert.Equal("Super High", SetRenderQuality.GetDeviceQualityName());
 		Assert.True(jumbotron.activeSelf);
-		pause.OnPauseMenuQualityLevelDecrease();
-		pause.OnPauseMenuQualityLevelDecrease();
+		device.Run("tap PauseMenu.OnPauseMenuQualityLevelDecrease");
+		device.Run("tap PauseMenu.OnPauseMenuQualityLevelDecrease");
 		Assert.Equal("Medium", SetRenderQuality.GetDeviceQualityName());
 		Assert.False(jumbotron.activeSelf);
 

@@ -102,11 +102,11 @@ public class NetFlowTests : GameTestBase
 		ScreenManager.ShowScreen("PromoCode", false);
 		PlayerLoop.RunFor(0.5f);
 		Buttons.Type(UnityEngine.Object.FindObjectOfType<PromoCodeInput>().GetComponent<UIInput>(), code);
-		UnityEngine.Object.FindObjectOfType<PromoCode>().OnSubmitClicked();
+		Assert.True(Buttons.Press(UnityEngine.Object.FindObjectOfType<PromoCode>(), "OnSubmitClicked"));
 		PlayerLoop.RunFor(1f);
 		ModalPopup popup = UnityEngine.Object.FindObjectOfType<ModalPopup>();
 		string text = popup.Text;
-		popup.OnOKClicked();
+		Assert.True(Buttons.Press(popup, "OnOKClicked"));
 		PlayerLoop.RunFor(0.5f);
 		return text;
 	}

@@ -102,7 +102,7 @@ public class StoreTests : GameTestBase
 		Assert.Equal("ItemSelect", ScreenManager.GetCurrentScreenName());
 
 		ItemSelectCard card = UnityEngine.Object.FindObjectsOfType<ItemSelectCard>().First(c => c.gameObject.activeInHierarchy && c.Equipment.Id == 3);
-		card.ClickItem();
+		Assert.True(Buttons.Press(card, "ClickItem"));
 		Assert.Null(GameObject.Find("ItemSelect/ItemInfoPopup/equipButton"));
 		device.Run("tap ItemSelect/ItemInfoPopup/buyButton");
 		Assert.Equal(500, DatabaseManager.ActiveUser.Coins);
@@ -111,6 +111,41 @@ public class StoreTests : GameTestBase
 		User user = Reloaded();
 		Assert.Equal(3, user.ActiveBat);
 		Assert.Contains(3, user.BatsOwned);
+	}
+
+	[Fact]
+	public void APlayerBoughtInPlayerSelectIsAtBatOnceItsAnimationEndsAndAnOwnedOneIsChosenByItsButton()
+	{
+		StartAtTheStore();
+		User user = DatabaseManager.ActiveUser;
+		user.SeltaLor = 1000;
+		ScreenManager.ShowScreen("PlayerHub", false);
+		PlayerLoop.RunFor(0.5f);
+		device.Run("tap PlayerButtonCard.FireButtonClick");
+		PlayerLoop.RunFor(1f);
+		device.Run("tap PlayerSelect/PlayerList/listGrid/listItemTemplate(Clone)");
+		device.Run("tap PlayerInfoPopup.PurchasePlayer");
+		UIButton close = GameObject.Find("PlayerSelect/PlayerInfoPopup/closeButton").GetComponent<UIButton>();
+		Assert.False(close.isEnabled);
+		PlayerLoop.RunFor(1.5f);
+		Assert.True(close.isEnabled);
+		Assert.Equal("AT BAT", GameObject.Find("PlayerSelect/PlayerInfoPopup/equipButton/Label").GetComponent<UILabel>().text);
+		Assert.Equal(171, user.PlayerUsed);
+		Assert.Equal(650, user.SeltaLor);
+
+		// A second one bought is at bat; the first, chosen again in the list, is made so by its button.
+		Choose("173:");
+		device.Run("tap PlayerInfoPopup.PurchasePlayer");
+		PlayerLoop.RunFor(1.5f);
+		Choose("171:");
+		Assert.Equal("SELECT PLAYER", GameObject.Find("PlayerSelect/PlayerInfoPopup/equipButton/Label").GetComponent<UILabel>().text);
+		device.Run("tap PlayerInfoPopup.EquipPlayer");
+		Assert.Equal(171, Reloaded().PlayerUsed);
+	}
+
+	private static void Choose(string listItem)
+	{
+		UnityEngine.Object.FindObjectsOfType<PlayerSelectListItem>().Single(i => i.label.text.StartsWith(listItem)).SendMessage("OnClick");
 	}
 
 	[Fact]

@@ -149,6 +149,21 @@ public class UiTests : GameTestBase
 	}
 
 	[Fact]
+	public void TheCreditsOpenedFromTheOptionsGoBackToThemByTheirButton()
+	{
+		Launch();
+		var device = new Device(TextWriter.Null);
+		device.Run("tap MainMenu.OnOptionsClicked");
+		PlayerLoop.RunFor(1f);
+		device.Run("tap Options.OnCreditsClicked");
+		PlayerLoop.RunFor(1f);
+		Assert.Equal("Credits", ScreenManager.GetCurrentScreenName());
+		device.Run("tap Credits/BackButton");
+		PlayerLoop.RunFor(1f);
+		Assert.Equal("Options", ScreenManager.GetCurrentScreenName());
+	}
+
+	[Fact]
 	public void TheNavBarsExitOnTheDerbyResultsLeadsBackToTheMainMenu()
 	{
 		Launch();

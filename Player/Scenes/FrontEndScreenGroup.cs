@@ -60,6 +60,7 @@ public static partial class Scenes
 		BuildSeasonPassScreens("FrontEndScreenGroup");
 		BuildNewsScreens("FrontEndScreenGroup");
 		BuildNetScreens("FrontEndScreenGroup");
+		WireHandlers("FrontEndScreenGroup");
 	}
 
 	/// <summary>The options screen's switches (a knob the player drags sideways; its release sends OnButtonRelease), version label and buttons.</summary>

@@ -54,6 +54,7 @@ public static partial class Scenes
 		GameObject model = Set(uniforms, "model", Child(uniforms.gameObject, "Model"));
 		model.AddComponent<UniformComponent>();
 		Skin(model, "AVG_Jersey", "RBI_jersey");
+		WireHandlers("Master");
 	}
 
 	/// <summary>The right drop-down: its tab, and the leaderboards panel with a table and a row prefab for each mode.</summary>

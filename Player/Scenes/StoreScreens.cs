@@ -117,7 +117,7 @@ public static partial class Scenes
 		PackDetailPopup detail = Set(market, "packDetailPopup", Part<PackDetailPopup>(market.gameObject, "PackDetailPopup"));
 		Button(detail, "PurchaseButton", "ClickPurchaseButton", "BUY");
 		Button(detail, "CloseButton", "Hide", "CLOSE");
-		Button(detail, "OddsButton", "ClickOddsLink", "ODDS");
+		Button(detail, "oddsLink", "ClickOddsLink", "ODDS");
 
 		Set(market, "packSummary", SummaryTemplate(prefabs));
 		Fill(market, 0);
@@ -214,10 +214,12 @@ public static partial class Scenes
 		PlayerSelectList list = Set(select, "playerList", Part<PlayerSelectList>(select.gameObject, "PlayerList"));
 		list.listGrid.gameObject.AddComponent<UICenterOnChild>();
 		UIToggle toggle = list.listItemTemplate.AddComponent<UIToggle>();
+		toggle.group = 1;
 		PlayerSelectListItem item = list.listItemTemplate.AddComponent<PlayerSelectListItem>();
 		item.label = Label(item.gameObject, "Label", string.Empty);
 		EventDelegate.Add(toggle.onChange, new EventDelegate(item, "HandleSelect"));
 		PlayerInfoPopup info = Set(select, "infoPopup", Bare<PlayerInfoPopup>(select.gameObject, "PlayerInfoPopup"));
+		Set(info, "efxAnimator", Part<MessageAnimationTrigger>(info.gameObject, "efxAnimator").GetComponent<Animator>());
 		PopupButtons(info, ("buyButton", "PurchasePlayer", "buckBuyAmountLabel"), ("equipButton", "EquipPlayer", "equippedLabel"),
 			("upgradeButton", "UpgradePlayer", "coinUpgradeAmountLabel"), ("unlockButton", "UnlockPlayer", null), ("infoButton", "OnInfoClick", null), ("closeButton", "Hide", null));
 		Fill(info, 0);
@@ -311,6 +313,7 @@ public static partial class Scenes
 			Set(popup, reveal.Item3, (PackRevealAnimation)On(typeof(PackRevealAnimation), card.gameObject, 0));
 		}
 		Fill(popup, 0);
+		PremiumBadges(popup);
 		SetRarityFrames(holder);
 		return popup.gameObject;
 	}
