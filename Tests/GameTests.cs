@@ -267,8 +267,6 @@ public class GameFlowTests : GameTestBase
 		GameServerStandIn.Install(SfsServerStandIn.Instance = new SfsServerStandIn());
 		SceneManager.Build("Master", LoadSceneMode.Single);
 		RunUntil(() => ScreenManager.GetLoadedScreen("MainMenu") != null && ScreenManager.GetLoadedScreen("MainMenu").IsShowing, 15f);
-		DerbyNetwork.Instance.Connect(false);
-		PlayerLoop.RunFor(1f);
 		Press<MainMenu>("OnRankingClicked");
 		PlayerLoop.RunFor(3f);
 	}

@@ -237,12 +237,12 @@ public class DerbyNetwork : MonoBehaviour
 	{
 		User = OnlinePlayer.CreateFromSFSObject((ISFSObject)e.Params["data"]);
 		LoginStatus = LoginStatusType.JOINED;
+		Send("get_admin_config", null, ApplyConfig);
 		foreach (ExtensionRequest request in outbox)
 		{
 			sfs.Send(request);
 		}
 		outbox.Clear();
-		Send("get_admin_config", null, ApplyConfig);
 		if (OfflineTransactionManager.Instance.HasPendingTransactions)
 		{
 			UpdateUserTrackerData();
