@@ -39,7 +39,7 @@ public class LevelManager
 		{
 			return 1f;
 		}
-		return Mathf.Clamp01((Distance - level.LowBound) / (float)(level.HighBound - level.LowBound));
+		return Mathf.Clamp01((Mathf.Min(Distance, level.HighBound) - level.LowBound) / (float)(level.HighBound + 1 - level.LowBound));
 	}
 
 	// The distance of a game joins the player's; each level it crosses earns a level-up reward.
