@@ -398,5 +398,16 @@ public class GameFlowTests : GameTestBase
 		ScreenManager.ShowScreen("ResultScreen", false);
 		PlayerLoop.RunFor(2f);
 		Assert.Equal(ball.HRCount, season.totalProgress);
+
+		// The leaderboards and the tournament rank the game's two players from the scores the server was sent.
+		ScreenManager.ShowScreen("MainMenu", false);
+		Press<RightDropDown>("OnTabClicked");
+		PlayerLoop.RunFor(2f);
+		var ranked = played.Sides.OrderByDescending(side => side.Winner).ToList();
+		LeaderboardResultRow[] rows = GameObject.Find("RightDropDown").GetComponentsInChildren<LeaderboardResultRow>();
+		Assert.Equal(ranked.Select(side => side.HrTotal + " " + (side.Winner ? 1 : 0)), rows.Select(row => row.mostHrsLabel.text + " " + row.winsLabel.text));
+		Press<MainMenu>("OnRankingClicked");
+		PlayerLoop.RunFor(2f);
+		Assert.Equal(played.Sides[0].HrTotal > played.Sides[1].HrTotal ? "1st" : "2nd", GameObject.Find("TournamentScreen/TournamentButton/rankText").GetComponent<UILabel>().text);
 	}
 }
