@@ -33,6 +33,8 @@ public class MainMenu : ScreenBase
 		OnboardingFlowManager onboarding = OnboardingFlowManager.Instance;
 		if (!onboarding.IsInTutorialMode)
 			RewardManager.Instance.CheckDailyRewards(() => InterstitialManager.Instance.DisplayInterstitials(null));
+		else if (FindObjectOfType(typeof(OnboardingPopup)) != null)
+			return;
 		else if (onboarding.TutorialState == Inventory.TutorialState.Start || onboarding.TutorialState == Inventory.TutorialState.StartReturningUser)
 			onboarding.InitMainMenuOnboard();
 		else if (onboarding.TutorialState == Inventory.TutorialState.Pack)

@@ -65,6 +65,10 @@ public class PlayerSelect : ScreenBase
     private void HandlePlayerChange(Player player)
     {
         BottomNav.RefreshUpgradeNotifications();
+        if (OnboardingFlowManager.Instance.IsInState(Inventory.TutorialState.PlayerSelectable))
+        {
+            OnboardingFlowManager.Instance.PlayerSelected();
+        }
     }
 
     public void OnBackClicked()

@@ -221,6 +221,7 @@ public static partial class Scenes
 		PopupButtons(info, ("buyButton", "PurchasePlayer", "buckBuyAmountLabel"), ("equipButton", "EquipPlayer", "equippedLabel"),
 			("upgradeButton", "UpgradePlayer", "coinUpgradeAmountLabel"), ("unlockButton", "UnlockPlayer", null), ("infoButton", "OnInfoClick", null), ("closeButton", "Hide", null));
 		Fill(info, 0);
+		On(typeof(MessageAnimationTrigger), Field<Animator>(info, "efxAnimator").gameObject, 0);
 		Fill(select, 0);
 		Button(select, "BackButton", "OnBackClicked", "BACK");
 	}
