@@ -110,6 +110,7 @@ public class ItemGrid : MonoBehaviour {
 
 	public void ResetOnShow() {
 		isLoadingGrid = false;
+		GetComponent<UIWidget>().alpha = 1.0f;
 	}
 
 	//

@@ -39,6 +39,8 @@ public class MainMenu : ScreenBase
 			onboarding.InitMainMenuOnboard();
 		else if (onboarding.TutorialState == Inventory.TutorialState.Pack)
 			ShowPackArrow();
+		else if (onboarding.TutorialState == Inventory.TutorialState.FirstGame)
+			onboarding.ShowArcade();
 		else if (onboarding.TutorialState == Inventory.TutorialState.Account)
 			onboarding.ShowAccount();
 	}

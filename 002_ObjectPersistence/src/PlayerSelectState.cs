@@ -185,8 +185,11 @@ public class PlayerSelectState : PregameUIState
             if (DatabaseManager.ActiveUser.InventoryTutorialState != Inventory.TutorialState.Complete)
             {
                 GameMode.SetGameMode(eGameMode.Arcade);
-                DatabaseManager.ActiveUser.InventoryTutorialState = Inventory.TutorialState.Complete;
-                DatabaseManager.ActiveUser.OnboardingState = OnboardingManager.eStage.Derby;
+                if (DatabaseManager.ActiveUser.InventoryTutorialState != Inventory.TutorialState.FirstGame)
+                {
+                    DatabaseManager.ActiveUser.InventoryTutorialState = Inventory.TutorialState.Complete;
+                    DatabaseManager.ActiveUser.OnboardingState = OnboardingManager.eStage.Derby;
+                }
 
                 DatabaseManager.UserDb.SaveList();
             }
