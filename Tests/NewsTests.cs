@@ -37,42 +37,91 @@ public class NewsTests : GameTestBase
 	}
 
 	[Fact]
-	public void ANewUsersOnboardingStageAdvancesIsSavedAndOnceCompleteTheNextLaunchSkipsIt()
+	public void ANewUsersOnboardingTakesEachStepInOrderThroughItsButtonsResumesAfterARelaunchAndEndsComplete()
 	{
+		UnityEngine.Random.InitState(3);
 		Launch();
 		Assert.Equal(OnboardingManager.eStage.Start, DatabaseManager.ActiveUser.OnboardingState);
-		Assert.True(OnboardingFlowManager.Instance.IsInTutorialMode);
-		Assert.NotNull(Live<SplashScreenContent>());
-
 		Press<SplashScreenContent>("OnAdvanceClicked");
-		Assert.Equal("MainMenu", ScreenManager.GetCurrentScreenName());
-		OnboardingFlowManager.Instance.InitMainMenuOnboard();
-		PlayerLoop.RunFrame();
-		Press<OnboardingPopup>("OkClick");
-		Assert.Equal(Inventory.TutorialState.Pack, OnboardingFlowManager.Instance.TutorialState);
-		Assert.True(MainMenu.Instance.packArrow.activeSelf);
+		Press<BottomNav>("OnPlayerHubClicked");
+		Press<BottomNav>("OnHomeClicked");
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<OnboardingPopup>());
+		Step(Inventory.TutorialState.Start);
+		Press<MainMenu>("OnFreePackClicked");
+		for (int i = 0; i < 10 && Live<PackOpenPopup>() != null; i++)
+		{
+			PlayerLoop.RunFor(1.5f);
+			Buttons.Press(Live<PackOpenPopup>(), "HandleNextClick");
+		}
+		Step(Inventory.TutorialState.PlayerSelectable);
 
-		OnboardingFlowManager.Instance.FirstPackComplete();
-		PlayerLoop.RunFrame();
-		Press<OnboardingPopup>("OkClick");
-		Assert.False(MainMenu.Instance.packArrow.activeSelf);
+		Press<BottomNav>("OnPlayerHubClicked");
+		Step(Inventory.TutorialState.PlayerSelectable);
+		Press<PlayerButtonCard>("FireButtonClick");
+		Player unlocked = DatabaseManager.PlayerDb.GetAllAvailablePlayers().Single(p => ShardManager.Instance.IsUnlockAvailable(ShardData.ShardType.Player, p.Id));
+		Live<PlayerSelectList>().GetComponentsInChildren<UILabel>().First(l => l.text.StartsWith(unlocked.Id + ":")).SendMessage("OnClick");
+		Press<PlayerInfoPopup>("UnlockPlayer");
+		PlayerLoop.RunFor(1f);
+		Assert.Equal(unlocked.Id, DatabaseManager.ActiveUser.PlayerUsed);
+		Assert.Equal("PlayerHub", ScreenManager.GetCurrentScreenName());
+
 		Launch();
-		Assert.Equal(OnboardingManager.eStage.Inventory, DatabaseManager.ActiveUser.OnboardingState);
-		Assert.Equal(Inventory.TutorialState.PlayerSelectable, DatabaseManager.ActiveUser.InventoryTutorialState);
 		Assert.Equal("RESUME TUTORIAL", Live<SplashScreenContent>().GetComponentsInChildren<UILabel>().First(l => l.text.Contains("TUTORIAL")).text);
-
 		Press<SplashScreenContent>("OnAdvanceClicked");
-		DatabaseManager.ActiveUser.InventoryTutorialState = Inventory.TutorialState.FirstGame;
-		OnboardingFlowManager.Instance.GameComplete();
-		OnboardingFlowManager.Instance.ShowAccount();
-		PlayerLoop.RunFrame();
-		Press<OnboardingPopup>("OkClick");
+		Press<BottomNav>("OnPlayerHubClicked");
+		Step(Inventory.TutorialState.BatSelectable);
+		// The starter bat, owned, with the shards for its next level.
+		ShardManager.Instance.AddShardsSilent(new ShardCardData { type = ShardData.ShardType.Bat, rarity = ShardData.RarityType.Common, id = 0, shards = 15 });
+		ShardManager.Instance.PurchaseItem(ShardData.ShardType.Bat, ShardData.RarityType.Common, 0);
+		Press<PlayerHub>("OnBatButtonClick");
+		PlayerLoop.RunFor(1f);
+		GameObject.Find("ItemSelect/ItemGrid/Scroller/Grid - Bat/Bat card - Stock Ash").SendMessage("OnClick");
+		Press<ItemInfoPopup>("UpgradeItem");
+		Step(Inventory.TutorialState.BoostSelectable);
+		Press<PlayerHub>("OnPassivesButtonClick");
+		PlayerLoop.RunFor(1f);
+		GameObject.Find("ItemSelect/ItemGrid/Scroller/Grid - PassiveBoost/boost card - Power Surge").SendMessage("OnClick");
+		Press<ItemInfoPopup>("EquipItem");
+		Step(Inventory.TutorialState.BattingTutorial);
+
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "Hud", 30f);
+		PlayerLoop.RunFor(4f);
+		Device.Swing(667f, 375f);
+		bool aimedLow = false;
+		for (int i = 0; i < 12 && BallBase.Instance.HRCount < 3; i++)
+		{
+			// The third pitch comes low: the bat is dragged down once and stays there.
+			float y = BallBase.Instance.HRCount == 2 && !aimedLow ? 295f : 375f;
+			aimedLow |= y < 375f;
+			BallBase ball = GameTests.SwingAt(667f, y, 0f);
+			RunUntil(() => ball.PitchState == BallBase.ePitchState.Idle || ball.HRCount == 3, 15f);
+		}
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "MainMenu", 60f);
+		Step(Inventory.TutorialState.FirstGame);
+		Press<MainMenu>("OnArcadeClicked");
+		Press<ModalPopup>("OnOKClicked");
+		Press<PlayerSelectState>("PlayClick");
+		RunUntil(() => ModalTutorials.self != null && ModalTutorials.self.activeInHierarchy, 30f);
+		Press<ModalTutorials>("OnContinueClicked");
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "PostGameArcade", 200f);
+		Press<PostGameArcade>("OnNextClicked");
+		RunUntil(() => GameObject.Find("ResultScreen/ContinueButton") != null, 30f);
+		Press<ResultScreen>("OnContinueButtonClick");
+		Step(Inventory.TutorialState.Account);
+		Assert.Equal(Inventory.TutorialState.Complete, OnboardingFlowManager.Instance.TutorialState);
 		Assert.Equal(OnboardingManager.eStage.Complete, DatabaseManager.ActiveUser.OnboardingState);
 		Assert.Contains(InboxManager.Instance.UnreadMessages(), m => m.packs.Contains("Tutorial Complete"));
 
-		Launch();
-		Assert.Equal(OnboardingManager.eStage.Complete, DatabaseManager.ActiveUser.OnboardingState);
-		Assert.False(OnboardingFlowManager.Instance.IsInTutorialMode);
-		Assert.Equal("MainMenu", ScreenManager.GetCurrentScreenName());
+		Press<Account>("OnBackClicked");
+		PlayerLoop.RunFor(1f);
+		Assert.NotNull(Live<DailyRewardPopup>());
+	}
+
+	// The step's popup is up (and OK goes on with it) once the flow is in the state.
+	private static void Step(Inventory.TutorialState state)
+	{
+		PlayerLoop.RunFor(1f);
+		Assert.Equal(state, OnboardingFlowManager.Instance.TutorialState);
+		Press<OnboardingPopup>("OkClick");
 	}
 }
