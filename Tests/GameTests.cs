@@ -187,7 +187,7 @@ public class GameFlowTests : GameTestBase
 
 	// The game's plain singletons outlive the scenes: the head to head's (bound to the run's network object) and the
 	// achievements' (a game unlocks one) start and end each test empty.
-	private static void ResetSingletons()
+	internal static void ResetSingletons()
 	{
 		foreach (Type single in new[] { typeof(MultiplayerManager), typeof(AchievementsManager) })
 			single.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

@@ -5,6 +5,12 @@ using Xunit;
 
 public class NewsTests : GameTestBase
 {
+	public override void Dispose()
+	{
+		base.Dispose();
+		GameFlowTests.ResetSingletons();
+	}
+
 	[Fact]
 	public void AnInboxGiftIsOpenedFromTheListAndCollectedIntoTheUsersUnopenedPacksOnce()
 	{
@@ -59,7 +65,8 @@ public class NewsTests : GameTestBase
 		Step(Inventory.TutorialState.PlayerSelectable);
 		Press<PlayerButtonCard>("FireButtonClick");
 		Player unlocked = DatabaseManager.PlayerDb.GetAllAvailablePlayers().Single(p => ShardManager.Instance.IsUnlockAvailable(ShardData.ShardType.Player, p.Id));
-		Live<PlayerSelectList>().GetComponentsInChildren<UILabel>().First(l => l.text.StartsWith(unlocked.Id + ":")).SendMessage("OnClick");
+		if (unlocked.Id != DatabaseManager.ActiveUser.PlayerUsed)
+			Live<PlayerSelectList>().GetComponentsInChildren<PlayerSelectListItem>().First(i => i.label.text.StartsWith(unlocked.Id + ":")).SendMessage("OnClick");
 		Press<PlayerInfoPopup>("UnlockPlayer");
 		PlayerLoop.RunFor(1f);
 		Assert.Equal(unlocked.Id, DatabaseManager.ActiveUser.PlayerUsed);
@@ -87,13 +94,13 @@ public class NewsTests : GameTestBase
 		RunUntil(() => ScreenManager.GetCurrentScreenName() == "Hud", 30f);
 		PlayerLoop.RunFor(4f);
 		Device.Swing(667f, 375f);
-		bool aimedLow = false;
-		for (int i = 0; i < 12 && BallBase.Instance.HRCount < 3; i++)
+		for (int i = 0; i < 30 && BallBase.Instance.HRCount < 3; i++)
 		{
-			// The third pitch comes low: the bat is dragged down once and stays there.
-			float y = BallBase.Instance.HRCount == 2 && !aimedLow ? 295f : 375f;
-			aimedLow |= y < 375f;
-			BallBase ball = GameTests.SwingAt(667f, y, 0f);
+			// The bat is dragged from the strike zone's middle to where the pitch crosses the plate (some 500 to 600 pixels a metre).
+			BallBase ball = BallBase.Instance;
+			RunUntil(() => ball.PitchState == BallBase.ePitchState.Windup && !ball.Swung, 20f);
+			Vector3 cross = GameManagerBase.Instance.GetPath().nodes[2];
+			ball = GameTests.SwingAt(667f + cross.x * 600f, 375f + (cross.y - 0.8f) * 500f, 0f);
 			RunUntil(() => ball.PitchState == BallBase.ePitchState.Idle || ball.HRCount == 3, 15f);
 		}
 		RunUntil(() => ScreenManager.GetCurrentScreenName() == "MainMenu", 60f);
