@@ -185,7 +185,7 @@ public class GameFlowTests : GameTestBase
 
 	// The game's plain singletons outlive the scenes: the head to head's (bound to the run's network object), the
 	// achievements' (a game unlocks one) and the stadium objectives' (read from the saved prefs) start and end each test empty.
-	private static void ResetSingletons()
+	internal static void ResetSingletons()
 	{
 		foreach (Type single in new[] { typeof(MultiplayerManager), typeof(AchievementsManager), typeof(ArcadeObjectivesManager) })
 			single.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
