@@ -136,6 +136,26 @@ public class NewsTests : GameTestBase
 	}
 
 	[Fact]
+	public void AReturningPlayerGetsTheDaysRewardThenAnInterstitialWhoseButtonOpensItsScreenAndNoneAgainSoon()
+	{
+		Launch();
+		DatabaseManager.ActiveUser.OnboardingState = OnboardingManager.eStage.Complete;
+		DatabaseManager.UserDb.SaveList();
+		Launch();
+		RunUntil(() => Live<DailyRewardPopup>() != null, 5f);
+		Press<DailyRewardPopup>("OnOKClicked");
+		RunUntil(() => Live<Interstitial>() != null, 5f);
+		Press<Interstitial>("OnInterstitialClicked");
+		Assert.Equal("Store", ScreenManager.GetCurrentScreenName());
+		Assert.Null(Live<Interstitial>());
+
+		Launch();
+		PlayerLoop.RunFor(2f);
+		Assert.Null(Live<DailyRewardPopup>());
+		Assert.Null(Live<Interstitial>());
+	}
+
+	[Fact]
 	public void TheNewsFeedListsTheUsersRecordsNewestFirst()
 	{
 		Launch();
