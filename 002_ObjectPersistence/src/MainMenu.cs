@@ -72,7 +72,5 @@ public class MainMenu : ScreenBase
 
 	public void OnOptionsClicked() { ScreenManager.ShowScreen("Options", false); }
 
-	public void OnTutorialClicked() { ScreenManager.ShowScreen("TutorialMode", false); }
-
 	public void OnAccountClicked() { Account.Show(); }
 }

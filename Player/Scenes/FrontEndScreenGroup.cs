@@ -26,7 +26,6 @@ public static partial class Scenes
 		Button(menu, "NewsButton", "OnNewsClicked", "NEWS");
 		Button(menu, "RankingButton", "OnRankingClicked", "RANKING");
 		Button(menu, "OptionsButton", "OnOptionsClicked", "OPTIONS");
-		Button(menu, "TutorialButton", "OnTutorialClicked", "TUTORIAL");
 		Button(menu, "AccountButton", "OnAccountClicked", "ACCOUNT");
 		Button(menu, "FreePackButton", "OnFreePackClicked", "FREE PACK");
 		PackSlots(menu);
@@ -47,8 +46,6 @@ public static partial class Scenes
 			"TournamentScreen" })
 			AddScreen(name, name);
 		OptionsScreen(AddScreen("Options", "Options"));
-		TutorialMode tutorial = new GameObject("TutorialMode").AddComponent<TutorialMode>();
-		Set(tutorial, "m_bodyLabel", Label(tutorial.gameObject, "Body", ""));
 		LoginScreen(new GameObject("Login").AddComponent<Login>());
 		NicknameScreen(new GameObject("EnterNickname").AddComponent<EnterNickname>());
 		BuildStoreScreens("FrontEndScreenGroup");

@@ -28,9 +28,6 @@ public static partial class Scenes
 		}
 		else if (scene == "FrontEndScreenGroup")
 		{
-			TutorialMode tutorial = Newest<TutorialMode>();
-			Button(tutorial, "ContinueButton", "OnContinueClicked", "CONTINUE");
-			tutorial.gameObject.SetActive(false); // its scene holds it hidden: it shows itself as it starts
 			HandlerButton(Child(GameObject.Find("Credits"), "BackButton"), Newest<MainMenu>(), "OnOptionsClicked", "BACK");
 			PlayerHub hub = Newest<PlayerHub>();
 			Wire(Field<Component>(hub, "pantsButton"), hub, "OnPantsButtonClick");
