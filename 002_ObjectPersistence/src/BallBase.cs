@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class BallBase : MonoBehaviour
@@ -362,30 +363,17 @@ public class BallBase : MonoBehaviour
 	// The batter's power and contact: the player's, plus the bat's, glove's and cleats', plus the boosts in use.
 	public static int BatterPower()
 	{
-		int power = DatabaseManager.PlayerDb.GetPlayerPower(DatabaseManager.ActiveUser.PlayerUsed);
-		foreach (ObjectPersistence.IEquipment item in EquipmentInUse())
-		{
-			power += item.Power;
-		}
-		foreach (ObjectPersistence.IConsumable boost in BoostsInUse())
-		{
-			power += boost.Power;
-		}
-		return power;
+		return BatterStat(DatabaseManager.PlayerDb.GetPlayerPower(DatabaseManager.ActiveUser.PlayerUsed), item => item.Power, boost => boost.Power);
 	}
 
 	public static int BatterContact()
 	{
-		int contact = DatabaseManager.PlayerDb.GetPlayerContact(DatabaseManager.ActiveUser.PlayerUsed);
-		foreach (ObjectPersistence.IEquipment item in EquipmentInUse())
-		{
-			contact += item.Contact;
-		}
-		foreach (ObjectPersistence.IConsumable boost in BoostsInUse())
-		{
-			contact += boost.Contact;
-		}
-		return contact;
+		return BatterStat(DatabaseManager.PlayerDb.GetPlayerContact(DatabaseManager.ActiveUser.PlayerUsed), item => item.Contact, boost => boost.Contact);
+	}
+
+	private static int BatterStat(int player, System.Func<ObjectPersistence.IEquipment, int> equipment, System.Func<ObjectPersistence.IConsumable, int> boost)
+	{
+		return player + EquipmentInUse().Sum(equipment) + BoostsInUse().Sum(boost);
 	}
 
 	private static IEnumerable<ObjectPersistence.IEquipment> EquipmentInUse()
