@@ -52,6 +52,16 @@ public abstract class GameTestBase : IDisposable
 		PlayerLoop.RunFor(1f);
 	}
 
+	// A launch of a save past the onboarding (with what the setup gives it), as a returning player makes it.
+	protected static void LaunchPastOnboarding(Action<ObjectPersistence.User> setup = null)
+	{
+		Launch();
+		DatabaseManager.ActiveUser.OnboardingState = OnboardingManager.eStage.Complete;
+		setup?.Invoke(DatabaseManager.ActiveUser);
+		DatabaseManager.UserDb.SaveList();
+		Launch();
+	}
+
 	protected static T Live<T>() where T : Component
 	{
 		return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);

@@ -131,10 +131,7 @@ public class MiscTests : GameTestBase
 	[Fact]
 	public void AWonPacksUnlockStartedFromItsHomeSlotSavesItsLocalNotificationForWhenItIsReady()
 	{
-		Launch();
-		DatabaseManager.ActiveUser.OnboardingState = OnboardingManager.eStage.Complete;
-		DatabaseManager.UserDb.SaveList();
-		Launch();
+		LaunchPastOnboarding();
 		PackData won = RewardManager.Instance.AddMultiplayerVictoryPack();
 		PackSlot slot = GameObject.Find("MainMenu/PackSlots/Slot0").GetComponent<PackSlot>();
 		Assert.True(Buttons.Press(slot, "OnPackClick"));

@@ -138,10 +138,7 @@ public class NewsTests : GameTestBase
 	[Fact]
 	public void AReturningPlayerGetsTheDaysRewardThenAnInterstitialWhoseButtonOpensItsScreenAndNoneAgainSoon()
 	{
-		Launch();
-		DatabaseManager.ActiveUser.OnboardingState = OnboardingManager.eStage.Complete;
-		DatabaseManager.UserDb.SaveList();
-		Launch();
+		LaunchPastOnboarding();
 		RunUntil(() => Live<DailyRewardPopup>() != null, 5f);
 		Press<DailyRewardPopup>("OnOKClicked");
 		RunUntil(() => Live<Interstitial>() != null, 5f);
@@ -158,13 +155,11 @@ public class NewsTests : GameTestBase
 	[Fact]
 	public void TheNewsFeedListsTheUsersRecordsNewestFirst()
 	{
-		Launch();
-		User user = DatabaseManager.ActiveUser;
-		user.OnboardingState = OnboardingManager.eStage.Complete;
-		user.VerifyNewRecord(StatsTracker.eStatType.HRTotal, true, true, 9, System.DateTime.Now.AddDays(-2));
-		user.VerifyNewRecord(StatsTracker.eStatType.LongestHR, false, true, 452, System.DateTime.Now.AddHours(-3));
-		DatabaseManager.UserDb.SaveList();
-		Launch();
+		LaunchPastOnboarding(user =>
+		{
+			user.VerifyNewRecord(StatsTracker.eStatType.HRTotal, true, true, 9, System.DateTime.Now.AddDays(-2));
+			user.VerifyNewRecord(StatsTracker.eStatType.LongestHR, false, true, 452, System.DateTime.Now.AddHours(-3));
+		});
 		Press<MainMenu>("OnNewsClicked");
 
 		string[] news = Live<NewsFeed>().GetComponentsInChildren<NewsFeedText>().Select(n => n.transform.Find("Count").GetComponent<UILabel>().text + " " +
