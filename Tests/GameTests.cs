@@ -264,6 +264,7 @@ public class GameFlowTests : GameTestBase
 	private static void Relaunch()
 	{
 		Clear();
+		ResetSingletons();
 		GameServerStandIn.Install(SfsServerStandIn.Instance = new SfsServerStandIn());
 		SceneManager.Build("Master", LoadSceneMode.Single);
 		RunUntil(() => ScreenManager.GetLoadedScreen("MainMenu") != null && ScreenManager.GetLoadedScreen("MainMenu").IsShowing, 15f);
@@ -351,7 +352,7 @@ public class GameFlowTests : GameTestBase
 	}
 
 	[Fact]
-	public void AHeadToHeadGameShowsBothScoresOnTheHudAndEndsOnTheResultScreenWhichAddsItsSeasonPointsOnce()
+	public void AHeadToHeadGameShowsBothScoresOnTheHudAndEndsOnTheResultScreenWhichAddsItsSeasonPointsOnceAndAgainAfterARelaunch()
 	{
 		PlayerPrefs.SetInt("PlayerLevelDistance", 1600);
 		Press<MainMenu>("OnRankingClicked");
@@ -392,6 +393,11 @@ public class GameFlowTests : GameTestBase
 		Assert.True(next.activeSelf);
 		Press<ResultScreen>("OnContinueButtonClick");
 		RunUntil(() => next.activeSelf, 20f);
+		int coins = DatabaseManager.ActiveUser.Coins;
+		Press<ResultScreen>("OnDoubleRewardsClick");
+		Assert.True(Buttons.Press(Live<ModalPopup>(), "OnOKClicked"));
+		Assert.Equal(coins + UnityEngine.Object.FindObjectOfType<ResultScreenRewardPanel>().TotalCoinReward, DatabaseManager.ActiveUser.Coins);
+		Assert.False(Buttons.Press(UnityEngine.Object.FindObjectOfType<ResultScreen>(), "OnDoubleRewardsClick"));
 		Press<ResultScreen>("OnContinueButtonClick");
 		PlayerLoop.RunFor(1f);
 		Assert.Equal("MainMenu", ScreenManager.GetCurrentScreenName());
@@ -409,5 +415,19 @@ public class GameFlowTests : GameTestBase
 		Press<MainMenu>("OnRankingClicked");
 		PlayerLoop.RunFor(2f);
 		Assert.Equal(played.Sides[0].HrTotal > played.Sides[1].HrTotal ? "1st" : "2nd", GameObject.Find("TournamentScreen/TournamentButton/rankText").GetComponent<UILabel>().text);
+
+		// The next launch's game is numbered after the last one, so its season points add too, with no error.
+		int homeRuns = ball.HRCount;
+		Relaunch();
+		Press<TournamentButton>("OnButtonClick");
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<PlayerSelectState>() != null, 2f);
+		Press<PlayerSelectState>("PlayClick");
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "Hud", 30f);
+		UnityEngine.Object.FindObjectOfType<Paths>().testPath = 0;
+		ball = GameTests.SwingAt(667f, 375f, 0f);
+		RunUntil(() => ScreenManager.GetCurrentScreenName() == "ResultScreen", 120f);
+		PlayerLoop.RunFor(2f);
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ModalPopup>(), popup => popup.Text.Contains("error"));
+		Assert.Equal(homeRuns + ball.HRCount, DatabaseManager.ActiveUser.GetActiveSeasonProgress().totalProgress);
 	}
 }

@@ -197,7 +197,11 @@ public class BallBase : MonoBehaviour
 			GetComponent<Rigidbody>().Sleep();
 			BallHitField = true;
 			m_state = ePitchState.Done;
-			OnBallLanded();
+			// Head to head: a ball landing once the match's clock has run out is not sent (MultiplayerManager), so it counts nowhere.
+			if (GameMode.GetGameMode() != eGameMode.HeadToHead || (MultiplayerManager.Instance.IsGameStarted && !MultiplayerManager.Instance.IsGameTimedOut))
+			{
+				OnBallLanded();
+			}
 			SprayChart sprayChart = FindObjectOfType<SprayChart>();
 			if (sprayChart != null)
 			{

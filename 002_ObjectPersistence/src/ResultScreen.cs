@@ -276,6 +276,7 @@ public class ResultScreen : ScreenBase
         int totalBucks = rewardsPanel.TotalBuckReward;
 
         NGUITools.SetActive(doubleRewardsButton, false);
+        NGUITools.SetActive(doubleCoinsButton, false);
 
         AdManager.ShowRewardVideo((bool success) =>
         {

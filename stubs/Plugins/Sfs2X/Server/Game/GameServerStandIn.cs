@@ -33,14 +33,14 @@ namespace Sfs2X.Server.Game
 			public float BestHrDistance;
 		}
 
-		// What the server keeps: its players, the promo codes each campaign issued and those redeemed, the tournaments.
+		// What the server keeps: its players, the promo codes each campaign issued and those redeemed, the tournaments, the last game's number.
 		public class State
 		{
 			public List<Player> Players = new List<Player>();
 			public Dictionary<string, List<string>> PromoCodes = new Dictionary<string, List<string>> { { "HRD1", new List<string> { "HRD12X7Q", "HRD19K2M", "HRD14TPW", "HRD17HXC", "HRD13MZR" } } };
 			public HashSet<string> RedeemedCodes = new HashSet<string>();
 			public List<Tournament> Tournaments = new List<Tournament>();
-			public int LastMessageId;
+			public int LastMessageId, LastGameId;
 		}
 
 		// SFS objects are kept as their JSON.

@@ -78,7 +78,7 @@ namespace Sfs2X.Server.Game
 			string[] equipment = request.GetUtfStringArray("equipment") ?? new string[0];
 			HeadToHeadGame game = new HeadToHeadGame
 			{
-				Id = games.Count + 1,
+				Id = ++Data.LastGameId,
 				StadiumId = request.GetInt("stadium_id"),
 				Mode = request.GetUtfString("game_mode") == "Arcade" ? "Arcade" : "Authentic",
 				Sides = new[] { new Side { Player = human, Session = session, Equipment = equipment }, new Side { Player = bot, Equipment = equipment, Ready = true } }
@@ -107,7 +107,7 @@ namespace Sfs2X.Server.Game
 			game.StartedAt = DateTime.UtcNow;
 			Send(game, "game_start");
 			Random swings = new Random(game.Id);
-			for (float t = SWING_SECONDS; t <= ROUND_SECONDS; t += SWING_SECONDS)
+			for (float t = SWING_SECONDS; t < ROUND_SECONDS; t += SWING_SECONDS)
 			{
 				bool homeRun = swings.NextDouble() < 0.45;
 				int distance = 360 + swings.Next(120);
