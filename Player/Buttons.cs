@@ -34,6 +34,25 @@ public static class Buttons
 		return true;
 	}
 
+	/// <summary>The active object at that path (as GameObject.Find reads it); `path#n` is the n-th of them (from 1), in the order `look` lists them.</summary>
+	public static GameObject Find(string path)
+	{
+		int hash = path.LastIndexOf('#'), n;
+		if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out n)) return GameObject.Find(path);
+		string tail = path.Substring(0, hash);
+		return Live<Transform>().Where(t => tail.StartsWith("/") ? "/" + Path(t) == tail : ("/" + Path(t)).EndsWith("/" + tail))
+			.Select(t => t.gameObject).ElementAtOrDefault(n - 1);
+	}
+
+	/// <summary>A touch on the object at that path (see Find): it gets OnClick; false when there is none.</summary>
+	public static bool Touch(string path)
+	{
+		GameObject go = Find(path);
+		if (go == null) return false;
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		return true;
+	}
+
 	/// <summary>Types the text into that input (onChange), then submits it (onSubmit).</summary>
 	public static bool Type(Component input, string text)
 	{

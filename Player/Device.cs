@@ -1,6 +1,6 @@
 // The host's device and screen: one command a line.
 //   tap Component.Method         presses an active button the scene wires to that handler (else says there is none)
-//   tap path/to/object           touches that object: it gets OnClick (the path may hold spaces)
+//   tap path/to/object           touches that object: it gets OnClick (the path may hold spaces; path#n: the n-th so named)
 //   type Component.field text    types text into that input
 //   swing x y                    a finger touches the screen's middle, drags to (x, y) and lets go there, a frame each
 //   drag path/to/object dx       a finger presses that object, drags it dx pixels across and lets go, a frame each
@@ -49,9 +49,7 @@ public class Device
 		int dot = target.LastIndexOf('.');
 		if (target.Contains("/") || dot < 0)
 		{
-			GameObject go = GameObject.Find(target);
-			if (go == null) { output.WriteLine("nothing at " + target); return; }
-			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			if (!Buttons.Touch(target)) output.WriteLine("nothing at " + target);
 			return;
 		}
 		if (!Buttons.Press(target.Substring(0, dot), target.Substring(dot + 1))) output.WriteLine("no active button for " + target);
@@ -69,7 +67,7 @@ public class Device
 	/// <summary>The messages a finger's drag sends the object it holds: pressed, dragged dx across, released.</summary>
 	private void Drag(string path, float dx)
 	{
-		GameObject go = GameObject.Find(path);
+		GameObject go = Buttons.Find(path);
 		if (go == null) { output.WriteLine("nothing at " + path); return; }
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		PlayerLoop.RunFrame();

@@ -127,5 +127,12 @@ public class NetFlowTests : GameTestBase
 		Assert.EndsWith("Error Code: 10013", SaveNickname("slugger"));
 		Assert.Null(SaveNickname("BigSwinger"));
 		Assert.Equal("BigSwinger", DatabaseManager.ActiveUser.Username);
+
+		// After a relaunch the currency bar names the player once the game has logged in again.
+		Launch();
+		Press<SplashScreenContent>("OnAdvanceClicked");
+		Press<MainMenu>("OnRankingClicked");
+		RunUntil(() => DerbyNetwork.Instance.IsLoggedIn(), 5f);
+		Assert.Equal("BigSwinger", Live<CurrencyBar>().transform.Find("StatsButton/PlayerStats/Name").GetComponent<UILabel>().text);
 	}
 }

@@ -53,6 +53,11 @@ public class NewsTests : GameTestBase
 		Press<BottomNav>("OnHomeClicked");
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<OnboardingPopup>());
 		Step(Inventory.TutorialState.Start);
+		// PLAY before the first game replays the step's message and opens nothing.
+		Press<MainMenu>("OnPlayClicked");
+		Assert.Equal("MainMenu", ScreenManager.GetCurrentScreenName());
+		Assert.Equal(Localization.Localize("$Onboard_Welcome_Message"), Live<OnboardingPopup>().transform.Find("Message").GetComponent<UILabel>().text);
+		Step(Inventory.TutorialState.Pack);
 		Press<MainMenu>("OnFreePackClicked");
 		for (int i = 0; i < 10 && Live<PackOpenPopup>() != null; i++)
 		{
@@ -65,8 +70,10 @@ public class NewsTests : GameTestBase
 		Step(Inventory.TutorialState.PlayerSelectable);
 		Press<PlayerButtonCard>("FireButtonClick");
 		Player unlocked = DatabaseManager.PlayerDb.GetAllAvailablePlayers().Single(p => ShardManager.Instance.IsUnlockAvailable(ShardData.ShardType.Player, p.Id));
-		if (unlocked.Id != DatabaseManager.ActiveUser.PlayerUsed)
-			Live<PlayerSelectList>().GetComponentsInChildren<PlayerSelectListItem>().First(i => i.label.text.StartsWith(unlocked.Id + ":")).SendMessage("OnClick");
+		// The list's items share one name: the pack's player is touched as the n-th.
+		int n = UnityEngine.Object.FindObjectsOfType<PlayerSelectListItem>().ToList().FindIndex(i => i.label.text.StartsWith(unlocked.Id + ":")) + 1;
+		Assert.True(Buttons.Touch("PlayerSelect/PlayerList/listGrid/listItemTemplate(Clone)#" + n));
+		PlayerLoop.RunFor(0.5f);
 		Press<PlayerInfoPopup>("UnlockPlayer");
 		PlayerLoop.RunFor(1f);
 		Assert.Equal(unlocked.Id, DatabaseManager.ActiveUser.PlayerUsed);
@@ -77,17 +84,14 @@ public class NewsTests : GameTestBase
 		Press<SplashScreenContent>("OnAdvanceClicked");
 		Press<BottomNav>("OnPlayerHubClicked");
 		Step(Inventory.TutorialState.BatSelectable);
-		// The starter bat, owned, with the shards for its next level.
-		ShardManager.Instance.AddShardsSilent(new ShardCardData { type = ShardData.ShardType.Bat, rarity = ShardData.RarityType.Common, id = 0, shards = 15 });
-		ShardManager.Instance.PurchaseItem(ShardData.ShardType.Bat, ShardData.RarityType.Common, 0);
 		Press<PlayerHub>("OnBatButtonClick");
 		PlayerLoop.RunFor(1f);
-		GameObject.Find("ItemSelect/ItemGrid/Scroller/Grid - Bat/Bat card - Stock Ash").SendMessage("OnClick");
+		Assert.True(Buttons.Touch("ItemSelect/ItemGrid/Scroller/Grid - Bat/Bat card - Stock Ash"));
 		Press<ItemInfoPopup>("UpgradeItem");
 		Step(Inventory.TutorialState.BoostSelectable);
 		Press<PlayerHub>("OnPassivesButtonClick");
 		PlayerLoop.RunFor(1f);
-		GameObject.Find("ItemSelect/ItemGrid/Scroller/Grid - PassiveBoost/boost card - Power Surge").SendMessage("OnClick");
+		Assert.True(Buttons.Touch("ItemSelect/ItemGrid/Scroller/Grid - PassiveBoost/boost card - Power Surge"));
 		Press<ItemInfoPopup>("EquipItem");
 		Step(Inventory.TutorialState.BattingTutorial);
 
@@ -115,9 +119,14 @@ public class NewsTests : GameTestBase
 		for (int page = 0; page < 2; page++)
 		{
 			RunUntil(() => GameObject.Find("ResultScreen/ContinueButton") != null, 30f);
+			Assert.False(Buttons.Press(Live<CurrencyBar>(), "OnStatsClicked"));
 			Press<ResultScreen>("OnContinueButtonClick");
 		}
 		Step(Inventory.TutorialState.Account);
+		// After the results the currency bar's STATS opens the stats again.
+		Press<CurrencyBar>("OnStatsClicked");
+		Assert.True(ScreenManager.GetLoadedScreen("LeftDropDown").IsShowing);
+		Press<CurrencyBar>("OnStatsClicked");
 		Assert.Equal(Inventory.TutorialState.Complete, OnboardingFlowManager.Instance.TutorialState);
 		Assert.Equal(OnboardingManager.eStage.Complete, DatabaseManager.ActiveUser.OnboardingState);
 		Assert.Contains(InboxManager.Instance.UnreadMessages(), m => m.packs.Contains("Tutorial Complete"));

@@ -116,9 +116,9 @@ public class CurrencyBar : MonoBehaviour
 		SetButtons(true, true);
 	}
 
-	public void DisableButtonsForResults(bool disable)
+	public void DisableButtonsForResults(bool enable)
 	{
-		SetButtons(!disable, !disable);
+		SetButtons(enable, enable);
 	}
 
 	public void DisableButtonsForOnboarding(bool disable)

@@ -247,6 +247,10 @@ public class DerbyNetwork : MonoBehaviour
 		{
 			UpdateUserTrackerData();
 		}
+		if (CurrencyBar.Instance != null)
+		{
+			CurrencyBar.Instance.playerStats.UpdatePlayerProfileName();
+		}
 		LoginDone(true);
 	}
 

@@ -59,6 +59,11 @@ public class MainMenu : ScreenBase
 
 	private void Play(eGameMode mode)
 	{
+		if (OnboardingFlowManager.Instance.IsInTutorialMode && OnboardingFlowManager.Instance.TutorialState < Inventory.TutorialState.FirstGame)
+		{
+			OnboardingFlowManager.Instance.FireLastMessage();
+			return;
+		}
 		GameMode.SetGameMode(mode);
 		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
 		ScreenManager.ShowScreen("PregameUI", false);
