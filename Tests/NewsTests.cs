@@ -36,7 +36,7 @@ public class NewsTests : GameTestBase
 		Assert.False(InboxManager.Instance.TryCollectPackReward(message));
 		Assert.Single(CardPackManager.Instance.UnopenedPacksToXml().Elements());
 
-		DatabaseManager.UserDb.SaveList();
+		UnityEngine.Object.FindObjectOfType<DatabaseManager>().SendMessage("OnApplicationPause", true);
 		Launch();
 		Assert.Single(CardPackManager.Instance.UnopenedPacksToXml().Elements());
 		Assert.True(InboxManager.Instance.ReadMessages().Single(m => m.title == "A GIFT").collected);

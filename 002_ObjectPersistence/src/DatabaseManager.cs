@@ -109,6 +109,17 @@ public class DatabaseManager : MonoBehaviour
 		m_ready = true;
 	}
 
+	/// <summary>What the player earned since the last save is kept when the app goes to the background or quits (a save a reset deleted stays deleted).</summary>
+	private void OnApplicationPause(bool paused)
+	{
+		if (paused) OnApplicationQuit();
+	}
+
+	private void OnApplicationQuit()
+	{
+		if (m_ready && File.Exists(m_userDb.UserDataFileName)) m_userDb.SaveList();
+	}
+
 	/// <summary>A returning player of an earlier derby starts this one with its tutorials, fresh boosts and the default stadium, keeping what they own.</summary>
 	public void ResetForDerby2014()
 	{

@@ -1050,6 +1050,7 @@ namespace ObjectPersistence
             Coins += promoCode.Coins;
             SeltaLor += promoCode.SeltaLor;
             AddOwned(promoCode.Players, promoCode.Stadiums, promoCode.Bats, promoCode.Gloves, promoCode.Cleats);
+            SaveAllUserData();
         }
 
         private void AddOwned(List<int> players, List<int> stadiums, List<int> bats, List<int> gloves, List<int> cleats)
