@@ -18,6 +18,12 @@ public class GameTests : GameTestBase
 		do PlayerLoop.RunFrame(); while ((!DatabaseManager.IsReady() || StatsTracker.Instance == null) && ++frames < 300);
 	}
 
+	public override void Dispose()
+	{
+		base.Dispose();
+		GameFlowTests.ResetSingletons();
+	}
+
 	// A game as the loading screen starts it: MainScene, the mode's holder awake, the cameras set.
 	private static void StartGame(eGameMode mode)
 	{
@@ -135,7 +141,7 @@ public class GameTests : GameTestBase
 	}
 
 	[Fact]
-	public void TheDerbysResultsTallyTheGameAndAwardTheirEarningsToTheSavedUser()
+	public void TheDerbysResultsTallyTheGameAwardTheirEarningsToTheSavedUserAndCountTheGameAndItsPlaceOnTheObjectives()
 	{
 		User user = DatabaseManager.ActiveUser;
 		int coins = user.Coins, bucks = user.SeltaLor;
@@ -155,6 +161,8 @@ public class GameTests : GameTestBase
 
 		TunableReward first = DatabaseManager.TunableDB.TunableData.DerbySPRewards.Find(r => r.Value == 1);
 		Assert.True(user.Coins - coins + user.SeltaLor - bucks > first.Amount);
+		Assert.Equal(1, ObjectivesManager.Instance.GetActiveDailyObjectives().Single(o => o.objectiveId == "daily_play_2").progress);
+		Assert.True(ObjectivesManager.Instance.GetActiveSeriesObjectives().Single(o => o.objectiveId == "series_derby_top3").complete);
 		int earned = user.Coins;
 		DatabaseManager.UserDb.Init(false);
 		Assert.Equal(earned, DatabaseManager.ActiveUser.Coins);
@@ -184,10 +192,11 @@ public class GameFlowTests : GameTestBase
 	}
 
 	// The game's plain singletons outlive the scenes: the head to head's (bound to the run's network object), the
-	// achievements' (a game unlocks one) and the stadium objectives' (read from the saved prefs) start and end each test empty.
+	// achievements' (a game unlocks one), the stadium objectives' (read from the saved prefs) and the objectives' (a game moves
+	// them) start and end each test empty.
 	internal static void ResetSingletons()
 	{
-		foreach (Type single in new[] { typeof(MultiplayerManager), typeof(AchievementsManager), typeof(ArcadeObjectivesManager) })
+		foreach (Type single in new[] { typeof(MultiplayerManager), typeof(AchievementsManager), typeof(ArcadeObjectivesManager), typeof(ObjectivesManager) })
 			single.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 

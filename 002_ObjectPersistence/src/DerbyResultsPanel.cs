@@ -65,6 +65,10 @@ public class DerbyResultsPanel : MonoBehaviour, IResultsPanel
 	{
 		DatabaseManager.ActiveUser.Coins += m_earningsCoins;
 		DatabaseManager.ActiveUser.SeltaLor += m_earningsSeltaLor;
+		var completed = new System.Collections.Generic.List<ObjectPersistence.UserObjectiveProgress>();
+		ObjectPersistence.ObjectivesManager.Instance.MarkGameplay(GameMode.GetGameMode(), ref completed);
+		ObjectPersistence.ObjectivesManager.Instance.MarkDerbyPlace(Mathf.RoundToInt(StatsTracker.Instance.GetStat(StatsTracker.eStatType.Placed)), ref completed);
+		ObjectPersistence.ObjectivesManager.Instance.ResetSingleGameProgress();
 		DatabaseManager.UserDb.SaveList();
 	}
 }
