@@ -159,12 +159,7 @@ public class ItemInfoPopup : MonoBehaviour
     {
         if (currentEquipment != null)
         {
-            if (currentEquipment.Type == EquipmentStore.eEquipmentType.Bat)
-                DatabaseManager.ActiveUser.SetBat(currentEquipment.Id);
-            else if (currentEquipment.Type == EquipmentStore.eEquipmentType.Glove)
-                DatabaseManager.ActiveUser.SetGlove(currentEquipment.Id);
-            else
-                DatabaseManager.ActiveUser.SetCleat(currentEquipment.Id);
+            DatabaseManager.ActiveUser.SetEquipment(currentEquipment);
         }
         else if (currentBoost != null)
         {

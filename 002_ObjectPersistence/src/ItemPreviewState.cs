@@ -43,12 +43,7 @@ public class ItemPreviewState : PregameUIState
         }
         else if (shownEquipment != null && DatabaseManager.ActiveUser.OwnsEquipment(shownEquipment))
         {
-            if (shownEquipment.Type == EquipmentStore.eEquipmentType.Bat)
-                DatabaseManager.ActiveUser.SetBat(shownEquipment.Id);
-            else if (shownEquipment.Type == EquipmentStore.eEquipmentType.Glove)
-                DatabaseManager.ActiveUser.SetGlove(shownEquipment.Id);
-            else
-                DatabaseManager.ActiveUser.SetCleat(shownEquipment.Id);
+            DatabaseManager.ActiveUser.SetEquipment(shownEquipment);
         }
         else
         {

@@ -537,6 +537,17 @@ namespace ObjectPersistence
         public void SetCleat(int id) { EquipmentUsed[(int)EquipmentStore.eEquipmentType.Cleat] = id; }
         public void SetGlove(int id) { EquipmentUsed[(int)EquipmentStore.eEquipmentType.Glove] = id; }
 
+        // Bat and glove by their type; any other equipment is worn as cleats.
+        public void SetEquipment(IEquipment item)
+        {
+            if (item.Type == EquipmentStore.eEquipmentType.Bat)
+                SetBat(item.Id);
+            else if (item.Type == EquipmentStore.eEquipmentType.Glove)
+                SetGlove(item.Id);
+            else
+                SetCleat(item.Id);
+        }
+
         public bool IsUsingAltTeam()
         {
             return AltTeam > 0;
