@@ -203,5 +203,7 @@ public class ProgressTests : GameTestBase
 		Assert.Equal("Fall Classic", pushed.name);
 		Assert.Equal(new[] { 100, 300 }, pushed.rewardPath.Select(m => m.pointsNeeded));
 		Assert.Equal(600, pushed.GetLastMilestone().freeReward.coins);
+		// The seasons are the process's: the pushed one goes, or it stands before the content's season in later tests.
+		((List<Season>)typeof(SeasonPassManager).GetField("_allSeasons", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Remove(pushed);
 	}
 }
