@@ -102,6 +102,7 @@ public class BallBase : MonoBehaviour
 	{
 		m_hrCount = 0;
 		m_hrStreak = 0;
+		m_bestHRStreak = 0;
 		m_swings = 0;
 		m_longestHR = 0f;
 		IsGameActive = true;
