@@ -11,7 +11,7 @@ public class ButtonFlash : MonoBehaviour
         
         Sequence sequence = DOTween.Sequence();
             sequence.AppendInterval(.05f);
-            sequence.Append(DOTween.To(() => flash.alpha, x => flash.alpha = x, defaultAlpha, .1f));
+            sequence.Append(DOTween.To(() => flash.alpha, x => flash.alpha = x, 1.0f, .1f));
             sequence.Append(DOTween.To(() => flash.alpha, x => flash.alpha = x, 0.0f, .1f));
             sequence.AppendCallback(() =>
             {
