@@ -262,7 +262,7 @@ public class UserInfo
     {
         get
         {
-            int val = Rounds.Max(round => round.HrTotal);
+            int val = Rounds.Select(round => round.HrTotal).DefaultIfEmpty(0).Max();
             return val;
         }
     }
@@ -271,7 +271,7 @@ public class UserInfo
     {
         get
         {
-            int val = Rounds.Max(round => round.HrStreak);
+            int val = Rounds.Select(round => round.HrStreak).DefaultIfEmpty(0).Max();
             return val;
         }
     }
@@ -280,7 +280,7 @@ public class UserInfo
     {
         get
         {
-            float val = Rounds.Max(round => round.HrDistance);
+            float val = Rounds.Select(round => round.HrDistance).DefaultIfEmpty(0f).Max();
             return val;
         }
     }
@@ -289,7 +289,7 @@ public class UserInfo
     {
         get
         {
-            int val = Rounds.Max(round => round.Score);
+            int val = Rounds.Select(round => round.Score).DefaultIfEmpty(0).Max();
             return val;
         }
     }
