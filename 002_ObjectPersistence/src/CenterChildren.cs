@@ -49,7 +49,7 @@ public class CenterChildren : MonoBehaviour
 
         var pos = transform.localPosition;
         
-        pos.x = startX + dist;
+        pos.x = dist;
         
         transform.localPosition = pos;
     }	
