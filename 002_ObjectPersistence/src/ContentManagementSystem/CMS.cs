@@ -547,24 +547,29 @@ namespace ContentManagementSystem
 		{
 			assetBundleDataList.Sort(
 				delegate (AssetBundleData x, AssetBundleData y) {
-					if (x.BundleType != AssetBundleData.AssetBundleType.Player)
-						return 1;
-					if (y.BundleType != AssetBundleData.AssetBundleType.Player)
-						return -1;
+					bool xPlayer = x.BundleType == AssetBundleData.AssetBundleType.Player;
+					bool yPlayer = y.BundleType == AssetBundleData.AssetBundleType.Player;
+					if (xPlayer != yPlayer)
+						return xPlayer ? -1 : 1;
+					if (!xPlayer)
+						return 0;
 					
 					int xInt = 0;
 					int yInt = 0;
 					string xStr = x.BundleName.Replace("player_", string.Empty);
 					string yStr = y.BundleName.Replace("player_", string.Empty);
 					
-					if (int.TryParse(xStr, out xInt)) {
-						if (DatabaseManager.ActiveUser.PlayersOwned.Contains(xInt)) 
-							return -1;
-						if (int.TryParse(yStr, out yInt)) {
-							if (DatabaseManager.ActiveUser.PlayersOwned.Contains(yInt))
-								return 1;
-							return (xInt > yInt) ? -1 : 1;
-						}
+					bool xParsed = int.TryParse(xStr, out xInt);
+					bool yParsed = int.TryParse(yStr, out yInt);
+					if (xParsed != yParsed)
+						return xParsed ? -1 : 1;
+					if (xParsed) {
+						bool xOwned = DatabaseManager.ActiveUser.PlayersOwned.Contains(xInt);
+						bool yOwned = DatabaseManager.ActiveUser.PlayersOwned.Contains(yInt);
+						if (xOwned != yOwned)
+							return xOwned ? -1 : 1;
+						if (xInt != yInt)
+							return yInt.CompareTo(xInt);
 					}
 					return 0; 
 				}
@@ -691,7 +696,8 @@ namespace ContentManagementSystem
 
 				while (downloading) {
 					WWW stadiumBundle = AssetBundleManager.GetDownloadByAssetName(assetBundleName);
-					StadiumPrecacheProgressPercentage = Mathf.Floor(stadiumBundle.progress * 100);
+					if (stadiumBundle != null)
+						StadiumPrecacheProgressPercentage = Mathf.Floor(stadiumBundle.progress * 100);
 					yield return null;
 				}
 				
