@@ -59,7 +59,7 @@ namespace ContentManagementSystem
 							{
 								key = EquipmentStore.eEquipmentType.Glove;
 							}
-							else if (text2.Contains("shoes"))
+							else if (text2.Contains("shoes") || text2.Contains(EquipmentStore.eEquipmentType.Cleat.ToString().ToLower()))
 							{
 								key = EquipmentStore.eEquipmentType.Cleat;
 							}
@@ -69,6 +69,7 @@ namespace ContentManagementSystem
 					if (!string.IsNullOrEmpty(text2))
 					{
 						text2 = text2.Replace(key.ToString().ToLower(), string.Empty);
+						text2 = text2.Replace("shoes", string.Empty);
 						text2 = text2.Replace("_", string.Empty);
 
 						try
