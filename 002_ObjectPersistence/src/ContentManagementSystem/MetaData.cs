@@ -277,9 +277,9 @@ namespace ContentManagementSystem
                 {
                     int major = int.Parse(current[0]);
                     int minor = int.Parse(current[1]);
-                    string bfix = current[2].PadRight(6, '0');
+                    string bfix = current[2].PadLeft(6, '0');
                     int build = int.Parse(bfix);
-                    MinimumClientVersion = (major * 100000000) + (minor * 10000000) + build;
+                    MinimumClientVersion = (major * 100000000) + (minor * 1000000) + build;
                 }
             }
 
@@ -287,9 +287,9 @@ namespace ContentManagementSystem
             string[] v = User.CURRENT_VERSION.Split(new char[] { '.' });
             int major2 = int.Parse(v[0]);
             int minor2 = int.Parse(v[1]);
-            string bfix2 = v[2].PadRight(6, '0');
+            string bfix2 = v[2].PadLeft(6, '0');
             int build2 = int.Parse(bfix2);
-            int ourversion = (major2 * 100000000) + (minor2 * 10000000) + build2;
+            int ourversion = (major2 * 100000000) + (minor2 * 1000000) + build2;
 
             bool ourclientcancontinue = ourversion >= MinimumClientVersion;
 
