@@ -1,5 +1,6 @@
 using ObjectPersistence;
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 /// <summary>
@@ -113,7 +114,7 @@ public class DailyObjective
         {
             elem.SetAttributeValue("counter", objective.counter.ToString());
             elem.SetAttributeValue("goal", objective.goal.ToString());
-            elem.SetAttributeValue("unlockTime", objective.unlockTime.ToString());
+            elem.SetAttributeValue("unlockTime", objective.unlockTime.ToString("o", CultureInfo.InvariantCulture));
             elem.SetAttributeValue("collected", objective.collected ? "1" : "0");
             elem.SetAttributeValue("packType", objective.packType.ToString());
         }
@@ -129,7 +130,11 @@ public class DailyObjective
         {
             obj.counter = int.Parse(xmlElement.Attribute("counter").Value);
             obj.goal = int.Parse(xmlElement.Attribute("goal").Value);
-            obj.unlockTime = DateTime.Parse(xmlElement.Attribute("unlockTime").Value);
+            string unlockTimeValue = xmlElement.Attribute("unlockTime").Value;
+            DateTime unlockTime;
+            if (!DateTime.TryParseExact(unlockTimeValue, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out unlockTime))
+                unlockTime = DateTime.Parse(unlockTimeValue);
+            obj.unlockTime = unlockTime;
             obj.collected = xmlElement.Attribute("collected") == null ? false : xmlElement.Attribute("collected").Value == "1";
             obj.packType = (PackData.PackType)Enum.Parse(typeof(PackData.PackType), xmlElement.Attribute("packType").Value.ToString());
         }
