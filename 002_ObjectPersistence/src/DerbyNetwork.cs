@@ -295,6 +295,16 @@ public class DerbyNetwork : MonoBehaviour
 		if (!success)
 		{
 			outbox.Clear();
+			PendingRequest[] failed = pending.ToArray();
+			pending.Clear();
+			foreach (PendingRequest p in failed)
+			{
+				p.Request.Status = RequestStatus.Completed;
+				if (p.Request.RequestAction != null)
+				{
+					p.Request.RequestAction(false);
+				}
+			}
 			if (showConnectionErrors)
 			{
 				PopupFactory.CloseAllLabelPopups();
