@@ -14,6 +14,8 @@ public class DeviceCheck : MonoBehaviour
 {
     private UserBackupData backupData;
 
+    private List<string> backupFilesRead = new List<string>();
+
     [SerializeField]
     private UserDB userDB = null;
 
@@ -94,6 +96,7 @@ public class DeviceCheck : MonoBehaviour
                 FileInfo[] files = dirInfo.GetFiles("User*");
 
                 backupData = new UserBackupData();
+                backupFilesRead.Clear();
 
                 Debug.Log("files.Length : " + files.Length);
                 foreach (FileInfo file in files)
@@ -159,7 +162,7 @@ public class DeviceCheck : MonoBehaviour
                             }
                         }
 
-                        File.Delete(file.FullName);
+                        backupFilesRead.Add(file.FullName);
                         valid = true;
                     }
                     else
@@ -226,6 +229,12 @@ public class DeviceCheck : MonoBehaviour
         }
 
         userDB.SaveList();   
+
+        foreach (string backupFile in backupFilesRead)
+        {
+            File.Delete(backupFile);
+        }
+        backupFilesRead.Clear();
     }
 
     private void ShowStartupError(string errorMessage, System.Action callback)
