@@ -37,6 +37,11 @@ public class DropDownButton : MonoBehaviour
 		}
 	}
 
+	private void Awake()
+	{
+		OnStart();
+	}
+
 	private void OnStart()
 	{
 		if (button == null)
@@ -44,7 +49,10 @@ public class DropDownButton : MonoBehaviour
 			button = base.GetComponentInChildren<UISprite>();
 		}
 		UpdateImage();
-		EventDelegate.Add(onClick, onClick[0]);
+		if (onClick.Count > 0)
+		{
+			EventDelegate.Add(onClick, onClick[0]);
+		}
 	}
 
 	private void OnValidate()
@@ -72,7 +80,7 @@ public class DropDownButton : MonoBehaviour
 		{
 			if (isEnabled)
 			{
-				SetSprite(selectedSprite);
+				SetSprite(unselectedSprite);
 			}
 			else
 			{
