@@ -62,7 +62,7 @@ public class ErrorDb : MonoBehaviour
     
     public string PostSOAPError(int erCode, string erMsg)
     {
-        string finalErrorMessage = string.Format("{1} \nError Code: {0}", "SOAP", erCode, erMsg);
+        string finalErrorMessage = string.Format("{0}: {2} \nError Code: {1}", "SOAP", erCode, erMsg);
 
         return finalErrorMessage;
     }
