@@ -73,7 +73,7 @@ public class FadeToBlack : MonoBehaviour
 		if (!this.m_running && this.m_fadeParamStack.Count > 0)
 		{
 			this.m_running = true;
-			this.m_runningFade = this.m_fadeParamStack.Pop();
+			this.m_runningFade = this.m_fadeParamStack.Dequeue();
 			this.m_panel.alpha = ((!this.m_runningFade.FadeIn) ? 1f : 0f);
 			this.m_panel.cachedGameObject.SetActive(true);
 			iTween.ValueTo(this.m_panel.cachedGameObject, iTween.Hash(new object[]
@@ -104,7 +104,7 @@ public class FadeToBlack : MonoBehaviour
 
 	private void AddFade(bool fadeIn, float time, float delay, iTween.EaseType easeType, Action completeFunc)
 	{
-		this.m_fadeParamStack.Push(new FadeToBlack.FadeParams
+		this.m_fadeParamStack.Enqueue(new FadeToBlack.FadeParams
 		{
 			FadeIn = fadeIn,
 			Time = time,
@@ -157,7 +157,7 @@ public class FadeToBlack : MonoBehaviour
 
 	private bool m_running;
 
-	private Stack<FadeToBlack.FadeParams> m_fadeParamStack = new Stack<FadeToBlack.FadeParams>();
+	private Queue<FadeToBlack.FadeParams> m_fadeParamStack = new Queue<FadeToBlack.FadeParams>();
 
 	private struct FadeParams
 	{
