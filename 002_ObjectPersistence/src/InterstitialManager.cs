@@ -144,9 +144,13 @@ public class InterstitialManager : MonoBehaviour
 				if (interstitial.Id == interstitialId)
 				{
 					this.GetInterstitialImage(interstitial, onImageLoaded);
-					break;
+					return;
 				}
 			}
+		}
+		if (onImageLoaded != null)
+		{
+			onImageLoaded(null);
 		}
 	}
 
@@ -264,7 +268,7 @@ public class InterstitialManager : MonoBehaviour
 		}
 		else if (interstitial.Url.StartsWith("mlbhrd://iapbundle"))
 		{
-			result = !IAPBundleManager.UserOwnsAllBundleItems(interstitial.BundleId);
+			result = IAPBundleManager.UserOwnsAllBundleItems(interstitial.BundleId);
 		}
 		else
 		{
@@ -366,6 +370,7 @@ public class InterstitialManager : MonoBehaviour
 		else
 		{
 			Debug.Log("InterstitialCallback called, assetbundleObject == null");
+			this.FireInterstitialCompleteCallback();
 		}
 	}
 
@@ -390,6 +395,7 @@ public class InterstitialManager : MonoBehaviour
 		if (image == null)
 		{
 			Debug.Log("Interstitial image is null");
+			this.FireInterstitialCompleteCallback();
 		}
 		else
 		{
