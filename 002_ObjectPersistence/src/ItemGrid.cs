@@ -303,7 +303,7 @@ public class ItemGrid : MonoBehaviour {
 		// cards within it due to possible use state changes.
 		// If any cards require desaturation, we need to make
 		// sure they're actually changed.
-		Transform firstChild = gridObj.transform.GetChild( 0 );
+		Transform firstChild = gridObj.transform.childCount > 0 ? gridObj.transform.GetChild( 0 ) : null;
 
 		// Special case for uniforms to repopulate any newly
 		// unlocked uniforms.
