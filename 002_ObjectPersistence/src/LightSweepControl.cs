@@ -8,8 +8,8 @@ public class LightSweepControl : MonoBehaviour
 
 	private void Start()
 	{
-		this.LightSweepMaterial = base.GetComponent<Material>();
 		this.NGUITextureHolder = base.GetComponent<UITexture>();
+		this.LightSweepMaterial = this.NGUITextureHolder.material;
 	}
 
 	private void Update()
