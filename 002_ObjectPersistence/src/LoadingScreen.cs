@@ -133,8 +133,7 @@ public class LoadingScreen : ScreenBase
 		modeHolder.SetActive(true);
 
 		yield return null;
-		if(DatabaseManager.ActiveUser.ConsumablesUsed.Count == 0 || 
-			DatabaseManager.ActiveUser.PassiveConsumableUsed == null)
+		if(DatabaseManager.ActiveUser.ConsumablesUsed.Count == 0)
 		{
 			ArcadeObjectivesManager.Instance.UsedConsumables = false;
 		}
@@ -205,7 +204,7 @@ public class LoadingScreen : ScreenBase
         }
 
 		// Play intro speaking
-		if (GameMode.GetGameMode() == eGameMode.Authentic)
+		if (GameMode.GetGameMode() == eGameMode.Authentic && audioManager != null)
 		{
 			if (GameMode.GetPlayMode() == ePlayMode.MultiPlayer)
 			{
