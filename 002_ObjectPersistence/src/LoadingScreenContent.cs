@@ -99,7 +99,7 @@ public class LoadingScreenContent : MonoBehaviour
         if (stadiumBundle != null)
         {
           DateTime startTime = DateTime.Now;
-          while (!stadiumBundle.isDone && (double) stadiumBundle.progress > 0.0)
+          while (!stadiumBundle.isDone && (double) stadiumBundle.progress >= 0.0)
           {
             TimeSpan timeSpan = DateTime.Now.Subtract(startTime);
             if (timeSpan.TotalSeconds > 15.0)
