@@ -10,6 +10,7 @@ public class MPVersusPanel : MonoBehaviour {
 
 	public void SetGameInfo(HeadToHeadGame game) {
 		NGUITools.SetActive(gameObject, true);
+		GetComponent<UISprite>().alpha = 1f;
 		outputText.text = string.Empty;
 		outputText.alpha = 0f;
 
