@@ -205,7 +205,7 @@ public class MilestoneRewardView : MonoBehaviour
         StadiumDBData stadiumData = DatabaseManager.StadiumDB.GetStadiumById( stadiumId );
         stadiumPreviewImage.mainTexture = ContentManagementSystem.CMS_Stadium.GetStadiumTexture( stadiumId, "full" );
         stadiumPreview.SetActive( true );
-        stadiumName.text = stadiumData.Name;
+        stadiumName.text = stadiumData == null ? "Free Stadium" : stadiumData.Name;
     }
 
     private void BuildPackPreviews( string[] packNames )
