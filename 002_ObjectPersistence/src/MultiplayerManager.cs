@@ -30,7 +30,7 @@ public class MultiplayerManager
 	float roundEndTimer;
 	private bool serverConnected = true;
 
-	public bool IsGameActive { get { return activeGame == null; } }
+	public bool IsGameActive { get { return activeGame != null; } }
 	public bool IsGameStarted { get { return activeGame != null && activeGame.is_started; } }
 	public bool IsGameTimedOut { get { return activeGame != null && activeGame.is_started && activeGame.time_remaining <= 0; } }
 
