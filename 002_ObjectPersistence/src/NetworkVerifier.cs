@@ -80,7 +80,7 @@ public class NetworkVerifier : MonoBehaviour
 
         yield return uwr.SendWebRequest();
 
-        if (uwr.isHttpError)
+        if (uwr.isHttpError || uwr.isNetworkError)
             {
                 failCount++;
                 if (failCount > 3)
