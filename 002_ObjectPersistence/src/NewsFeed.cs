@@ -21,6 +21,7 @@ public class NewsFeed : ScreenBase
 
 	private List<INewsFeedItem> m_feedItems;
 	private bool m_updateGridNextFrame = false;
+	private float? m_newsPanelBaseX = null;
 	private int m_showAdEveryXItems = 2;
 	private int m_textItemCount = 0;
 	private int m_adItemCount = 0;
@@ -264,7 +265,9 @@ public class NewsFeed : ScreenBase
 			m_newsPanel.GetComponent<UIGrid>().Reposition();
 
 			Vector3 position = m_newsPanel.gameObject.transform.localPosition;
-			position.x -= (ScreenManager.ScreenDipWidth - 480.0f) / 2.0f;
+			if (!m_newsPanelBaseX.HasValue)
+				m_newsPanelBaseX = position.x;
+			position.x = m_newsPanelBaseX.Value - (ScreenManager.ScreenDipWidth - 480.0f) / 2.0f;
 			position.x += 16.0f;
 			m_newsPanel.gameObject.transform.localPosition = position;
 			
