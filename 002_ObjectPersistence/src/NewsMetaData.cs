@@ -19,7 +19,7 @@ public class NewsMetaData
 	{
 		if(metaDataElement != null && !String.IsNullOrEmpty(metaDataElement.Value))
 		{
-			string[] typeAndData = metaDataElement.Value.Split(',');
+			string[] typeAndData = metaDataElement.Value.Split(new char[] { ',' }, 2);
 			Type = (NewsEvent.eEventType)Enum.Parse(typeof(NewsEvent.eEventType), typeAndData[0]);
 			MetaData = typeAndData[1];
 		}
