@@ -36,7 +36,7 @@ namespace ObjectPersistence
 				string bannedWord = BannedWords[i].Value;
 				
 				string comparison = checkVariations;
-				string bannedWordLowercase = bannedWord.ToLower();
+				string bannedWordLowercase = StripWordVariations(bannedWord);
 				
 				if ( comparison.Contains(bannedWordLowercase) )
 				{
