@@ -68,12 +68,12 @@ public class ContentTests : GameTestBase
 		Transform letters = UniformLetterGenerator.Instance.transform;
 		LetterPrintArch name = letters.Find("PlayerName").GetComponent<LetterPrintArch>();
 		LetterPrintFlat number = letters.Find("PlayerNumber").GetComponent<LetterPrintFlat>();
-		Assert.Equal(" CALDWELL", name.label);
+		Assert.Equal("CALDWELL", name.label);
 		Assert.Equal("27", number.label);
-		Vector3[] c = LetterCenters(name, 9);
-		for (int i = 2; i < 9; i++)
+		Vector3[] c = LetterCenters(name, 8);
+		for (int i = 1; i < 8; i++)
 			Assert.True(c[i].x > c[i - 1].x, "the name runs left to right");
-		Assert.True(c[5].y > c[1].y + 0.01f && c[5].y > c[8].y + 0.01f, "the middle of the name rides higher than its ends");
+		Assert.True(c[4].y > c[0].y + 0.01f && c[4].y > c[7].y + 0.01f, "the middle of the name rides higher than its ends");
 		Vector3[] n = LetterCenters(number, 2);
 		Assert.Equal(n[0].y, n[1].y, 4);
 		Renderer jersey = Live<PlayerModel>().transform.Find("Player_Full_LOD0/AVG_Jersey_LOD0").GetComponent<Renderer>();

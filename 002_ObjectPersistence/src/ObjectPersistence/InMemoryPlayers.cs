@@ -368,7 +368,7 @@ namespace ObjectPersistence
             {
                 int dex = _name.IndexOf(' ');
 
-                return _name.Substring(dex);
+                return dex < 0 ? _name : _name.Substring(dex + 1);
             }
         }
 
