@@ -60,7 +60,7 @@ namespace ObjectPersistence
 		{
 			foreach (InboxMessage message in m_allMessages)
 			{
- 				message.unread = false;
+				message.MarkAsRead();
 			}
 			
 			DatabaseManager.UserDb.SaveList();
