@@ -45,12 +45,12 @@ namespace ObjectPersistence
 			string[] array3 = array2;
 			foreach (string text in array3)
 			{
-				string[] array4 = text.Split('=');
+				string[] array4 = text.Split(new char[] { '=' }, 2);
 				if (array4.Length < 2)
 				{
 					continue;
 				}
-				m_localizationDict.Add(array4[0], array4[1]);
+				m_localizationDict.Add(array4[0].Trim(), array4[1].Trim());
 			}
 			foreach (KeyValuePair<string, string> item in m_localizationDict)
 			{
