@@ -887,7 +887,7 @@ namespace ObjectPersistence
 
         public bool TryCollectAllDailyObjectives()
         {
-            if(!AllDailyObjectivesCollected())
+            if(!DailyObjectiveCollectReady())
             {
                 return false;
             }
