@@ -40,7 +40,7 @@ namespace ObjectPersistence
 			{
 				type = (elem.Attribute("type") == null)? ShardData.ShardType.Equipment : ShardData.ParseType(elem.Attribute("type").Value, ShardData.ShardType.Player),
 				rarity = (elem.Attribute("rarity") == null)? ShardData.RarityType.Common : ShardData.ParseRarity(elem.Attribute("rarity").Value),
-				odds = (elem.Attribute("odds") == null)? 0f : float.Parse(elem.Attribute("odds").Value),
+				odds = (elem.Attribute("odds") == null)? 0f : float.Parse(elem.Attribute("odds").Value, System.Globalization.CultureInfo.InvariantCulture),
 				unowned = (elem.Attribute("unowned") == null)? false : (elem.Attribute("unowned").Value == "1"),
 				mustBeOwned = (elem.Attribute("mustBeOwned") != null),
 				max = (elem.Attribute("max") == null)? 0 : int.Parse(elem.Attribute("max").Value),
