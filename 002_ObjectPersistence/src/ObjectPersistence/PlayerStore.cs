@@ -76,6 +76,7 @@ public class PlayerStore{
 			if (version != _version)
 			{
 				XDocument document = XDocument.Parse(text);
+				List<Player> previousPlayers = new List<Player>(_players);
 				_players.Clear();
 				IEnumerable<XElement> playerElements = document.Element(XName.Get("Players")).Elements(XName.Get("Player"));
 				foreach (XElement playerElement in playerElements)
@@ -83,10 +84,11 @@ public class PlayerStore{
 					int playerId = Convert.ToInt32(playerElement.Attribute("id").Value);
 					int teamId = Convert.ToInt32(playerElement.Element(XName.Get("Team")).Value);
 					Team team = teamStore.GetTeamById(teamId);
-					Player player = _players.Find(x => x.Id == playerId);
+					Player player = previousPlayers.Find(x => x.Id == playerId);
 					if (player != null)
 					{
 						player.UpdatePlayer(playerElement, team);
+						_players.Add(player);
 					}
 					else
 					{
