@@ -74,10 +74,10 @@ namespace ObjectPersistence
 				shardCards.Add(shardData);	
 			}
 			shardCards.Sort( (ShardCardData a,ShardCardData b) => {
-	     		if (a.type == ShardData.ShardType.Coins) return -1;
-	     		if (b.type == ShardData.ShardType.Coins) return 1;
-	     		if (a.type == ShardData.ShardType.SeltaLor) return -1;
-				if (b.type == ShardData.ShardType.SeltaLor) return 1;
+	     		if (a.type == ShardData.ShardType.Coins && b.type != ShardData.ShardType.Coins) return -1;
+	     		if (b.type == ShardData.ShardType.Coins && a.type != ShardData.ShardType.Coins) return 1;
+	     		if (a.type == ShardData.ShardType.SeltaLor && b.type != ShardData.ShardType.SeltaLor) return -1;
+				if (b.type == ShardData.ShardType.SeltaLor && a.type != ShardData.ShardType.SeltaLor) return 1;
 	      		return 0;
 	    	}
 	   		);
