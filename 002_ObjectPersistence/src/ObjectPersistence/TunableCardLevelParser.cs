@@ -219,9 +219,9 @@ namespace ObjectPersistence
                 level = int.Parse(elem.Attribute("level").Value);
                 shards = int.Parse(elem.Attribute("shards").Value);
                 cost = int.Parse(elem.Attribute("cost").Value);
-                power = float.Parse(elem.Attribute("power").Value) / 100.0f;
-                contact = float.Parse(elem.Attribute("contact").Value) / 100.0f;
-                vision = float.Parse(elem.Attribute("vision").Value) / 100.0f;
+                power = float.Parse(elem.Attribute("power").Value, System.Globalization.CultureInfo.InvariantCulture) / 100.0f;
+                contact = float.Parse(elem.Attribute("contact").Value, System.Globalization.CultureInfo.InvariantCulture) / 100.0f;
+                vision = float.Parse(elem.Attribute("vision").Value, System.Globalization.CultureInfo.InvariantCulture) / 100.0f;
             }
         }
     }
