@@ -66,7 +66,7 @@ namespace ObjectPersistence
             DerbyMP = new TunableDerbyMP( rootNode.Element( "DerbyMultiplayer" ) );
             DerbySPRewards = rootNode.Element( "DerbySinglePlayer" ).Elements( "Reward" ).Select(rewardElement => new TunableReward(rewardElement)).ToList();
             Multipliers = rootNode.Element( "Multipliers" ).Elements( "Multiplier" ).Select(multiplierElement => new TunableMultipler(multiplierElement)).ToList();
-            DailyReward = rootNode.Element( "DailyRewards" ).Elements( "Day" ).Select(rewardElement => new TunableReward(rewardElement)).ToList();
+            DailyReward = rootNode.Element( "DailyRewards" ) == null ? null : rootNode.Element( "DailyRewards" ).Elements( "Day" ).Select(rewardElement => new TunableReward(rewardElement)).ToList();
             if (DailyReward == null || DailyReward.Count == 0)
             {
                 DailyReward = rootNode.Element("DailyReward").Elements("Day").Select(rewardElement => new TunableReward(rewardElement)).ToList();
