@@ -129,8 +129,8 @@ namespace ObjectPersistence {
 
             string startDate = sfsObject.GetUtfString("StartDate");
             string endDate = sfsObject.GetUtfString("EndDate");
-            DisplayStartDate = String.IsNullOrEmpty(startDate) ? DateTime.MinValue : Convert.ToDateTime(startDate);
-            DisplayEndDate = String.IsNullOrEmpty(endDate) ? DateTime.MaxValue : Convert.ToDateTime(endDate);
+            DisplayStartDate = String.IsNullOrEmpty(startDate) ? DateTime.MinValue : Convert.ToDateTime(startDate, new CultureInfo("en-US"));
+            DisplayEndDate = String.IsNullOrEmpty(endDate) ? DateTime.MaxValue : Convert.ToDateTime(endDate, new CultureInfo("en-US"));
 
             Active = true;
             Platforms = DisplayPlatforms.All;
