@@ -54,13 +54,11 @@ namespace ObjectPersistence
             foreach (string rankKey in LevelDictionary.Keys)
             {
                 list.Add((from lvl in LevelDictionary[rankKey]
-                        select new XElement("Level",
-                                    new XAttribute("id", lvl.Level),
-                                    new XElement("Rank", lvl.Rank),
-                                    new XElement("LowBound", lvl.LowBound),
-                                    new XElement("HighBound", lvl.HighBound)
-                                    )));
+                        select lvl.Serialize()));
             }
+
+            list.Add(new XElement("ActiveBoostUnlock", new XAttribute("level", ActiveBoostUnlock)));
+            list.Add(new XElement("MultiplayerUnlock", new XAttribute("level", MultiplayerUnlock)));
 
             return list;
         }
