@@ -177,11 +177,17 @@ namespace ObjectPersistence
 				uniforms.Add(GetASGUniformData(player.AllStarGame, player.Team.League));
 			}
 			
-			uniforms = uniforms.Concat<UniformData>(m_allTeamUniforms[player.Team.Id]).ToList<UniformData>();
+			if (m_allTeamUniforms.ContainsKey(player.Team.Id))
+			{
+				uniforms = uniforms.Concat<UniformData>(m_allTeamUniforms[player.Team.Id]).ToList<UniformData>();
+			}
 
 			foreach (int teamId in player.AlternateTeams)
 			{
-				uniforms = uniforms.Concat<UniformData>(m_allTeamUniforms[teamId]).ToList<UniformData>();
+				if (m_allTeamUniforms.ContainsKey(teamId))
+				{
+					uniforms = uniforms.Concat<UniformData>(m_allTeamUniforms[teamId]).ToList<UniformData>();
+				}
 			}
 
 			foreach (UniformData special in m_allSpecialEventUniforms)
