@@ -174,7 +174,6 @@ namespace ObjectPersistence
             InboxManager.Instance.InitFromXml(element.Element(InboxManager.INBOX_ELEMENT) ?? element.Element(InboxManager.OLD_INBOX_ELEMENT));
             CardPackManager.Instance.UnopenedPacksFromXml(element.Element(CardPackManager.UNOPENED_PACKS_ELEMENT));
             m_pendingObjectives = element.Element(ObjectivesManager.OBJECTIVES_ELEMENT);
-            ObjectivesManager.Instance.InitUserObjectives(m_pendingObjectives);
 
             foreach (XElement purchase in Children(element, "BundlePurchases", "Bundle"))
             {
