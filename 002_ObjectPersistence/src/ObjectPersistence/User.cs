@@ -245,7 +245,7 @@ namespace ObjectPersistence
 
         private static List<float> Floats(XElement element, string name, int count)
         {
-            List<float> values = Csv(element, name).Select(x => Convert.ToSingle(x)).ToList();
+            List<float> values = Csv(element, name).Select(x => Convert.ToSingle(x, System.Globalization.CultureInfo.InvariantCulture)).ToList();
             while (values.Count < count)
             {
                 values.Add(0f);

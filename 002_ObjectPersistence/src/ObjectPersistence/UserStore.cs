@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using UnityEngine;
 using System.Text;
 using System.IO;
+using System.Globalization;
 
 namespace ObjectPersistence
 {
@@ -64,18 +65,18 @@ namespace ObjectPersistence
                 new XElement("Settings", string.Join(",", Array.ConvertAll<int, string>(user.Settings.ToArray(), x => x.ToString()))),
                 new XElement("BonusBallCountdown", string.Join(",", Array.ConvertAll<int, string>(user.BonusBallCountdown.ToArray(), x => x.ToString()))),
                 new XElement("CareerStats", 
-                    new XElement("MPArcade", string.Join(",", Array.ConvertAll<float, string>(user.StatsMPArcade.ToArray(), x => x.ToString()))),
-                    new XElement("SPArcade", string.Join(",", Array.ConvertAll<float, string>(user.StatsSPArcade.ToArray(), x => x.ToString()))),
-                    new XElement("MPAuthentic", string.Join(",", Array.ConvertAll<float, string>(user.StatsMPAuthentic.ToArray(), x => x.ToString()))),
-                    new XElement("SPAuthentic", string.Join(",", Array.ConvertAll<float, string>(user.StatsSPAuthentic.ToArray(), x => x.ToString()))
+                    new XElement("MPArcade", string.Join(",", Array.ConvertAll<float, string>(user.StatsMPArcade.ToArray(), x => x.ToString(CultureInfo.InvariantCulture)))),
+                    new XElement("SPArcade", string.Join(",", Array.ConvertAll<float, string>(user.StatsSPArcade.ToArray(), x => x.ToString(CultureInfo.InvariantCulture)))),
+                    new XElement("MPAuthentic", string.Join(",", Array.ConvertAll<float, string>(user.StatsMPAuthentic.ToArray(), x => x.ToString(CultureInfo.InvariantCulture)))),
+                    new XElement("SPAuthentic", string.Join(",", Array.ConvertAll<float, string>(user.StatsSPAuthentic.ToArray(), x => x.ToString(CultureInfo.InvariantCulture)))
                         )),
-                new XElement("RecordsAuthenticSingle", string.Join(",", Array.ConvertAll<float, string>(user.RecordsAuthenticSingle.ToArray(), x => x.ToString()))),
+                new XElement("RecordsAuthenticSingle", string.Join(",", Array.ConvertAll<float, string>(user.RecordsAuthenticSingle.ToArray(), x => x.ToString(CultureInfo.InvariantCulture)))),
                 new XElement("RecordsAuthenticSingleTimeStamp", string.Join(",", Array.ConvertAll<DateTime, string>(user.RecordsAuthenticSingleTimeStamp.ToArray(), x => x.ToString()))),
-                new XElement("RecordsAuthenticMulti", string.Join(",", Array.ConvertAll<float, string>(user.RecordsAuthenticMulti.ToArray(), x => x.ToString()))),
+                new XElement("RecordsAuthenticMulti", string.Join(",", Array.ConvertAll<float, string>(user.RecordsAuthenticMulti.ToArray(), x => x.ToString(CultureInfo.InvariantCulture)))),
                 new XElement("RecordsAuthenticMultiTimeStamp", string.Join(",", Array.ConvertAll<DateTime, string>(user.RecordsAuthenticMultiTimeStamp.ToArray(), x => x.ToString()))),
-                new XElement("RecordsArcadeSingle", string.Join(",", Array.ConvertAll<float, string>(user.RecordsArcadeSingle.ToArray(), x => x.ToString()))),
+                new XElement("RecordsArcadeSingle", string.Join(",", Array.ConvertAll<float, string>(user.RecordsArcadeSingle.ToArray(), x => x.ToString(CultureInfo.InvariantCulture)))),
                 new XElement("RecordsArcadeSingleTimeStamp", string.Join(",", Array.ConvertAll<DateTime, string>(user.RecordsArcadeSingleTimeStamp.ToArray(), x => x.ToString()))),
-                new XElement("RecordsArcadeMulti", string.Join(",", Array.ConvertAll<float, string>(user.RecordsArcadeMulti.ToArray(), x => x.ToString()))),
+                new XElement("RecordsArcadeMulti", string.Join(",", Array.ConvertAll<float, string>(user.RecordsArcadeMulti.ToArray(), x => x.ToString(CultureInfo.InvariantCulture)))),
                 new XElement("RecordsArcadeMultiTimeStamp", string.Join(",", Array.ConvertAll<DateTime, string>(user.RecordsArcadeMultiTimeStamp.ToArray(), x => x.ToString()))),
                 new XElement("LastCheckinTime", user.LastCheckinTime.ToBinary()),
                 new XElement("ConsecutiveDayStreak", user.ConsecutiveDaysCount),
