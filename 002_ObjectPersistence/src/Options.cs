@@ -67,6 +67,13 @@ public class Options : ScreenBase
 		}
 		else
 		{
+			m_creditsButton.SetActive(true);
+			m_restoreButton.SetActive(true);
+			m_tutorialButton.SetActive(true);
+
+			m_optionFacebook.Switchable = true;
+			m_optionCYVERAAccount.Switchable = true;
+
 			CurrencyBar.Hide();
 			
 			if (DerbyNetwork.Instance.HasInternetConnection())
