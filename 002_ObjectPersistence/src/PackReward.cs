@@ -160,7 +160,7 @@ public class PackReward
 		PackReward reward = new PackReward ();
 		reward.packType = (PackData.PackType)System.Enum.Parse (typeof(PackData.PackType), xmlElement.Attribute ("packType").Value.ToString ());
 		reward.packName = (xmlElement.Attribute ("packName") == null)? string.Empty : xmlElement.Attribute ("packName").Value;
-		reward.unlockLength = System.TimeSpan.FromSeconds (int.Parse (xmlElement.Attribute ("unlockLength").Value));
+		reward.unlockLength = System.TimeSpan.FromSeconds ((double)xmlElement.Attribute ("unlockLength"));
 		reward.earlyUnlockCost = int.Parse (xmlElement.Attribute ("earlyUnlockCost").Value);
 		reward.unlockStartTime = System.DateTime.Parse (xmlElement.Attribute ("unlockStartTime").Value);
 		reward.timeReductionCount = (xmlElement.Attribute ("timeReductionCount") == null)? 0 : int.Parse (xmlElement.Attribute ("timeReductionCount").Value);
