@@ -74,8 +74,12 @@ public class PackSummaryScreen : MonoBehaviour
 				cardPosition.x = i * equalSpace;
 				totalHorizontal = Mathf.Max(cardPosition.x, totalHorizontal);
 			}
+			else
+			{
+				cardPosition.y = -equalSpace * ((i - firstColCount) / firstColCount + 1);
+				cardPosition.x = (i % firstColCount) * equalSpace;
+			}
 
-			cardPosition.x = i * equalSpace;
 			cardItems[i].transform.localPosition = cardPosition;
 		}
 
