@@ -35,7 +35,6 @@ public class PlayerEquipmentManager : MonoBehaviour {
     }
 
     void LateUpdate() {
-        SwapAndMirrorTransforms(m_leftWeaponJoint, m_rightWeaponJoint);
         if (m_isLeftHandedBatter && m_leftWeaponJoint != null && m_rightWeaponJoint != null) {
             SwapAndMirrorTransforms(m_leftWeaponJoint, m_rightWeaponJoint);
         }
