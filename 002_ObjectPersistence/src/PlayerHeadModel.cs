@@ -217,7 +217,7 @@ public class PlayerHeadModel : MonoBehaviour {
                 headSkinned.receiveShadows = false;
 
                 //adjust bone orientation
-                var newbones = new Transform[genericHead.bones.Length];
+                var newbones = new Transform[headSkinned.bones.Length];
                 var oldbones = genericHead.bones;
 
                 for (var i = 0; i < headSkinned.bones.Length; ++i) {
