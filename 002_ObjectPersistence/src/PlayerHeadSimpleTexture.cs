@@ -19,6 +19,11 @@ public class PlayerHeadSimpleTexture : MonoBehaviour
 
 	void CMSLoadComplete(Texture2D tex, ObjectPersistence.Player player)
 	{
+		if (player != m_playerData)
+		{
+			return;
+		}
+
 		if( tex == null)
 		{
 			SetHead(player.Name.Replace(" ", ""), player.AllStarGame);
