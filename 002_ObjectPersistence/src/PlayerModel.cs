@@ -660,7 +660,7 @@ public class PlayerModel : MonoBehaviour
 		if(useDefaultHead)
 		{
 			// the default head is being Used
-			if(ContentManagementSystem.CMS.Instance.UseLocalCMS)
+			if(ContentManagementSystem.CMS.Instance.UseLocalCMS && !force)
 			{
                 ContentManagementSystem.CMS_Player.LoadPlayerBundle(this.m_player, this.CMSLoadComplete);
 			}
@@ -1308,7 +1308,7 @@ public class PlayerModel : MonoBehaviour
 				foreach (var body in bodyType.LODCollection)
 				{
 					Material mat = body.Arms.GetComponent<SkinnedMeshRenderer>().materials[0];
-					SetMaterialTexture(mat, tex, mat.GetTexture("_MainTex"), true);
+					SetMaterialTexture(mat, tex, null, true);
 				}
 			}
 		}
@@ -1546,20 +1546,20 @@ public class PlayerModel : MonoBehaviour
 					m_animator.SetBool("Reset", false);
 				}
 
-			    if (m_currentAnimation.fullPathHash == Animator.StringToHash("batter_antic01(LH)") ||
-					m_currentAnimation.fullPathHash == Animator.StringToHash("batter_antic01(RH)"))
+			    if (m_currentAnimation.shortNameHash == Animator.StringToHash("batter_antic01(LH)") ||
+					m_currentAnimation.shortNameHash == Animator.StringToHash("batter_antic01(RH)"))
 				{
 					m_animator.SetBool("Load", false);
 				}
 
-				if (m_currentAnimation.fullPathHash == Animator.StringToHash("batter_anticIdle(LH)") ||
-					m_currentAnimation.fullPathHash == Animator.StringToHash("batter_anticIdle(RH)"))
+				if (m_currentAnimation.shortNameHash == Animator.StringToHash("batter_anticIdle(LH)") ||
+					m_currentAnimation.shortNameHash == Animator.StringToHash("batter_anticIdle(RH)"))
 				{
 					m_animator.SetBool("Pitch", false);
 				}
 					
-                if (m_currentAnimation.fullPathHash == Animator.StringToHash("batter_swing01(LH)") ||
-					m_currentAnimation.fullPathHash == Animator.StringToHash("batter_swing01(RH)"))
+                if (m_currentAnimation.shortNameHash == Animator.StringToHash("batter_swing01(LH)") ||
+					m_currentAnimation.shortNameHash == Animator.StringToHash("batter_swing01(RH)"))
 				{
 					m_touchManager.ScreenTouchable = true;
 
@@ -1572,8 +1572,8 @@ public class PlayerModel : MonoBehaviour
 					m_stadiumCamera.NeedStartUpCamera = false;
 				}
 
-				if (m_currentAnimation.fullPathHash == Animator.StringToHash("batter_anticToIdleReady(LH)") ||
-					m_currentAnimation.fullPathHash == Animator.StringToHash("batter_anticToIdleReady(RH)"))
+				if (m_currentAnimation.shortNameHash == Animator.StringToHash("batter_anticToIdleReady(LH)") ||
+					m_currentAnimation.shortNameHash == Animator.StringToHash("batter_anticToIdleReady(RH)"))
 				{
 					m_animator.SetBool("NotSwinged", false);
 				}
