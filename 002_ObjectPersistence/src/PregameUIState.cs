@@ -17,6 +17,15 @@ public class PregameUIState : MonoBehaviour
         IsTransitioning = true;
         
         var transition = GetComponent<PregameUITransition>();
+        if (transition == null)
+        {
+            IsTransitioning = false;
+            if (OnShowCallback != null)
+            {
+                OnShowCallback();
+            }
+            return;
+        }
         transition.PlayTween("IN", () =>
         {
             IsTransitioning = false;
