@@ -210,7 +210,8 @@ public class ResultsRow : MonoBehaviour {
 			else
 				tunableReward = DatabaseManager.TunableDB.TunableData.DerbySPRewards.Find(x => x.Value == statCount);
 
-			reward = tunableReward.Amount;
+			if (tunableReward != null)
+				reward = tunableReward.Amount;
 		} else if (statType == StatsTracker.eStatType.MLBuckBalls) {
 			reward = (int)StatsTracker.Instance.GetStat(StatsTracker.eStatType.MLBuckBallEarnings);
 		} else {
