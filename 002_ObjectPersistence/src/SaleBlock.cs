@@ -9,6 +9,7 @@ public class SaleBlock : MonoBehaviour
     public void ShowSaleData(int minutesRemaining, string title = "ON SALE!")
     {
         saleEndLabel.text = $"ENDS: {CircleClock.FormatTime((long)(minutesRemaining * 60))}";
+        NGUITools.SetActive(saleEndLabel.gameObject, true);
         saleTitleLabel.text = title;
         
         NGUITools.SetActive(gameObject, true);
@@ -17,6 +18,7 @@ public class SaleBlock : MonoBehaviour
     public void ShowSaleData(TimeSpan ts, string title = "ON SALE!")
     {
         saleEndLabel.text = $"ENDS: {CircleClock.FormatTime(ts)}";
+        NGUITools.SetActive(saleEndLabel.gameObject, true);
         saleTitleLabel.text = title;
         
         NGUITools.SetActive(gameObject, true);
