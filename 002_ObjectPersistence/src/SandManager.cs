@@ -42,7 +42,7 @@ public class SandManager : MonoBehaviour
 	void Update () 
 	{
 		
-		if (Materials.Length > 1)
+		if (Materials.Length > 0)
         {
             // Set the uniform value for Unity shader
             for (int i = 0; i < Materials.Length; i++)
