@@ -85,7 +85,7 @@ public class ScrollableListItemLimiter : MonoBehaviour
 	{
 		if (m_horizontalList)
 		{
-			top = Mathf.FloorToInt( ( gameObject.transform.localPosition.x * -1 - m_startPos.x ) / m_gridCellSize.x );
+			top = Mathf.FloorToInt( ( ( gameObject.transform.localPosition.x - m_startPos.x ) * -1 ) / m_gridCellSize.x );
 		}
 		else
 		{
