@@ -13,6 +13,9 @@ public class SeasonPassTicketView : MonoBehaviour
 	private GameObject sppIcon;
 	[SerializeField]
 	private UILabel rewardLabel;
+
+	private Vector3 rewardLabelStartPosition;
+	private bool rewardLabelStartCaptured;
 	
 	public void SetState(ObjectPersistence.SeasonProgress currentProgress)
 	{
@@ -46,10 +49,20 @@ public class SeasonPassTicketView : MonoBehaviour
 
 	public void ShowRewardMessage(string message)
 	{
+		if (!rewardLabelStartCaptured)
+		{
+			rewardLabelStartPosition = rewardLabel.transform.localPosition;
+			rewardLabelStartCaptured = true;
+		}
+		rewardLabel.transform.DOKill();
+		DOTween.Kill(rewardLabel);
+		rewardLabel.transform.localPosition = rewardLabelStartPosition;
+		rewardLabel.alpha = 1f;
+
 		rewardLabel.text = message;
 		rewardLabel.gameObject.SetActive(true);
 
 		Tweener tweener = rewardLabel.transform.DOLocalMoveY(20f, 1f).SetRelative().SetEase(Ease.OutSine);
-		DOTween.To(()=> rewardLabel.alpha, x=> rewardLabel.alpha = x, 0, 1);
+		DOTween.To(()=> rewardLabel.alpha, x=> rewardLabel.alpha = x, 0, 1).SetTarget(rewardLabel);
 	}
 }

@@ -200,6 +200,7 @@ namespace DG.Tweening
 		public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loopType = loopType; return t.SetLoops(loops); }
 		public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
 		public static T SetRelative<T>(this T t) where T : Tween { t.isRelative = true; return t; }
+		public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
 		public static T From<T>(this T t) where T : Tweener { t.SetFrom(false); return t; }
 		public static T From<T>(this T t, bool isRelative) where T : Tweener { t.SetFrom(isRelative); return t; }
@@ -222,6 +223,7 @@ namespace DG.Tweening
 
 	public static class ShortcutExtensions
 	{
+		public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
 		static Tweener Axis(Transform tr, bool local, int axis, float endValue, float duration)
 		{
 			Tweener t = DOTween.To(() => (local ? tr.localPosition : tr.position)[axis], v =>
