@@ -127,10 +127,15 @@ public class SprayChart : MonoBehaviour
     {
         sprayChartLine.UpdateLineColorsForReplay(lineColorToUse, 0);  
 
-        for (int i = 0; i < lineVertices.Count; i++)
+        for (int i = 0; i < lineVertices.Count - 1; i++)
         {
             sprayChartLine.AddLineVertex(lineVertices[i]);
             yield return new WaitForEndOfFrame();
+        }
+
+        if (lineVertices.Count > 0)
+        {
+            sprayChartLine.CompleteLine(lineVertices[lineVertices.Count - 1]);
         }
 
         sprayChartLinesReplay.Add(sprayChartLine);
