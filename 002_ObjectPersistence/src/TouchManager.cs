@@ -56,6 +56,7 @@ public class TouchManager : MonoBehaviour
     int? m_reticuleFingerId;
     int m_reticuleId;
     int m_tapId;
+    int? m_tapFingerId;
     int m_previousTouchCount;
 
     bool m_touching;
@@ -311,17 +312,19 @@ public class TouchManager : MonoBehaviour
                 m_isTapTouchActive = true;
 				m_tapActivated = true;
                 m_tapId = 1;
+                m_tapFingerId = Input.GetTouch(1).fingerId;
             }
             else if (!m_isReticuleTouchActive)
             {
                 m_isTapTouchActive = true;
 				m_tapActivated = true;
                 m_tapId = 0;
+                m_tapFingerId = Input.GetTouch(0).fingerId;
             }
         }
         for (int i = 0; i < Input.touchCount; ++i)
         {
-            if (m_tapId == Input.GetTouch(i).fingerId)
+            if (m_tapFingerId == Input.GetTouch(i).fingerId)
             {
                 m_tapId = i;
             }
