@@ -47,6 +47,7 @@ public class TournamentRewardPopup : MonoBehaviour
                  || tournamentRewardItem.rewardItem.rewardType == RewardItem.RewardType.Gloves)
         {
             equipmentIcon.spriteName = tournamentRewardItem.itemIcon.spriteName;
+            equipmentIcon.gameObject.SetActive(true);
         }
         else if (tournamentRewardItem.rewardItem.rewardType == RewardItem.RewardType.Ballpark)
         {
