@@ -13,13 +13,15 @@ public class UniformComponent : MonoBehaviour
 	
 	private Texture2D m_decalTexture;
 
+	private bool m_ownsUniformTexture;
+
 	private IEnumerable<Material> getMaterial(Renderer renderer) {
 		return renderer.materials.Where(x => x.name.StartsWith("RBI") || x.name.StartsWith("Helmet"));
 	}
 
 	public void UpdateJersey(string uniformResourceName, int number)
 	{
-		if (m_uniformTexture)
+		if (m_uniformTexture && m_ownsUniformTexture)
 		{
 			
 			#if UNITY_EDITOR
@@ -44,7 +46,7 @@ public class UniformComponent : MonoBehaviour
 	}
 	public void UpdateJersey(UniformTexture playerUniform, int number)
 	{
-		if (m_uniformTexture)
+		if (m_uniformTexture && m_ownsUniformTexture)
 		{
 			#if UNITY_EDITOR
 			DestroyImmediate (m_uniformTexture, true);
@@ -60,6 +62,7 @@ public class UniformComponent : MonoBehaviour
 		}
 
 		CreateUniformTexture (playerUniform, number, out m_uniformTexture, out m_decalTexture);
+		m_ownsUniformTexture = true;
 		
 		Renderer[] renderers = GetComponentsInChildren<Renderer>();
 		
@@ -101,6 +104,7 @@ public class UniformComponent : MonoBehaviour
 		}
 		
 		m_uniformTexture = jerseyTexture;
+		m_ownsUniformTexture = false;
 		m_pantsTexture = pantsTexture;
 		
 		Renderer[] renderers = GetComponentsInChildren<Renderer>();
@@ -146,6 +150,7 @@ public class UniformComponent : MonoBehaviour
 		}
 		
 		m_uniformTexture = uniformAsset.FullBodyTexture;
+		m_ownsUniformTexture = false;
 		m_pantsTexture = uniformAsset.PantTexture;
 		
 		bool isTShirt = (uniformAsset.JerseyCut != 2);
