@@ -135,4 +135,20 @@ public class DataTests : GameTestBase
 		Assert.StartsWith("Welcome back!", UnityEngine.Object.FindObjectOfType<ModalPopup>().Text);
 		Assert.Equal(1250, Launch().GetUser(0).Coins);
 	}
+
+	[Fact]
+	public void ABackupReadBeforeACorruptedSavesPopupIsStillAddedToTheFreshUser()
+	{
+		UserDB db = Launch();
+		db.GetUser(0).Coins = 250;
+		db.SaveList();
+		Directory.CreateDirectory(BackupPath);
+		File.Move(SavePath, Path.Combine(BackupPath, "User_2018.xml"));
+		File.WriteAllText(SavePath, "not a save");
+
+		Launch();
+		Assert.True(Buttons.Press(UnityEngine.Object.FindObjectOfType<ModalPopup>(), "OnOKClicked"));
+		PlayerLoop.RunFrame();
+		Assert.Equal(1250, UnityEngine.Object.FindObjectOfType<UserDB>().GetUser(0).Coins);
+	}
 }
