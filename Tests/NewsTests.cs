@@ -43,6 +43,24 @@ public class NewsTests : GameTestBase
 	}
 
 	[Fact]
+	public void AnInboxOfferWhoseInterstitialHasEndedStillOpensAndClosesBackToTheList()
+	{
+		Launch();
+		InboxManager.Instance.AddInterstitialMessage(99, "ENDED OFFER", "An offer no longer running.");
+		ScreenManager.ShowScreen("Inbox", false);
+		PlayerLoop.RunFor(1f);
+		Press<InboxMessageView>("FireActionButtonClick");
+		PlayerLoop.RunFor(0.5f);
+		UIWidget offer = Live<InboxMessageInterstitial>().GetComponent<UIWidget>();
+		Assert.Equal(1f, offer.alpha);
+
+		Press<Inbox>("CloseMessage");
+		PlayerLoop.RunFor(0.5f);
+		Assert.Equal(0f, offer.alpha);
+		Assert.Equal(1f, Live<Inbox>().transform.Find("List").GetComponent<UIWidget>().alpha);
+	}
+
+	[Fact]
 	public void ANewUsersOnboardingTakesEachStepInOrderThroughItsButtonsResumesAfterARelaunchAndEndsComplete()
 	{
 		UnityEngine.Random.InitState(3);
