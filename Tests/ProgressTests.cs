@@ -81,6 +81,28 @@ public class ProgressTests : GameTestBase
 	}
 
 	[Fact]
+	public void TheDaysDailyObjectivesAllCollectedPayTheirTotalRewardOnce()
+	{
+		User user = Launch();
+		ObjectivesManager objectives = ObjectivesManager.Instance;
+		objectives.InitUserObjectives(null);
+		var completed = new List<UserObjectiveProgress>();
+		objectives.MarkGameplay(eGameMode.Arcade, ref completed);
+		objectives.MarkGameplay(eGameMode.Arcade, ref completed);
+		objectives.CountArcadePoints(5000, ref completed);
+		for (int i = 0; i < 10; i++)
+			objectives.MarkHomeRunHit(new HomeRunData { Distance = 400f, GameMode = eGameMode.Arcade }, out completed);
+		foreach (UserObjectiveProgress daily in objectives.GetActiveDailyObjectives())
+			Assert.True(objectives.TryCollectDailyObjective(daily));
+
+		int coins = user.Coins, xp = objectives.XP;
+		Assert.True(objectives.TryCollectAllDailyObjectives());
+		Assert.False(objectives.TryCollectAllDailyObjectives());
+		Assert.Equal(coins + 250, user.Coins);
+		Assert.Equal(xp + 25, objectives.XP);
+	}
+
+	[Fact]
 	public void TheDailyRewardKeepsItsStreakDayAfterDayAndStartsOverAfterAMissedDay()
 	{
 		User user = Launch();
