@@ -80,6 +80,25 @@ public class DataTests : GameTestBase
 	}
 
 	[Fact]
+	public void OnADeviceWhoseNumbersHaveADecimalCommaAFractionalRecordIsKeptAcrossLaunches()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			UserDB first = Launch();
+			Assert.True(first.GetUser(0).VerifyNewRecord(StatsTracker.eStatType.LongestHR, true, true, 452.5f, new DateTime(2018, 7, 16)));
+			Assert.True(first.GetUser(0).VerifyNewRecord(StatsTracker.eStatType.TotalDistance, true, true, 12f, new DateTime(2018, 7, 16)));
+			first.SaveList();
+
+			User again = Launch().GetUser(0);
+			Assert.Equal(452.5f, again.GetRecord(StatsTracker.eStatType.LongestHR, true, true));
+			Assert.Equal(12f, again.GetRecord(StatsTracker.eStatType.TotalDistance, true, true));
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+	}
+
+	[Fact]
 	public void ASaveThatIsPlainOrAlteredFailsValidation()
 	{
 		UserDB db = Launch();
