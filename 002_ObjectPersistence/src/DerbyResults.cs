@@ -86,7 +86,7 @@ public class DerbyResults : ScreenBase
             });
         }
 
-        if (reward.Type == DerbyReward.eType.Coins)
+        if (reward == null || reward.Type == DerbyReward.eType.Coins)
         {
             m_resultsPanel.GetPlaceRow().Init(0, Currency.Type.Coins);
         }
