@@ -167,6 +167,24 @@ public class GameTests : GameTestBase
 		DatabaseManager.UserDb.Init(false);
 		Assert.Equal(earned, DatabaseManager.ActiveUser.Coins);
 	}
+
+	[Fact]
+	public void AFifthPlaceWhichHasNoRewardIsShownOnTheDerbysResultsWhichStillAwardTheirEarnings()
+	{
+		User user = DatabaseManager.ActiveUser;
+		int coins = user.Coins;
+		GameMode.SetGameMode(eGameMode.Authentic);
+		GameMode.SetPlayMode(ePlayMode.SinglePlayer);
+		StatsTracker.Instance.Reset();
+		StatsTracker.Instance.SetStat(StatsTracker.eStatType.Placed, 5);
+		StatsTracker.Instance.SetStat(StatsTracker.eStatType.HRTotal, 3);
+		RunUntil(() => ScreenManager.GetLoadedScreen("DerbyResults") != null, 5f);
+
+		ScreenManager.ShowScreen("DerbyResults", false);
+		RunUntil(() => user.Coins != coins, 30f);
+		Assert.Equal(coins + 3 * 20, user.Coins);
+		Assert.Equal("5th", GameObject.Find("DerbyResults/Scroll/Panel/Place/Result").GetComponent<UILabel>().text);
+	}
 }
 
 // Games entered from the front end as the player enters them: a user past the onboarding, the game server stand-in.
