@@ -80,6 +80,25 @@ public class DataTests : GameTestBase
 	}
 
 	[Fact]
+	public void OnADeviceWhoseNumbersHaveADecimalCommaAFractionalRecordIsKeptAcrossLaunches()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			UserDB first = Launch();
+			Assert.True(first.GetUser(0).VerifyNewRecord(StatsTracker.eStatType.LongestHR, true, true, 452.5f, new DateTime(2018, 7, 16)));
+			Assert.True(first.GetUser(0).VerifyNewRecord(StatsTracker.eStatType.TotalDistance, true, true, 12f, new DateTime(2018, 7, 16)));
+			first.SaveList();
+
+			User again = Launch().GetUser(0);
+			Assert.Equal(452.5f, again.GetRecord(StatsTracker.eStatType.LongestHR, true, true));
+			Assert.Equal(12f, again.GetRecord(StatsTracker.eStatType.TotalDistance, true, true));
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+	}
+
+	[Fact]
 	public void ASaveThatIsPlainOrAlteredFailsValidation()
 	{
 		UserDB db = Launch();
@@ -134,5 +153,21 @@ public class DataTests : GameTestBase
 		Assert.Empty(Directory.GetFiles(BackupPath, "User*"));
 		Assert.StartsWith("Welcome back!", UnityEngine.Object.FindObjectOfType<ModalPopup>().Text);
 		Assert.Equal(1250, Launch().GetUser(0).Coins);
+	}
+
+	[Fact]
+	public void ABackupReadBeforeACorruptedSavesPopupIsStillAddedToTheFreshUser()
+	{
+		UserDB db = Launch();
+		db.GetUser(0).Coins = 250;
+		db.SaveList();
+		Directory.CreateDirectory(BackupPath);
+		File.Move(SavePath, Path.Combine(BackupPath, "User_2018.xml"));
+		File.WriteAllText(SavePath, "not a save");
+
+		Launch();
+		Assert.True(Buttons.Press(UnityEngine.Object.FindObjectOfType<ModalPopup>(), "OnOKClicked"));
+		PlayerLoop.RunFrame();
+		Assert.Equal(1250, UnityEngine.Object.FindObjectOfType<UserDB>().GetUser(0).Coins);
 	}
 }

@@ -174,7 +174,6 @@ namespace ObjectPersistence
             InboxManager.Instance.InitFromXml(element.Element(InboxManager.INBOX_ELEMENT) ?? element.Element(InboxManager.OLD_INBOX_ELEMENT));
             CardPackManager.Instance.UnopenedPacksFromXml(element.Element(CardPackManager.UNOPENED_PACKS_ELEMENT));
             m_pendingObjectives = element.Element(ObjectivesManager.OBJECTIVES_ELEMENT);
-            ObjectivesManager.Instance.InitUserObjectives(m_pendingObjectives);
 
             foreach (XElement purchase in Children(element, "BundlePurchases", "Bundle"))
             {
@@ -246,7 +245,7 @@ namespace ObjectPersistence
 
         private static List<float> Floats(XElement element, string name, int count)
         {
-            List<float> values = Csv(element, name).Select(x => Convert.ToSingle(x)).ToList();
+            List<float> values = Csv(element, name).Select(x => Convert.ToSingle(x, System.Globalization.CultureInfo.InvariantCulture)).ToList();
             while (values.Count < count)
             {
                 values.Add(0f);
