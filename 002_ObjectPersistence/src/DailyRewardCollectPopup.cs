@@ -20,9 +20,9 @@ public class DailyRewardCollectPopup : MonoBehaviour
 	{
 		NGUITools.SetActive(m_coinIcon, false);
 		NGUITools.SetActive(m_buckIcon, false);
-		NGUITools.SetActive(((Component)m_boostIcon).gameObject, false);
-		NGUITools.SetActive(((Component)m_boostIconShadow).gameObject, false);
-		NGUITools.SetActive(((Component)m_cardPack).gameObject, false);
+		NGUITools.SetActive(m_boostIcon.gameObject, false);
+		NGUITools.SetActive(m_boostIconShadow.gameObject, false);
+		NGUITools.SetActive(m_cardPack.gameObject, false);
 		StringBuilder stringBuilder = new StringBuilder("You've earned ");
 		if (reward.Type == DerbyReward.eType.Coins)
 		{
@@ -37,8 +37,8 @@ public class DailyRewardCollectPopup : MonoBehaviour
 		else if (reward.Type == DerbyReward.eType.Boost)
 		{
 			ObjectPersistence.IConsumable consumable = DatabaseManager.ConsumableDb.GetConsumable(reward.Boost);
-			NGUITools.SetActive(((Component)m_boostIcon).gameObject, true);
-			NGUITools.SetActive(((Component)m_boostIconShadow).gameObject, true);
+			NGUITools.SetActive(m_boostIcon.gameObject, true);
+			NGUITools.SetActive(m_boostIconShadow.gameObject, true);
 			m_boostIcon.spriteName = consumable.IconName;
 			m_boostIconShadow.spriteName = consumable.IconName;
 			string value = consumable.Name.Replace("Boost", string.Empty);
@@ -48,7 +48,7 @@ public class DailyRewardCollectPopup : MonoBehaviour
 		{
 			ObjectPersistence.PackData packConfigByType = ObjectPersistence.CardPackManager.Instance.GetPackConfigByType(reward.packType, reward.packName);
 			m_cardPack.SetPackData(packConfigByType);
-			NGUITools.SetActive(((Component)m_cardPack).gameObject, true);
+			NGUITools.SetActive(m_cardPack.gameObject, true);
 			stringBuilder.AppendFormat("{0} {1}{2}!", reward.Amount, packConfigByType.PackName, (reward.Amount > 1) ? "s" : string.Empty);
 		}
 		m_descriptionLabel.text = stringBuilder.ToString();

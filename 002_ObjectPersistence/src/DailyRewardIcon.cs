@@ -31,7 +31,7 @@ public class DailyRewardIcon : MonoBehaviour
 	public void SetupRewardIcon(TunableReward dailyReward, bool active, bool awarded, bool hasDoubler, int currentDay, bool hidden)
 	{
 		rewardData = dailyReward;
-		NGUITools.SetActive(((Component)m_checkMarkIcon).gameObject, awarded);
+		NGUITools.SetActive(m_checkMarkIcon.gameObject, awarded);
 		NGUITools.SetActive(m_glow.gameObject, active);
 		ShowIcon(rewardData);
 		m_rewardAmount.text = $"x{dailyReward.Amount:N0}";
@@ -58,10 +58,10 @@ public class DailyRewardIcon : MonoBehaviour
 
 	public void ShowIcon(TunableReward reward)
 	{
-		NGUITools.SetActive(((Component)m_boostIcon).gameObject, false);
-		NGUITools.SetActive(((Component)m_buckIcon).gameObject, false);
-		NGUITools.SetActive(((Component)m_coinIcon).gameObject, false);
-		NGUITools.SetActive(((Component)m_cardPack).gameObject, false);
+		NGUITools.SetActive(m_boostIcon.gameObject, false);
+		NGUITools.SetActive(m_buckIcon.gameObject, false);
+		NGUITools.SetActive(m_coinIcon.gameObject, false);
+		NGUITools.SetActive(m_cardPack.gameObject, false);
 		string text = string.Empty;
 		switch (reward.Type)
 		{
@@ -72,16 +72,16 @@ public class DailyRewardIcon : MonoBehaviour
 			m_boostIconShadow.spriteName = consumable.IconName;
 			if (reward.Amount <= 1)
 			{
-				NGUITools.SetActive(((Component)m_rewardAmount).gameObject, false);
+				NGUITools.SetActive(m_rewardAmount.gameObject, false);
 			}
-			NGUITools.SetActive(((Component)m_boostIcon).gameObject, true);
+			NGUITools.SetActive(m_boostIcon.gameObject, true);
 			break;
 		}
 		case DerbyReward.eType.Coins:
-			NGUITools.SetActive(((Component)m_coinIcon).gameObject, true);
+			NGUITools.SetActive(m_coinIcon.gameObject, true);
 			break;
 		case DerbyReward.eType.SeltaLor:
-			NGUITools.SetActive(((Component)m_buckIcon).gameObject, true);
+			NGUITools.SetActive(m_buckIcon.gameObject, true);
 			break;
 		case DerbyReward.eType.Pack:
 		{
@@ -89,9 +89,9 @@ public class DailyRewardIcon : MonoBehaviour
 			m_cardPack.SetPackData(packConfigByType);
 			if (reward.Amount <= 1)
 			{
-				NGUITools.SetActive(((Component)m_rewardAmount).gameObject, false);
+				NGUITools.SetActive(m_rewardAmount.gameObject, false);
 			}
-			NGUITools.SetActive(((Component)m_cardPack).gameObject, true);
+			NGUITools.SetActive(m_cardPack.gameObject, true);
 			break;
 		}
 		}
