@@ -38,8 +38,7 @@ public class DailyRewardIcon : MonoBehaviour
 		m_awardDescription.text = "DAY " + (currentDay + 1);
 		if (active)
 		{
-			UIWidget[] componentsInChildren = base.GetComponentsInChildren<UIWidget>(true);
-			foreach (UIWidget widget in componentsInChildren)
+			foreach (UIWidget widget in base.GetComponentsInChildren<UIWidget>(true))
 			{
 				widget.depth += 25;
 			}
@@ -62,7 +61,6 @@ public class DailyRewardIcon : MonoBehaviour
 		NGUITools.SetActive(m_buckIcon.gameObject, false);
 		NGUITools.SetActive(m_coinIcon.gameObject, false);
 		NGUITools.SetActive(m_cardPack.gameObject, false);
-		string text = string.Empty;
 		switch (reward.Type)
 		{
 		case DerbyReward.eType.Boost:
