@@ -41,8 +41,8 @@ public class DailyRewardCollectPopup : MonoBehaviour
 			NGUITools.SetActive(m_boostIconShadow.gameObject, true);
 			m_boostIcon.spriteName = consumable.IconName;
 			m_boostIconShadow.spriteName = consumable.IconName;
-			string value = consumable.Name.Replace("Boost", string.Empty);
-			stringBuilder.AppendFormat("{0} {1} Boost{2}!", reward.Amount, value, (reward.Amount > 1) ? "s" : string.Empty);
+			string boostName = consumable.Name.Replace("Boost", string.Empty);
+			stringBuilder.AppendFormat("{0} {1} Boost{2}!", reward.Amount, boostName, (reward.Amount > 1) ? "s" : string.Empty);
 		}
 		else if (reward.Type == DerbyReward.eType.Pack)
 		{
