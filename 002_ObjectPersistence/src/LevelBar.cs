@@ -43,28 +43,28 @@ public class LevelBar : MonoBehaviour
 
   public void ShowInfo(string label, string valueLabel, float sliderValue)
   {
-    if ((UnityEngine.Object) this.bonusSlider != (UnityEngine.Object) null)
+    if (this.bonusSlider != null)
       this.bonusSlider.gameObject.SetActive(false);
-    if ((UnityEngine.Object) this.cap != (UnityEngine.Object) null)
+    if (this.cap != null)
       this.slider.thumb = this.cap.transform;
     this.label.text = label.ToUpper();
     this.valueLabel.text = valueLabel;
     this.slider.value = sliderValue;
-    if (!((UnityEngine.Object) this.slider.thumb != (UnityEngine.Object) null))
+    if (!(this.slider.thumb != null))
       return;
     this.slider.thumb.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
   }
 
   public void ShowInfoWithBonus(string label, string valueLabel, float sliderValue, float bonusValue)
   {
-    if ((UnityEngine.Object) this.cap != (UnityEngine.Object) null)
+    if (this.cap != null)
       this.slider.thumb = this.cap.transform;
     this.label.text = label.ToUpper();
     this.valueLabel.text = valueLabel;
     this.slider.value = sliderValue;
-    if ((UnityEngine.Object) this.slider.thumb != (UnityEngine.Object) null)
+    if (this.slider.thumb != null)
       this.slider.thumb.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-    if ((UnityEngine.Object) this.bonusSlider != (UnityEngine.Object) null)
+    if (this.bonusSlider != null)
     {
       this.bonusSlider.gameObject.SetActive(true);
       this.bonusSlider.value = bonusValue;
@@ -73,45 +73,45 @@ public class LevelBar : MonoBehaviour
 
   public void ShowInfo(string label, string valueLabel, string tagLabel, float sliderValue)
   {
-    if ((UnityEngine.Object) this.bonusSlider != (UnityEngine.Object) null)
+    if (this.bonusSlider != null)
       this.bonusSlider.gameObject.SetActive(false);
-    if ((UnityEngine.Object) this.cap != (UnityEngine.Object) null)
+    if (this.cap != null)
       this.slider.thumb = this.cap.transform;
     this.label.text = label.ToUpper();
     this.valueLabel.text = valueLabel;
     this.slider.value = sliderValue;
     this.tagLabel.text = tagLabel;
-    if (!((UnityEngine.Object) this.slider.thumb != (UnityEngine.Object) null) || (double) this.slider.value == 0.0)
+    if (!(this.slider.thumb != null) || (double) this.slider.value == 0.0)
       return;
     this.slider.thumb.localPosition = new Vector3((float) ((double) this.slider.value * 93.0 - 48.0), 0.0f, 0.0f);
   }
 
   public void ShowInfo(string valueLabel, float sliderValue)
   {
-    if ((UnityEngine.Object) this.bonusSlider != (UnityEngine.Object) null)
+    if (this.bonusSlider != null)
       this.bonusSlider.gameObject.SetActive(false);
-    if ((UnityEngine.Object) this.cap != (UnityEngine.Object) null)
+    if (this.cap != null)
       this.slider.thumb = this.cap.transform;
     this.label.text = string.Empty;
     this.valueLabel.text = valueLabel;
     this.slider.value = sliderValue;
-    if (!((UnityEngine.Object) this.slider.thumb != (UnityEngine.Object) null))
+    if (!(this.slider.thumb != null))
       return;
     this.slider.thumb.localPosition = new Vector3(sliderValue, 0.0f, 0.0f);
   }
 
   public void ShowInfo(string valueLabel, float sliderValue, string tagLabel)
   {
-    if ((UnityEngine.Object) this.bonusSlider != (UnityEngine.Object) null)
+    if (this.bonusSlider != null)
       this.bonusSlider.gameObject.SetActive(false);
-    if ((UnityEngine.Object) this.cap != (UnityEngine.Object) null)
+    if (this.cap != null)
       this.slider.thumb = this.cap.transform;
     this.label.text = string.Empty;
     this.valueLabel.text = valueLabel;
     this.slider.value = sliderValue;
-    if ((UnityEngine.Object) this.tagLabel != (UnityEngine.Object) null)
+    if (this.tagLabel != null)
       this.tagLabel.text = tagLabel;
-    if (!((UnityEngine.Object) this.slider.thumb != (UnityEngine.Object) null) || (double) this.slider.value == 0.0)
+    if (!(this.slider.thumb != null) || (double) this.slider.value == 0.0)
       return;
     this.slider.thumb.localPosition = new Vector3((float) ((double) this.slider.value * 93.0 - 48.0), 0.0f, 0.0f);
   }

@@ -25,7 +25,7 @@ public class LoadingWheel : MonoBehaviour
       this.m_loadingCountForward = false;
     else if (this.m_loadingTextCount == 0)
       this.m_loadingCountForward = true;
-    if ((UnityEngine.Object) this.m_loadingText != (UnityEngine.Object) null)
+    if (this.m_loadingText != null)
     {
       this.m_loadingText.text = "Loading...";
       for (int index = 0; index < this.m_loadingTextCount; ++index)

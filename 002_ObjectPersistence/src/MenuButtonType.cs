@@ -71,7 +71,7 @@ public class MenuButtonType : MonoBehaviour
         this.EnableButtonHighlight(true);
         break;
     }
-    if ((UnityEngine.Object) this.label != (UnityEngine.Object) null)
+    if (this.label != null)
       this.label.color = this.selectedFontColor;
     this.MoveButtonFeedback(true);
   }
@@ -90,7 +90,7 @@ public class MenuButtonType : MonoBehaviour
         this.EnableButtonHighlight(false);
         break;
     }
-    if ((UnityEngine.Object) this.label != (UnityEngine.Object) null)
+    if (this.label != null)
       this.label.color = this.normalFontColor;
     this.MoveButtonFeedback(false);
   }
@@ -133,7 +133,7 @@ public class MenuButtonType : MonoBehaviour
   public void SetStateAndLabelColor(MenuButtonType.eButtonState state)
   {
     this.SetState(state);
-    if (!((UnityEngine.Object) this.label != (UnityEngine.Object) null))
+    if (!(this.label != null))
       return;
     if (state == MenuButtonType.eButtonState.Selected || state == MenuButtonType.eButtonState.SoftSelected)
       this.label.color = this.selectedFontColor;
@@ -173,9 +173,9 @@ public class MenuButtonType : MonoBehaviour
       this.gameObject.GetComponent<BoxCollider>().enabled = true;
     this.selectedFontColor.a = num1;
     this.normalFontColor.a = num1;
-    if ((UnityEngine.Object) this.label != (UnityEngine.Object) null)
+    if (this.label != null)
       this.label.alpha = num1;
-    if ((UnityEngine.Object) this.icon != (UnityEngine.Object) null)
+    if (this.icon != null)
       this.icon.alpha = num1;
     for (int index = 0; index < this.backingParent.transform.childCount; ++index)
     {
