@@ -129,10 +129,10 @@ public class LevelBar : MonoBehaviour
         this.m_fill.gameObject.SetActive(false);
       else
         this.m_fill.gameObject.SetActive(true);
-      if ((double) value < 0.159999996423721)
+      if (value < m_flashingThreshold)
       {
         Color color = new Color(0.8f, 0.18f, 0.18f, 1f);
-        this.m_colorChangeTween.Time = 1f / (0.16f / value);
+        this.m_colorChangeTween.Time = 1f / (m_flashingThreshold / value);
         if (!this.m_isFlashing)
         {
           this.m_isFlashing = true;
