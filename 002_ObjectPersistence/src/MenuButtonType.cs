@@ -97,36 +97,36 @@ public class MenuButtonType : MonoBehaviour
 
   private void EnableButtonHighlight(bool enable)
   {
-    string[] strArray = !enable ? this.buttonNormal : this.buttonPressed;
+    string[] spriteSuffixes = !enable ? this.buttonNormal : this.buttonPressed;
     foreach (Transform current in this.backingParent.transform)
     {
       if (current.name == "Left")
-        current.GetComponent<UISprite>().spriteName = this.sButtonType + "_" + strArray[0];
+        current.GetComponent<UISprite>().spriteName = this.sButtonType + "_" + spriteSuffixes[0];
       else if (current.name == "Middle")
-        current.GetComponent<UISprite>().spriteName = this.sButtonType + "_" + strArray[1];
+        current.GetComponent<UISprite>().spriteName = this.sButtonType + "_" + spriteSuffixes[1];
       else if (current.name == "Right")
       {
-        string str = this.sButtonType + "_";
+        string spriteName = this.sButtonType + "_";
         if (this.customRightPiece.Length > 0)
         {
-          str += this.customRightPiece;
+          spriteName += this.customRightPiece;
           if (enable)
-            str += "_Pressed";
+            spriteName += "_Pressed";
         }
         else
-          str += strArray[2];
-        current.GetComponent<UISprite>().spriteName = str;
+          spriteName += spriteSuffixes[2];
+        current.GetComponent<UISprite>().spriteName = spriteName;
       }
     }
   }
 
   private void MoveButtonFeedback(bool pressed)
   {
-    int num = 2;
+    int offset = 2;
     if (pressed)
-      num = -2;
+      offset = -2;
     Vector3 localPosition = this.gameObject.transform.localPosition;
-    localPosition.Set(localPosition.x, localPosition.y + (float) num, localPosition.z);
+    localPosition.Set(localPosition.x, localPosition.y + (float) offset, localPosition.z);
     this.gameObject.transform.localPosition = localPosition;
   }
 
@@ -144,11 +144,11 @@ public class MenuButtonType : MonoBehaviour
   public void SetState(MenuButtonType.eButtonState state)
   {
     this.m_buttonState = state;
-    float num1 = 1f;
+    float alpha = 1f;
     Color color = new Color(1f, 1f, 1f);
     if (state == MenuButtonType.eButtonState.Disabled)
     {
-      num1 = 0.274f;
+      alpha = 0.274f;
       color = new Color(0.2f, 0.2f, 0.2f);
       this.gameObject.GetComponent<BoxCollider>().enabled = false;
     }
@@ -171,12 +171,12 @@ public class MenuButtonType : MonoBehaviour
     }
     else
       this.gameObject.GetComponent<BoxCollider>().enabled = true;
-    this.selectedFontColor.a = num1;
-    this.normalFontColor.a = num1;
+    this.selectedFontColor.a = alpha;
+    this.normalFontColor.a = alpha;
     if (this.label != null)
-      this.label.alpha = num1;
+      this.label.alpha = alpha;
     if (this.icon != null)
-      this.icon.alpha = num1;
+      this.icon.alpha = alpha;
     for (int index = 0; index < this.backingParent.transform.childCount; ++index)
     {
       GameObject gameObject = this.backingParent.transform.GetChild(index).gameObject;
