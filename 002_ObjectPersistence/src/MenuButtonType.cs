@@ -179,8 +179,7 @@ public class MenuButtonType : MonoBehaviour
       this.icon.alpha = alpha;
     for (int index = 0; index < this.backingParent.transform.childCount; ++index)
     {
-      GameObject gameObject = this.backingParent.transform.GetChild(index).gameObject;
-      gameObject.GetComponent<UISprite>().color = color;
+      this.backingParent.transform.GetChild(index).gameObject.GetComponent<UISprite>().color = color;
     }
   }
 
