@@ -30,6 +30,6 @@ public class LoginInput : MonoBehaviour
 
   private void OnClick()
   {
-    this.m_loginScreen.BringInputForward(((UnityEngine.Object) this.gameObject).name);
+    this.m_loginScreen.BringInputForward(this.gameObject.name);
   }
 }

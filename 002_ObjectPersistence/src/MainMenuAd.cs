@@ -18,7 +18,7 @@ public class MainMenuAd : MonoBehaviour
   public void SetupAd(Texture2D texture, string link, MainMenuAd.DestroyCallback destroyCallback)
   {
     this.m_WWWAddress = link;
-    this.m_adTexture.mainTexture = (Texture) texture;
+    this.m_adTexture.mainTexture = texture;
     this.m_adTexture.MakePixelPerfect();
     this.m_destroyCallback = destroyCallback;
   }
@@ -29,11 +29,11 @@ public class MainMenuAd : MonoBehaviour
     {
       {
         EventNames.Ad_Clicked_PName,
-        (object) this.m_adTexture.mainTexture.name
+        this.m_adTexture.mainTexture.name
       },
       {
         EventNames.Ad_Clicked_PAddress,
-        (object) this.m_WWWAddress
+        this.m_WWWAddress
       }
     };
     AnalyticsManager.Track(EventNames.Ad_Clicked, params_dict);

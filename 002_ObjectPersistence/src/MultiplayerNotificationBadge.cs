@@ -47,7 +47,7 @@ public class MultiplayerNotificationBadge : MonoBehaviour
   {
     if (this.m_gameMode == eGameMode.Unknown)
     {
-      UnityEngine.Debug.LogError((object) "Cannot setup with unknown mode");
+      UnityEngine.Debug.LogError("Cannot setup with unknown mode");
     }
     else
     {
