@@ -18,11 +18,11 @@ public class StatItem : MonoBehaviour
 
 	public void Reposition(float xpos)
 	{
-		Vector3 localPosition = ((Component)statsName).gameObject.transform.localPosition;
-		Vector3 localPosition2 = ((Component)statsValue).gameObject.transform.localPosition;
+		Vector3 localPosition = statsName.gameObject.transform.localPosition;
+		Vector3 localPosition2 = statsValue.gameObject.transform.localPosition;
 		localPosition.x = xpos;
 		localPosition2.x = xpos;
-		((Component)statsName).gameObject.transform.localPosition = localPosition;
-		((Component)statsValue).gameObject.transform.localPosition = localPosition2;
+		statsName.gameObject.transform.localPosition = localPosition;
+		statsValue.gameObject.transform.localPosition = localPosition2;
 	}
 }

@@ -22,15 +22,15 @@ public class StatsBlock : MonoBehaviour
 		blockTitle.text = title;
 		for (int childIndex = statsContainer.gameObject.transform.childCount - 1; childIndex >= 0; childIndex--)
 		{
-			NGUITools.Destroy(((Component)statsContainer.gameObject.transform.GetChild(childIndex)).gameObject);
+			NGUITools.Destroy(statsContainer.gameObject.transform.GetChild(childIndex).gameObject);
 		}
 		float centerX = statsContainerBacking.transform.localScale.x / 2f;
 		float firstWidth = 53;
 		for (int i = 0; i < labels.Length; i++)
 		{
-			global::UnityEngine.GameObject gameObject = NGUITools.AddChild(statsContainer, ((Component)statItemPrefab).gameObject);
+			global::UnityEngine.GameObject gameObject = NGUITools.AddChild(statsContainer, statItemPrefab.gameObject);
 			gameObject.transform.localScale = Vector3.one;
-			StatItem statItem = (StatItem)(object)gameObject.GetComponent(typeof(StatItem));
+			StatItem statItem = (StatItem)gameObject.GetComponent(typeof(StatItem));
 			string label = labels[i];
 			string valueText = vals[i].ToString();
 			if (vals[i] % 1f != 0f)
@@ -61,7 +61,7 @@ public class StatsBlock : MonoBehaviour
 	public void setModeIcon(string iconName, bool vsEnabled)
 	{
 		modeIconPrefab.spriteName = iconName;
-		((Behaviour)vsLabel).enabled = vsEnabled;
-		((Behaviour)vsSprite).enabled = vsEnabled;
+		vsLabel.enabled = vsEnabled;
+		vsSprite.enabled = vsEnabled;
 	}
 }

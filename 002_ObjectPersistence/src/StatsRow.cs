@@ -15,7 +15,7 @@ public class StatsRow : MonoBehaviour
 		statsValue.text = val;
 		if (isOddRow)
 		{
-			UISprite componentInChildren = ((Component)base.transform).GetComponentInChildren<UISprite>();
+			UISprite componentInChildren = base.transform.GetComponentInChildren<UISprite>();
 			componentInChildren.color = Color.gray;
 		}
 	}
@@ -23,6 +23,6 @@ public class StatsRow : MonoBehaviour
 	public void setUnits(string units)
 	{
 		statsValueUnits.text = units;
-		((Component)statsValueUnits).gameObject.SetActive(value: true);
+		statsValueUnits.gameObject.SetActive(value: true);
 	}
 }
