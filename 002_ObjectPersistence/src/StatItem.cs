@@ -18,11 +18,11 @@ public class StatItem : MonoBehaviour
 
 	public void Reposition(float xpos)
 	{
-		Vector3 localPosition = statsName.gameObject.transform.localPosition;
-		Vector3 localPosition2 = statsValue.gameObject.transform.localPosition;
-		localPosition.x = xpos;
-		localPosition2.x = xpos;
-		statsName.gameObject.transform.localPosition = localPosition;
-		statsValue.gameObject.transform.localPosition = localPosition2;
+		Vector3 namePosition = statsName.gameObject.transform.localPosition;
+		Vector3 valuePosition = statsValue.gameObject.transform.localPosition;
+		namePosition.x = xpos;
+		valuePosition.x = xpos;
+		statsName.gameObject.transform.localPosition = namePosition;
+		statsValue.gameObject.transform.localPosition = valuePosition;
 	}
 }

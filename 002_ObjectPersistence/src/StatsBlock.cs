@@ -28,9 +28,9 @@ public class StatsBlock : MonoBehaviour
 		float firstWidth = 53;
 		for (int i = 0; i < labels.Length; i++)
 		{
-			global::UnityEngine.GameObject gameObject = NGUITools.AddChild(statsContainer, statItemPrefab.gameObject);
-			gameObject.transform.localScale = Vector3.one;
-			StatItem statItem = (StatItem)gameObject.GetComponent(typeof(StatItem));
+			global::UnityEngine.GameObject statObject = NGUITools.AddChild(statsContainer, statItemPrefab.gameObject);
+			statObject.transform.localScale = Vector3.one;
+			StatItem statItem = (StatItem)statObject.GetComponent(typeof(StatItem));
 			string label = labels[i];
 			string valueText = vals[i].ToString();
 			if (vals[i] % 1f != 0f)
