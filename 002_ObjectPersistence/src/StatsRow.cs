@@ -15,8 +15,7 @@ public class StatsRow : MonoBehaviour
 		statsValue.text = val;
 		if (isOddRow)
 		{
-			UISprite componentInChildren = base.transform.GetComponentInChildren<UISprite>();
-			componentInChildren.color = Color.gray;
+			base.transform.GetComponentInChildren<UISprite>().color = Color.gray;
 		}
 	}
 
