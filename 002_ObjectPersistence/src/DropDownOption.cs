@@ -4,8 +4,8 @@ public class DropDownOption : MonoBehaviour
 {
 	public void SetButtonState(int setting, int Id)
 	{
-		bool flag = (setting == 1) ? true : false;
-		if (flag)
+		bool isOn = (setting == 1) ? true : false;
+		if (isOn)
 		{
 			this.m_buttonStateLabel.text = this.m_buttonActive;
 		}
@@ -17,7 +17,7 @@ public class DropDownOption : MonoBehaviour
 		this.m_currentOptionState = setting;
 		if (this.m_button.GetComponent<UISwitch>() != null)
 		{
-			this.m_button.GetComponent<UISwitch>().isActive = flag;
+			this.m_button.GetComponent<UISwitch>().isActive = isOn;
 		}
 	}
 
@@ -48,8 +48,8 @@ public class DropDownOption : MonoBehaviour
 		{
 			this.m_currentOptionState = 1;
 		}
-		bool flag = (this.m_currentOptionState == 1) ? true : false;
-		if (flag)
+		bool isOn = (this.m_currentOptionState == 1) ? true : false;
+		if (isOn)
 		{
 			this.m_buttonStateLabel.text = this.m_buttonActive;
 		}
@@ -57,7 +57,7 @@ public class DropDownOption : MonoBehaviour
 		{
 			this.m_buttonStateLabel.text = this.m_buttonInactive;
 		}
-		this.m_onButtonPressed(flag);
+		this.m_onButtonPressed(isOn);
 		DatabaseManager.ActiveUser.Settings[this.m_optionId] = this.m_currentOptionState;
 		DatabaseManager.UserDb.SaveList();
 	}
