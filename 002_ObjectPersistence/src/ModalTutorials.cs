@@ -179,13 +179,13 @@ public class ModalTutorials : ScreenBase
 		DatabaseManager.ActiveUser.ShowTutorial[(int)m_tutorialMode] = false;
 		SaveUser();
 		string screen = "RoundResults";
-		bool flag = GameMode.GetPlayMode() == ePlayMode.SinglePlayer;
-		bool flag2 = GameMode.GetGameMode() == eGameMode.Authentic;
-		if (!flag)
+		bool singlePlayer = GameMode.GetPlayMode() == ePlayMode.SinglePlayer;
+		bool authentic = GameMode.GetGameMode() == eGameMode.Authentic;
+		if (!singlePlayer)
 		{
 			screen = "Hud";
 		}
-		else if (!flag2)
+		else if (!authentic)
 		{
 			screen = "Hud";
 		}
