@@ -103,12 +103,12 @@ public class DerbyRound
 
 	public DerbyRound(List<Player> players, int playersToAdvance)
 	{
-		int num = 0;
+		int battingOrder = 0;
 		if (players != null)
 		{
 			foreach (Player player in players)
 			{
-				m_players.Add(new PlayerInRound(player, num++));
+				m_players.Add(new PlayerInRound(player, battingOrder++));
 			}
 			if (m_players.Count > 0)
 			{
