@@ -25,8 +25,8 @@ public class FillableBar : MonoBehaviour
 			return;
 		}
 		this.m_fillToPercent = fillPercent;
-		int num = (int)Mathf.Clamp((float)fillPercent / 100f * this.m_fillMaxWidth, 0f, this.m_fillMaxWidth);
-		num = (int)Utilities.Remap((float)num, 0f, this.m_fillMaxWidth, this.MIN_WIDTH, this.m_fillMaxWidth + this.MIN_WIDTH * 2f);
+		int width = (int)Mathf.Clamp((float)fillPercent / 100f * this.m_fillMaxWidth, 0f, this.m_fillMaxWidth);
+		width = (int)Utilities.Remap((float)width, 0f, this.m_fillMaxWidth, this.MIN_WIDTH, this.m_fillMaxWidth + this.MIN_WIDTH * 2f);
 		if (this.m_healthColoring && !Application.isEditor)
 		{
 			Color color = new Color(0f, 0f, 0f, 1f);
@@ -62,7 +62,7 @@ public class FillableBar : MonoBehaviour
 				this.m_colorChangeTween.Run(this.m_fill);
 			}
 		}
-		this.m_fill.GetComponent<UISprite>().width = num;
+		this.m_fill.GetComponent<UISprite>().width = width;
 	}
 
 	public void SetFillByValue(int cur, int max)
