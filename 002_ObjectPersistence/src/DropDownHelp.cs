@@ -119,24 +119,24 @@ public class DropDownHelp : MonoBehaviour
 
 	private static string GetForgetMeEmailText()
 	{
-		string str = "mailto:" + Localization.instance.Get("$ForgetMe_EmailToAddress") + "?subject=";
-		string s = string.Format(Localization.instance.Get("$ForgetMe_EmailSubject"), DerbyNetwork.Instance.User.ID);
-		string str2 = WWW.EscapeURL(s).Replace("+", "%20");
-		string text = Localization.instance.Get("$ForgetMe_EmailBody");
+		string mailto = "mailto:" + Localization.instance.Get("$ForgetMe_EmailToAddress") + "?subject=";
+		string subject = string.Format(Localization.instance.Get("$ForgetMe_EmailSubject"), DerbyNetwork.Instance.User.ID);
+		string escapedSubject = WWW.EscapeURL(subject).Replace("+", "%20");
+		string body = Localization.instance.Get("$ForgetMe_EmailBody");
 		if (DerbyNetwork.Instance.User.ID > 0)
 		{
-			text += string.Format("User ID: {0}\n", DerbyNetwork.Instance.User.ID);
+			body += string.Format("User ID: {0}\n", DerbyNetwork.Instance.User.ID);
 		}
 		if (!string.IsNullOrEmpty(DerbyNetwork.Instance.User.OktaId))
 		{
-			text += string.Format("CYVERA ID: {0}\n", DerbyNetwork.Instance.User.OktaId);
+			body += string.Format("CYVERA ID: {0}\n", DerbyNetwork.Instance.User.OktaId);
 		}
 		if (!string.IsNullOrEmpty(DerbyNetwork.Instance.User.FacebookID))
 		{
-			text += string.Format("FB ID: {0}\n", DerbyNetwork.Instance.User.FacebookID);
+			body += string.Format("FB ID: {0}\n", DerbyNetwork.Instance.User.FacebookID);
 		}
-		string str3 = WWW.EscapeURL(text).Replace("+", "%20");
-		return str + str2 + "&body=" + str3;
+		string escapedBody = WWW.EscapeURL(body).Replace("+", "%20");
+		return mailto + escapedSubject + "&body=" + escapedBody;
 	}
 
 	private IEnumerator SendEmailAndQuit(string emailText)
