@@ -37,8 +37,8 @@ public class MultiplayerNotificationBadge : MonoBehaviour
   {
     if (this.m_stayHidden || this.m_gameMode == eGameMode.Unknown)
       return;
-    int num = 0;
-    if (num == this.m_numGames && (num <= 0 || this.m_isVisible) && (num != 0 || !this.m_isVisible))
+    int numGames = 0;
+    if (numGames == this.m_numGames && (numGames <= 0 || this.m_isVisible) && (numGames != 0 || !this.m_isVisible))
       return;
     this.Setup();
   }
