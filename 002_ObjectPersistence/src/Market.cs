@@ -57,7 +57,7 @@ public class Market : ScreenBase
     /// <summary>Opens a dealt pack in the pack open popup; onComplete runs when the popup closes.</summary>
     public static PackOpenPopup OpenPack(PackData packData, ShardCardPack cardPack, Action onComplete)
     {
-        GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>(PACK_OPEN_POPUP));
+        GameObject go = Instantiate(Resources.Load<GameObject>(PACK_OPEN_POPUP));
         go.SetActive(true);
         PackOpenPopup popup = go.GetComponent<PackOpenPopup>();
         if (onComplete != null)

@@ -35,7 +35,7 @@ public class PlayerModelOverlay : MonoBehaviour
 	{
 		if (instance.model == null)
 		{
-			GameObject go = (GameObject)Instantiate(instance.modelPrefab);
+			GameObject go = Instantiate(instance.modelPrefab);
 			go.transform.SetParent(instance.transform, false);
 			go.SetActive(instance.showing);
 			instance.model = go.GetComponent<PlayerModel>();

@@ -325,7 +325,7 @@ public class Store : ScreenBase
 		{
 			m_storeItemsCount++;
 
-			GameObject go = Instantiate(m_YearOptionPrefab) as GameObject;
+			GameObject go = Instantiate(m_YearOptionPrefab);
 			go.transform.parent = m_StoreItemPanel.transform;
 			go.transform.localScale = Vector3.one;
 
@@ -349,7 +349,7 @@ public class Store : ScreenBase
 	{
 		m_storeItemsCount++;
 
-		GameObject go = Instantiate(m_StoreItemPrefab) as GameObject;
+		GameObject go = Instantiate(m_StoreItemPrefab);
 		go.transform.parent = m_StoreItemPanel.transform;
 		go.transform.localScale = Vector3.one;
 		
@@ -524,7 +524,7 @@ public class Store : ScreenBase
 
 	void ShowNotEnoughSeltaLorPopup() 
 	{
-		GameObject popupSeltaLor = Instantiate(m_SeltaLor.gameObject) as GameObject;
+		GameObject popupSeltaLor = Instantiate(m_SeltaLor.gameObject);
 		popupSeltaLor.GetComponentInChildren<UIButtonMessage>().functionName = "OnSeltaLorPopupClicked";
 		
 		m_popup = PopupFactory.CreateModalPopup(
