@@ -26,7 +26,7 @@ public class PlayerLightingManager : MonoBehaviour
 		if(playerObjectFound && !playerHandednessChecked && DatabaseManager.Instance != null)
 		{
 			leftHandedBatter = DatabaseManager.PlayerDb.GetPlayer(DatabaseManager.ActiveUser.PlayerUsed).Handedness == "Left";
-			var mydata = (ObjectPersistence.StadiumDBData)DatabaseManager.StadiumDB.GetStadiumById(DatabaseManager.ActiveUser.StadiumUsed);
+			var mydata = DatabaseManager.StadiumDB.GetStadiumById(DatabaseManager.ActiveUser.StadiumUsed);
 			var multiplier = (mydata.Nighttime && !leftHandedBatter) ? -1.0f : 1.0f;
 			var mydataVector = new Vector3(mydata.DirectionalLightRotation.x, mydata.DirectionalLightRotation.y*multiplier, mydata.DirectionalLightRotation.z); 
 			directionalLight.shadowStrength = mydata.ShadowStrength;

@@ -131,7 +131,7 @@ public class ResultScreenRewardPanel : ResultScreenPanel
 
 			arcadeRewardValue = Mathf.RoundToInt(arcadePoints / mult.Per * mult.Multiplier);
 
-			ObjectPersistence.ObjectivesManager.Instance.CountArcadePoints((int)arcadePoints, ref completedObjectiveList);
+			ObjectPersistence.ObjectivesManager.Instance.CountArcadePoints(arcadePoints, ref completedObjectiveList);
 		} 
 		else if( gameMode == eGameMode.Authentic ) 
 		{

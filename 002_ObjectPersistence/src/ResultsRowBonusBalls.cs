@@ -69,16 +69,16 @@ public class ResultsRowBonusBalls : MonoBehaviour {
 		m_coinsContainer.SetActive(true);
 		m_seltalorContainer.SetActive(true);
 
-		UIRollUpLabel.Begin(m_hitsGoldLabel.gameObject, (int)0, m_hitsGold, m_animationTime, iTween.EaseType.easeOutCubic);
+		UIRollUpLabel.Begin(m_hitsGoldLabel.gameObject, 0, m_hitsGold, m_animationTime, iTween.EaseType.easeOutCubic);
 
-		UIRollUpLabel rewardRollUp = UIRollUpLabel.Begin(m_rewardCoinsLabel.gameObject, (int)0, m_rewardCoins, m_animationTime, iTween.EaseType.easeOutCubic);
+		UIRollUpLabel rewardRollUp = UIRollUpLabel.Begin(m_rewardCoinsLabel.gameObject, 0, m_rewardCoins, m_animationTime, iTween.EaseType.easeOutCubic);
 		rewardRollUp.onUpdate = RollUpCoinsUpdate;
 
-		UIRollUpLabel rollUpLabel = UIRollUpLabel.Begin(m_hitsMLBuckLabel.gameObject, (int)0, m_hitsMLBuck, m_animationTime, iTween.EaseType.easeOutCubic);
+		UIRollUpLabel rollUpLabel = UIRollUpLabel.Begin(m_hitsMLBuckLabel.gameObject, 0, m_hitsMLBuck, m_animationTime, iTween.EaseType.easeOutCubic);
 		rollUpLabel.onComplete = RollUpResultComplete;
 
 		
-		rewardRollUp = UIRollUpLabel.Begin(m_rewardSeltaLorLabel.gameObject, (int)0, m_rewardSeltaLor, m_animationTime, iTween.EaseType.easeOutCubic);
+		rewardRollUp = UIRollUpLabel.Begin(m_rewardSeltaLorLabel.gameObject, 0, m_rewardSeltaLor, m_animationTime, iTween.EaseType.easeOutCubic);
 		rewardRollUp.onUpdate = RollUpSeltaLorUpdate;
 	}
 

@@ -155,7 +155,7 @@ public class UpgradeableCardReveal : CardReveal
 
         end = end > full ? full : end;
 
-        int diff = start > end ? 0 : (int)(end - start);
+        int diff = start > end ? 0 : end - start;
         float startFloat = start;
         float endFloat = end;
         float progValStart = startFloat/ full;

@@ -11,7 +11,7 @@ namespace ObjectPersistence
 
 		public TunableShardTransfer( XElement element )
 		{
-			shardType = (ShardData.ShardType)((element.Attribute( "type" ) == null ) ? ShardData.ShardType.Unknown : ShardData.ParseType( element.Attribute( "type" ).Value, ShardData.ShardType.Player ));
+			shardType = (element.Attribute( "type" ) == null ) ? ShardData.ShardType.Unknown : ShardData.ParseType( element.Attribute( "type" ).Value, ShardData.ShardType.Player );
 			sourceId = ( element.Attribute( "sourceId" ) == null ) ? -1 : int.Parse( element.Attribute( "sourceId" ).Value );
 			destinationId = ( element.Attribute( "destinationId" ) == null ) ? -1 : int.Parse( element.Attribute( "destinationId" ).Value );
 		}
