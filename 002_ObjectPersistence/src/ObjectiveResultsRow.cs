@@ -76,7 +76,7 @@ public class ObjectiveResultsRow : MonoBehaviour
 
         Currency.Type curType;
         
-		if((int)m_objective.RewardType == (int)Currency.Type.Coins)
+		if(m_objective.RewardType == Currency.Type.Coins)
         {
             curType = Currency.Type.Coins;
         }
@@ -85,12 +85,12 @@ public class ObjectiveResultsRow : MonoBehaviour
             curType = Currency.Type.SeltaLor;
         }
 
-		m_rowRewardBacking.color = ((int)curType == (int)Currency.Type.Coins) ? buttonColorCoins : buttonColorSeltaLor;
+		m_rowRewardBacking.color = (curType == Currency.Type.Coins) ? buttonColorCoins : buttonColorSeltaLor;
 		string percentageBarText = Mathf.FloorToInt(m_objective.CurrentStep).ToString();
 		m_objectiveRowFillBar.ShowInfo(m_objective.CurrentRequirementValue.ToString(), percentageComplete, percentageBarText);
         
         m_completeEarnings.text = m_objective.Reward.ToString();
-        m_completeEarningsType.text =  ( ( (int)curType == (int)Currency.Type.Coins ) ? "[coin]" : "[buck]" );
+        m_completeEarningsType.text =  ( ( curType == Currency.Type.Coins ) ? "[coin]" : "[buck]" );
 
         m_typeIcon.spriteName = ArcadeObjectivesManager.ParseSpriteName( m_objective.SpriteName );
         if( m_objective.ResetAfterGame == 1)
@@ -120,7 +120,7 @@ public class ObjectiveResultsRow : MonoBehaviour
 		
 
 		
-		if((int)m_objective.SkipCostType == (int)Currency.Type.Coins)
+		if(m_objective.SkipCostType == Currency.Type.Coins)
 		{
 			DatabaseManager.ActiveUser.Coins -= cost;
 		}

@@ -183,7 +183,7 @@ public class PauseMenu : ScreenBase
 		
 		
 		
-		if(GameMode.GetPlayMode() == ePlayMode.MultiPlayer || ( (int)GameMode.GetPlayMode() == (int)ePlayMode.SinglePlayer && 
+		if(GameMode.GetPlayMode() == ePlayMode.MultiPlayer || ( GameMode.GetPlayMode() == ePlayMode.SinglePlayer && 
 			(GameMode.GetGameMode() == eGameMode.Authentic || GameMode.GetGameMode() == eGameMode.Tutorial) ) )
 		{
             string message = Localization.instance.Get("$Pause_Singleplayer_Quit");
