@@ -69,8 +69,8 @@ public class UserDB : MonoBehaviour
                 DatabaseManager.ActiveUser.InventoryTutorialState = Inventory.TutorialState.Complete;
                 DatabaseManager.ActiveUser.CrossboardState = Inventory.CrossboardState.Complete;
                 DatabaseManager.ActiveUser.FirstBootComplete();
-                ObjectPersistence.ShardManager.Instance.PurchaseItem(ObjectPersistence.ShardData.ShardType.Player, ObjectPersistence.ShardData.RarityType.Common, 195);
-                DatabaseManager.ActiveUser.PlayerUsed = 195;
+                ObjectPersistence.ShardManager.Instance.PurchaseItem(ObjectPersistence.ShardData.ShardType.Player, ObjectPersistence.ShardData.RarityType.Common, ObjectPersistence.User.DEFAULT_PLAYER);
+                DatabaseManager.ActiveUser.PlayerUsed = ObjectPersistence.User.DEFAULT_PLAYER;
                 DatabaseManager.ActiveUser.SeltaLor = 50000;
                 DatabaseManager.ActiveUser.Coins = 500000;
                 DatabaseManager.ActiveUser.StadiumUsed = ObjectPersistence.User.DEFAULT_STADIUM;
