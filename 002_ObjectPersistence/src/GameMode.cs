@@ -55,7 +55,7 @@ public static class GameMode
     }
     public static void ArcadeModeInfo()
     {
-        if (DatabaseManager.ActiveUser.ShowTutorial[3])
+        if (DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.ArcadeInfo])
         {
             string text = Localization.instance.Get("$FirstTime_Arcade");
             ModalPopup popup = PopupFactory.CreateModalPopup(text, "ARCADE MODE", new UnityEngine.Vector2(400f, 400f), PopupButtons.OK);
@@ -63,14 +63,14 @@ public static class GameMode
             {
                 popup.Close();
             });
-            DatabaseManager.ActiveUser.ShowTutorial[3] = false;
+            DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.ArcadeInfo] = false;
             DatabaseManager.UserDb.SaveList();
         }
     }
     
     public static void DerbyModeInfo()
     {
-        if (DatabaseManager.ActiveUser.ShowTutorial[4])
+        if (DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.DerbyInfo])
         {
             string text = Localization.instance.Get("$FirstTime_Derby");
             ModalPopup popup = PopupFactory.CreateModalPopup(text, "DERBY", new UnityEngine.Vector2(400f, 400f), PopupButtons.OK);
@@ -78,13 +78,13 @@ public static class GameMode
             {
                 popup.Close();
             });
-            DatabaseManager.ActiveUser.ShowTutorial[4] = false;
+            DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.DerbyInfo] = false;
             DatabaseManager.UserDb.SaveList();
         }
     }
     public static void MultiplayerMainMenuInfo(System.Action callback)
     {
-        if (DatabaseManager.ActiveUser.ShowTutorial[5])
+        if (DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.MultiplayerMainMenuInfo])
         {
             string text = Localization.instance.Get("$FirstTime_Multiplayer_MainMenu");
             ModalPopup popup = PopupFactory.CreateModalPopup(text, "MULTIPLAYER", new UnityEngine.Vector2(400f, 400f), PopupButtons.OK);
@@ -96,7 +96,7 @@ public static class GameMode
                 }
                 popup.Close();
             });
-            DatabaseManager.ActiveUser.ShowTutorial[5] = false;
+            DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.MultiplayerMainMenuInfo] = false;
             DatabaseManager.UserDb.SaveList();
         }
         else if (callback != null)
@@ -107,16 +107,16 @@ public static class GameMode
 
     public static void MultiplayerFirstDerbyRoundInfo()
     {
-        if (DatabaseManager.ActiveUser.ShowTutorial[7])
+        if (DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.MultiplayerFirstDerbyRound])
         {
-            DatabaseManager.ActiveUser.ShowTutorial[7] = false;
+            DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.MultiplayerFirstDerbyRound] = false;
             DatabaseManager.UserDb.SaveList();
         }
     }
     
     public static void MultiplayerInfo()
     {
-        if (DatabaseManager.ActiveUser.ShowTutorial[6])
+        if (DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.MultiplayerInfo])
         {
             string text = Localization.instance.Get("$FirstTime_Multiplayer");
             ModalPopup popup = PopupFactory.CreateModalPopup(text, "MULTIPLAYER", new UnityEngine.Vector2(400f, 400f), PopupButtons.OK);
@@ -124,7 +124,7 @@ public static class GameMode
             {
                 popup.Close();
             });
-            DatabaseManager.ActiveUser.ShowTutorial[6] = false;
+            DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.MultiplayerInfo] = false;
             DatabaseManager.UserDb.SaveList();
         }
     }
