@@ -13,7 +13,7 @@ public class InputMechanicManager
 			if (instance == null)
 			{
 				instance = new InputMechanicManager();
-				instance.m_controlStyle = DatabaseManager.ActiveUser.Settings[1] == 1 ? ControlStyle.B : ControlStyle.A;
+				instance.m_controlStyle = DatabaseManager.ActiveUser.Settings[(int)Options.eSettings.Controls] == 1 ? ControlStyle.B : ControlStyle.A;
 			}
 			return instance;
 		}

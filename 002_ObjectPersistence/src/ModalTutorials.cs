@@ -117,9 +117,9 @@ public class ModalTutorials : ScreenBase
 			{ CYVERA.Analytics.EventNames.Controls_PFrom, "Controls Tutorial" }
 		};
 		CYVERA.Analytics.AnalyticsManager.Track(CYVERA.Analytics.EventNames.Controls, eventParams);
-		DatabaseManager.ActiveUser.ShowTutorial[0] = false;
+		DatabaseManager.ActiveUser.ShowTutorial[(int)ObjectPersistence.UserStore.eTutorialType.Controls] = false;
 		InputMechanicManager.Instance.SetControlStyle((controlStyle != 0) ? InputMechanicManager.ControlStyle.Two_Touch : InputMechanicManager.ControlStyle.One_Touch);
-		DatabaseManager.ActiveUser.Settings[1] = controlStyle;
+		DatabaseManager.ActiveUser.Settings[(int)Options.eSettings.Controls] = controlStyle;
 		SaveUser();
 		if (GameMode.GetGameMode() == eGameMode.Tutorial)
 		{
