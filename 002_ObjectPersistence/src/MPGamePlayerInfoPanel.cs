@@ -100,9 +100,9 @@ public class MPGamePlayerInfoPanel : MonoBehaviour {
 		userGradeChip.color = Utilities.GetRatingColor ( DerbyNetwork.Instance.User.Rating );
        	userRankLabel.text = DerbyNetwork.Instance.User.Rating.ToString ();
     	
-		batTexture.mainTexture = ContentManagementSystem.TextureLibrary.GetBatTexture(DatabaseManager.ActiveUser.EquipmentUsed[0] );
-		gloveTexture.mainTexture = ContentManagementSystem.TextureLibrary.GetGloveTexture(DatabaseManager.ActiveUser.EquipmentUsed[2] );
-		cleatTexture.mainTexture = ContentManagementSystem.TextureLibrary.GetCleatTexture(DatabaseManager.ActiveUser.EquipmentUsed[1] ); 
+		batTexture.mainTexture = ContentManagementSystem.TextureLibrary.GetBatTexture(DatabaseManager.ActiveUser.EquipmentUsed[(int)ObjectPersistence.EquipmentStore.eEquipmentType.Bat] );
+		gloveTexture.mainTexture = ContentManagementSystem.TextureLibrary.GetGloveTexture(DatabaseManager.ActiveUser.EquipmentUsed[(int)ObjectPersistence.EquipmentStore.eEquipmentType.Glove] );
+		cleatTexture.mainTexture = ContentManagementSystem.TextureLibrary.GetCleatTexture(DatabaseManager.ActiveUser.EquipmentUsed[(int)ObjectPersistence.EquipmentStore.eEquipmentType.Cleat] ); 
     }
     
     public void SetCYVERAPlayerData( ObjectPersistence.Player cyveraPlayer )

@@ -39,9 +39,9 @@ public class PlayerSelectBottomBar : MonoBehaviour
     {
         currentPlayerCard.BuildCardFromPlayerData(DatabaseManager.PlayerDb.GetPlayer(DatabaseManager.ActiveUser.PlayerUsed));
 
-        currentBatCard.SetEquipmentInfo(DatabaseManager.EquipmentDb.GetBat(DatabaseManager.ActiveUser.EquipmentUsed[0]));
-        currentGloveCard.SetEquipmentInfo(DatabaseManager.EquipmentDb.GetGlove(DatabaseManager.ActiveUser.EquipmentUsed[2]));
-        currentCleatCard.SetEquipmentInfo(DatabaseManager.EquipmentDb.GetCleat(DatabaseManager.ActiveUser.EquipmentUsed[1]));
+        currentBatCard.SetEquipmentInfo(DatabaseManager.EquipmentDb.GetBat(DatabaseManager.ActiveUser.EquipmentUsed[(int)ObjectPersistence.EquipmentStore.eEquipmentType.Bat]));
+        currentGloveCard.SetEquipmentInfo(DatabaseManager.EquipmentDb.GetGlove(DatabaseManager.ActiveUser.EquipmentUsed[(int)ObjectPersistence.EquipmentStore.eEquipmentType.Glove]));
+        currentCleatCard.SetEquipmentInfo(DatabaseManager.EquipmentDb.GetCleat(DatabaseManager.ActiveUser.EquipmentUsed[(int)ObjectPersistence.EquipmentStore.eEquipmentType.Cleat]));
 
         if (DatabaseManager.ActiveUser.PassiveConsumableUsed != null)
         {

@@ -48,17 +48,17 @@ public class PlayerSelectItemCard : MonoBehaviour
         if (m_equipment.Type == EquipmentStore.eEquipmentType.Bat)
         {
             Owned = DatabaseManager.ActiveUser.BatsOwned.Contains(m_equipment.Id);
-            Equipped = DatabaseManager.ActiveUser.EquipmentUsed[0] == m_equipment.Id;
+            Equipped = DatabaseManager.ActiveUser.EquipmentUsed[(int)EquipmentStore.eEquipmentType.Bat] == m_equipment.Id;
         }
         else if (m_equipment.Type == EquipmentStore.eEquipmentType.Glove)
         {
             Owned = DatabaseManager.ActiveUser.GlovesOwned.Contains(m_equipment.Id);
-            Equipped = DatabaseManager.ActiveUser.EquipmentUsed[2] == m_equipment.Id;
+            Equipped = DatabaseManager.ActiveUser.EquipmentUsed[(int)EquipmentStore.eEquipmentType.Glove] == m_equipment.Id;
         }
         else if (m_equipment.Type == EquipmentStore.eEquipmentType.Cleat)
         {
             Owned = DatabaseManager.ActiveUser.CleatsOwned.Contains(m_equipment.Id);
-            Equipped = DatabaseManager.ActiveUser.EquipmentUsed[1] == m_equipment.Id;
+            Equipped = DatabaseManager.ActiveUser.EquipmentUsed[(int)EquipmentStore.eEquipmentType.Cleat] == m_equipment.Id;
         }
 
         if (!Owned)

@@ -136,7 +136,7 @@ public class PregameUI : ScreenBase
 
     public void ShowOnboardingBatSelect()
     {
-        DatabaseManager.ActiveUser.EquipmentUsed[0] = -1;
+        DatabaseManager.ActiveUser.EquipmentUsed[(int)EquipmentStore.eEquipmentType.Bat] = -1;
 
         DatabaseManager.ActiveUser.InventoryTutorialState = Inventory.TutorialState.BatSelectable;
         DatabaseManager.UserDb.SaveList();
@@ -534,19 +534,19 @@ public class PregameUI : ScreenBase
             if (state == Inventory.TutorialState.FirstGame)
             {
                 bool hasExistingGear = false;
-                int gearId = DatabaseManager.ActiveUser.EquipmentUsed[0];
+                int gearId = DatabaseManager.ActiveUser.EquipmentUsed[(int)EquipmentStore.eEquipmentType.Bat];
                 if (gearId == 0 && DatabaseManager.ActiveUser.BatsOwned.Count > 1)
                 {
                     hasExistingGear = true;
                 }
 
-                gearId = DatabaseManager.ActiveUser.EquipmentUsed[1];
+                gearId = DatabaseManager.ActiveUser.EquipmentUsed[(int)EquipmentStore.eEquipmentType.Cleat];
                 if (gearId == -1 && DatabaseManager.ActiveUser.CleatsOwned.Count > 0)
                 {
                     hasExistingGear = true;
                 }
 
-                gearId = DatabaseManager.ActiveUser.EquipmentUsed[2];
+                gearId = DatabaseManager.ActiveUser.EquipmentUsed[(int)EquipmentStore.eEquipmentType.Glove];
                 if (gearId == -1 && DatabaseManager.ActiveUser.GlovesOwned.Count > 0)
                 {
                     hasExistingGear = true;
