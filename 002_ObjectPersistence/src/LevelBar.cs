@@ -81,7 +81,7 @@ public class LevelBar : MonoBehaviour
     this.valueLabel.text = valueLabel;
     this.slider.value = sliderValue;
     this.tagLabel.text = tagLabel;
-    if (!(this.slider.thumb != null) || (double) this.slider.value == 0.0)
+    if (!(this.slider.thumb != null) || this.slider.value == 0.0)
       return;
     this.slider.thumb.localPosition = new Vector3((float) ((double) this.slider.value * 93.0 - 48.0), 0.0f, 0.0f);
   }
@@ -111,7 +111,7 @@ public class LevelBar : MonoBehaviour
     this.slider.value = sliderValue;
     if (this.tagLabel != null)
       this.tagLabel.text = tagLabel;
-    if (!(this.slider.thumb != null) || (double) this.slider.value == 0.0)
+    if (!(this.slider.thumb != null) || this.slider.value == 0.0)
       return;
     this.slider.thumb.localPosition = new Vector3((float) ((double) this.slider.value * 93.0 - 48.0), 0.0f, 0.0f);
   }
@@ -125,7 +125,7 @@ public class LevelBar : MonoBehaviour
   {
     if (flashesWhenLow)
     {
-      if ((double) value == 0.0)
+      if (value == 0.0)
         this.m_fill.gameObject.SetActive(false);
       else
         this.m_fill.gameObject.SetActive(true);

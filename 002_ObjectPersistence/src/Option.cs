@@ -96,7 +96,7 @@ public class Option : MonoBehaviour
 
   private void OnButtonRelease()
   {
-    if ((double) this.m_button.transform.localPosition.x >= 0.0)
+    if (this.m_button.transform.localPosition.x >= 0.0)
       this.SetButtonState(false);
     else
       this.SetButtonState(true);
