@@ -30,8 +30,7 @@ public class InterstitialPip : MonoBehaviour
 	{
 		if (assetbundleObject != null)
 		{
-			Texture2D mainTexture = assetbundleObject as Texture2D;
-			this.pipImage.mainTexture = mainTexture;
+			this.pipImage.mainTexture = assetbundleObject as Texture2D;
 			NGUITools.SetActive(base.gameObject, true);
 		}
 		else if (this.OnPipHide != null)
