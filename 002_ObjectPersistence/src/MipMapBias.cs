@@ -20,21 +20,17 @@ public class MipMapBias : MonoBehaviour
 
 	private void Start()
 	{
-		Texture[] array = this.textures;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.textures.Length; i++)
 		{
-			Texture texture = array[i];
-			texture.mipMapBias = this.bias;
+			this.textures[i].mipMapBias = this.bias;
 		}
 	}
 
 	private void Update()
 	{
-		Texture[] array = this.textures;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.textures.Length; i++)
 		{
-			Texture texture = array[i];
-			texture.mipMapBias = this.bias;
+			this.textures[i].mipMapBias = this.bias;
 		}
 	}
 }
