@@ -20,13 +20,13 @@ public class PackOddsTable : MonoBehaviour
 		}
 		oddsTable.Reposition();
 		tableTitleLabel.text = string.Format("Probabilities: {0}", packData.PackName);
-		List<ObjectPersistence.PackOdds> list = packData.FullPackOdds();
-		for (int i = 0; i < list.Count; i++)
+		List<ObjectPersistence.PackOdds> odds = packData.FullPackOdds();
+		for (int i = 0; i < odds.Count; i++)
 		{
-			GameObject gameObject = NGUITools.AddChild(oddsTable.gameObject, rowItemPrefab);
-			PackOddsRowItem component = gameObject.GetComponent<PackOddsRowItem>();
-			component.SetOddsData(list[i]);
-			component.SetIndex(i);
+			GameObject row = NGUITools.AddChild(oddsTable.gameObject, rowItemPrefab);
+			PackOddsRowItem rowItem = row.GetComponent<PackOddsRowItem>();
+			rowItem.SetOddsData(odds[i]);
+			rowItem.SetIndex(i);
 		}
 		oddsTable.repositionNow = true;
 	}
