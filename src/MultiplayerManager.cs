@@ -342,7 +342,7 @@ public class MultiplayerManager
 		activeGame = null;
 
 		if( completedGame.GetLocalPlayer() != null && completedGame.GetLocalPlayer().post_match_rating > 0 )
-			DerbyNetwork.Instance.User.Rating = completedGame.GetLocalPlayer().post_match_rating;		// bug fix for HRTEEEEE-11053
+			DerbyNetwork.Instance.User.Rating = completedGame.GetLocalPlayer().post_match_rating;
 
 		completedGame.VerifyLocalWinner();
 		if( completedGame.LocalPlayerVictory() )

@@ -113,7 +113,7 @@ public class NetworkVerifier : MonoBehaviour
     void InternetIsNotAvailable()
     {
         Log( "No Internet :(" );
-        if (_netAvailable) FireNetworkChangeEvent(false); // fire the event if this is the first check - GPL-638
+        if (_netAvailable) FireNetworkChangeEvent(false); // fire the event if this is the first check
         _netAvailable = false;
         waitTimeBetweenPings = 1;
 
@@ -124,7 +124,7 @@ public class NetworkVerifier : MonoBehaviour
     void InternetAvailable()
     {
         Log( "Internet is available! ;)" );
-        if (!_netAvailable) FireNetworkChangeEvent(true); // fire the event if this is the first check - GPL-638
+        if (!_netAvailable) FireNetworkChangeEvent(true); // fire the event if this is the first check
         failCount = 0;
         _netAvailable = true;
         waitTimeBetweenPings = defaultWaitTime;
