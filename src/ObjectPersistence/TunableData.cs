@@ -62,7 +62,7 @@ namespace ObjectPersistence
         {
             Version = Convert.ToInt32( rootNode.Attribute( "version" ).Value );
 
-            CurrentDerbyYear = rootNode.Element("CurrentDerbyYear") == null ? 2018 : Convert.ToInt32(rootNode.Element("CurrentDerbyYear").Value);
+            CurrentDerbyYear = rootNode.Element("CurrentDerbyYear") == null ? User.CURRENT_DERBY_YEAR : Convert.ToInt32(rootNode.Element("CurrentDerbyYear").Value);
             DerbyMP = new TunableDerbyMP( rootNode.Element( "DerbyMultiplayer" ) );
             DerbySPRewards = rootNode.Element( "DerbySinglePlayer" ).Elements( "Reward" ).Select(rewardElement => new TunableReward(rewardElement)).ToList();
             Multipliers = rootNode.Element( "Multipliers" ).Elements( "Multiplier" ).Select(multiplierElement => new TunableMultipler(multiplierElement)).ToList();
