@@ -316,7 +316,7 @@ public class Options : ScreenBase
 			InputMechanicManager.Instance.SetControlStyle(InputMechanicManager.ControlStyle.A);
 		}
 
-		if(DatabaseManager.ActiveUser.Settings[1] != m_toggleStates[1])
+		if(DatabaseManager.ActiveUser.Settings[(int)eSettings.Controls] != m_toggleStates[(int)eSettings.Controls])
 		{
 			string controlType = "1 Touch";
 			
