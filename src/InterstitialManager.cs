@@ -47,14 +47,14 @@ public class InterstitialManager : MonoBehaviour
 
 	public void TryAddInterstitial(TunableInterstitial interstitial)
 	{
-		bool flag = false;
+		bool alreadyListed = false;
 		using (List<TunableInterstitial>.Enumerator enumerator = DatabaseManager.TunableDB.TunableData.Interstitials.GetEnumerator())
 		{
-			while (enumerator.MoveNext() && !(flag = (enumerator.Current.Id == interstitial.Id)))
+			while (enumerator.MoveNext() && !(alreadyListed = (enumerator.Current.Id == interstitial.Id)))
 			{
 			}
 		}
-		if (!flag)
+		if (!alreadyListed)
 		{
 			DatabaseManager.TunableDB.TunableData.Interstitials.Add(interstitial);
 		}
@@ -166,7 +166,7 @@ public class InterstitialManager : MonoBehaviour
 	public void DisplayInterstitials(Action callback)
 	{
 		this._interstitialCompleteCallback = callback;
-		bool flag = false;
+		bool interstitialShown = false;
 		if (DatabaseManager.TunableDB.TunableData.Interstitials != null && DatabaseManager.TunableDB.TunableData.Interstitials.Count > 0)
 		{
 			List<TunableInterstitial> interstitials = DatabaseManager.TunableDB.TunableData.Interstitials;
@@ -177,14 +177,14 @@ public class InterstitialManager : MonoBehaviour
 				{
 					InboxMessage inboxMessage = InboxManager.Instance.AddInterstitialMessage(interstitial);
 				}
-				if (this.ShouldInterstitialBeDisplayed(interstitial) && !flag)
+				if (this.ShouldInterstitialBeDisplayed(interstitial) && !interstitialShown)
 				{
-					flag = true;
+					interstitialShown = true;
 					this.ShowInterstitial(interstitial);
 				}
 			}
 		}
-		if (!flag)
+		if (!interstitialShown)
 		{
 			this.FireInterstitialCompleteCallback();
 		}
@@ -197,8 +197,8 @@ public class InterstitialManager : MonoBehaviour
 			PlayerPrefs.DeleteKey("InterstitialLastDisplayed");
 			PlayerPrefs.DeleteKey("InterstitialLastDisplayed" + interstitial.Id.ToString());
 		}
-		bool flag = interstitial.Active && interstitial.DisplayStartDate <= TimeUtil.Now() && interstitial.DisplayEndDate > TimeUtil.Now();
-		bool flag2 = interstitial.Platforms == TunableInterstitial.PlatformType.Any || interstitial.Platforms.ToString().Equals(CMS.platform);
+		bool activeNow = interstitial.Active && interstitial.DisplayStartDate <= TimeUtil.Now() && interstitial.DisplayEndDate > TimeUtil.Now();
+		bool forThisPlatform = interstitial.Platforms == TunableInterstitial.PlatformType.Any || interstitial.Platforms.ToString().Equals(CMS.platform);
 		bool displaysLimitExceeded = false;
 		string prefsKey = "InterstitialLastDisplayed";
 		int minMinutesBetween = DatabaseManager.TestInterstitials ? 0 : 15;
@@ -235,26 +235,26 @@ public class InterstitialManager : MonoBehaviour
 		bool result;
 		if (interstitial.Url.StartsWith("mlbhrd://stadiumselect"))
 		{
-			bool flag3 = DatabaseManager.ActiveUser.OwnsStadium(interstitial.StadiumId);
-			result = (flag && flag2 && !displaysLimitExceeded && !flag3);
+			bool ownsStadium = DatabaseManager.ActiveUser.OwnsStadium(interstitial.StadiumId);
+			result = (activeNow && forThisPlatform && !displaysLimitExceeded && !ownsStadium);
 		}
 		else if (interstitial.Url.StartsWith("mlbhrd://iapbundle"))
 		{
-			bool flag4 = IAPBundleManager.BundleIsValid(interstitial.BundleId) && !IAPBundleManager.UserOwnsAllBundleItems(interstitial.BundleId);
-			result = (flag && flag2 && !displaysLimitExceeded && flag4);
+			bool bundleOnOffer = IAPBundleManager.BundleIsValid(interstitial.BundleId) && !IAPBundleManager.UserOwnsAllBundleItems(interstitial.BundleId);
+			result = (activeNow && forThisPlatform && !displaysLimitExceeded && bundleOnOffer);
 		}
 		else if (interstitial.Url.StartsWith("mlbhrd://market"))
 		{
-			bool flag5 = true;
+			bool showBundle = true;
 			if (interstitial.BundleId > 0)
 			{
-				flag5 = Market.ShouldShowBundle(interstitial.BundleId, true);
+				showBundle = Market.ShouldShowBundle(interstitial.BundleId, true);
 			}
-			result = (flag && flag2 && !displaysLimitExceeded && flag5);
+			result = (activeNow && forThisPlatform && !displaysLimitExceeded && showBundle);
 		}
 		else
 		{
-			result = (flag && flag2 && !displaysLimitExceeded);
+			result = (activeNow && forThisPlatform && !displaysLimitExceeded);
 		}
 		return result;
 	}
