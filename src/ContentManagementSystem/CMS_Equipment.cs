@@ -38,98 +38,94 @@ namespace ContentManagementSystem
 			var list = assetBundle.GetAllAssetNames().ToList();
 			for (int i = 0; i < list.Count; i++)
 			{
-				string text = list[i];
-				int num = -1;
+				string assetName = list[i];
+				int equipmentId = -1;
 				EquipmentStore.eEquipmentType key = EquipmentStore.eEquipmentType.Bat;
-				if (text.Contains(".mat"))
+				if (assetName.Contains(".mat"))
 				{
-					string text2 = string.Empty;
-					string[] array = text.Split('/');
-					string[] array2 = array;
-					foreach (string text3 in array2)
+					string materialName = string.Empty;
+					foreach (string pathPart in assetName.Split('/'))
 					{
-						if (text3.Contains(".mat"))
+						if (pathPart.Contains(".mat"))
 						{
-							text2 = text3.Replace(".mat", string.Empty);
-							if (text2.Contains("bat"))
+							materialName = pathPart.Replace(".mat", string.Empty);
+							if (materialName.Contains("bat"))
 							{
 								key = EquipmentStore.eEquipmentType.Bat;
 							}
-							else if (text2.Contains("glove"))
+							else if (materialName.Contains("glove"))
 							{
 								key = EquipmentStore.eEquipmentType.Glove;
 							}
-							else if (text2.Contains("shoes") || text2.Contains(EquipmentStore.eEquipmentType.Cleat.ToString().ToLower()))
+							else if (materialName.Contains("shoes") || materialName.Contains(EquipmentStore.eEquipmentType.Cleat.ToString().ToLower()))
 							{
 								key = EquipmentStore.eEquipmentType.Cleat;
 							}
 							break;
 						}
 					}
-					if (!string.IsNullOrEmpty(text2))
+					if (!string.IsNullOrEmpty(materialName))
 					{
-						text2 = text2.Replace(key.ToString().ToLower(), string.Empty);
-						text2 = text2.Replace("shoes", string.Empty);
-						text2 = text2.Replace("_", string.Empty);
+						materialName = materialName.Replace(key.ToString().ToLower(), string.Empty);
+						materialName = materialName.Replace("shoes", string.Empty);
+						materialName = materialName.Replace("_", string.Empty);
 
 						try
 						{
-							num = int.Parse(text2);
+							equipmentId = int.Parse(materialName);
 
 						}
 						catch (Exception)
 						{
-							Debug.LogError("Unable to parse material id from " + text);
+							Debug.LogError("Unable to parse material id from " + assetName);
 						}
 
-						if (num >= 0)
+						if (equipmentId >= 0)
 						{
-							_allEquipmentAssets[key].Add(num);
+							_allEquipmentAssets[key].Add(equipmentId);
 						}
 					}
 				}
-				else if (text.Contains(".tga") || text.Contains(".png"))
+				else if (assetName.Contains(".tga") || assetName.Contains(".png"))
 				{
-					string text4 = string.Empty;
-					string[] array3 = text.Split('/');
-					string[] array4 = array3;
-					foreach (string text5 in array4)
+					string textureName = string.Empty;
+					foreach (string pathPart in assetName.Split('/'))
 					{
-						if (text5.Contains(".tga") || text5.Contains(".png"))
+						if (pathPart.Contains(".tga") || pathPart.Contains(".png"))
 						{
-							text4 = text5.Replace(".tga", string.Empty);
-							text4 = text4.Replace(".png", string.Empty);
-							if (text4.Contains(EquipmentStore.eEquipmentType.Bat.ToString().ToLower()))
+							textureName = pathPart.Replace(".tga", string.Empty);
+							textureName = textureName.Replace(".png", string.Empty);
+							if (textureName.Contains(EquipmentStore.eEquipmentType.Bat.ToString().ToLower()))
 							{
 								key = EquipmentStore.eEquipmentType.Bat;
 							}
-							else if (text4.Contains(EquipmentStore.eEquipmentType.Glove.ToString().ToLower()))
+							else if (textureName.Contains(EquipmentStore.eEquipmentType.Glove.ToString().ToLower()))
 							{
 								key = EquipmentStore.eEquipmentType.Glove;
 							}
-							else if (text4.Contains(EquipmentStore.eEquipmentType.Cleat.ToString().ToLower()))
+							else if (textureName.Contains(EquipmentStore.eEquipmentType.Cleat.ToString().ToLower()))
 							{
 								key = EquipmentStore.eEquipmentType.Cleat;
 							}
 							break;
 						}
 					}
-					if (!string.IsNullOrEmpty(text4))
+					if (!string.IsNullOrEmpty(textureName))
 					{
-						text4 = text4.Replace(key.ToString().ToLower(), string.Empty);
-						text4 = text4.Replace("_", string.Empty);
+						textureName = textureName.Replace(key.ToString().ToLower(), string.Empty);
+						textureName = textureName.Replace("_", string.Empty);
 						try
 						{
-							num = int.Parse(text4);
+							equipmentId = int.Parse(textureName);
 						}
 						catch (Exception)
 						{
-							Debug.LogError("Unable to parse texture id from " + text);
+							Debug.LogError("Unable to parse texture id from " + assetName);
 						}
 					}
-					if (num >= 0)
+					if (equipmentId >= 0)
 					{
-						_allEquipmentAssets[key].Add(num);
+						_allEquipmentAssets[key].Add(equipmentId);
 					}
 				}
 			}
@@ -162,20 +158,20 @@ namespace ContentManagementSystem
 
 		public static void LoadEquipmentMaterialById(EquipmentStore.eEquipmentType eqType, int id, Action<Material> callback)
 		{
-			bool flag = false;
+			bool found = false;
 			if (_allEquipmentAssets != null && _allEquipmentAssets.ContainsKey(eqType))
 			{
 				for (int i = 0; i < _allEquipmentAssets[eqType].Count; i++)
 				{
 					if (_allEquipmentAssets[eqType][i] == id)
 					{
-						flag = true;
+						found = true;
 						CoroutineUtil.RunRoutine(LoadEquipmentMaterialCo(string.Format("{0}_{1}", eqType.ToString().ToLower(), id), callback));
 						break;
 					}
 				}
 			}
-			if (!flag && callback != null)
+			if (!found && callback != null)
 			{
 				callback(null);
 			}
@@ -183,19 +179,19 @@ namespace ContentManagementSystem
 
 		public static void LoadEquipmentTexture(EquipmentStore.eEquipmentType eqType, int id, Action<Texture> callback)
 		{
-			bool flag = false;
+			bool found = false;
 			if (_allEquipmentAssets != null && _allEquipmentAssets.ContainsKey(eqType))
 			{
 				for (int i = 0; i < _allEquipmentAssets[eqType].Count; i++)
 				{
 					if (_allEquipmentAssets[eqType][i] == id)
 					{
-						flag = true;
+						found = true;
 						CoroutineUtil.RunRoutine(LoadEquipmentTextureCo(string.Format("{0}_{1}", eqType.ToString().ToLower(), id), callback));
 					}
 				}
 			}
-			if (!flag && callback != null)
+			if (!found && callback != null)
 			{
 				callback(null);
 			}
