@@ -28,7 +28,7 @@ public class LoadingScreenContent : MonoBehaviour
 
   private void Start()
   {
-    if (!((UnityEngine.Object) this.downloadProgress != (UnityEngine.Object) null))
+    if (!(this.downloadProgress != null))
       return;
     NGUITools.SetActive(this.downloadProgress.gameObject, false);
   }
@@ -49,10 +49,10 @@ public class LoadingScreenContent : MonoBehaviour
   private void OnDisable()
   {
     AchievementsManager.Instance.AllowNotifications = true;
-    if (!((UnityEngine.Object) this.m_batter.mainTexture != (UnityEngine.Object) null))
+    if (!(this.m_batter.mainTexture != null))
       return;
     Resources.UnloadAsset(this.m_batter.mainTexture);
-    this.m_batter.mainTexture = (Texture) null;
+    this.m_batter.mainTexture = null;
   }
 
   private void OnLocalize()
@@ -63,7 +63,7 @@ public class LoadingScreenContent : MonoBehaviour
     int num = 0;
     while (true)
     {
-      string str1 = string.Format(this.KEY_FORMAT, (object) num++);
+      string str1 = string.Format(this.KEY_FORMAT, num++);
       string str2 = Localization.Localize(str1);
       if (!(str2 == str1))
         this.m_hintStrings.Add(str2);
@@ -74,7 +74,7 @@ public class LoadingScreenContent : MonoBehaviour
 
   public void HideLoadingProgress()
   {
-    if (!((UnityEngine.Object) this.downloadProgress != (UnityEngine.Object) null))
+    if (!(this.downloadProgress != null))
       return;
     NGUITools.SetActive(this.downloadProgress.gameObject, false);
     this.downloadProgress.HideSlowWarning();
@@ -87,31 +87,31 @@ public class LoadingScreenContent : MonoBehaviour
 
   private IEnumerator ShowLoadingProgress(int stadiumID)
   {
-    if ((UnityEngine.Object) this.downloadProgress != (UnityEngine.Object) null)
+    if (this.downloadProgress != null)
     {
-      string stadiumBundleName = string.Format("stadium_{0}", (object) stadiumID.ToString("0000"));
+      string stadiumBundleName = string.Format("stadium_{0}", stadiumID.ToString("0000"));
       Dictionary<string, WWW> currentDownloads = AssetBundleManager.CurrentDownloads;
       if (currentDownloads != null)
       {
         while (currentDownloads.Count == 0)
-          yield return (object) null;
+          yield return null;
         WWW stadiumBundle = AssetBundleManager.GetDownloadByAssetName(stadiumBundleName);
         if (stadiumBundle != null)
         {
           DateTime startTime = DateTime.Now;
-          while (!stadiumBundle.isDone && (double) stadiumBundle.progress >= 0.0)
+          while (!stadiumBundle.isDone && stadiumBundle.progress >= 0.0)
           {
             TimeSpan timeSpan = DateTime.Now.Subtract(startTime);
             if (timeSpan.TotalSeconds > 15.0)
               this.downloadProgress.ShowSlowWarning(string.Empty);
             NGUITools.SetActive(this.downloadProgress.gameObject, true);
             this.downloadProgress.Progress = stadiumBundle.progress;
-            yield return (object) null;
+            yield return null;
           }
         }
       }
     }
-    yield return (object) null;
+    yield return null;
   }
 
   public void PopulateContent()
@@ -125,15 +125,15 @@ public class LoadingScreenContent : MonoBehaviour
     ScreenManager.Background.SetBackground(Background.eBackgroundType.Loading);
     int index = UnityEngine.Random.Range(0, this.m_textureNames.Length);
     this.m_batter.mainTexture = (Texture) Resources.Load(this.m_textureNames[index], typeof (Texture2D));
-    Vector3 localPosition = ((Component) this.m_batter).gameObject.transform.localPosition;
+    Vector3 localPosition = this.m_batter.gameObject.transform.localPosition;
     localPosition.x = this.m_textureXPos[index];
-    ((Component) this.m_batter).gameObject.transform.localPosition = localPosition;
+    this.m_batter.gameObject.transform.localPosition = localPosition;
     this.m_batter.MakePixelPerfect();
     if (this.m_squareTexture[index])
       this.m_batterStretch.relativeSize = new Vector2(1.5f, 1.5f);
     else
       this.m_batterStretch.relativeSize = new Vector2(0.75f, 1.5f);
-    ((Component) this.transform.parent).GetComponent<UIPanel>().Refresh();
+    this.transform.parent.GetComponent<UIPanel>().Refresh();
     string str1 = PlayerPrefs.GetString("OverrideDefaultScreen", string.Empty);
     if (str1 == "DerbyResults" || str1 == "ArcadeResults" || str1 == "ResultScreen")
     {
