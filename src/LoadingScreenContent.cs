@@ -60,13 +60,13 @@ public class LoadingScreenContent : MonoBehaviour
     if (this.m_hintStrings == null)
       this.m_hintStrings = new List<string>();
     this.m_hintStrings.Clear();
-    int num = 0;
+    int hintNumber = 0;
     while (true)
     {
-      string str1 = string.Format(this.KEY_FORMAT, num++);
-      string str2 = Localization.Localize(str1);
-      if (!(str2 == str1))
-        this.m_hintStrings.Add(str2);
+      string key = string.Format(this.KEY_FORMAT, hintNumber++);
+      string hint = Localization.Localize(key);
+      if (!(hint == key))
+        this.m_hintStrings.Add(hint);
       else
         break;
     }
@@ -134,8 +134,8 @@ public class LoadingScreenContent : MonoBehaviour
     else
       this.m_batterStretch.relativeSize = new Vector2(0.75f, 1.5f);
     this.transform.parent.GetComponent<UIPanel>().Refresh();
-    string str1 = PlayerPrefs.GetString("OverrideDefaultScreen", string.Empty);
-    if (str1 == "DerbyResults" || str1 == "ArcadeResults" || str1 == "ResultScreen")
+    string overrideScreen = PlayerPrefs.GetString("OverrideDefaultScreen", string.Empty);
+    if (overrideScreen == "DerbyResults" || overrideScreen == "ArcadeResults" || overrideScreen == "ResultScreen")
     {
       this.m_rotateHints = false;
       this.m_hintTitle.text = "GAME COMPLETE";
@@ -144,13 +144,13 @@ public class LoadingScreenContent : MonoBehaviour
     else
     {
       this.m_rotateHints = true;
-      int num = UnityEngine.Random.Range(0, this.m_hintStrings.Count);
+      int hintIndex = UnityEngine.Random.Range(0, this.m_hintStrings.Count);
       if (ActiveUser.OnboardingState == OnboardingManager.eStage.Derby)
-        num = 0;
+        hintIndex = 0;
       this.m_hintTitle.text = "HINTS";
-      this.m_hintLabel.text = this.m_hintStrings[num];
+      this.m_hintLabel.text = this.m_hintStrings[hintIndex];
     }
-    if (str1 == "DerbyResults" || str1 == "ArcadeResults" || str1 == "MainMenu")
+    if (overrideScreen == "DerbyResults" || overrideScreen == "ArcadeResults" || overrideScreen == "MainMenu")
       SettingsManager.ResetAmbientLight();
     this.m_loadingWheel.StartWheel();
     this.m_time = Time.time;
