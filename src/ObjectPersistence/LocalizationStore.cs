@@ -38,23 +38,22 @@ namespace ObjectPersistence
 
 		public void LoadFromFile()
 		{
-			byte[] array = Encryption.DecryptAndLoadBinaryFile(FilePath);
-			string @string = GetString(array);
-			string[] array2 = @string.Split('\n');
+			byte[] fileBytes = Encryption.DecryptAndLoadBinaryFile(FilePath);
+			string fileText = GetString(fileBytes);
+			string[] lines = fileText.Split('\n');
 			m_localizationDict = new Dictionary<string, string>();
-			string[] array3 = array2;
-			foreach (string text in array3)
+			foreach (string line in lines)
 			{
-				string[] array4 = text.Split(new char[] { '=' }, 2);
-				if (array4.Length < 2)
+				string[] keyAndValue = line.Split(new char[] { '=' }, 2);
+				if (keyAndValue.Length < 2)
 				{
 					continue;
 				}
-				m_localizationDict.Add(array4[0].Trim(), array4[1].Trim());
+				m_localizationDict.Add(keyAndValue[0].Trim(), keyAndValue[1].Trim());
 			}
 			foreach (KeyValuePair<string, string> item in m_localizationDict)
 			{
-				Debug.LogError((object)(item.Key + " - " + item.Value));
+				Debug.LogError(item.Key + " - " + item.Value);
 			}
 		}
 
@@ -108,16 +107,16 @@ namespace ObjectPersistence
 
 		private byte[] GetBytes(string str)
 		{
-			byte[] array = new byte[str.Length * 2];
-			Buffer.BlockCopy(str.ToCharArray(), 0, array, 0, array.Length);
-			return array;
+			byte[] bytes = new byte[str.Length * 2];
+			Buffer.BlockCopy(str.ToCharArray(), 0, bytes, 0, bytes.Length);
+			return bytes;
 		}
 
 		private string GetString(byte[] bytes)
 		{
-			char[] array = new char[bytes.Length / 2];
-			Buffer.BlockCopy(bytes, 0, array, 0, bytes.Length);
-			return new string(array);
+			char[] chars = new char[bytes.Length / 2];
+			Buffer.BlockCopy(bytes, 0, chars, 0, bytes.Length);
+			return new string(chars);
 		}
 	}
 }
