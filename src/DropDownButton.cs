@@ -7,19 +7,19 @@ public class DropDownButton : MonoBehaviour
 	{
 		get
 		{
-			Collider component = base.GetComponent<Collider>();
-			return component && component.enabled;
+			Collider buttonCollider = base.GetComponent<Collider>();
+			return buttonCollider && buttonCollider.enabled;
 		}
 		set
 		{
-			Collider component = base.GetComponent<Collider>();
-			if (!component)
+			Collider buttonCollider = base.GetComponent<Collider>();
+			if (!buttonCollider)
 			{
 				return;
 			}
-			if (component.enabled != value)
+			if (buttonCollider.enabled != value)
 			{
-				component.enabled = value;
+				buttonCollider.enabled = value;
 				UpdateImage();
 			}
 		}
