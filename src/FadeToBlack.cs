@@ -54,10 +54,9 @@ public class FadeToBlack : MonoBehaviour
 		FadeToBlack.Instance.m_running = false;
 		if (FadeToBlack.Instance.m_contentContainer)
 		{
-			foreach (object obj in FadeToBlack.Instance.m_contentContainer.transform)
+			foreach (Transform child in FadeToBlack.Instance.m_contentContainer.transform)
 			{
-				Transform transform = (Transform)obj;
-				UnityEngine.Object.Destroy(transform.gameObject);
+				UnityEngine.Object.Destroy(child.gameObject);
 			}
 		}
 	}
