@@ -433,7 +433,7 @@ public class NewsFeed : ScreenBase
 
 	public GameObject AddNewsAd(Texture2D adTexture, string link)
 	{
-		GameObject newsObject = (GameObject)GameObject.Instantiate(m_newsAdPrefab);
+		GameObject newsObject = GameObject.Instantiate(m_newsAdPrefab);
 		newsObject.transform.parent = m_newsPanel.transform;
 		newsObject.transform.localScale = Vector3.one;
 		newsObject.GetComponent<MainMenuAd>().SetupAd(adTexture, link, NewsFeedItemDestroyed);

@@ -728,7 +728,7 @@ public class PlayerModel : MonoBehaviour
 		if (hasTex != null && hasTex != normal)
 		{
 			// clear out the previous normal texture
-			mat.SetTexture(texName, (Texture)null);
+			mat.SetTexture(texName, null);
 		}
 
 		mat.mainTexture = tex;

@@ -148,14 +148,14 @@ public class ResultsRow : MonoBehaviour {
 			RollUpResultComplete();
 		} else {
 			m_fillAmount = Mathf.Clamp(m_currentResultValue / (float)m_currentBestValue, 0, 1);
-			UIRollUpLabel rollUpLabel = UIRollUpLabel.Begin(m_currentResultLabel.gameObject, (int)0, m_currentResultValue, m_animationDelay, iTween.EaseType.easeOutCubic);
+			UIRollUpLabel rollUpLabel = UIRollUpLabel.Begin(m_currentResultLabel.gameObject, 0, m_currentResultValue, m_animationDelay, iTween.EaseType.easeOutCubic);
 			rollUpLabel.onUpdate = RollUpResultUpdate;
 			rollUpLabel.onComplete = RollUpResultComplete;
 
 			iTween.ValueTo(gameObject, iTween.Hash("from", (float)0, "to", m_fillAmount, "time", m_animationDelay, "onupdate", "RollUpFillUpdate", "onupdatetargetFloat", gameObject));
 		}
 
-		UIRollUpLabel rewardRollUp = UIRollUpLabel.Begin(m_resultRewardLabel.gameObject, (int)0, m_rewardEarnings, m_animationDelay, iTween.EaseType.easeOutCubic);
+		UIRollUpLabel rewardRollUp = UIRollUpLabel.Begin(m_resultRewardLabel.gameObject, 0, m_rewardEarnings, m_animationDelay, iTween.EaseType.easeOutCubic);
 		rewardRollUp.onUpdate = RollUpEarningsUpdate;
 
 

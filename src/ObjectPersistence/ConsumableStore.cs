@@ -249,7 +249,7 @@ namespace ObjectPersistence
 					
 					foreach (XElement consumableElement in consumableElementsInRoot) 
 					{
-						int id = (int)Convert.ToInt32(consumableElement.Attribute("id").Value);
+						int id = Convert.ToInt32(consumableElement.Attribute("id").Value);
 						IConsumable consumable = GetConsumableById(id);
 						if ( consumable != null )
 						{
