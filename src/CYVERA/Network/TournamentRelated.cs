@@ -262,8 +262,7 @@ public class UserInfo
     {
         get
         {
-            int val = Rounds.Select(round => round.HrTotal).DefaultIfEmpty(0).Max();
-            return val;
+            return Rounds.Select(round => round.HrTotal).DefaultIfEmpty(0).Max();
         }
     }
 
@@ -271,8 +270,7 @@ public class UserInfo
     {
         get
         {
-            int val = Rounds.Select(round => round.HrStreak).DefaultIfEmpty(0).Max();
-            return val;
+            return Rounds.Select(round => round.HrStreak).DefaultIfEmpty(0).Max();
         }
     }
 
@@ -280,8 +278,7 @@ public class UserInfo
     {
         get
         {
-            float val = Rounds.Select(round => round.HrDistance).DefaultIfEmpty(0f).Max();
-            return val;
+            return Rounds.Select(round => round.HrDistance).DefaultIfEmpty(0f).Max();
         }
     }
 
@@ -289,8 +286,7 @@ public class UserInfo
     {
         get
         {
-            int val = Rounds.Select(round => round.Score).DefaultIfEmpty(0).Max();
-            return val;
+            return Rounds.Select(round => round.Score).DefaultIfEmpty(0).Max();
         }
     }
 
