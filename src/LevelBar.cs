@@ -83,7 +83,7 @@ public class LevelBar : MonoBehaviour
     this.tagLabel.text = tagLabel;
     if (!(this.slider.thumb != null) || this.slider.value == 0.0)
       return;
-    this.slider.thumb.localPosition = new Vector3((float) ((double) this.slider.value * 93.0 - 48.0), 0.0f, 0.0f);
+    this.slider.thumb.localPosition = new Vector3((float) (this.slider.value * 93.0 - 48.0), 0.0f, 0.0f);
   }
 
   public void ShowInfo(string valueLabel, float sliderValue)
@@ -113,7 +113,7 @@ public class LevelBar : MonoBehaviour
       this.tagLabel.text = tagLabel;
     if (!(this.slider.thumb != null) || this.slider.value == 0.0)
       return;
-    this.slider.thumb.localPosition = new Vector3((float) ((double) this.slider.value * 93.0 - 48.0), 0.0f, 0.0f);
+    this.slider.thumb.localPosition = new Vector3((float) (this.slider.value * 93.0 - 48.0), 0.0f, 0.0f);
   }
 
   public float GetFillPercentage()
