@@ -175,7 +175,7 @@ public class InterstitialManager : MonoBehaviour
 				TunableInterstitial interstitial = interstitials[i];
 				if (interstitial.IsActive() && !this.UserOwnsInterstitialItems(interstitial))
 				{
-					InboxMessage inboxMessage = InboxManager.Instance.AddInterstitialMessage(interstitial);
+					InboxManager.Instance.AddInterstitialMessage(interstitial);
 				}
 				if (this.ShouldInterstitialBeDisplayed(interstitial) && !interstitialShown)
 				{
@@ -202,7 +202,7 @@ public class InterstitialManager : MonoBehaviour
 		bool displaysLimitExceeded = false;
 		string prefsKey = "InterstitialLastDisplayed";
 		int minMinutesBetween = DatabaseManager.TestInterstitials ? 0 : 15;
-		if (this.TimeSinceInterstitialLastDisplayed(prefsKey).TotalMinutes < (double)minMinutesBetween)
+		if (this.TimeSinceInterstitialLastDisplayed(prefsKey).TotalMinutes < minMinutesBetween)
 		{
 			displaysLimitExceeded = true;
 		}
