@@ -24,7 +24,7 @@ public class EnterNickname : ScreenBase
 
 	private void Update()
 	{
-		if (m_deviceKeyboardShown && (bool)nicknameInput && !nicknameInput.isSelected)
+		if (m_deviceKeyboardShown && nicknameInput && !nicknameInput.isSelected)
 		{
 			SetInputInactive();
 		}
