@@ -88,8 +88,8 @@ public class InterstitialManager : MonoBehaviour
 	{
 		Action<AssetBundleData.AssetBundleType, UnityEngine.Object> callback = delegate(AssetBundleData.AssetBundleType bundleType, UnityEngine.Object bundleObj)
 		{
-			GameObject gameObject = NGUITools.AddChild(this.interstitialContainer, this.interstitialPrefab.gameObject);
-			this.interstitial = gameObject.GetComponent<Interstitial>();
+			GameObject interstitialObject = NGUITools.AddChild(this.interstitialContainer, this.interstitialPrefab.gameObject);
+			this.interstitial = interstitialObject.GetComponent<Interstitial>();
 			this.interstitial.SetupInterstitial(null, bundleObj as Texture2D, new Action<TunableInterstitial>(this.InterstitialWasSelected), new Action<TunableInterstitial>(this.InterstitialWasDismissed));
 		};
 		CMS.Instance.LoadInterstitialAssetBundle(imageName, callback);
@@ -282,11 +282,11 @@ public class InterstitialManager : MonoBehaviour
 		TimeSpan result = TimeUtil.Now() - TimeUtil.Now().AddYears(-5);
 		if (PlayerPrefs.HasKey(prefsKey))
 		{
-			string text = PlayerPrefs.GetString(prefsKey);
-			if (text != null && text.Length > 0)
+			string storedTime = PlayerPrefs.GetString(prefsKey);
+			if (storedTime != null && storedTime.Length > 0)
 			{
-				DateTime d = Convert.ToDateTime(text);
-				result = TimeUtil.Now() - d;
+				DateTime lastDisplayed = Convert.ToDateTime(storedTime);
+				result = TimeUtil.Now() - lastDisplayed;
 			}
 		}
 		return result;
@@ -399,8 +399,8 @@ public class InterstitialManager : MonoBehaviour
 		}
 		else
 		{
-			GameObject gameObject = NGUITools.AddChild(this.interstitialContainer, this.interstitialPrefab.gameObject);
-			this.interstitial = gameObject.GetComponent<Interstitial>();
+			GameObject interstitialObject = NGUITools.AddChild(this.interstitialContainer, this.interstitialPrefab.gameObject);
+			this.interstitial = interstitialObject.GetComponent<Interstitial>();
 			this.interstitial.SetupInterstitial(data, image, new Action<TunableInterstitial>(this.InterstitialWasSelected), new Action<TunableInterstitial>(this.InterstitialWasDismissed));
 			this.loadedInterstitials.Add(data.Id.ToString(), this.interstitial);
 			string key = "InterstitialLastDisplayed";
