@@ -11,6 +11,12 @@ using Xunit;
 
 public class ProgressTests : GameTestBase
 {
+	// The objectives start each test empty, whatever an earlier test's game moved.
+	public ProgressTests()
+	{
+		GameFlowTests.ResetSingletons();
+	}
+
 	private static string Content(string name)
 	{
 		return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Content", "playerdata", name + ".xml"));
