@@ -296,6 +296,7 @@ public class InterstitialManager : MonoBehaviour
 	{
 		if (this.loadedInterstitials.ContainsKey(interstital.Id.ToString()))
 		{
+			Interstitial interstitial = this.loadedInterstitials[interstital.Id.ToString()];
 			this.loadedInterstitials.Remove(interstital.Id.ToString());
 			UnityEngine.Object.Destroy(interstitial.gameObject);
 		}
