@@ -299,11 +299,7 @@ public class DerbyNetwork : MonoBehaviour
 			pending.Clear();
 			foreach (PendingRequest p in failed)
 			{
-				p.Request.Status = RequestStatus.Completed;
-				if (p.Request.RequestAction != null)
-				{
-					p.Request.RequestAction(false);
-				}
+				Complete(p.Request, false);
 			}
 			if (showConnectionErrors)
 			{
@@ -660,6 +656,16 @@ public class DerbyNetwork : MonoBehaviour
 		return request;
 	}
 
+	// A request is answered: it is done, and its action is told whether it succeeded.
+	static void Complete(ServerRequest request, bool success)
+	{
+		request.Status = RequestStatus.Completed;
+		if (request.RequestAction != null)
+		{
+			request.RequestAction(success);
+		}
+	}
+
 	void OnExtensionResponse(BaseEvent e)
 	{
 		string command = (string)e.Params["cmd"];
@@ -668,11 +674,7 @@ public class DerbyNetwork : MonoBehaviour
 		if (request != null)
 		{
 			pending.Remove(request);
-			request.Request.Status = RequestStatus.Completed;
-			if (request.Request.RequestAction != null)
-			{
-				request.Request.RequestAction(data.GetUtfString("result") == "ok");
-			}
+			Complete(request.Request, data.GetUtfString("result") == "ok");
 			request.Reply(data);
 			return;
 		}
