@@ -137,9 +137,9 @@ public class ItemCard : MonoBehaviour
 				if (levelLabel != null)
 				{
 					NGUITools.SetActive(levelLabel.gameObject, true);
+					levelLabel.text = string.Format("LEVEL {0}", shardData.Level);
 				}
 
-				levelLabel.text = string.Format("LEVEL {0}", shardData.Level);
 				if (ShardManager.Instance.ItemIsMaxLevel(shardData))
 				{
 					SetMaxProgress();
