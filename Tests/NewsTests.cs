@@ -40,6 +40,17 @@ public class NewsTests : GameTestBase
 		Launch();
 		Assert.Single(CardPackManager.Instance.UnopenedPacksToXml().Elements());
 		Assert.True(InboxManager.Instance.ReadMessages().Single(m => m.title == "A GIFT").collected);
+
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+		DatabaseManager.UserDb.SaveList();
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Launch();
+			Assert.True(InboxManager.Instance.ReadMessages().Single(m => m.title == "A GIFT").collected);
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]

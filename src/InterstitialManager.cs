@@ -285,7 +285,7 @@ public class InterstitialManager : MonoBehaviour
 			string storedTime = PlayerPrefs.GetString(prefsKey);
 			if (storedTime != null && storedTime.Length > 0)
 			{
-				DateTime lastDisplayed = Convert.ToDateTime(storedTime);
+				DateTime lastDisplayed = Convert.ToDateTime(storedTime, System.Globalization.CultureInfo.InvariantCulture);
 				result = TimeUtil.Now() - lastDisplayed;
 			}
 		}
@@ -404,9 +404,9 @@ public class InterstitialManager : MonoBehaviour
 			this.interstitial.SetupInterstitial(data, image, new Action<TunableInterstitial>(this.InterstitialWasSelected), new Action<TunableInterstitial>(this.InterstitialWasDismissed));
 			this.loadedInterstitials.Add(data.Id.ToString(), this.interstitial);
 			string key = "InterstitialLastDisplayed";
-			PlayerPrefs.SetString(key, TimeUtil.Now().ToString());
+			PlayerPrefs.SetString(key, TimeUtil.Now().ToString(System.Globalization.CultureInfo.InvariantCulture));
 			key = "InterstitialLastDisplayed" + data.Id.ToString();
-			PlayerPrefs.SetString(key, TimeUtil.Now().ToString());
+			PlayerPrefs.SetString(key, TimeUtil.Now().ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 	}
 

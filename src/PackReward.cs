@@ -144,9 +144,9 @@ public class PackReward
 			elem.SetAttributeValue ("packName", reward.packName);
 			elem.SetAttributeValue ("unlockLength", reward.unlockLength.TotalSeconds);
 			elem.SetAttributeValue ("earlyUnlockCost", reward.earlyUnlockCost);
-			elem.SetAttributeValue ("unlockStartTime", reward.unlockStartTime.ToString ());
+			elem.SetAttributeValue ("unlockStartTime", reward.unlockStartTime.ToString (System.Globalization.CultureInfo.InvariantCulture));
 			elem.SetAttributeValue ("timeReductionCount", reward.timeReductionCount.ToString ());
-			elem.SetAttributeValue ("lastTimeReduction", reward.lastTimeReduction.ToString ());
+			elem.SetAttributeValue ("lastTimeReduction", reward.lastTimeReduction.ToString (System.Globalization.CultureInfo.InvariantCulture));
 		}
 		return elem;
 	}
@@ -162,9 +162,9 @@ public class PackReward
 		reward.packName = (xmlElement.Attribute ("packName") == null)? string.Empty : xmlElement.Attribute ("packName").Value;
 		reward.unlockLength = System.TimeSpan.FromSeconds ((double)xmlElement.Attribute ("unlockLength"));
 		reward.earlyUnlockCost = int.Parse (xmlElement.Attribute ("earlyUnlockCost").Value);
-		reward.unlockStartTime = System.DateTime.Parse (xmlElement.Attribute ("unlockStartTime").Value);
+		reward.unlockStartTime = System.DateTime.Parse (xmlElement.Attribute ("unlockStartTime").Value, System.Globalization.CultureInfo.InvariantCulture);
 		reward.timeReductionCount = (xmlElement.Attribute ("timeReductionCount") == null)? 0 : int.Parse (xmlElement.Attribute ("timeReductionCount").Value);
-		reward.lastTimeReduction = (xmlElement.Attribute ("lastTimeReduction") == null)? System.DateTime.MinValue : System.DateTime.Parse (xmlElement.Attribute ("lastTimeReduction").Value);
+		reward.lastTimeReduction = (xmlElement.Attribute ("lastTimeReduction") == null)? System.DateTime.MinValue : System.DateTime.Parse (xmlElement.Attribute ("lastTimeReduction").Value, System.Globalization.CultureInfo.InvariantCulture);
 		reward.packSlotIndex = index;
 		reward.unlockLengthString = reward.unlockLength.ToString ();
 		reward.unlockStartTimeString = reward.unlockStartTime.ToString ();

@@ -1,6 +1,7 @@
 using System.Linq;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace ObjectPersistence
@@ -420,10 +421,10 @@ namespace ObjectPersistence
 
 			collected = elem.Attribute("collected") == null ? false : elem.Attribute("collected").Value == "1";
 			interstitialId = elem.Attribute("interstitialId") == null ? -1 : int.Parse(elem.Attribute("interstitialId").Value);
-			StartDate = elem.Attribute("start") == null ? DateTime.MinValue : DateTime.Parse(elem.Attribute("start").Value);
-			EndDate = elem.Attribute("end") == null ? DateTime.MaxValue : DateTime.Parse(elem.Attribute("end").Value);
-			MessageDate = elem.Attribute("messageDate") == null ? TimeUtil.Now() : DateTime.Parse(elem.Attribute("messageDate").Value);
-			ReadDate = elem.Attribute("readDate") == null ? DateTime.MinValue : DateTime.Parse(elem.Attribute("readDate").Value);
+			StartDate = elem.Attribute("start") == null ? DateTime.MinValue : DateTime.Parse(elem.Attribute("start").Value, CultureInfo.InvariantCulture);
+			EndDate = elem.Attribute("end") == null ? DateTime.MaxValue : DateTime.Parse(elem.Attribute("end").Value, CultureInfo.InvariantCulture);
+			MessageDate = elem.Attribute("messageDate") == null ? TimeUtil.Now() : DateTime.Parse(elem.Attribute("messageDate").Value, CultureInfo.InvariantCulture);
+			ReadDate = elem.Attribute("readDate") == null ? DateTime.MinValue : DateTime.Parse(elem.Attribute("readDate").Value, CultureInfo.InvariantCulture);
 		}
 
 		public void SetCollected()
@@ -490,10 +491,10 @@ namespace ObjectPersistence
 			xml.SetAttributeValue("packs", Utilities.ToCSV<string>(packs));
 			xml.SetAttributeValue("collected", collected ? "1" : "0");
 			xml.SetAttributeValue("interstitialId", interstitialId.ToString());
-			xml.SetAttributeValue("start", StartDate.ToString());
-			xml.SetAttributeValue("end", EndDate.ToString());
-			xml.SetAttributeValue("messageDate", MessageDate.ToString());
-			xml.SetAttributeValue("readDate", ReadDate.ToString());
+			xml.SetAttributeValue("start", StartDate.ToString(CultureInfo.InvariantCulture));
+			xml.SetAttributeValue("end", EndDate.ToString(CultureInfo.InvariantCulture));
+			xml.SetAttributeValue("messageDate", MessageDate.ToString(CultureInfo.InvariantCulture));
+			xml.SetAttributeValue("readDate", ReadDate.ToString(CultureInfo.InvariantCulture));
 			return xml;
 		}
 

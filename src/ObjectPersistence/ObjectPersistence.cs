@@ -59,8 +59,8 @@ namespace ObjectPersistence
             var season = new XElement("Season");
             season.SetAttributeValue("id", id);
             season.SetAttributeValue("name", name);
-            season.SetAttributeValue("startDate", startDate.ToString());
-            season.SetAttributeValue("endDate", endDate.ToString());
+            season.SetAttributeValue("startDate", startDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            season.SetAttributeValue("endDate", endDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
             foreach (var milestone in rewardPath)
             {
                 season.Add(milestone.ToXml());
@@ -105,8 +105,8 @@ namespace ObjectPersistence
                 season.name = elem.Attribute("name") == null ? string.Empty : elem.Attribute("name").Value;
                 var sd = elem.Attribute("startDate") == null ? string.Empty : elem.Attribute("startDate").Value;
                 var ed = elem.Attribute("endDate") == null ? string.Empty : elem.Attribute("endDate").Value;
-                season.startDate = String.IsNullOrEmpty(sd) ? DateTime.MinValue : Convert.ToDateTime(sd);
-                season.endDate = String.IsNullOrEmpty(ed) ? DateTime.MaxValue : Convert.ToDateTime(ed);
+                season.startDate = String.IsNullOrEmpty(sd) ? DateTime.MinValue : Convert.ToDateTime(sd, System.Globalization.CultureInfo.InvariantCulture);
+                season.endDate = String.IsNullOrEmpty(ed) ? DateTime.MaxValue : Convert.ToDateTime(ed, System.Globalization.CultureInfo.InvariantCulture);
                 if (elem.Elements("Milestone") != null)
                 {
                     season.rewardPath = elem.Elements("Milestone").Select(SeasonPathMilestone.FromXml).ToList();
@@ -407,7 +407,7 @@ namespace ObjectPersistence
             XElement voucherElem = new XElement("CollectedGameReward");
             voucherElem.SetAttributeValue("gameId", gameId.ToString());
             voucherElem.SetAttributeValue("seasonPoints", seasonPoints.ToString());
-            voucherElem.SetAttributeValue("gameEndTime", gameEndTime.ToString());
+            voucherElem.SetAttributeValue("gameEndTime", gameEndTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return voucherElem;
         }
 
@@ -419,7 +419,7 @@ namespace ObjectPersistence
                 ? -1
                 : Int32.Parse(elem.Attribute("seasonPoints").Value);
             var ed = elem.Attribute("gameEndTime") == null ? string.Empty : elem.Attribute("gameEndTime").Value;
-            voucher.gameEndTime = string.IsNullOrEmpty(ed) ? DateTime.MinValue : Convert.ToDateTime(ed);
+            voucher.gameEndTime = string.IsNullOrEmpty(ed) ? DateTime.MinValue : Convert.ToDateTime(ed, System.Globalization.CultureInfo.InvariantCulture);
             return voucher;
         }//FromXML()
     };

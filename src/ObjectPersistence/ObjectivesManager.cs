@@ -1077,7 +1077,7 @@ namespace ObjectPersistence
                 XElement dailyObjectivesElem = elem.Element(DAILY_OBJECTIVES_ELEMENT);
                 if (dailyObjectivesElem != null)
                 {
-                    m_dailyObjectivesExpiration = dailyObjectivesElem.Attribute(EXPIRATION_ATTRIBUTE) == null ? DateTime.MinValue : DateTime.Parse(dailyObjectivesElem.Attribute(EXPIRATION_ATTRIBUTE).Value);
+                    m_dailyObjectivesExpiration = dailyObjectivesElem.Attribute(EXPIRATION_ATTRIBUTE) == null ? DateTime.MinValue : DateTime.Parse(dailyObjectivesElem.Attribute(EXPIRATION_ATTRIBUTE).Value, System.Globalization.CultureInfo.InvariantCulture);
                     m_dailyObjectivesCollected = dailyObjectivesElem.Attribute(COLLECTED) == null ? false : (dailyObjectivesElem.Attribute(COLLECTED).Value == "1");
                     m_activeDailyObjectives = dailyObjectivesElem.Elements(OBJECTIVE_ELEMENT).Select(UserObjectiveProgress.ParseFromXml).ToList();
                 }
@@ -1088,7 +1088,7 @@ namespace ObjectPersistence
                     m_activeSeriesObjectives = seriesObjectivesElem.Elements(OBJECTIVE_ELEMENT).Select(UserObjectiveProgress.ParseFromXml).ToList();
                     m_nextSeriesObjectiveIndex = seriesObjectivesElem.Attribute(NEXT_OBJECTIVE_INDEX) == null ? 0 : int.Parse(seriesObjectivesElem.Attribute(NEXT_OBJECTIVE_INDEX).Value);
                     m_skipsRemaining = seriesObjectivesElem.Attribute(SKIPS_ATTRIBUTE) == null ? m_maxSeriesSkips : int.Parse(seriesObjectivesElem.Attribute(SKIPS_ATTRIBUTE).Value); ;
-                    m_nextSkip = seriesObjectivesElem.Attribute(NEXT_SKIP_ATTRIBUTE) == null ? DateTime.MinValue : DateTime.Parse(seriesObjectivesElem.Attribute(NEXT_SKIP_ATTRIBUTE).Value);
+                    m_nextSkip = seriesObjectivesElem.Attribute(NEXT_SKIP_ATTRIBUTE) == null ? DateTime.MinValue : DateTime.Parse(seriesObjectivesElem.Attribute(NEXT_SKIP_ATTRIBUTE).Value, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
@@ -1116,7 +1116,7 @@ namespace ObjectPersistence
             }
 
             XElement dailyObjectivesElem = new XElement(DAILY_OBJECTIVES_ELEMENT);
-            dailyObjectivesElem.SetAttributeValue(EXPIRATION_ATTRIBUTE, m_dailyObjectivesExpiration.ToString());
+            dailyObjectivesElem.SetAttributeValue(EXPIRATION_ATTRIBUTE, m_dailyObjectivesExpiration.ToString(System.Globalization.CultureInfo.InvariantCulture));
             dailyObjectivesElem.SetAttributeValue(COLLECTED, m_dailyObjectivesCollected ? "1" : "0");
 
             foreach (var obj in m_activeDailyObjectives)
@@ -1128,7 +1128,7 @@ namespace ObjectPersistence
             XElement seriesObjectivesElem = new XElement(SERIES_OBJECTIVES_ELEMENT);
             seriesObjectivesElem.SetAttributeValue(NEXT_OBJECTIVE_INDEX, m_nextSeriesObjectiveIndex);
             seriesObjectivesElem.SetAttributeValue(SKIPS_ATTRIBUTE, m_skipsRemaining);
-            seriesObjectivesElem.SetAttributeValue(NEXT_SKIP_ATTRIBUTE, m_nextSkip.ToString());
+            seriesObjectivesElem.SetAttributeValue(NEXT_SKIP_ATTRIBUTE, m_nextSkip.ToString(System.Globalization.CultureInfo.InvariantCulture));
             foreach (var obj in m_activeSeriesObjectives)
             {
                 seriesObjectivesElem.Add(obj.ToXML());

@@ -255,7 +255,7 @@ namespace ObjectPersistence
 
         private static List<DateTime> Times(XElement element, string name, int count)
         {
-            List<DateTime> values = Csv(element, name).Select(x => DateTime.Parse(x)).ToList();
+            List<DateTime> values = Csv(element, name).Select(x => DateTime.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToList();
             while (values.Count < count)
             {
                 values.Add(DateTime.MinValue);
