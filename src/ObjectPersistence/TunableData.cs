@@ -46,6 +46,7 @@ namespace ObjectPersistence
         public RevenueTrackingFormat revenueTrackingFormat;
         public float CanadianDollarConversion;
         public string DoNotSellUrl;
+        private readonly XElement source;
 
         #region Enums
         public enum RevenueTrackingFormat
@@ -60,6 +61,7 @@ namespace ObjectPersistence
 
         public TunableData( XElement rootNode )
         {
+            source = rootNode;
             Version = Convert.ToInt32( rootNode.Attribute( "version" ).Value );
 
             CurrentDerbyYear = rootNode.Element("CurrentDerbyYear") == null ? User.CURRENT_DERBY_YEAR : Convert.ToInt32(rootNode.Element("CurrentDerbyYear").Value);
@@ -165,13 +167,14 @@ namespace ObjectPersistence
             rootNode.Add( DerbyMP.Serialize() );
             rootNode.Add( new XElement( "DerbySinglePlayer", DerbySPRewards.Select( reward => reward.Serialize() ) ) );
             rootNode.Add( new XElement( "Multipliers", Multipliers.Select( multiplier => multiplier.Serialize() ) ) );
-            rootNode.Add( new XElement( "DailyReward", DailyReward.Select( reward => reward.Serialize() ) ) );
+            rootNode.Add( new XElement( "DailyReward", DailyReward.Select( reward => reward.Serialize( "Day" ) ) ) );
             rootNode.Add( AppRating.Serialize() );
             rootNode.Add( Onboarding.Serialize() );
             rootNode.Add( ConsumableSlotCost.Serialize() );
 			rootNode.Add( IntroCameraTimes.Serialize() );
             rootNode.Add(Levels.Serialize());
 			rootNode.Add( DerbyAI.Serialize() );
+            rootNode.Add( source.Elements().Where( element => rootNode.Element( element.Name ) == null ).ToList() );
         }
 
         public List<TunableBannerMessageContent> ActiveMessages()
