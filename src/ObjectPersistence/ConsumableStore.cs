@@ -128,6 +128,10 @@ namespace ObjectPersistence
 	    }
 	    
 	    public ShardData.RarityType Rarity { get { return m_rarity; } }
+
+	    public int BaseCost { get { return m_cost; } }
+
+	    public List<SaleData> Sales { get { return m_sales; } }
 	    
 	    public bool IsOnSale
 	    {
@@ -301,6 +305,7 @@ namespace ObjectPersistence
 	    
 	    private XElement XmlSerializeConsumable( IConsumable consumable, eType type )
 	    {
+	        var stored = (Consumable)consumable;
 	        var element = new XElement("Consumable",
 	            new XAttribute("id", consumable.Id),
 	            new XElement("Name", consumable.Name),
@@ -315,8 +320,10 @@ namespace ObjectPersistence
 	            new XElement("GoodForNumGames", consumable.GoodForNumGames),
 				new XElement("Duration", consumable.Duration),
 				new XElement("DurationType", consumable.DurationType.ToString()),
-				new XElement("Cost", consumable.Cost),
-				new XElement("CostType", consumable.CostType.ToString())
+				new XElement("Cost", stored.BaseCost),
+				new XElement("CostType", consumable.CostType.ToString()),
+				new XElement("Rarity", stored.Rarity.ToString()),
+				new XElement("Sales", stored.Sales.Select(sale => sale.ToXml()))
 	        );
 
 	        return element;

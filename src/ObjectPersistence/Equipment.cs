@@ -65,6 +65,8 @@ namespace ObjectPersistence {
 		public int Power { get { return m_power; } }
 		public int Contact { get { return m_contact; } }
 		public int Cost { get { return IsOnSale ? Sale.SalePrice : m_cost; } }
+		public int BaseCost { get { return m_cost; } }
+		public List<SaleData> Sales { get { return m_sales; } }
 		public Currency.Type CostType { get { return m_costType; } }
 		public bool IsOnSale { get { return Sale != null; } }
 		public bool AssetBundle { get { return m_assetBundle; } }

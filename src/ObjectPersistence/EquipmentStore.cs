@@ -147,9 +147,11 @@ namespace ObjectPersistence {
 				             new XElement("Name", equipment.Name),
 				             new XElement("Power", equipment.Power),
 				             new XElement("Contact", equipment.Contact),
-				             new XElement("Cost", equipment.Cost),
+				             new XElement("Cost", ((Equipment)equipment).BaseCost),
 				             new XElement("CostType", equipment.CostType.ToString()),
-				             new XElement("AssetBundle",equipment.AssetBundle ? "true" : "false"));
+				             new XElement("AssetBundle",equipment.AssetBundle ? "true" : "false"),
+				             new XElement("Rarity", equipment.Rarity.ToString()),
+				             new XElement("Sales", ((Equipment)equipment).Sales.Select(sale => sale.ToXml())));
 		}
 		
 		

@@ -90,6 +90,11 @@ namespace ObjectPersistence
 			}
 			return sales;
 		}
+
+		public XElement ToXml()
+		{
+			return new XElement("SaleData", new XAttribute("StartDate", StartDate.ToString("s")), new XAttribute("EndDate", EndDate.ToString("s")), new XAttribute("SalePrice", SalePrice));
+		}
 #endregion
 
 		public override string ToString()
