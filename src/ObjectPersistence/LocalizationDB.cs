@@ -49,6 +49,11 @@ namespace ObjectPersistence
 			{
 				File.Delete(localizationStore.FilePath);
 			}
+			else if (File.Exists(localizationStore.FilePath))
+			{
+				localizationStore.LoadFromFile();
+				return;
+			}
 			localizationStore.LoadFromTextAsset(textAsset);
 		}
 

@@ -51,6 +51,8 @@ namespace ObjectPersistence
 				}
 				m_localizationDict.Add(keyAndValue[0].Trim(), keyAndValue[1].Trim());
 			}
+			Localization.instance.Set(LocalizationDB.CurrentLanguage, m_localizationDict);
+			m_version = m_localizationDict.ContainsKey("$version") ? Convert.ToInt32(m_localizationDict["$version"]) : m_version;
 			foreach (KeyValuePair<string, string> item in m_localizationDict)
 			{
 				Debug.LogError(item.Key + " - " + item.Value);
