@@ -77,6 +77,12 @@ public class ContentTests : GameTestBase
 		Vector3[] n = LetterCenters(number, 2);
 		Assert.Equal(n[0].y, n[1].y, 4);
 		Renderer jersey = Live<PlayerModel>().transform.Find("Player_Full_LOD0/AVG_Jersey_LOD0").GetComponent<Renderer>();
-		Assert.NotNull(jersey.material.GetTexture("_NameTex"));
+		Texture lettered = jersey.material.GetTexture("_NameTex");
+		Assert.NotNull(lettered);
+
+		PlayerModelOverlay.ResetUniform();
+		PlayerLoop.RunFrame();
+		Assert.False(lettered, "the lettering it replaced is released");
+		Assert.True(jersey.material.GetTexture("_NameTex"));
 	}
 }

@@ -13,6 +13,8 @@ public class UniformComponent : MonoBehaviour
 	
 	private Texture2D m_decalTexture;
 
+	private Texture m_nameTexture;
+
 	private bool m_ownsUniformTexture;
 
 	private IEnumerable<Material> getMaterial(Renderer renderer) {
@@ -223,11 +225,15 @@ public class UniformComponent : MonoBehaviour
 
 		UpdateJersey(uniformAsset);
 		
-		Texture nameTexture = UniformLetterGenerator.CreateUniformLetters(
+		if (m_nameTexture)
+		{
+			Destroy (m_nameTexture);
+		}
+		m_nameTexture = UniformLetterGenerator.CreateUniformLetters(
 			uniformAsset,
 			playerMetaData);
 		
-		SetNameAndNumberTexture (nameTexture);
+		SetNameAndNumberTexture (m_nameTexture);
 	}
 
 	public static void CreateUniformTexture(UniformTexture playerUniform,
